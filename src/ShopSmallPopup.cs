@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Shop small popup.
+/// </summary>
+public class ShopSmallPopup : MonoBehaviour
+{
+}
