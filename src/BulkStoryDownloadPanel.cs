@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using SolteDorCommon;
-using SolteDorMessage;
 
 /**
  * 一括DLポップアップクラス

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SolteDorCommon;
 
 /// <summary>
 /// Card that offers to resume a story. Start opens the story scene; a quick downward mouse flick

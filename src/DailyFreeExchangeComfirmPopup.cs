@@ -2,10 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Fuse;
 using SolteDor;
-using Cute;
-using CuteUI.InfinityScroll;
 
 public class DailyFreeExchangeComfirmPopup : MonoBehaviour {
     [SerializeField] private Transform Background;

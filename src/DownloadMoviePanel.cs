@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using SolteDorCommon;
 using System.IO;
 using SolteDor;
-using SolteDorMessage;
 
 public class DownloadMoviePanel : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using SolteDor;
-using SolteDor.Generic;
 
 /// <summary>
 /// 交換ポップアップ クラス

@@ -1,7 +1,6 @@
 using UnityEngine; 
 using System.Collections; 
 using System.Collections.Generic; 
-using Mst;
 
 /// <summary>
 /// Fetches the home recommendation list by sending home_recommend_type 1. All state is static, so

@@ -1,7 +1,6 @@
 using UnityEngine; 
 using System.Collections; 
 using System.Collections.Generic; 
-using Mst;
 
 /// <summary>
 /// Same request as HomeRecommendDao, but with home_recommend_type 2 and its own list and header. No

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Selrivex.Framework.Logger;
 
 /// <summary>
 /// しおりマスタ情報DAO

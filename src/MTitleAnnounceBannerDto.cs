@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Cute;
 
 /// <summary>
 ///  お知らせ会バナー情報

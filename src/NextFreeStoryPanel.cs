@@ -1,6 +1,4 @@
 using UnityEngine;
-using SolteDorCommon;
-using SolteDorMessage;
 
 /// <summary>
 /// Card recommending the next free scenario. Start opens it and logs the tap; a quick downward

@@ -1,8 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
-using RankingTabDao;
+using static RankingTabDao;
 
 /// <summary>
 /// Home ranking panel. Three grids (title, story, character) are filled from the same range (weekly

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SolteDorMessage;
 
 /// <summary>
 /// Card announcing a score-unlocked story. An upward flick starting high on the screen plays the

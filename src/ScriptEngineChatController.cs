@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using ScriptEngine;
 using System.IO;
 using SolteDor;
-using SolteDor.VCDownloadUtility;
+using static SolteDor.VCDownloadUtility;
 using PortalSiteConstant;
 
 public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.IController

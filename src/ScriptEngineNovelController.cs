@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using SolteDor;
 using System;
-using SolteDor.VCDownloadUtility;
+using static SolteDor.VCDownloadUtility;
 
 #pragma warning disable 0429
 /// <summary>

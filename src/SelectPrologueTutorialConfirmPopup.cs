@@ -1,5 +1,4 @@
-using CommonFramework;
-using MasterDao;
+using static MasterDao;
 using System.Collections;
 using System;
 using UnityEngine;

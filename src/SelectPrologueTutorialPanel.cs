@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using SolteDorCommon;
-using SolteDorMessage;
 
 /// <summary>
 /// Lists prologue tutorials two to a row. A title's button opens a confirm popup, and its thumbnail

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
-using CommonFramework;
-using MasterDao;
+using static MasterDao;
 
 public class ShopDetailPopup : MonoBehaviour
 {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using System.Globalization;
-using RalroTraFramework;
 
 public class Story2BaseContainer : IHomeBanner {
     [SerializeField] private GameObject mStoryBannerGrid;

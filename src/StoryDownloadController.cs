@@ -6,7 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Text;
 using ScriptEngine;
-using ScriptEngine.PlaySetting;
+using static ScriptEngine.PlaySetting;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Firebase.Analytics;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

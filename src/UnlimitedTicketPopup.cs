@@ -1,5 +1,3 @@
-using CommonPopup;
-using EventLog.Dao;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using CommonPopup;
 using System;
 using System.Collections;
 using System.Collections.Generic;

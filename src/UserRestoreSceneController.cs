@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SolteDor;
-using SolteDor.VCDataBase;
-using SolteDor.VCHttpWebRequest;
+using static SolteDor.VCHttpWebRequest;
 
 /// <summary>
 /// 複数端末引継ぎ管理クラス

@@ -193,7 +193,7 @@ namespace ScriptEngine.Legacy
         /// Member order fixes the byte values: SWITCH_PAGE 0, END 1, ENTITY 2, STR_I 3.
         /// LoadBinaryXml acts only on END and STR_I; the other two are read and ignored.
         /// </summary>
-        private enum GlobalToken
+        private enum GlobalToken : byte
         {
             SWITCH_PAGE,
             END,
