@@ -324,7 +324,7 @@ public class AlbumListPopup : MonoBehaviour
 	{
 		// Empty values are ignored. ALBUM_OPEN_SORT_FLAG being true also suppresses any rebuild.
 		if (UIPopupList.current.value == "" ||
-		    SessionData.Get(SessionDataKey.ALBUM_OPEN_SORT_FLAG) == true)
+		    SessionData.Get<bool>(SessionDataKey.ALBUM_OPEN_SORT_FLAG) == true)
 		{
 			return;
 		}
@@ -346,7 +346,7 @@ public class AlbumListPopup : MonoBehaviour
 	public void OnChangeSortPullDown()
 	{
 		if (UIPopupList.current.value == "" ||
-		    SessionData.Get(SessionDataKey.ALBUM_OPEN_SORT_FLAG) == true)
+		    SessionData.Get<bool>(SessionDataKey.ALBUM_OPEN_SORT_FLAG) == true)
 		{
 			return;
 		}
@@ -410,9 +410,9 @@ public class AlbumListPopup : MonoBehaviour
 		this.albumGrid.gameObject.GetComponent<UIGrid>().Reposition();
 		// The horizontal and depth values come from the resting position; only the vertical value
 		// is restored.
-		if (SessionData.Get( SessionDataKey.ALBUM_SCROLL_POSITION_FLAG))
+		if (SessionData.Get<bool>( SessionDataKey.ALBUM_SCROLL_POSITION_FLAG))
 		{
-			Vector3 pos = new Vector3( this.localPanelPositon.x, SessionData.Get( SessionDataKey.ALBUM_SCROLL_VERTICAL_POSITION), this.localPanelPositon.z);
+			Vector3 pos = new Vector3( this.localPanelPositon.x, SessionData.Get<int>( SessionDataKey.ALBUM_SCROLL_VERTICAL_POSITION), this.localPanelPositon.z);
 			SpringPanel.Begin(this.scrollPanel.gameObject, pos, SPRING_POWER);
 		}
 		else

@@ -167,7 +167,7 @@ public class BookshelfPopup : MonoBehaviour
 		{
 			int nowOffset = 36 * i;
 			//ストーリー情報
-			IDictionary<string, object> dataStory = new Dictionary<string, object>() {
+			Dictionary<string, object> dataStory = new Dictionary<string, object>() {
 				{ "m_title_id", selectedTitleId },
 				{ "offset", nowOffset },
 				{ "row_count", 36 },
@@ -202,7 +202,7 @@ public class BookshelfPopup : MonoBehaviour
 	IEnumerator StartTask()
 	{
 		// ストーリー情報の新規取得
-		IDictionary<string, object> dataStory = new Dictionary<string, object>() {
+		Dictionary<string, object> dataStory = new Dictionary<string, object>() {
 			{ "m_title_id", selectedTitleId },
 			{ "offset", limitOffset },
 			{ "row_count", 36 },
@@ -322,7 +322,7 @@ public class BookshelfPopup : MonoBehaviour
 		limitOffset = 0;
 
 		// ストーリー情報の新規取得
-		IDictionary<string, object> dataStory = new Dictionary<string, object>() {
+		Dictionary<string, object> dataStory = new Dictionary<string, object>() {
 			{ "m_title_id", selectedTitleId },
 			{ "offset", limitOffset },
 			{ "row_count", 36 },
@@ -403,7 +403,7 @@ public class BookshelfPopup : MonoBehaviour
 		limitOffset += 36;
 
 		// ストーリー情報の新規取得
-		IDictionary<string, object> dataStory = new Dictionary<string, object>() {
+		Dictionary<string, object> dataStory = new Dictionary<string, object>() {
 			{ "m_title_id", selectedTitleId },
 			{ "offset", limitOffset },
 			{ "row_count", 36 },

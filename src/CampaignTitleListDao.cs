@@ -8,6 +8,8 @@ using SolteDor;
 /// </summary>
 public class CampaignTitleListDao {
 
+    public enum SortType { DEFAULT = 0, YEAR_RANGE = 1 }
+
     /// <summary>
     /// Becomes true only after a full parse succeeds. While it is true, Using returns without a
     /// request. Reset sets it back to false.

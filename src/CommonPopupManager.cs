@@ -15,12 +15,12 @@ public class CommonPopupManager
     /// ポップアップ表示
     /// </summary>
     /// <param name="panel">表示するポップアップオブジェクトファイル（Resources配下）</param>
-    /// <param name="close">ポップアップ完了時コールバック</param>
+    /// <param name="closeAction">ポップアップ完了時コールバック</param>
     /// <returns></returns>
-    public static GameObject ShowPopup(GameObject panel, System.Action close)
+    public static GameObject ShowPopup(GameObject panel, System.Action closeAction = null)
     {
         CreatePopupPanel();
-        return mPopupPanel.Show(panel, close);
+        return mPopupPanel.Show(panel, closeAction);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ public class CommonWebRequest {
     //========================================
     // API関連
     //========================================
-    public static IEnumerator Api(string apiPath, IDictionary<string, object> postDataMap, Action<string> callback, bool loading = true, Action errorCallback = null) {
+    public static IEnumerator Api(string apiPath, IDictionary<string, object> postDataMap = null, Action<string> callback = null, bool loading = true, Action errorCallback = null, bool isCache = false, string log_text = null) {
         // Only create the panel when loading is true. The failure path and the code after the
         // request touch mLoadingPanel under the same flag.
         if (loading) {
@@ -200,7 +200,7 @@ public class CommonWebRequest {
     }
 
     // ダウンロード
-    public static IEnumerator Download(string url, string savePath, Action<bool> callback, bool errPopupFlag = true) {
+    public static IEnumerator Download(string url, string savePath, Action<bool> callback, bool errPopupFlag = true, bool useFirstServer = true) {
 
         // One pass of the loop per download attempt. isRetry is set only by the popup's retry
         // button.
@@ -606,7 +606,7 @@ public class CommonWebRequest {
     /// parameter. On failure the callback receives "".
     /// </summary>
     public static IEnumerator AsynchronousAPI(
-       string apiPath, IDictionary<string, object> postDataMap, IDictionary<string, object> getDataMap, Action<string> callback = null) {
+       string apiPath, IDictionary<string, object> postDataMap, IDictionary<string, object> getDataMap = null, Action<string> callback = null) {
         var webRequest = new VCHttpWebRequest();
         //URLセット
         webRequest.SetURL(apiPath);

@@ -678,7 +678,7 @@ public class DailyFreePopup : MonoBehaviour
             default:
                 tutorialPanel.SetActive(false);
                 transform.Find("CloseZoneButton").gameObject.SetActive(true);
-                StartCoroutine(TutorialUpdateDao.Using(TutorialType.DailyFreePopupFirstTime));
+                StartCoroutine(TutorialUpdateDao.Using(TutorialType.DailyFreePopupFirstTime, true));
             break;
         }
 

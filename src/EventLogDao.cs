@@ -88,7 +88,7 @@ public class EventLogDao : MonoBehaviour
     }
 
     // イベントログAPIをたたく
-    public static IEnumerator DoEventLogAPI(string action, string screen, string popup, string button, string value)
+    public static IEnumerator DoEventLogAPI(string action, string screen, string popup = "", string button = "", string value = "")
     {
         // All five fields are always added, even when null. The request is asynchronous and its
         // response is ignored.

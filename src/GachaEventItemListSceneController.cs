@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using EncryptUtility = Cynenor.EncryptUtility;
 using VCSoundUtility = SolteDor.VCSoundUtility;
 using VCPermanentData = SolteDor.VCPermanentData;
 
@@ -55,7 +54,7 @@ public class GachaEventItemListSceneController : MonoBehaviour
     private GachaEventHelper helper;
     private bool isDlError = false;
 
-    private VCSoundUtility.BGMOption option = null;
+    private VCSoundUtility.BGMOption option = new VCSoundUtility.BGMOption();
 
     /// <summary>
     /// AWAKE.

@@ -607,7 +607,7 @@ public class GachaEventTopSceneController : MonoBehaviour
                         CommonPopupManager.ClosePopup();
                         singleGachaPlay(exchangeHeartNumber, gachaSeriesId, gachaType, gachaPlayNumber, dto);
                     });
-                    CommonPopupManager.ShowSmallPopupMessage(Message.CouponExchangeMessage, null, 20, popup, openAnimation: false, unLockInput: false, messageColor: "[0e1438]");
+                    CommonPopupManager.ShowSmallPopupMessage(Message.CouponExchangeMessage, null, 20, popup, color: "[0e1438]");
                 }
                 else
                 {
@@ -657,9 +657,7 @@ public class GachaEventTopSceneController : MonoBehaviour
             });
             CommonPopupManager.ShowSmallPopupMessage(msg, null, 20,
                                         popup,
-                                        openAnimation: false,
-                                        unLockInput: dto.BeginnerSetHeartStatusFlag,
-                                        messageColor: "[0e1438]");
+                                        color: "[0e1438]");
         }
     }
 
@@ -694,9 +692,7 @@ public class GachaEventTopSceneController : MonoBehaviour
             });
             CommonPopupManager.ShowSmallPopupMessage(msg, null, 20,
                                         popup,
-                                        openAnimation: false,
-                                        unLockInput: dto.BeginnerSetHeartStatusFlag,
-                                        messageColor: "[0e1438]");
+                                        color: "[0e1438]");
         }
     }
 

@@ -2125,7 +2125,7 @@ public class HomeSceneController : MonoBehaviour {
 					UnlimitedTicketFinishMessagePopup ();
 				}
 			);
-			CommonPopupManager.ShowSmallPopupMessage (message, null, fontSize : 20, format : format);
+			CommonPopupManager.ShowSmallPopupMessage (message, null, fontsize : 20, format : format);
 		}
 		if (UserDao.UsedBeginnerTicketData != null && UserDao.UsedBeginnerTicketData.TicketUseStatus == 2) {
 			string baseHourTime = String.Format ("{0:D2}:00:00", UserDao.UsedBeginnerTicketData.LimitTimeInterval);
@@ -2133,12 +2133,12 @@ public class HomeSceneController : MonoBehaviour {
 			MessagePopup.Format format = new MessagePopup.Format ();
 			format.SetButton (
 				Message.OK,
-				onClickFunc: () => {
+				click: () => {
 					CommonPopupManager.ClosePopup ();
 					UnlimitedTicketFinishMessagePopup ();
 				}
 			);
-			CommonPopupManager.ShowSmallPopupMessage (message, null, fontSize : 20, format : format);
+			CommonPopupManager.ShowSmallPopupMessage (message, null, fontsize : 20, format : format);
 		}
 	}
 
@@ -2146,11 +2146,11 @@ public class HomeSceneController : MonoBehaviour {
 		MessagePopup.Format format = new MessagePopup.Format ();
 		format.SetButton (
 			Message.OK,
-			onClickFunc: () => {
+			click: () => {
 				CommonPopupManager.ClosePopup ();
 			}
 		);
-		CommonPopupManager.ShowSmallPopupMessage (Message.UnlimitedTicketFinishMessage, null, fontSize : 20, format : format);
+		CommonPopupManager.ShowSmallPopupMessage (Message.UnlimitedTicketFinishMessage, null, fontsize : 20, format : format);
 	}
 
 	private void BonusChancePopup() {

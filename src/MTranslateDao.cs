@@ -14,6 +14,8 @@ public class MTranslateDao : MonoBehaviour
 	public const int TYPE_TITLE_CAPTION = 1;
 	public const int TYPE_GSTORY_CAPTION = 2;
 	public const int TYPE_MYROOM_CHARA_COMMENT = 3;
+	public enum TRANSLATION_TYPE { TOP_SCENE = TYPE_TITLE_CAPTION };
+	public enum TYPES { CHAT = TYPE_MYROOM_CHARA_COMMENT };
 
 	/// <summary>
 	/// タイトルのキャプション翻訳情報

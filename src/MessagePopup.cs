@@ -52,7 +52,7 @@ public class MessagePopup : MonoBehaviour
 			}
 		}
 
-		public void SetButton(string label, Action click)
+		public Format SetButton(string label, Action click)
 		{
 			// A null action is only logged and still stored. SetData then falls back to the
 			// default Yes button.
@@ -65,9 +65,10 @@ public class MessagePopup : MonoBehaviour
 			// Clearing the second slot makes SetData choose the single centre button.
 			buttonLabel2 = "";
 			buttonClick2 = null;
+			return this;
 		}
 
-		public void SetButton(string labelLeft, Action clickLeft, string labelRight, Action clickRight)
+		public Format SetButton(string labelLeft, Action clickLeft, string labelRight, Action clickRight)
 		{
 			if (clickLeft == null || clickRight == null)
 			{
@@ -77,6 +78,7 @@ public class MessagePopup : MonoBehaviour
 			buttonClick1 = clickLeft;
 			buttonLabel2 = labelRight;
 			buttonClick2 = clickRight;
+			return this;
 		}
 	}
 

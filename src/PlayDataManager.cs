@@ -64,6 +64,7 @@ public enum SceneName
     UserRestoreScene,
     AlbumListScene,
     SkinScene,
+    None,
 }
 
 /// <summary>

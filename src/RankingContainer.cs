@@ -444,9 +444,9 @@ public class RankingContainer : IHomeBanner
     {
         // Each call to SetRanking after the first must follow ClearGrid. StartGrid expects a child
         // named "BannerBase" in every grid, and only ClearGrid puts it back.
-        titleList = RankingDao.GetDtoListTypeTitle(selectRangeTab);
-        charaList = RankingDao.GetDtoListTypeChara(selectRangeTab);
-        storyList = RankingDao.GetDtoListTypeStory(selectRangeTab);
+        titleList = RankingTabDao.RankingDao.GetDtoListTypeTitle(selectRangeTab);
+        charaList = RankingTabDao.RankingDao.GetDtoListTypeChara(selectRangeTab);
+        storyList = RankingTabDao.RankingDao.GetDtoListTypeStory(selectRangeTab);
         // ソート
         SortList();
         // それぞれタイトル、ストーリー、キャラのリストを作成し、準備できたらグリッドを始める
@@ -1051,7 +1051,7 @@ public class RankingContainer : IHomeBanner
         createObject.transform.Find("Story").GetComponent<UILabel>().text = storyName;
         var titleName = titleDto.Name;
         createObject.transform.Find("TitleName").GetComponent<UILabel>().text = string.Format(Message.RankingTitleText, titleName);
-        var storyCaption = RankingDao.GetStoryCaption(gStoryId);
+        var storyCaption = RankingTabDao.RankingDao.GetStoryCaption(gStoryId);
         createObject.transform.Find("CaptionLabel").GetComponent<UILabel>().text = storyCaption;
 
         bool newFlag = gStoryDto.NewStoryFlag;
@@ -1111,7 +1111,7 @@ public class RankingContainer : IHomeBanner
         }
 
         int titleId = charaDto.TitleId;
-        int gStoryId = RankingDao.GetCharaStory(charaId);
+        int gStoryId = RankingTabDao.RankingDao.GetCharaStory(charaId);
         MGstoryDto gStoryDto = MasterDao.MGstoryDao.GetDto(gStoryId);
 
         if (gStoryDto == null || gStoryDto.StoryType == 4)
@@ -1135,7 +1135,7 @@ public class RankingContainer : IHomeBanner
         createObject.transform.Find("Chara").GetComponent<UILabel>().text = charaName;
         var titleName = titleDto.Name;
         createObject.transform.Find("Title").GetComponent<UILabel>().text = string.Format(Message.RankingTitleText, titleName);
-        var storyCaption = RankingDao.GetStoryCaption(gStoryId);
+        var storyCaption = RankingTabDao.RankingDao.GetStoryCaption(gStoryId);
         createObject.transform.Find("CaptionLabel").GetComponent<UILabel>().text = storyCaption;
 
         double average = rankingDto.RatingAverage;

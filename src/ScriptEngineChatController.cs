@@ -6,7 +6,6 @@ using ScriptEngine;
 using System.IO;
 using SolteDor;
 using static SolteDor.VCDownloadUtility;
-using PortalSiteConstant;
 
 public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.IController
 {
@@ -763,7 +762,7 @@ public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.ICont
         {
             get
             {
-                return PortalSiteConstant.PortalConfig.STORY_TEXT_COLOR;
+                return PortalConfig.STORY_TEXT_COLOR;
             }
         }
 
@@ -826,7 +825,7 @@ public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.ICont
         {
             get
             {
-                return PortalSiteConstant.PortalConfig.SELECTOR_TEXT_COLOR;
+                return PortalConfig.SELECTOR_TEXT_COLOR;
             }
         }
         public override ScriptEngine.SelectorStyleType Style
@@ -844,7 +843,7 @@ public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.ICont
         {
             get
             {
-                return PortalSiteConstant.PortalConfig.HISTORY_TEXT_COLOR;
+                return PortalConfig.HISTORY_TEXT_COLOR;
             }
         }
     }
@@ -854,7 +853,7 @@ public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.ICont
         {
             get
             {
-                return PortalSiteConstant.PortalConfig.ERROR_TEXT_COLOR;
+                return PortalConfig.ERROR_TEXT_COLOR;
             }
         }
     }

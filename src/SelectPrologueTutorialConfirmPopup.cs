@@ -42,7 +42,7 @@ public class SelectPrologueTutorialConfirmPopup : MonoBehaviour
         });
 
         //タイトル
-        titleLabel.GetComponent<UILabel>().text = MTitleDao.GetDto(titleId).Name;
+        titleLabel.GetComponent<UILabel>().text = MasterDao.MTitleDao.GetDto(titleId).Name;
 
         //ボタン
         backButton.Find("Label").GetComponent<UILabel>().text = Message.TutorialMessage32;

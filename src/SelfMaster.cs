@@ -1266,7 +1266,7 @@ using static ScriptEngine.PlaySetting;
 			ownReviewDic = new Dictionary<string, object>();
 
 			string responseData = "";
-			var process = CommonWebRequest.Api("/api/review_list_api.php", sendDic, response => { responseData = response; }, callback:callback);
+			var process = CommonWebRequest.Api("/api/review_list_api.php", sendDic, response => { responseData = response; }, errorCallback:callback);
 			while (process.MoveNext()) {
 				yield return null;
 			}

@@ -692,7 +692,7 @@ public partial class ShopPopup : MonoBehaviour
 
 			changeShopTab.Find("Icon").GetComponent<UISprite>().color	= offColor;
 			changeHistoryTab.Find("Icon").GetComponent<UISprite>().spriteName	= "ic_history_off";
-			NOW_TAB = MAIN_TAB.SHOP;
+			NOW_TAB = (int)MAIN_TAB.SHOP;
 		} else if (changeTab == MAIN_TAB.HISTORY) {
 			changeShopTab.GetComponent<UISprite>().spriteName		= "tab_rank_off1";
 			changeHistoryTab.GetComponent<UISprite>().spriteName		= "tab_rank_on2";
@@ -703,7 +703,7 @@ public partial class ShopPopup : MonoBehaviour
 
 			changeShopTab.Find("Icon").GetComponent<UISprite>().color	= onColor;
 			changeHistoryTab.Find("Icon").GetComponent<UISprite>().spriteName	= "info_icon_history";
-			NOW_TAB = MAIN_TAB.HISTORY;
+			NOW_TAB = (int)MAIN_TAB.HISTORY;
 		}
     }
 
@@ -737,7 +737,7 @@ public partial class ShopPopup : MonoBehaviour
         }
 		// On the shop tab, age verification comes first unless it was already passed in this
 		// session.
-		if (NOW_TAB == MAIN_TAB.SHOP) {
+		if (NOW_TAB == (int)MAIN_TAB.SHOP) {
             // 年齢認証判定
             if (!SessionData.Get<bool>(SessionDataKey.AGE_VERIFY_FLAG))
             {
@@ -748,7 +748,7 @@ public partial class ShopPopup : MonoBehaviour
                 ShowShopMenu();
                 mCloseButton.gameObject.SetActive(true);
             }
-		}else if (NOW_TAB == MAIN_TAB.HISTORY) {
+		}else if (NOW_TAB == (int)MAIN_TAB.HISTORY) {
 			mShopTab.gameObject.SetActive(false);
 			mShopScroll.gameObject.SetActive(false);
 		}

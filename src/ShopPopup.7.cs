@@ -9,7 +9,11 @@ public partial class ShopPopup : MonoBehaviour
     public enum ShopPopupType
     {
         SHOP_POPUP,
-        SHOP_SMALL_POPUP
+        SHOP_SMALL_POPUP,
+        SubscriptionReg,
+        MAIN,
+        SHOP_TAB_POPUP,
+        SHOP
     }
 
     public enum TAB

@@ -286,7 +286,7 @@ public class ShopSubscriptionConfirmPopup : MonoBehaviour
 				CommonWebRequest.CheckErrorInfoAction(apiResponse.errorInfo, (retry) =>
 				{
 					callback.Invoke(retry);
-				});
+				}, 0);
 				// Returns here so the callback is invoked only once, from the error handler with
 				// its retry choice.
 				return;

@@ -389,7 +389,7 @@ public class SmallAnnounceContainer : IHomeBanner
                     {
                         CommonPopupManager.ClosePopup();
                     });
-                    CommonPopupManager.ShowSmallPopupMessage(Message.ExternalBrowserMessage, null, smallPopupButtonFontSize: 20, format: format);
+                    CommonPopupManager.ShowSmallPopupMessage(Message.ExternalBrowserMessage, null, 20, format: format);
                 }
                 break;
             case 7:

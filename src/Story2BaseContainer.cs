@@ -214,7 +214,7 @@ public class Story2BaseContainer : IHomeBanner {
         string displayLabel = homeLayoutBannerDto.EndDate;
         double ratingAvarage = gstory.RatingAverage;
         int commentCount = gstory.RatingCount;
-        string backGourndColorCode = title.BgColor1;
+        Color backGourndColorCode = title.BgColor1;
         var color = GetColor("#0E143AFF");
         bool newFlag = gstory.NewStoryFlag;
 

@@ -84,7 +84,7 @@ public class TutorialIntroPanel : MonoBehaviour {
 	
     private IEnumerator ShowStoryPopupTask()
     {
-        IDictionary<string, object> param = new Dictionary<string, object>();
+        Dictionary<string, object> param = new Dictionary<string, object>();
         param.Add("tutorial_type",popupType);
         yield return StartCoroutine(TutorialIntroDao.Using(param));
 		SetBanner(TutorialIntroDao.TutorialInfoList);

@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 public class UnlimitedTicketInfoDto
 {
+    public enum TicketUsingStatus { USING = 1, TIME_OVER = 2 }
+
     private int unlimitedTicketId;
     private int ticketUseStatus;
     private string limitTime;

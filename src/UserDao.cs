@@ -228,6 +228,7 @@ public class UserDao {
 	/// 新規インストールタイプ : 新規 = 0, 引き継ぎ = 1, MM後編中期版作品 = 2
 	/// </summary>
 	public static int userInstallType = 0;
+	public enum INSTALL_TYPE { EXISTING = 3, DELETED = 4 };
 	public static int UserInstallType {
 		get {
 			return userInstallType;
@@ -237,6 +238,7 @@ public class UserDao {
 
 	/// <summary>参加型 : No Action=0, Agreed Specific Games=1, Did Not Agree Specific Games=2</summary>
 	public static int playerType = 1;
+	public enum PLAYER_TYPE { VOLUNTARY_REINSTALL = 3 };
 	/// <summary>
 	/// Starts at 1 until a response supplies player_type.
 	/// </summary>

@@ -249,7 +249,7 @@ public class UserRestoreSceneController : MonoBehaviour
           // アプリ終了
           Application.Quit();
         },
-        textColor: "[0e1438]");
+        color: "[0e1438]");
     }
   }
 
@@ -438,7 +438,7 @@ public class UserRestoreSceneController : MonoBehaviour
 
             StartCoroutine(this.ChangePanel(ConfirmPanel, ResultPanel));
           },
-          textColor: "[0e1438]");
+          color: "[0e1438]");
         }
         else
         {
@@ -449,7 +449,7 @@ public class UserRestoreSceneController : MonoBehaviour
             // A failed transfer leaves for TopScene and never shows the result panel.
             StartCoroutine(CommonSceneManager.LoadScene(SceneName.TopScene));
           },
-          textColor: "[0e1438]");
+          color: "[0e1438]");
         }
       },
       null,

@@ -450,7 +450,7 @@ public class VoteAnnounceContainer : IHomeBanner
           {
             SessionData.Set<int>(SessionDataKey.NO_POPUP_WEBVIW, 1);
           },
-          textColor: "[0e1438]", form: noWebViw);
+          color: "[0e1438]", format: noWebViw);
 
 
         break;

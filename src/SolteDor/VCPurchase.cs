@@ -109,11 +109,11 @@ public class VCPurchase
 
 	#region 機能
 	/// <summary>
-	/// With useCache, the plugin is asked only if at least one id is missing from the cache, and
+	/// With consume (use the cache) set, the plugin is asked only if at least one id is missing from the cache, and
 	/// then every requested id is refreshed. On success the callback gets one entry per requested
 	/// id.
 	/// </summary>
-	public IEnumerator GetProducts(IList productIds, bool useCache, Action<int, Dictionary<string, object>> callback)
+	public IEnumerator GetProducts(IList productIds, bool consume, Action<int, Dictionary<string, object>> callback)
 	{
         if (callback == null)
         {
@@ -129,7 +129,7 @@ public class VCPurchase
 		}
 
 		bool isGetProduct = false;
-		if (useCache)
+		if (consume)
 		{
 			foreach (string productId in productIds)
 			{
@@ -213,10 +213,10 @@ public class VCPurchase
 	}
 
 	/// <summary>
-	/// isRestore is passed through unchanged. On success the callback gets the "results" object of
+	/// consume is passed through unchanged. On success the callback gets the "results" object of
 	/// the plugin reply.
 	/// </summary>
-	public IEnumerator CheckPurchased(IList productIds, bool isRestore, Action<int, Dictionary<string, object>> callback)
+	public IEnumerator CheckPurchased(IList productIds, bool consume, Action<int, Dictionary<string, object>> callback)
 	{
         if (callback == null)
         {
@@ -235,7 +235,7 @@ public class VCPurchase
 		bool isSuccess		= false;
 		string responseJson = "";
 
-		purchasePlugin.CallPluginCheckPurchased(productIds, isRestore, (callbackString, callbackBool) =>
+		purchasePlugin.CallPluginCheckPurchased(productIds, consume, (callbackString, callbackBool) =>
 		{
 			if (callbackBool)
 			{
@@ -270,7 +270,7 @@ public class VCPurchase
 	/// Buys one item, then sends the plugin's purchase JSON to the server. The store purchase is
 	/// finished only after the server reports a grant. A stored UID is required.
 	/// </summary>
-	public IEnumerator StartPurchase(string productId, bool consumable, Dictionary<string, object> addApiParam, Action<int, PURCHASE_API_RESULT, ApiResponseInfo> callback)
+	public IEnumerator StartPurchase(string productId, bool consume, Dictionary<string, object> pluginCustomParams, Action<int, PURCHASE_API_RESULT, ApiResponseInfo> callback)
 	{
         if (callback == null)
         {
@@ -324,17 +324,17 @@ public class VCPurchase
 			yield break;
 		}
 
-		if(addApiParam == null)
+		if(pluginCustomParams == null)
 		{
-			addApiParam = new Dictionary<string, object>();
+			pluginCustomParams = new Dictionary<string, object>();
 		}
 		// This writes into the caller's dictionary. Add throws if it already holds purchase_data.
-		addApiParam.Add("purchase_data", responseJson);
+		pluginCustomParams.Add("purchase_data", responseJson);
 
 		VCHttpWebRequest			webRequest		= new VCHttpWebRequest();
 
 		webRequest.SetURL("/purchase_aos_api.php");
-		webRequest.SetRequestParam(addApiParam);
+		webRequest.SetRequestParam(pluginCustomParams);
 
 		ApiResponseInfo				responseInfo	= null;
 		// The request is an enumerator stepped by hand, once per frame, until it is exhausted.
@@ -368,7 +368,7 @@ public class VCPurchase
 		if (PURCHASE_GIVE_STATUS_SUCCESS == giveResult)
 		{
 			// アイテム付与成功
-			purchasePlugin.CallPluginFinishPurchase(productIdFromApi, consumable);
+			purchasePlugin.CallPluginFinishPurchase(productIdFromApi, consume);
 			PluginEnd();
 			callback(PLUGIN_STATE_SUCCESS, PURCHASE_API_RESULT.NORMAL, responseInfo);
 		}
@@ -376,7 +376,7 @@ public class VCPurchase
 		if (PURCHASE_GIVE_STATUS_USED == giveResult || PURCHASE_GIVE_STATUS_OTHERS == giveResult)
 		{
 			// アイテム付与成功(作成したユーザーとは違うユーザーのトランザクションだった場合)
-			purchasePlugin.CallPluginFinishPurchase(productIdFromApi, consumable);
+			purchasePlugin.CallPluginFinishPurchase(productIdFromApi, consume);
 			PluginEnd();
 			callback(PLUGIN_STATE_SUCCESS, PURCHASE_API_RESULT.SUB_NORMAL, responseInfo);
 		}

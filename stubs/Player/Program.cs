@@ -1,9 +1,33 @@
-// The host's part (stands in for the Unity player): see README.
+// The host's part (stands in for the Unity player): boots the engine stand-in at TopScene and reads typed commands; see README.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
 public static class Program
 {
     public static int Main(string[] args)
     {
-        System.Console.WriteLine("player: not written yet");
+        for (int i = 0; i < args.Length - 1; i++)
+        {
+            if (args[i] == "--server")
+            {
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", args[i + 1]);
+            }
+        }
+        SceneTable.Fill();
+        EngineHost.Boot();
+        SceneManager.LoadScene("TopScene");
+        EngineHost.RunSeconds(3f);
+        string line;
+        while (!PlayerCommands.QuitRequested && !EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            Console.WriteLine("> " + line);
+            string output = PlayerCommands.Execute(line);
+            if (output.Length > 0)
+            {
+                Console.WriteLine(output);
+            }
+        }
         return 0;
     }
 }

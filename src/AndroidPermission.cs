@@ -1,0 +1,7 @@
+/// <summary>
+/// Android runtime permissions asked through AndroidPermissionPlugin.
+/// </summary>
+public enum AndroidPermission
+{
+    WRITE_EXTERNAL_STORAGE,
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The gacha result reveal: the prizes appear one by one as icons, each tappable for its details.
+/// Every reveal reports the running count; the end is reported once all are shown.
+/// </summary>
+public class GachaResultEffectController : MonoBehaviour
+{
+    /// <summary>
+    /// 1アイテムごとの表示間隔（秒）
+    /// </summary>
+    private const float ITEM_INTERVAL = 0.5f;
+
+    [SerializeField]
+    private UIGrid itemGrid;
+
+    [SerializeField]
+    private GameObject itemBase;
+
+    private IList<GetItemInfoDto> itemList;
+
+    private Action onFinish;
+
+    private Action<GetItemInfoDto> onClickItemIcon;
+
+    private Action<int> addItemCount;
+
+    /// <summary>
+    /// 表示済みアイテム数
+    /// </summary>
+    private int showCount;
+
+    private bool isFinish;
+
+    private Coroutine effect;
+
+    /// <summary>
+    /// 演出開始
+    /// </summary>
+    /// <param name="getItemInfoList">獲得アイテム</param>
+    /// <param name="finish">全て表示し終えた時</param>
+    /// <param name="clickItemIcon">アイコンタップ時</param>
+    /// <param name="addCount">表示済み数が増えた時（表示済み数）</param>
+    public void Init(IList<GetItemInfoDto> getItemInfoList, Action finish, Action<GetItemInfoDto> clickItemIcon, Action<int> addCount)
+    {
+        itemList = getItemInfoList;
+        onFinish = finish;
+        onClickItemIcon = clickItemIcon;
+        addItemCount = addCount;
+        itemBase.SetActive(false);
+        effect = StartCoroutine(PlayEffect());
+    }
+
+    /// <summary>
+    /// 演出スキップ：残りを全て表示して終了
+    /// </summary>
+    public void SkipToFinish()
+    {
+        if (isFinish)
+        {
+            return;
+        }
+        StopCoroutine(effect);
+        while (showCount < itemList.Count)
+        {
+            ShowItem();
+        }
+        Finish();
+    }
+
+    private IEnumerator PlayEffect()
+    {
+        while (showCount < itemList.Count)
+        {
+            ShowItem();
+            yield return new WaitForSeconds(ITEM_INTERVAL);
+        }
+        Finish();
+    }
+
+    private void ShowItem()
+    {
+        GetItemInfoDto dto = itemList[showCount];
+        GameObject icon = NGUITools.AddChild(itemGrid.gameObject, itemBase);
+        icon.SetActive(true);
+        icon.transform.Find("Label").GetComponent<UILabel>().text = dto.ItemName;
+        UITexture texture = icon.transform.Find("Icon").GetComponent<UITexture>();
+        StartCoroutine(CommonWebRequest.Texture(dto.GetItemImageUrl, (Texture2D tex) =>
+        {
+            texture.mainTexture = tex;
+        }));
+        EventDelegate.Add(icon.GetComponent<UIEventTrigger>().onClick, () => onClickItemIcon(dto));
+        itemGrid.Reposition();
+        showCount++;
+        addItemCount(showCount);
+    }
+
+    private void Finish()
+    {
+        isFinish = true;
+        onFinish();
+    }
+}

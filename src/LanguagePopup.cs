@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Lists the languages the app offers; tapping one makes it the current language and closes the
+/// popup. MyPageSceneController asks for the translations on close when the language changed.
+/// </summary>
+public class LanguagePopup : MonoBehaviour
+{
+    [SerializeField]
+    private UILabel titleLabel;
+
+    [SerializeField]
+    private UIGrid languageGrid;
+
+    [SerializeField]
+    private GameObject languageBase;
+
+    /// <summary>
+    /// 言語一覧の表示
+    /// </summary>
+    public void ShowLanguagePopup()
+    {
+        titleLabel.text = Message.Language;
+        languageBase.SetActive(false);
+        foreach (LanguageManager.LanguageCode code in Enum.GetValues(typeof(LanguageManager.LanguageCode)))
+        {
+            if (code == LanguageManager.LanguageCode.none)
+            {
+                continue;
+            }
+            GameObject button = NGUITools.AddChild(languageGrid.gameObject, languageBase);
+            button.SetActive(true);
+            button.name = code.ToString();
+            button.transform.Find("Label").GetComponent<UILabel>().text = code.ToString();
+            // The current language is marked.
+            button.transform.Find("Check").gameObject.SetActive(code == LanguageManager.currentLanguage);
+            EventDelegate eventDelegate = new EventDelegate(this, "OnTapLanguage");
+            eventDelegate.parameters[0].value = code;
+            button.GetComponent<UIEventTrigger>().onClick.Add(eventDelegate);
+        }
+        languageGrid.Reposition();
+    }
+
+    /// <summary>
+    /// 言語選択
+    /// </summary>
+    public void OnTapLanguage(LanguageManager.LanguageCode code)
+    {
+        if (code != LanguageManager.currentLanguage)
+        {
+            LanguageManager.currentLanguage = code;
+            MyPageSceneController.changeDefaultLang = true;
+        }
+        CommonPopupManager.ClosePopup();
+    }
+
+    public void OnCloseButton()
+    {
+        CommonPopupManager.ClosePopup();
+    }
+}

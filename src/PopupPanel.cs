@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The one panel every popup is shown under (see CommonPopupManager). Open popups form a stack:
+/// Show puts a new popup on top, Close removes the top one and then runs its close callback.
+/// </summary>
+public class PopupPanel : MonoBehaviour
+{
+    /// <summary>
+    /// Draw depth of the panel, above the scene's own panels.
+    /// </summary>
+    private const int PANEL_DEPTH = 1000;
+
+    /// <summary>
+    /// An open popup and the callback run when it is closed.
+    /// </summary>
+    private class PopupData
+    {
+        public GameObject popup;
+        public Action close;
+    }
+
+    private List<PopupData> popupList = new List<PopupData>();
+
+    void Awake()
+    {
+        gameObject.name = "PopupPanel";
+        // Popups are drawn by the scene's UI camera, so the panel sits under it.
+        transform.parent = GameObject.Find("UIRoot/MainCamera").transform;
+        transform.localPosition = Vector3.zero;
+        transform.localScale = Vector3.one;
+        gameObject.AddComponent<UIPanel>().depth = PANEL_DEPTH;
+    }
+
+    /// <summary>
+    /// ポップアップ表示
+    /// </summary>
+    /// <param name="prefab">ポップアップのプレハブ</param>
+    /// <param name="close">閉じた時のコールバック（null可）</param>
+    /// <returns>生成したポップアップ</returns>
+    public GameObject Show(GameObject prefab, Action close)
+    {
+        GameObject popup = NGUITools.AddChild(gameObject, prefab);
+        PopupData data = new PopupData();
+        data.popup = popup;
+        data.close = close;
+        popupList.Add(data);
+        return popup;
+    }
+
+    /// <summary>
+    /// 一番上のポップアップを閉じる
+    /// </summary>
+    public void Close()
+    {
+        if (popupList.Count == 0)
+        {
+            return;
+        }
+        // The popup leaves the stack before its callback runs, so a callback that closes or
+        // shows popups works on the ones below it.
+        PopupData data = popupList[popupList.Count - 1];
+        popupList.RemoveAt(popupList.Count - 1);
+        Destroy(data.popup);
+        if (data.close != null)
+        {
+            data.close();
+        }
+    }
+}

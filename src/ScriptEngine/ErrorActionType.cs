@@ -1,0 +1,7 @@
+namespace ScriptEngine
+{
+    public enum ErrorActionType
+    {
+        NONE = 0,
+    }
+}

@@ -1,0 +1,18 @@
+namespace ScriptEngine
+{
+    /// <summary>
+    /// Forwards to SolteDor.MiniJson.
+    /// </summary>
+    public static class MiniJson
+    {
+        public static object Deserialize(string json)
+        {
+            return SolteDor.MiniJson.Deserialize(json);
+        }
+
+        public static string Serialize(object obj)
+        {
+            return SolteDor.MiniJson.Serialize(obj);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ScriptEngine
+{
+    public enum SelectorStyleType
+    {
+        DEFAULT = 0,
+    }
+}

@@ -1,0 +1,7 @@
+namespace ScriptEngine.Site
+{
+    public enum Language
+    {
+        JAPANESE = 0,
+    }
+}

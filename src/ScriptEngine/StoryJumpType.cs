@@ -1,0 +1,7 @@
+namespace ScriptEngine
+{
+    public enum StoryJumpType
+    {
+        NONE = 0,
+    }
+}

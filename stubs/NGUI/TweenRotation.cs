@@ -1,0 +1,13 @@
+// Stands in for NGUI's TweenRotation: tweens the local rotation of its object between two sets of Euler angles.
+using UnityEngine;
+
+public class TweenRotation : UITweener
+{
+    public Vector3 from;
+    public Vector3 to;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        transform.localRotation = Quaternion.Euler(Vector3.LerpUnclamped(from, to, factor));
+    }
+}

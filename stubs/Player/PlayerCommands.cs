@@ -1,0 +1,254 @@
+// The host's typed commands (stand in for a person's taps on the device): tree, tap, type, wait, scene.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class PlayerCommands
+{
+    // Frames run after each command so that what it started can go on (1/3 s).
+    public const int FramesBetweenCommands = 10;
+
+    public static bool QuitRequested { get; private set; }
+
+    // Runs one command line and returns what it prints.
+    public static string Execute(string line)
+    {
+        string cmd = line.Trim();
+        if (cmd.Length == 0)
+        {
+            return "";
+        }
+        string rest = "";
+        int space = cmd.IndexOf(' ');
+        if (space > 0)
+        {
+            rest = cmd.Substring(space + 1).Trim();
+            cmd = cmd.Substring(0, space);
+        }
+        string result;
+        switch (cmd)
+        {
+            case "tree":
+                result = Tree(rest.Length == 0 ? null : rest);
+                break;
+            case "tap":
+                result = Tap(rest);
+                break;
+            case "type":
+                int split = rest.IndexOf(' ');
+                result = split < 0 ? "usage: type PATH TEXT" : Type(rest.Substring(0, split), rest.Substring(split + 1));
+                break;
+            case "wait":
+                float seconds;
+                if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    return "usage: wait SECONDS";
+                }
+                Wait(seconds);
+                return "";
+            case "scene":
+                return Scene();
+            case "quit":
+                QuitRequested = true;
+                return "";
+            default:
+                return "commands: tree [PATH] | tap PATH | type PATH TEXT | wait SECONDS | scene | quit";
+        }
+        EngineHost.RunFrames(FramesBetweenCommands);
+        return result;
+    }
+
+    public static string Scene()
+    {
+        return EngineHost.ActiveScene;
+    }
+
+    public static void Wait(float seconds)
+    {
+        EngineHost.RunSeconds(seconds);
+    }
+
+    // The active object at PATH ("A/B/C" from a root, or the end of such a path anywhere); nothing is made.
+    public static GameObject Resolve(string path)
+    {
+        string[] parts = path.Trim('/').Split('/');
+        foreach (GameObject root in EngineHost.Roots())
+        {
+            GameObject found = Search(root, parts);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
+
+    static GameObject Search(GameObject go, string[] parts)
+    {
+        if (!go.activeInHierarchy)
+        {
+            return null;
+        }
+        if (go.name == parts[0])
+        {
+            GameObject end = Descend(go, parts, 1);
+            if (end != null)
+            {
+                return end;
+            }
+        }
+        for (int i = 0; i < go.transform.childCount; i++)
+        {
+            GameObject found = Search(go.transform.GetChild(i).gameObject, parts);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
+    }
+
+    static GameObject Descend(GameObject go, string[] parts, int index)
+    {
+        if (index == parts.Length)
+        {
+            return go;
+        }
+        for (int i = 0; i < go.transform.childCount; i++)
+        {
+            GameObject child = go.transform.GetChild(i).gameObject;
+            if (child.name == parts[index] && child.activeInHierarchy)
+            {
+                GameObject end = Descend(child, parts, index + 1);
+                if (end != null)
+                {
+                    return end;
+                }
+            }
+        }
+        return null;
+    }
+
+    // The active objects (under PATH, or all), indented, with label texts, input values and a mark on what can be tapped.
+    public static string Tree(string path)
+    {
+        StringBuilder sb = new StringBuilder();
+        if (path == null)
+        {
+            foreach (GameObject root in EngineHost.Roots())
+            {
+                Print(root, 0, sb);
+            }
+        }
+        else
+        {
+            GameObject go = Resolve(path);
+            if (go == null)
+            {
+                return "no active object " + path;
+            }
+            Print(go, 0, sb);
+        }
+        return sb.ToString().TrimEnd('\n');
+    }
+
+    static void Print(GameObject go, int depth, StringBuilder sb)
+    {
+        if (!go.activeInHierarchy)
+        {
+            return;
+        }
+        sb.Append(' ', depth * 2).Append(go.name);
+        if (CanTap(go))
+        {
+            sb.Append(" [tap]");
+        }
+        UILabel label;
+        if (go.TryGetComponent(out label) && label.enabled)
+        {
+            sb.Append(" \"").Append((label.text ?? "").Replace("\n", "\\n")).Append('"');
+        }
+        UIInput input;
+        if (go.TryGetComponent(out input))
+        {
+            sb.Append(" [input \"").Append(input.value).Append("\"]");
+        }
+        sb.Append('\n');
+        for (int i = 0; i < go.transform.childCount; i++)
+        {
+            Print(go.transform.GetChild(i).gameObject, depth + 1, sb);
+        }
+    }
+
+    static MethodInfo OnClickOf(Type type)
+    {
+        for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            MethodInfo m = t.GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
+            if (m != null)
+            {
+                return m;
+            }
+        }
+        return null;
+    }
+
+    public static bool CanTap(GameObject go)
+    {
+        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+        {
+            if (mb is UIButton || mb is UIEventTrigger || OnClickOf(mb.GetType()) != null)
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    // Taps the object at PATH: SendMessage("OnClick") (UIButton and UIEventTrigger fire their onClick on it).
+    public static string Tap(string path)
+    {
+        GameObject go = Resolve(path);
+        if (go == null)
+        {
+            return "no active object " + path;
+        }
+        if (!CanTap(go))
+        {
+            return path + " cannot be tapped";
+        }
+        go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        UIButton button;
+        if (go.TryGetComponent(out button) && OnClickOf(button.GetType()) == null && button.isEnabled)
+        {
+            EventDelegate.Execute(button.onClick);
+        }
+        UIEventTrigger trigger;
+        if (go.TryGetComponent(out trigger) && OnClickOf(trigger.GetType()) == null && trigger.enabled)
+        {
+            EventDelegate.Execute(trigger.onClick);
+        }
+        return "tapped " + path;
+    }
+
+    // Types TEXT into the UIInput at PATH (its onChange fires) and submits it (onSubmit).
+    public static string Type(string path, string text)
+    {
+        GameObject go = Resolve(path);
+        if (go == null)
+        {
+            return "no active object " + path;
+        }
+        UIInput input;
+        if (!go.TryGetComponent(out input))
+        {
+            return path + " has no input";
+        }
+        input.value = text;
+        EventDelegate.Execute(input.onSubmit);
+        return "typed into " + path;
+    }
+}

@@ -1,0 +1,179 @@
+// Stand-in for the game server's user records: one account's balances and choices, kept in memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public class UserState
+{
+    public readonly int Id;
+    public readonly string Uid;
+    public string InstallToken;
+    public string SecretKey;
+    public int FreePoint;
+    public int ChargePoint;
+    public int FreeHeart;
+    public int ChargeHeart;
+    public string LastName = "";
+    public string FirstName = "";
+    public string Nickname = "";
+    public int Birthday;
+    public string Introduction = "";
+    public int ProfileImageId;
+    public List<int> PurchasedGstories = new List<int>();
+    public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
+    public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
+    public List<int[]> Tutorials = new List<int[]>();           // display_flag, title_id, tutorial_id
+    public List<int[]> VoteTutorials = new List<int[]>();       // m_vote_id, tutorial_type
+    public List<int[]> PushNotices = new List<int[]>();         // push type, title id, ignore flag
+    public string PrivateCode;
+    public string Password;
+    public string MailAddress = "";
+    public HashSet<string> GrantedOrders = new HashSet<string>();
+    public List<string> Subscriptions = new List<string>();
+    public int VoteTickets;
+    public int MemberStoryTickets;
+    public int RouletteRemaining = 3;
+    public int DailyFreeExchanges;
+    public Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
+    public HashSet<int> ReleasedCharas = new HashSet<int>();
+    public int MyRoomKeys = 1;
+    public int MyRoomCharaId;
+    public int CoffeeCount = 3;
+    public List<JsonObject> PointHistory = new List<JsonObject>();
+    public List<JsonObject> HeartHistory = new List<JsonObject>();
+    public Dictionary<string, int> TitleContinue = new Dictionary<string, int>();      // title id -> scenario id
+    public Dictionary<string, int> GstoryContinue = new Dictionary<string, int>();     // gstory id -> scenario id
+    public bool Deleted;
+    public string LastLoginBonusDay;
+    public int LoginCount;
+    public int LatestGstory;
+    public int LatestTitle;
+    public Dictionary<string, int> TitleContinueGstory = new Dictionary<string, int>();
+
+    readonly JsonObject defaults;
+
+    public UserState(int id, string uid, JsonObject defaults)
+    {
+        Id = id;
+        Uid = uid;
+        this.defaults = defaults;
+        InstallToken = Guid.NewGuid().ToString("N");
+        SecretKey = Guid.NewGuid().ToString("N");
+        FreePoint = Int(defaults, "free_point");
+        ChargePoint = Int(defaults, "charge_point");
+        FreeHeart = Int(defaults, "heart");
+        ChargeHeart = Int(defaults, "charge_heart");
+        LastName = Str(defaults, "last_name");
+        FirstName = Str(defaults, "first_name");
+        Nickname = Str(defaults, "nickname");
+        Birthday = Int(defaults, "birthday");
+        VoteTickets = 0;
+        MemberStoryTickets = Int(defaults, "member_story_ticket");
+    }
+
+    static int Int(JsonObject o, string k)
+    {
+        return o[k] != null ? (int)o[k].GetValue<double>() : 0;
+    }
+
+    static string Str(JsonObject o, string k)
+    {
+        return o[k] != null ? o[k].ToString() : "";
+    }
+
+    public int Points { get { return FreePoint + ChargePoint; } }
+    public int Hearts { get { return FreeHeart + ChargeHeart; } }
+
+    /// <summary>Spends points, free ones first; false when the balance is short.</summary>
+    public bool SpendPoints(int n, string what)
+    {
+        if (n > Points) return false;
+        int free = Math.Min(FreePoint, n);
+        FreePoint -= free;
+        ChargePoint -= n - free;
+        PointHistory.Insert(0, new JsonObject { ["type"] = 2, ["data"] = what, ["free_point"] = -free, ["charge_point"] = -(n - free), ["date"] = GameServer.Now() });
+        return true;
+    }
+
+    /// <summary>Spends hearts, free ones first; false when the balance is short.</summary>
+    public bool SpendHearts(int n, string what)
+    {
+        if (n > Hearts) return false;
+        int free = Math.Min(FreeHeart, n);
+        FreeHeart -= free;
+        ChargeHeart -= n - free;
+        HeartHistory.Insert(0, new JsonObject { ["type"] = 2, ["data"] = what, ["heart_number"] = -free, ["charge_heart"] = -(n - free), ["date"] = GameServer.Now() });
+        return true;
+    }
+
+    public void SetTutorial(int titleId, int tutorialId, int displayFlag)
+    {
+        Tutorials.RemoveAll(t => t[1] == titleId && t[2] == tutorialId);
+        Tutorials.Add(new[] { displayFlag, titleId, tutorialId });
+    }
+
+    /// <summary>common_user_data (PROTOCOL.md §3) as this user stands now.</summary>
+    public JsonObject CommonUserData(GameServer server)
+    {
+        JsonObject d = (JsonObject)defaults.DeepClone();
+        d["last_name"] = LastName;
+        d["first_name"] = FirstName;
+        d["nickname"] = Nickname;
+        d["birthday"] = Birthday;
+        d["free_point"] = FreePoint;
+        d["charge_point"] = ChargePoint;
+        d["heart"] = FreeHeart;
+        d["charge_heart"] = ChargeHeart;
+        d["now_datetime"] = GameServer.Now();
+        d["u_tutorial"] = new JsonArray(Tutorials.Select(t => (JsonNode)new JsonObject { ["display_flag"] = t[0], ["title_id"] = t[1], ["tutorial_id"] = t[2] }).ToArray());
+        if (VoteTutorials.Count > 0)
+        {
+            d["u_vote_tutorial"] = new JsonArray(VoteTutorials.Select(t => (JsonNode)new JsonObject { ["m_vote_id"] = t[0], ["tutorial_type"] = t[1] }).ToArray());
+        }
+        if (PushNotices.Count > 0)
+        {
+            d["u_push_notice_list"] = new JsonArray(PushNotices.Select(t => (JsonNode)new JsonObject { ["m_push_notice_type_id"] = t[0], ["title_id"] = t[1], ["ignore_push_flag"] = t[2] }).ToArray());
+        }
+        JsonArray purchased = d["purchase_gstory_list"] as JsonArray ?? new JsonArray();
+        foreach (int g in PurchasedGstories)
+        {
+            purchased.Add(g);
+        }
+        d["purchase_gstory_list"] = purchased;
+        JsonObject fav = d["title_favorite_list"] as JsonObject ?? new JsonObject();
+        foreach (var kv in TitleFavorites.Where(x => x.Value == 1))
+        {
+            fav[kv.Key] = kv.Value;
+        }
+        d["title_favorite_list"] = fav;
+        JsonObject tc = d["title_continue"] as JsonObject ?? new JsonObject();
+        foreach (var kv in TitleContinue)
+        {
+            tc[kv.Key] = kv.Value;
+        }
+        d["title_continue"] = tc;
+        JsonObject tcg = d["title_continue_gstory"] as JsonObject ?? new JsonObject();
+        foreach (var kv in TitleContinueGstory)
+        {
+            tcg[kv.Key] = kv.Value;
+        }
+        d["title_continue_gstory"] = tcg;
+        JsonObject gc = d["gstory_continue"] as JsonObject ?? new JsonObject();
+        foreach (var kv in GstoryContinue)
+        {
+            gc[kv.Key] = kv.Value;
+        }
+        d["gstory_continue"] = gc;
+        JsonArray subs = d["enable_subscription"] as JsonArray ?? new JsonArray();
+        foreach (string s in Subscriptions)
+        {
+            subs.Add(s);
+        }
+        d["enable_subscription"] = subs;
+        d["roulette_remaining_count"] = RouletteRemaining;
+        d["member_story_ticket"] = MemberStoryTickets;
+        d["password_regist_flag"] = !string.IsNullOrEmpty(Password);
+        return d;
+    }
+}

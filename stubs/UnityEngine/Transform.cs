@@ -1,0 +1,298 @@
+// Stands in for UnityEngine.Transform: the object tree (parent, children, Find by path) and local position/rotation/scale.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        Transform parentTransform;
+
+        public Vector3 localPosition { get; set; } = Vector3.zero;
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+
+        public Transform parent
+        {
+            get { return parentTransform; }
+            set { SetParent(value, true); }
+        }
+
+        public Transform root
+        {
+            get
+            {
+                Transform t = this;
+                while (t.parentTransform != null)
+                {
+                    t = t.parentTransform;
+                }
+                return t;
+            }
+        }
+
+        public int childCount
+        {
+            get { return children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            return children[index];
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return children.ToArray().GetEnumerator();
+        }
+
+        public void SetParent(Transform p)
+        {
+            SetParent(p, true);
+        }
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == this || ReferenceEquals(p, parentTransform))
+            {
+                return;
+            }
+            Vector3 pos = position;
+            Quaternion rot = rotation;
+            Vector3 scale = lossyScale;
+            bool before = gameObject.activeInHierarchy;
+            if (parentTransform != null)
+            {
+                parentTransform.children.Remove(this);
+            }
+            else
+            {
+                Engine.RemoveRoot(gameObject);
+            }
+            parentTransform = p;
+            if (p != null)
+            {
+                p.children.Add(this);
+            }
+            else
+            {
+                Engine.AddRoot(gameObject);
+            }
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+                localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+            }
+            bool after = gameObject.activeInHierarchy;
+            if (before != after)
+            {
+                Engine.ActivationChanged(gameObject, after);
+            }
+        }
+
+        internal void SetParentInternal(Transform p)
+        {
+            parentTransform = p;
+            p.children.Add(this);
+        }
+
+        static float Div(float a, float b)
+        {
+            return b == 0f ? a : a / b;
+        }
+
+        public Vector3 lossyScale
+        {
+            get
+            {
+                Vector3 s = localScale;
+                Transform t = parentTransform;
+                while (t != null)
+                {
+                    s = Vector3.Scale(s, t.localScale);
+                    t = t.parentTransform;
+                }
+                return s;
+            }
+        }
+
+        public Vector3 position
+        {
+            get
+            {
+                if (parentTransform == null)
+                {
+                    return localPosition;
+                }
+                return parentTransform.position + parentTransform.rotation * Vector3.Scale(parentTransform.lossyScale, localPosition);
+            }
+            set
+            {
+                if (parentTransform == null)
+                {
+                    localPosition = value;
+                    return;
+                }
+                Vector3 d = Quaternion.Inverse(parentTransform.rotation) * (value - parentTransform.position);
+                Vector3 s = parentTransform.lossyScale;
+                localPosition = new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
+            }
+        }
+
+        public Quaternion rotation
+        {
+            get { return parentTransform == null ? localRotation : parentTransform.rotation * localRotation; }
+            set { localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return localRotation.eulerAngles; }
+            set { localRotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        // Finds a child by name or path (including inactive ones); rule 4: when nothing is found the path is made.
+        public Transform Find(string path)
+        {
+            Transform found = FindExisting(path);
+            if (found == null)
+            {
+                found = this;
+                foreach (string part in path.Split('/'))
+                {
+                    if (part.Length == 0)
+                    {
+                        continue;
+                    }
+                    Transform next = found.FindExisting(part);
+                    if (next == null)
+                    {
+                        GameObject go = new GameObject(part);
+                        go.transform.SetParent(found, false);
+                        next = go.transform;
+                    }
+                    found = next;
+                }
+            }
+            return found;
+        }
+
+        public Transform FindChild(string path)
+        {
+            return Find(path);
+        }
+
+        internal Transform FindExisting(string path)
+        {
+            Transform t = this;
+            foreach (string part in path.Split('/'))
+            {
+                if (part.Length == 0)
+                {
+                    continue;
+                }
+                Transform next = null;
+                foreach (Transform c in t.children)
+                {
+                    if (c.gameObject.name == part && !c.destroyed)
+                    {
+                        next = c;
+                        break;
+                    }
+                }
+                if (next == null)
+                {
+                    return null;
+                }
+                t = next;
+            }
+            return t;
+        }
+
+        public bool IsChildOf(Transform p)
+        {
+            Transform t = this;
+            while (t != null)
+            {
+                if (t == p)
+                {
+                    return true;
+                }
+                t = t.parentTransform;
+            }
+            return false;
+        }
+
+        public int GetSiblingIndex()
+        {
+            return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+        }
+
+        public void SetSiblingIndex(int index)
+        {
+            if (parentTransform != null)
+            {
+                parentTransform.children.Remove(this);
+                parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
+            }
+        }
+
+        public void SetAsFirstSibling()
+        {
+            SetSiblingIndex(0);
+        }
+
+        public void SetAsLastSibling()
+        {
+            SetSiblingIndex(int.MaxValue);
+        }
+
+        public void DetachChildren()
+        {
+            foreach (Transform c in children.ToArray())
+            {
+                c.SetParent(null, true);
+            }
+        }
+
+        public void Translate(Vector3 translation)
+        {
+            position = position + translation;
+        }
+
+        public void Rotate(Vector3 eulers)
+        {
+            localRotation = localRotation * Quaternion.Euler(eulers);
+        }
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            return position + rotation * Vector3.Scale(lossyScale, p);
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 d = Quaternion.Inverse(rotation) * (p - position);
+            Vector3 s = lossyScale;
+            return new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    // Stands in for UnityEngine.RectTransform: a transform with a size.
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta { get; set; }
+    }
+}
