@@ -35,7 +35,7 @@ public class LoadingPanel : MonoBehaviour {
     /// same character.
     /// </summary>
     void Awake() {
-        if (MasterDao.loadingIconName == null) {
+        if (string.IsNullOrEmpty(MasterDao.loadingIconName)) {
             // Range with int bounds excludes the upper value, giving an index from 0 to Count-1.
             int num = UnityEngine.Random.Range(0, iconTitleNameList.Count);
             MasterDao.loadingIconName = iconTitleNameList[num];

@@ -22,13 +22,15 @@ public class TitleSceneController : MonoBehaviour
     /// </summary>
     private const float FLICK_DISTANCE = 100f;
 
-    [SerializeField]
+    /// <summary>
+    /// The tab pages sit side by side in the scene's scroll view.
+    /// </summary>
+    private const string PAGE_PATH = "UIRoot/MainCamera/ScrollView/Grid/";
+
     private TitleTopContainer topContainer;
 
-    [SerializeField]
     private TitleMainContainer mainContainer;
 
-    [SerializeField]
     private TitleSubContainer subContainer;
 
     private TAB currentTab;
@@ -44,6 +46,10 @@ public class TitleSceneController : MonoBehaviour
         // Without the title the containers go to the error scene, so the header stays empty.
         CommonSceneManager.AwakeScene(titleDto != null ? titleDto.Name : "", SelectedFooterButtonType.NONE, true);
         StartCoroutine(EventLogDao.DoEventLogAPI(EventLogDao.ACTION_SCREEN_VIEW, "TitleScene", "", "", ""));
+
+        topContainer = GameObject.Find(PAGE_PATH + "TopContainer").GetComponent<TitleTopContainer>();
+        mainContainer = GameObject.Find(PAGE_PATH + "MainContainer").GetComponent<TitleMainContainer>();
+        subContainer = GameObject.Find(PAGE_PATH + "SubContainer").GetComponent<TitleSubContainer>();
     }
 
     void Start()

@@ -64,27 +64,23 @@ public class UnlimitedTicketStoryListDao
 
         IDictionary<string, object> dic = MiniJson.Deserialize(responseData) as Dictionary<string, object>;
 
-        List<int> storyList = new List<int>();
-        if (dic.ContainsKey("gstory_id_list") && dic["gstory_id_list"] != null)
+        gstoryIdList = ToIdList(dic, "gstory_list");
+        charaIdList = ToIdList(dic, "chara_list");
+    }
+
+    /// <summary>
+    /// The key holds a JSON array of ids; a missing key gives an empty list.
+    /// </summary>
+    private static IList<int> ToIdList(IDictionary<string, object> dic, string key)
+    {
+        List<int> list = new List<int>();
+        if (dic.ContainsKey(key) && dic[key] != null)
         {
-            foreach (object id in (IList)dic["gstory_id_list"])
+            foreach (object id in (IList)dic[key])
             {
-                storyList.Add(Convert.ToInt32(id));
+                list.Add(Convert.ToInt32(id));
             }
         }
-
-        // The characters are those of the listed stories in master data, each once, in list order.
-        List<int> charaList = new List<int>();
-        foreach (int gstoryId in storyList)
-        {
-            MGstoryDto dto = MasterDao.MGstoryDao.GetDto(gstoryId);
-            if (dto != null && !charaList.Contains(dto.CharaId))
-            {
-                charaList.Add(dto.CharaId);
-            }
-        }
-
-        gstoryIdList = storyList;
-        charaIdList = charaList;
+        return list;
     }
 }

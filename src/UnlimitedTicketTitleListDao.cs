@@ -36,9 +36,9 @@ public class UnlimitedTicketTitleListDao
         IDictionary<string, object> dic = MiniJson.Deserialize(responseData) as Dictionary<string, object>;
 
         List<int> list = new List<int>();
-        if (dic.ContainsKey("title_id_list") && dic["title_id_list"] != null)
+        if (dic.ContainsKey("title_list") && dic["title_list"] != null)
         {
-            foreach (object id in (IList)dic["title_id_list"])
+            foreach (object id in (IList)dic["title_list"])
             {
                 list.Add(Convert.ToInt32(id));
             }

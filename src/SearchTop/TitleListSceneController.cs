@@ -44,7 +44,12 @@ namespace SearchTop
 				GameObject row = NGUITools.AddChild(_titleGrid.gameObject, _titleBase);
 				row.SetActive(true);
 				row.transform.Find("NameLabel").GetComponent<UILabel>().text = titleDto.Name;
-				row.GetComponent<TitleTagListContainer>().LineUp((IList)pair.Value);
+				// The tag ids arrive as JSON numbers (long); LineUp reads them as int.
+				List<int> tagIdList = new List<int>();
+				foreach(object tagId in (IList)pair.Value) {
+					tagIdList.Add(Convert.ToInt32(tagId));
+				}
+				row.GetComponent<TitleTagListContainer>().LineUp(tagIdList);
 			}
 			_titleGrid.Reposition();
 		}

@@ -4,15 +4,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
 using System.Text;
-using System.Threading.Tasks;
+using System.Text.RegularExpressions;
+using UnityEngine;
 using SolteDor.Core;
 
 namespace SolteDor
 {
     /// <summary>
     /// One server call: a form POST (application/x-www-form-urlencoded) of the caller's parameters
-    /// to VCAppConfig.API_URL_ROOT + path. The exchange runs off the main thread; the enumerators
-    /// yield null each frame until it has finished, then hand the answer to the callback.
+    /// to VCAppConfig.API_URL_ROOT + path, through the engine's WWW. The enumerators yield null
+    /// each frame until the exchange has finished, then hand the answer to the callback.
     /// Lists and dictionaries are sent as JSON text. The traffic is not encrypted.
     /// </summary>
     public class VCHttpWebRequest
@@ -29,10 +30,6 @@ namespace SolteDor
             ForceUpdate,
             ApiError,
         }
-
-        private const int TIMEOUT_SECONDS = 30;
-
-        private static readonly HttpClient client = new HttpClient() { Timeout = TimeSpan.FromSeconds(TIMEOUT_SECONDS) };
 
         private string url = "";
         private Dictionary<string, object> postParam = null;
@@ -80,8 +77,8 @@ namespace SolteDor
             {
                 isRetry = false;
                 string requestUrl = RequestUrl();
-                Task<Reply> exchange = Send(requestUrl, CommonParam(retryCount));
-                while (!exchange.IsCompleted)
+                WWW www = Send(requestUrl, CommonParam(retryCount));
+                while (!www.isDone)
                 {
                     if (isClose)
                     {
@@ -94,7 +91,7 @@ namespace SolteDor
                     yield break;
                 }
 
-                ApiResponseInfo response = ToResponse(exchange.Result, requestUrl);
+                ApiResponseInfo response = ToResponse(Read(www), requestUrl);
                 if (callback != null)
                 {
                     callback(response);
@@ -125,8 +122,8 @@ namespace SolteDor
         {
             isClose = false;
             string requestUrl = RequestUrl();
-            Task<Reply> exchange = Send(requestUrl, postParam);
-            while (!exchange.IsCompleted)
+            WWW www = Send(requestUrl, postParam);
+            while (!www.isDone)
             {
                 if (isClose)
                 {
@@ -139,12 +136,12 @@ namespace SolteDor
                 yield break;
             }
 
-            Reply reply = exchange.Result;
+            Reply reply = Read(www);
             ApiResponseInfo response = new ApiResponseInfo();
             response.url = requestUrl;
             ApiErrorInfo error = new ApiErrorInfo(null);
             error.code = reply.status;
-            if (reply.exception == null && reply.status >= 200 && reply.status < 300)
+            if (reply.exception == null)
             {
                 response.result = true;
                 response.data = reply.body;
@@ -155,7 +152,7 @@ namespace SolteDor
                 response.result = false;
                 response.data = "";
                 error.errorStatus = reply.timedOut ? ErrorStatus.Timeout : ErrorStatus.Exception;
-                error.exception = reply.exception ?? new HttpRequestException("HTTP " + reply.status);
+                error.exception = reply.exception;
             }
             response.errorInfo = error;
             if (callback != null)
@@ -247,41 +244,41 @@ namespace SolteDor
             return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
-        // A POST when there is a form body, a GET otherwise.
-        private static Task<Reply> Send(string requestUrl, Dictionary<string, object> form)
+        // A POST when there is a form body, a GET otherwise. The engine's WWW runs the exchange
+        // off the main thread.
+        private static WWW Send(string requestUrl, Dictionary<string, object> form)
         {
-            HttpRequestMessage request;
-            if (form != null)
+            if (form == null)
             {
-                request = new HttpRequestMessage(HttpMethod.Post, requestUrl);
-                request.Content = new StringContent(Encode(form), Encoding.UTF8, VCConfig.API_HTTP_CONTENT_TYPE);
+                return new WWW(requestUrl);
+            }
+            WWWForm wwwForm = new WWWForm();
+            foreach (KeyValuePair<string, object> pair in form)
+            {
+                wwwForm.AddField(pair.Key, ToText(pair.Value));
+            }
+            return new WWW(requestUrl, wwwForm);
+        }
+
+        // Reads the finished exchange: the HTTP status is taken from the error text ("HTTP/1.1
+        // 404 Not Found" gives 404); a 2xx answer has no error text and counts as 200.
+        private static Reply Read(WWW www)
+        {
+            Reply reply = new Reply();
+            if (string.IsNullOrEmpty(www.error))
+            {
+                reply.status = 200;
+                reply.body = www.text;
             }
             else
             {
-                request = new HttpRequestMessage(HttpMethod.Get, requestUrl);
+                Match status = Regex.Match(www.error, @"\b([1-5][0-9][0-9])\b");
+                reply.status = status.Success ? int.Parse(status.Groups[1].Value, CultureInfo.InvariantCulture) : 0;
+                reply.timedOut = www.error.IndexOf("timeout", StringComparison.OrdinalIgnoreCase) >= 0;
+                reply.exception = new HttpRequestException(www.error);
             }
-            return Task.Run(async () =>
-            {
-                Reply reply = new Reply();
-                try
-                {
-                    using (HttpResponseMessage message = await client.SendAsync(request))
-                    {
-                        reply.status = (int)message.StatusCode;
-                        reply.body = await message.Content.ReadAsStringAsync();
-                    }
-                }
-                catch (TaskCanceledException e)
-                {
-                    reply.exception = e;
-                    reply.timedOut = true;
-                }
-                catch (Exception e)
-                {
-                    reply.exception = e;
-                }
-                return reply;
-            });
+            www.Dispose();
+            return reply;
         }
 
         private ApiResponseInfo ToResponse(Reply reply, string requestUrl)
@@ -293,18 +290,12 @@ namespace SolteDor
             ApiErrorInfo error = new ApiErrorInfo(() => { isRetry = true; });
             response.errorInfo = error;
 
+            // A failed exchange: code is the HTTP status when there was one.
             if (reply.exception != null)
             {
                 error.errorStatus = reply.timedOut ? ErrorStatus.Timeout : ErrorStatus.Exception;
-                error.code = reply.timedOut ? (int)VCConfig.ERROR_CODE.Timeout : 0;
+                error.code = reply.timedOut ? (int)VCConfig.ERROR_CODE.Timeout : reply.status;
                 error.exception = reply.exception;
-                return response;
-            }
-            if (reply.status < 200 || reply.status >= 300)
-            {
-                error.errorStatus = ErrorStatus.Exception;
-                error.code = reply.status;
-                error.exception = new HttpRequestException("HTTP " + reply.status);
                 return response;
             }
 

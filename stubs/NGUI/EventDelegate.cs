@@ -131,6 +131,10 @@ public class EventDelegate
         {
             Debug.LogException(e.InnerException ?? e);
         }
+        catch (ArgumentException e)
+        {
+            Debug.LogException(e);
+        }
         return true;
     }
 

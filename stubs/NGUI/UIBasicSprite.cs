@@ -4,10 +4,7 @@ public abstract class UIBasicSprite : UIWidget
     public enum Type
     {
         Simple,
-        Sliced,
-        Tiled,
-        Filled,
-        Advanced
+        Tiled
     }
 
     Type mType = Type.Simple;

@@ -9,8 +9,8 @@ public class UIButton : MonoBehaviour
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     public Color defaultColor = Color.white;
-    public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
-    public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
+    public Color hover = Color.white;
+    public Color pressed = Color.white;
     public Color disabledColor = Color.grey;
     public string normalSprite = "";
 
@@ -23,10 +23,23 @@ public class UIButton : MonoBehaviour
         set { mTweenTarget = value; }
     }
 
+    // As in NGUI, a button with a collider is enabled while its collider is.
     public bool isEnabled
     {
-        get { return enabled && mIsEnabled; }
-        set { mIsEnabled = value; }
+        get
+        {
+            Collider col;
+            return enabled && (TryGetComponent(out col) ? col.enabled : mIsEnabled);
+        }
+        set
+        {
+            Collider col;
+            if (TryGetComponent(out col))
+            {
+                col.enabled = value;
+            }
+            mIsEnabled = value;
+        }
     }
 
     // Sent by a tap (SendMessage "OnClick").

@@ -7,7 +7,6 @@ public class UIDrawCall : MonoBehaviour
     {
         None,
         TextureMask,
-        SoftClip,
-        ConstrainButDontClip
+        SoftClip
     }
 }

@@ -9,8 +9,6 @@ public class UIGrid : MonoBehaviour
     {
         None,
         Alphabetic,
-        Horizontal,
-        Vertical,
         Custom
     }
 
@@ -45,14 +43,6 @@ public class UIGrid : MonoBehaviour
         if (sorting == Sorting.Alphabetic)
         {
             list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        }
-        else if (sorting == Sorting.Horizontal)
-        {
-            list.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-        }
-        else if (sorting == Sorting.Vertical)
-        {
-            list.Sort((a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
         }
         else if (sorting == Sorting.Custom && onCustomSort != null)
         {

@@ -7,13 +7,7 @@ public class UIInput : MonoBehaviour
     public enum KeyboardType
     {
         Default,
-        ASCIICapable,
-        NumbersAndPunctuation,
-        URL,
-        NumberPad,
-        PhonePad,
-        NamePhonePad,
-        EmailAddress
+        NumberPad
     }
 
     public enum Validation
@@ -26,8 +20,8 @@ public class UIInput : MonoBehaviour
     public Validation validation = Validation.None;
     public int characterLimit;
     public Color activeTextColor = Color.white;
-    public Color caretColor = new Color(1f, 1f, 1f, 0.8f);
-    public Color selectionColor = new Color(1f, 223f / 255f, 141f / 255f, 0.5f);
+    public Color caretColor = Color.white;
+    public Color selectionColor = Color.white;
 
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
     public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -42,7 +36,7 @@ public class UIInput : MonoBehaviour
             string v = value ?? "";
             if (validation == Validation.Alphanumeric)
             {
-                v = Keep(v);
+                v = LettersAndDigits(v);
             }
             if (characterLimit > 0 && v.Length > characterLimit)
             {
@@ -57,7 +51,7 @@ public class UIInput : MonoBehaviour
         }
     }
 
-    static string Keep(string text)
+    static string LettersAndDigits(string text)
     {
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
         foreach (char c in text)

@@ -6,17 +6,13 @@ public class UILabel : UIWidget
     public enum Effect
     {
         None,
-        Shadow,
-        Outline,
-        Outline8
+        Outline
     }
 
     public enum Overflow
     {
         ShrinkContent,
-        ClampContent,
-        ResizeFreely,
-        ResizeHeight
+        ResizeFreely
     }
 
     string mText = "";

@@ -8,7 +8,7 @@ public class UIProgressBar : MonoBehaviour
 
     UIWidget mForeground;
     UIWidget mBackground;
-    float mValue = 1f;
+    float mValue;
 
     // The bar's own widgets; the scene has them, so they are made on first use.
     public UIWidget foregroundWidget

@@ -6,7 +6,6 @@ public abstract class UIRect : MonoBehaviour
 {
     public enum AnchorUpdate
     {
-        OnEnable,
         OnUpdate,
         OnStart
     }

@@ -6,7 +6,6 @@ public class UIScrollView : MonoBehaviour
     public enum DragEffect
     {
         None,
-        Momentum,
         MomentumAndSpring
     }
 

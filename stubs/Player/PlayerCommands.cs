@@ -1,6 +1,5 @@
 // The host's typed commands (stand in for a person's taps on the device): tree, tap, type, wait, scene.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -35,7 +34,8 @@ public static class PlayerCommands
                 result = Tree(rest.Length == 0 ? null : rest);
                 break;
             case "tap":
-                result = Tap(rest);
+                int gap = rest.IndexOf(' ');
+                result = gap < 0 ? Tap(rest) : Tap(rest.Substring(0, gap), rest.Substring(gap + 1).Trim());
                 break;
             case "type":
                 int split = rest.IndexOf(' ');
@@ -55,7 +55,7 @@ public static class PlayerCommands
                 QuitRequested = true;
                 return "";
             default:
-                return "commands: tree [PATH] | tap PATH | type PATH TEXT | wait SECONDS | scene | quit";
+                return "commands: tree [PATH] | tap PATH [METHOD] | type PATH TEXT | wait SECONDS | scene | quit";
         }
         EngineHost.RunFrames(FramesBetweenCommands);
         return result;
@@ -196,6 +196,13 @@ public static class PlayerCommands
         return null;
     }
 
+    // NGUI sends a tap only to an object whose collider is on.
+    static bool ColliderOff(GameObject go)
+    {
+        Collider collider;
+        return go.TryGetComponent(out collider) && !collider.enabled;
+    }
+
     public static bool CanTap(GameObject go)
     {
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
@@ -205,7 +212,42 @@ public static class PlayerCommands
                 return true;
             }
         }
+        return WiredByName(go) != null;
+    }
+
+    // Something fires on a tap of the object: an OnClick receiver besides UIButton/UIEventTrigger, or their onClick lists.
+    static bool HasReceiver(GameObject go)
+    {
+        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+        {
+            if ((mb is UIButton b && b.onClick.Count > 0) || (mb is UIEventTrigger t && t.onClick.Count > 0))
+            {
+                return true;
+            }
+            if (!(mb is UIButton) && !(mb is UIEventTrigger) && OnClickOf(mb.GetType()) != null)
+            {
+                return true;
+            }
+        }
         return false;
+    }
+
+    // The scene's usual wiring of a button whose list is empty: On<object name> on the nearest MonoBehaviour
+    // above it that has such a public method (the scenes themselves are not in the code).
+    static string WiredByName(GameObject go)
+    {
+        string method = "On" + go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent)
+        {
+            foreach (MonoBehaviour mb in t.gameObject.GetComponents<MonoBehaviour>())
+            {
+                if (mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null) != null)
+                {
+                    return method;
+                }
+            }
+        }
+        return null;
     }
 
     // Taps the object at PATH: SendMessage("OnClick") (UIButton and UIEventTrigger fire their onClick on it).
@@ -220,6 +262,14 @@ public static class PlayerCommands
         {
             return path + " cannot be tapped";
         }
+        if (ColliderOff(go))
+        {
+            return path + " does not take taps (its collider is off)";
+        }
+        if (!HasReceiver(go) && WiredByName(go) != null)
+        {
+            return Tap(path, WiredByName(go));
+        }
         go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
         UIButton button;
         if (go.TryGetComponent(out button) && OnClickOf(button.GetType()) == null && button.isEnabled)
@@ -232,6 +282,46 @@ public static class PlayerCommands
             EventDelegate.Execute(trigger.onClick);
         }
         return "tapped " + path;
+    }
+
+    // Taps the object at PATH where the scene would have wired it to METHOD (the scene's wiring is not
+    // in the code): calls METHOD on the nearest MonoBehaviour, on the object or above it, that has it.
+    public static string Tap(string path, string method)
+    {
+        GameObject go = Resolve(path);
+        if (go == null)
+        {
+            return "no active object " + path;
+        }
+        if (ColliderOff(go))
+        {
+            return path + " does not take taps (its collider is off)";
+        }
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            foreach (MonoBehaviour mb in t.gameObject.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, System.Type.EmptyTypes, null);
+                if (m == null)
+                {
+                    continue;
+                }
+                if (HasReceiver(go))
+                {
+                    Tap(path);
+                }
+                try
+                {
+                    m.Invoke(mb, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
+                }
+                return "tapped " + path + " (" + mb.GetType().Name + "." + method + ")";
+            }
+        }
+        return "no " + method + " on " + path + " or above it";
     }
 
     // Types TEXT into the UIInput at PATH (its onChange fires) and submits it (onSubmit).

@@ -21,7 +21,10 @@ public static class Program
         string line;
         while (!PlayerCommands.QuitRequested && !EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            Console.WriteLine("> " + line);
+            if (Console.IsInputRedirected)
+            {
+                Console.WriteLine("> " + line);
+            }
             string output = PlayerCommands.Execute(line);
             if (output.Length > 0)
             {

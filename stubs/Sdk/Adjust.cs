@@ -6,7 +6,6 @@ namespace com.adjust.sdk
 {
     public enum AdjustEnvironment
     {
-        Sandbox,
         Production
     }
 

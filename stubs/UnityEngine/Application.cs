@@ -51,25 +51,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void EnsureFolders()
-        {
-            Directory.CreateDirectory(persistentDataPath);
-            Directory.CreateDirectory(temporaryCachePath);
-        }
-
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         public static string version { get; set; } = "1.0.0";
-
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
-        public static bool isEditor
-        {
-            get { return false; }
-        }
 
         public static int targetFrameRate { get; set; } = 30;
 

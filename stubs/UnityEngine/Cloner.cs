@@ -105,6 +105,8 @@ namespace UnityEngine
             go.tag = source.tag;
             go.layer = source.layer;
             go.fillDepth = source.fillDepth;
+            go.placeholder = source.placeholder;
+            go.claimed = source.claimed;
             go.fillChain = source.fillChain;
             go.transform.localPosition = source.transform.localPosition;
             go.transform.localRotation = source.transform.localRotation;

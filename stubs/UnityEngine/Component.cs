@@ -29,30 +29,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return gameObjectRef.tag; }
-            set { gameObjectRef.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return gameObjectRef.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return gameObjectRef.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return gameObjectRef.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return gameObjectRef.GetComponent(type);
         }
 
         public bool TryGetComponent<T>(out T component)
@@ -88,36 +67,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return gameObjectRef.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            return gameObjectRef.GetComponentsInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            gameObjectRef.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            gameObjectRef.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            gameObjectRef.SendMessage(methodName, options);
-        }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            gameObjectRef.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            gameObjectRef.BroadcastMessage(methodName);
         }
     }
 

@@ -5,15 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode
-    {
-        Once = 1,
-        Loop = 2,
-        PingPong = 4,
-        Default = 0,
-        ClampForever = 8
-    }
-
     public class AnimationClip : Object
     {
         public float length { get; set; }
@@ -21,142 +12,39 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        public string name { get; internal set; }
         public float time { get; set; }
-        public float speed { get; set; } = 1f;
-        public float length { get; set; }
-        public float normalizedTime { get; set; }
-        public bool enabled { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public AnimationClip clip { get; internal set; }
     }
 
-    // Plays nothing: a clip asked for counts as played at once.
+    // Plays nothing: there are no clips, so there are no states to go through.
     public class Animation : Behaviour, IEnumerable
     {
-        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        readonly List<AnimationState> states = new List<AnimationState>();
 
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
-
-        public bool isPlaying
-        {
-            get { return false; }
-        }
-
-        public AnimationState this[string name]
-        {
-            get
-            {
-                AnimationState s;
-                if (!states.TryGetValue(name, out s))
-                {
-                    s = new AnimationState { name = name, clip = new AnimationClip { name = name } };
-                    states[name] = s;
-                }
-                return s;
-            }
-        }
 
         public bool Play()
         {
-            return true;
+            return clip != null;
         }
 
         public bool Play(string animation)
         {
-            AnimationState s = this[animation];
-            s.time = 0f;
-            return true;
-        }
-
-        public void Stop()
-        {
-        }
-
-        public void Stop(string name)
-        {
-        }
-
-        public bool IsPlaying(string name)
-        {
             return false;
-        }
-
-        public void Rewind()
-        {
-        }
-
-        public void Sample()
-        {
         }
 
         public IEnumerator GetEnumerator()
         {
-            return states.Values.GetEnumerator();
+            return states.GetEnumerator();
         }
     }
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
-        public float speed { get; set; } = 1f;
-
-        public void Play(string stateName)
-        {
-            this.stateName = stateName;
-        }
-
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            this.stateName = stateName;
-        }
-
-        internal string stateName;
+        readonly HashSet<string> triggers = new HashSet<string>();
 
         public void SetTrigger(string name)
         {
-            parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            parameters.Remove(name);
-        }
-
-        public void SetBool(string name, bool value)
-        {
-            parameters[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            object v;
-            return parameters.TryGetValue(name, out v) && v is bool b && b;
-        }
-
-        public void SetInteger(string name, int value)
-        {
-            parameters[name] = value;
-        }
-
-        public int GetInteger(string name)
-        {
-            object v;
-            return parameters.TryGetValue(name, out v) && v is int i ? i : 0;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            object v;
-            return parameters.TryGetValue(name, out v) && v is float f ? f : 0f;
+            triggers.Add(name);
         }
     }
 
@@ -172,11 +60,12 @@ namespace UnityEngine
         }
     }
 
-    // A curve through its keys, linear between them.
+    // A curve through its keys, linear between them (smooth-stepped for EaseInOut).
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys;
+        bool smooth;
 
         public AnimationCurve(params Keyframe[] keys)
         {
@@ -188,15 +77,12 @@ namespace UnityEngine
             return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
         }
 
-        // Smooth step between the two keys.
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             AnimationCurve c = Linear(timeStart, valueStart, timeEnd, valueEnd);
             c.smooth = true;
             return c;
         }
-
-        bool smooth;
 
         public float Evaluate(float time)
         {
@@ -225,15 +111,14 @@ namespace UnityEngine
         }
     }
 
+    // Plays nothing: a clip that is set counts as playing until Stop.
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float time { get; set; }
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -241,52 +126,35 @@ namespace UnityEngine
             isPlaying = clip != null;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
-
         public void Stop()
         {
             isPlaying = false;
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
-        }
-
-        public void UnPause()
-        {
-            isPlaying = clip != null;
         }
     }
 
     public class Camera : Behaviour
     {
+        // The active camera tagged MainCamera; rule 4: when there is none, the scene's UIRoot/MainCamera gets one.
         public static Camera main
         {
             get
             {
-                foreach (Object o in Engine.FindObjects(typeof(Camera), false))
+                foreach (Object o in Engine.FindObjects(typeof(Camera)))
                 {
-                    return (Camera)o;
+                    if (((Camera)o).gameObject.tag == "MainCamera")
+                    {
+                        return (Camera)o;
+                    }
                 }
-                return null;
+                GameObject go = GameObject.Find("UIRoot/MainCamera");
+                go.tag = "MainCamera";
+                return go.GetComponent<Camera>();
             }
         }
 
-        public float orthographicSize { get; set; } = 1f;
-        public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60f;
         public Color backgroundColor { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
+        // No projection: screen and world coordinates are the same.
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             return position;
@@ -295,11 +163,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return position;
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
         }
     }
 
@@ -314,24 +177,14 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
-    public class Renderer : Component
-    {
-        public bool enabled { get; set; } = true;
-        public Material material { get; set; }
-        public Material sharedMaterial { get; set; }
-        public int sortingOrder { get; set; }
-    }
-
-    public class SpriteRenderer : Renderer
+    public class SpriteRenderer : Component
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public struct LayerMask
     {
-        public int value;
-
+        // The built-in layers; other names are unknown (-1).
         public static int NameToLayer(string layerName)
         {
             switch (layerName)
@@ -349,16 +202,6 @@ namespace UnityEngine
                 default:
                     return -1;
             }
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            return new LayerMask { value = intVal };
         }
     }
 

@@ -89,18 +89,10 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal Func<bool> doneCheck;
-        internal Func<float> progressCheck;
 
         public bool isDone
         {
             get { return doneCheck == null || doneCheck(); }
         }
-
-        public float progress
-        {
-            get { return progressCheck != null ? progressCheck() : (isDone ? 1f : 0f); }
-        }
-
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

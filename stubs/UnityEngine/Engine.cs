@@ -67,11 +67,11 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
+        internal static IEnumerable<Object> FindObjects(Type type)
         {
             foreach (GameObject go in AllSceneObjects())
             {
-                if (go.destroyed || (!includeInactive && !go.activeInHierarchy))
+                if (go.destroyed || !go.activeInHierarchy)
                 {
                     continue;
                 }
@@ -124,6 +124,7 @@ namespace UnityEngine
             if (root == null)
             {
                 root = new GameObject(parts[0]);
+                root.placeholder = parts.Length == 1;
             }
             string rest = string.Join("/", parts, 1, parts.Length - 1);
             return rest.Length == 0 ? root : root.transform.Find(rest).gameObject;
@@ -705,6 +706,22 @@ namespace UnityEngine
             {
                 root.AddComponent(t);
             }
+        }
+
+        internal static void Reset()
+        {
+            foreach (GameObject go in roots.ToArray())
+            {
+                DestroyNow(go);
+            }
+            roots.Clear();
+            behaviours.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            destroyQueue.Clear();
+            FieldFiller.pending.Clear();
+            activeScene = "";
+            pendingScene = null;
         }
 
         // ---- the frame ----

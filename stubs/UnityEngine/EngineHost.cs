@@ -8,15 +8,15 @@ namespace UnityEngine
     {
         public static Dictionary<string, Type[]> SceneTable { get; } = new Dictionary<string, Type[]>();
 
-        public static bool Booted { get; private set; }
-
         // Set when the game calls Application.Quit.
         public static bool QuitRequested { get; set; }
 
+        // Starts the engine afresh: every object of an earlier run is destroyed and PlayerPrefs are read again.
         public static void Boot()
         {
-            Booted = true;
-            Application.EnsureFolders();
+            Engine.Reset();
+            PlayerPrefs.Reload();
+            QuitRequested = false;
         }
 
         public static void Frame()

@@ -17,6 +17,8 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         internal bool isAsset;
         internal int fillDepth;
+        internal bool placeholder;
+        internal bool claimed;
         internal Type[] fillChain = Type.EmptyTypes;
         Transform transformComponent;
 
@@ -63,11 +65,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
 
         public bool activeSelf
         {
@@ -151,18 +148,6 @@ namespace UnityEngine
                 c = AddComponent(type);
             }
             return c;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-            {
-                if (c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
         }
 
         public bool TryGetComponent<T>(out T component)
@@ -270,18 +255,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> list = new List<T>();
-            Transform t = transformComponent;
-            while (t != null)
-            {
-                list.AddRange(t.gameObject.GetComponents<T>());
-                t = t.parent;
-            }
-            return list.ToArray();
-        }
-
         public void SendMessage(string methodName)
         {
             Engine.SendMessage(this, methodName, null, false);
@@ -297,28 +270,6 @@ namespace UnityEngine
             Engine.SendMessage(this, methodName, null, false);
         }
 
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            Engine.SendMessage(this, methodName, value, true);
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            BroadcastMessage(methodName, null, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            Engine.SendMessage(this, methodName, parameter, parameter != null);
-            foreach (Transform child in transformComponent.children.ToArray())
-            {
-                if (child.gameObject.activeSelfFlag)
-                {
-                    child.gameObject.BroadcastMessage(methodName, parameter, options);
-                }
-            }
-        }
-
         // Finds an active object by name or path; rule 4: when nothing is found the path is made.
         public static GameObject Find(string name)
         {
@@ -328,36 +279,6 @@ namespace UnityEngine
                 found = Engine.CreatePath(name);
             }
             return found;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.AllSceneObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject go in Engine.AllSceneObjects())
-            {
-                if (go.tag == tag && go.activeInHierarchy)
-                {
-                    list.Add(go);
-                }
-            }
-            return list.ToArray();
         }
     }
 }

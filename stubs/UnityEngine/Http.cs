@@ -15,20 +15,18 @@ namespace UnityEngine
         readonly Task task;
         public byte[] bytes = new byte[0];
         public string error;
-        public long responseCode;
-        public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
         public volatile bool done;
 
-        public HttpFetch(string url, string method, HttpContent content, Dictionary<string, string> headers)
+        public HttpFetch(string url, string method, HttpContent content)
         {
             lock (inFlight)
             {
                 inFlight.Add(this);
             }
-            task = Task.Run(() => Run(url, method, content, headers));
+            task = Task.Run(() => Run(url, method, content));
         }
 
-        async Task Run(string url, string method, HttpContent content, Dictionary<string, string> headers)
+        async Task Run(string url, string method, HttpContent content)
         {
             try
             {
@@ -38,7 +36,6 @@ namespace UnityEngine
                     if (File.Exists(path))
                     {
                         bytes = File.ReadAllBytes(path);
-                        responseCode = 200;
                     }
                     else
                     {
@@ -49,24 +46,9 @@ namespace UnityEngine
                 using (HttpRequestMessage req = new HttpRequestMessage(new HttpMethod(method), url))
                 {
                     req.Content = content;
-                    if (headers != null)
-                    {
-                        foreach (KeyValuePair<string, string> h in headers)
-                        {
-                            if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
-                            {
-                                req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                            }
-                        }
-                    }
                     using (HttpResponseMessage res = await client.SendAsync(req).ConfigureAwait(false))
                     {
-                        responseCode = (long)res.StatusCode;
                         bytes = await res.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                        foreach (KeyValuePair<string, IEnumerable<string>> h in res.Headers)
-                        {
-                            responseHeaders[h.Key] = string.Join(",", h.Value);
-                        }
                         if (!res.IsSuccessStatusCode)
                         {
                             error = "HTTP/1.1 " + (int)res.StatusCode + " " + res.ReasonPhrase;
@@ -112,11 +94,6 @@ namespace UnityEngine
             fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
 
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        }
-
         internal HttpContent Content()
         {
             return new FormUrlEncodedContent(fields);
@@ -131,13 +108,13 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            fetch = new HttpFetch(url, "GET", null, null);
+            fetch = new HttpFetch(url, "GET", null);
         }
 
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            fetch = new HttpFetch(url, "POST", form.Content(), null);
+            fetch = new HttpFetch(url, "POST", form.Content());
         }
 
         public string url { get; private set; }
@@ -172,14 +149,10 @@ namespace UnityEngine
             get { return System.Text.Encoding.UTF8.GetString(fetch.bytes); }
         }
 
+        // A blank texture (nothing is decoded).
         public Texture2D texture
         {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4);
-                t.LoadImage(fetch.bytes);
-                return t;
-            }
+            get { return new Texture2D(4, 4) { name = url }; }
         }
 
         public AudioClip GetAudioClipCompressed()

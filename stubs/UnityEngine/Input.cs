@@ -12,9 +12,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -36,11 +34,6 @@ namespace UnityEngine
             get { return 0; }
         }
 
-        public static string inputString
-        {
-            get { return ""; }
-        }
-
         public static Touch GetTouch(int index)
         {
             return new Touch();
@@ -52,11 +45,6 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButtonUp(int button)
-        {
-            return false;
-        }
-
-        public static bool GetMouseButton(int button)
         {
             return false;
         }
@@ -81,12 +69,6 @@ namespace UnityEngine
         public static int width { get; set; } = 750;
         public static int height { get; set; } = 1334;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-        public static float dpi { get; set; } = 326f;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static int sleepTimeout { get; set; }
     }
 
     public static class Handheld

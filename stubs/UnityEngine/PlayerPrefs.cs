@@ -28,7 +28,7 @@ namespace UnityEngine
             }
         }
 
-        // Forgets what was read, so the file is read again (a new run of the app).
+        // Forgets what was read, so the file (perhaps under another GAME_DATA_DIR) is read again.
         internal static void Reload()
         {
             values = null;
@@ -50,12 +50,6 @@ namespace UnityEngine
             return Values.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
         public static void DeleteAll()
         {
             Values.Clear();
@@ -65,11 +59,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Set(key, "s:" + value);
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Set(key, "i:" + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
         public static void SetFloat(string key, float value)

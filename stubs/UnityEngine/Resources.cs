@@ -69,7 +69,7 @@ namespace UnityEngine
             }
             if (type == typeof(TextAsset))
             {
-                return new TextAsset("") { name = name };
+                return new TextAsset { name = name };
             }
             if (type == typeof(Font))
             {
@@ -125,11 +125,6 @@ namespace UnityEngine
             }
             Type found;
             return behaviourTypes.TryGetValue(name, out found) ? found : null;
-        }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            return new AsyncOperation();
         }
     }
 }

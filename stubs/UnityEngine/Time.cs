@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public const float FrameStep = 1f / 30f;
         static double now;
-        static readonly System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
 
         public static float time
         {
@@ -22,27 +21,10 @@ namespace UnityEngine
             get { return FrameStep * timeScale; }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return FrameStep; }
-        }
-
-        public static float unscaledTime
-        {
-            get { return (float)now; }
-        }
-
         public static float realtimeSinceStartup
         {
             get { return (float)now; }
         }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(now - levelLoadTime); }
-        }
-
-        internal static double levelLoadTime;
 
         public static float timeScale { get; set; } = 1f;
 

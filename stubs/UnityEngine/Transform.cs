@@ -176,6 +176,10 @@ namespace UnityEngine
                     Transform next = found.FindExisting(part);
                     if (next == null)
                     {
+                        next = ClaimFieldObject(found, part);
+                    }
+                    if (next == null)
+                    {
                         GameObject go = new GameObject(part);
                         go.transform.SetParent(found, false);
                         next = go.transform;
@@ -186,9 +190,31 @@ namespace UnityEngine
             return found;
         }
 
-        public Transform FindChild(string path)
+        // An object made for a serialized field (rule 3) beside one of the ancestors, or made at the root by a
+        // GameObject.Find of its bare name (rule 4), and named like the part asked for, is the one the scene
+        // meant: it moves to the place the code looks for it.
+        internal static Transform ClaimFieldObject(Transform place, string name)
         {
-            return Find(path);
+            List<Transform> candidates = new List<Transform>();
+            for (Transform a = place; a != null; a = a.parentTransform)
+            {
+                candidates.AddRange(a.children);
+            }
+            foreach (GameObject root in Engine.roots)
+            {
+                candidates.Add(root.transform);
+            }
+            foreach (Transform c in candidates)
+            {
+                GameObject g = c.gameObject;
+                if (g.placeholder && !g.claimed && g.name == name && !g.destroyed && !place.IsChildOf(c))
+                {
+                    g.claimed = true;
+                    c.SetParent(place, false);
+                    return c;
+                }
+            }
+            return null;
         }
 
         internal Transform FindExisting(string path)
@@ -244,34 +270,6 @@ namespace UnityEngine
                 parentTransform.children.Remove(this);
                 parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this);
             }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.SetParent(null, true);
-            }
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position = position + translation;
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            localRotation = localRotation * Quaternion.Euler(eulers);
         }
 
         public Vector3 TransformPoint(Vector3 p)

@@ -1,26 +1,24 @@
 using System;
 using System.Collections;
-using System.IO;
-using System.Net.Http;
-using System.Threading.Tasks;
+using System.Text.RegularExpressions;
+using UnityEngine;
 
 namespace SolteDor.Core
 {
     /// <summary>
-    /// Fetches one URL off the main thread and saves it. code is the HTTP status (200 on success),
-    /// 408 on timeout, 1000 when the file cannot be written (1001: the storage is full), 0 when
-    /// no connection was made.
+    /// Fetches one URL through the engine's WWW and saves it. code is the HTTP status (200 on
+    /// success), 408 on timeout, 1000 when the file cannot be written (1001: the storage is full),
+    /// 0 when no connection was made.
     /// </summary>
     public class VHttp
     {
+        private const int CODE_OK = 200;
         private const int CODE_TIMEOUT = 408;
         private const int CODE_STORAGE_ERROR = 1000;
         private const int CODE_STORAGE_NO_SPACE = 1001;
 
-        private static readonly HttpClient client = new HttpClient() { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
-
         private readonly string url;
-        private int timeoutSeconds = 10;
+        private float timeout = 10f;
 
         public float progress { get; private set; }
         public int code { get; private set; }
@@ -31,9 +29,12 @@ namespace SolteDor.Core
             this.url = url;
         }
 
+        /// <summary>
+        /// Seconds without progress before the download counts as timed out.
+        /// </summary>
         public void SetTimeout(int seconds)
         {
-            timeoutSeconds = seconds;
+            timeout = seconds;
         }
 
         /// <summary>
@@ -45,57 +46,57 @@ namespace SolteDor.Core
             progress = 0f;
             code = 0;
             data = null;
-            int seconds = timeoutSeconds;
-            Task<byte[]> fetch = Task.Run(async () =>
+
+            WWW www = null;
+            IEnumerator request = VCWWWRequestExtension.WithTimoutAndTries(() => www = new WWW(url), timeout, 1);
+            while (request.MoveNext())
             {
-                using (System.Threading.CancellationTokenSource cancel = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(seconds)))
+                if (request.Current is float)
                 {
-                    try
-                    {
-                        using (HttpResponseMessage message = await client.GetAsync(url, cancel.Token))
-                        {
-                            code = (int)message.StatusCode;
-                            return await message.Content.ReadAsByteArrayAsync(cancel.Token);
-                        }
-                    }
-                    catch (OperationCanceledException)
-                    {
-                        code = CODE_TIMEOUT;
-                    }
-                    catch (Exception)
-                    {
-                        code = 0;
-                    }
-                    return null;
+                    progress = (float)request.Current;
                 }
-            });
-            while (!fetch.IsCompleted)
-            {
                 yield return null;
             }
 
-            if (code != 200)
+            VCWWWRequestExtension.Result result = VCWWWRequestExtension.GetResult(request);
+            if (result == VCWWWRequestExtension.Result.Timeout)
+            {
+                code = CODE_TIMEOUT;
+            }
+            else if (result != VCWWWRequestExtension.Result.Success)
+            {
+                Match status = Regex.Match(www.error ?? "", @"\b([1-5][0-9][0-9])\b");
+                code = status.Success ? int.Parse(status.Groups[1].Value) : 0;
+                if ((www.error ?? "").IndexOf("timeout", StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    code = CODE_TIMEOUT;
+                }
+            }
+            else
+            {
+                code = CODE_OK;
+                data = www.bytes;
+                progress = 1f;
+            }
+            www.Dispose();
+            if (code != CODE_OK || string.IsNullOrEmpty(save_path))
             {
                 yield break;
             }
-            data = fetch.Result;
-            progress = 1f;
-            if (!string.IsNullOrEmpty(save_path))
+
+            IEnumerator write = VCLocalFileAccess.WriteAsync(save_path, data);
+            while (write.MoveNext())
             {
-                IEnumerator write = VCLocalFileAccess.WriteAsync(save_path, data);
-                while (write.MoveNext())
-                {
-                    yield return null;
-                }
-                VCLocalFileAccess.Result result = VCLocalFileAccess.GetWriteResult(write);
-                if (result == VCLocalFileAccess.Result.ErrorStorageNoSpace)
-                {
-                    code = CODE_STORAGE_NO_SPACE;
-                }
-                else if (result != VCLocalFileAccess.Result.Success)
-                {
-                    code = CODE_STORAGE_ERROR;
-                }
+                yield return null;
+            }
+            VCLocalFileAccess.Result writeResult = VCLocalFileAccess.GetWriteResult(write);
+            if (writeResult == VCLocalFileAccess.Result.ErrorStorageNoSpace)
+            {
+                code = CODE_STORAGE_NO_SPACE;
+            }
+            else if (writeResult != VCLocalFileAccess.Result.Success)
+            {
+                code = CODE_STORAGE_ERROR;
             }
         }
     }

@@ -20,13 +20,9 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            fetch = new HttpFetch(url, method, null, null);
+            fetch = new HttpFetch(url, method, null);
             UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
             op.doneCheck = () => fetch.done;
-            if (downloadHandler != null)
-            {
-                downloadHandler.request = this;
-            }
             return op;
         }
 
@@ -40,16 +36,6 @@ namespace UnityEngine.Networking
             get { return isDone ? fetch.error : null; }
         }
 
-        public long responseCode
-        {
-            get { return isDone ? fetch.responseCode : 0; }
-        }
-
-        internal byte[] Bytes
-        {
-            get { return isDone ? fetch.bytes : new byte[0]; }
-        }
-
         public void Dispose()
         {
         }
@@ -61,25 +47,10 @@ namespace UnityEngine.Networking
 
     public class DownloadHandler
     {
-        internal UnityWebRequest request;
-
-        public byte[] data
-        {
-            get { return request == null ? new byte[0] : request.Bytes; }
-        }
-
-        public string text
-        {
-            get { return System.Text.Encoding.UTF8.GetString(data); }
-        }
     }
 
     public sealed class DownloadHandlerAudioClip : DownloadHandler
     {
-        public DownloadHandlerAudioClip(string url, AudioType audioType)
-        {
-        }
-
         // A blank clip named after the request, or null when the request failed.
         public static AudioClip GetContent(UnityWebRequest www)
         {
@@ -95,7 +66,7 @@ namespace UnityEngine.Networking
     {
         public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
         {
-            return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAudioClip(uri, audioType) };
+            return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerAudioClip() };
         }
     }
 }

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    // Runs the game as the player does: the server stand-in (one for the whole run) and the engine stand-in
+    // booted afresh at TopScene on a new data folder (a new install), driven by the player's own commands.
+    public static class Harness
+    {
+        static GameServer server;
+
+        public static GameServer Server
+        {
+            get
+            {
+                if (server == null)
+                {
+                    server = new GameServer(GameServer.FreePort());
+                    server.Log = null;
+                    server.Start();
+                }
+                return server;
+            }
+        }
+
+        // A new install at TopScene; keepData starts again on the data folder of the run before (a restart).
+        public static void Start(bool keepData = false)
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
+            if (!keepData || Environment.GetEnvironmentVariable("GAME_DATA_DIR") == null)
+            {
+                string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+                Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            }
+            SceneTable.Fill();
+            EngineHost.Boot();
+            EngineHost.LoadScene("TopScene");
+            EngineHost.RunSeconds(3f);
+        }
+
+        // One typed command, as the player runs it; returns what it prints.
+        public static string Do(string command)
+        {
+            return PlayerCommands.Execute(command);
+        }
+
+        // Runs frames until the condition holds (false after maxSeconds of game time).
+        public static bool Until(Func<bool> condition, float maxSeconds = 30f)
+        {
+            return EngineHost.RunUntil(condition, maxSeconds);
+        }
+
+        public static bool Shows(string path)
+        {
+            return PlayerCommands.Resolve(path) != null;
+        }
+
+        // The text of the label at PATH, or null.
+        public static string Label(string path)
+        {
+            GameObject go = PlayerCommands.Resolve(path);
+            UILabel label;
+            return go != null && go.TryGetComponent(out label) ? label.text : null;
+        }
+
+        public static int Requests(string path)
+        {
+            lock (Server.Received)
+            {
+                return Server.ReceivedOn(path).Count;
+            }
+        }
+    }
+}
