@@ -42,6 +42,17 @@ namespace Game.Tests
             EngineHost.RunSeconds(3f);
         }
 
+        // A new install taken through the terms to HomeScene, as a user taps it.
+        public static void ToHome()
+        {
+            Start();
+            Do("tap ButtonPolicyCheck OnPolicyCheckButton");
+            Do("tap ButtonPrivacyPolicyCheck OnPrivacyPolicyCheckButton");
+            Do("tap ButtonAgree OnAgreeButton");
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+        }
+
         // One typed command, as the player runs it; returns what it prints.
         public static string Do(string command)
         {
