@@ -142,6 +142,10 @@ public static class PlayerCommands
             {
                 Print(root, 0, sb);
             }
+            foreach (GUIControl c in GUI.Drawn)
+            {
+                sb.Append(c.Kind == "Field" ? "gui:" + c.Field + " [input \"" + c.Text + "\"]" : "gui:" + c.Text + (c.Kind == "Label" ? "" : " [tap]")).Append('\n');
+            }
         }
         else
         {
@@ -253,6 +257,11 @@ public static class PlayerCommands
     // Taps the object at PATH: SendMessage("OnClick") (UIButton and UIEventTrigger fire their onClick on it).
     public static string Tap(string path)
     {
+        if (path.StartsWith("gui:"))
+        {
+            GUI.Press(path.Substring(4));
+            return "tapped " + path;
+        }
         GameObject go = Resolve(path);
         if (go == null)
         {
@@ -327,6 +336,12 @@ public static class PlayerCommands
     // Types TEXT into the UIInput at PATH (its onChange fires) and submits it (onSubmit).
     public static string Type(string path, string text)
     {
+        int field;
+        if (path.StartsWith("gui:") && int.TryParse(path.Substring(4), out field))
+        {
+            GUI.Type(field, text);
+            return "typed into " + path;
+        }
         GameObject go = Resolve(path);
         if (go == null)
         {

@@ -755,6 +755,15 @@ namespace UnityEngine
                     Message(mb, "LateUpdate");
                 }
             }
+            GUI.BeginFrame();
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (mb.started && !mb.destroyed && mb.enabledFlag && mb.gameObject.activeInHierarchy)
+                {
+                    Message(mb, "OnGUI");
+                }
+            }
+            GUI.EndFrame();
             RunCoroutines(true);
             RunDestroys();
             if (pendingScene != null)
