@@ -44,6 +44,13 @@ public class CampaignPanel : MonoBehaviour
         panel.gameObject.SetActive(false);
     }
 
+    // The header's campaign data (also read by CampaignListPopup) is loaded once per start; then the badge is set.
+    IEnumerator Start()
+    {
+        yield return StartCoroutine(CampaignTitleListDao.Using());
+        CheckCampaignBatch();
+    }
+
     /// <summary>
     /// キャンペーンボタンのバッジ更新
     /// A present or coupon newer than the one last seen lights the badge.

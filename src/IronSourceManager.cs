@@ -29,6 +29,13 @@ public class IronSourceManager : MonoBehaviour
         {
             instance = FindObjectOfType<IronSourceManager>();
         }
+        if (instance == null)
+        {
+            // TopSceneController.CreateIronSourceObject adds none when an object of that name already stands.
+            GameObject obj = new GameObject("IronSourceManager");
+            DontDestroyOnLoad(obj);
+            instance = obj.AddComponent<IronSourceManager>();
+        }
         return instance;
     }
 

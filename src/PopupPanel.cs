@@ -14,6 +14,11 @@ public class PopupPanel : MonoBehaviour
     private const int PANEL_DEPTH = 1000;
 
     /// <summary>
+    /// How long a closed popup stays before it is destroyed (its close animation), in seconds.
+    /// </summary>
+    private const float CLOSE_SECONDS = 0.25f;
+
+    /// <summary>
     /// An open popup and the callback run when it is closed.
     /// </summary>
     private class PopupData
@@ -61,9 +66,11 @@ public class PopupPanel : MonoBehaviour
         }
         // The popup leaves the stack before its callback runs, so a callback that closes or
         // shows popups works on the ones below it.
+        // The popup is destroyed once its close animation time has passed, so a scene change its
+        // own coroutine starts right after closing (e.g. a story start) still runs to the load.
         PopupData data = popupList[popupList.Count - 1];
         popupList.RemoveAt(popupList.Count - 1);
-        Destroy(data.popup);
+        Destroy(data.popup, CLOSE_SECONDS);
         if (data.close != null)
         {
             data.close();

@@ -10,10 +10,11 @@ public partial class ShopPopup : MonoBehaviour
     {
         SHOP_POPUP,
         SHOP_SMALL_POPUP,
-        SubscriptionReg,
-        MAIN,
-        SHOP_TAB_POPUP,
-        SHOP
+        // The full-size shop (four tabs, history, tickets) is tested under these names too.
+        SubscriptionReg = SHOP_POPUP,
+        MAIN = SHOP_POPUP,
+        SHOP_TAB_POPUP = SHOP_POPUP,
+        SHOP = SHOP_POPUP
     }
 
     public enum TAB

@@ -46,8 +46,8 @@ public static class StringUtility
     }
 
     /// <summary>
-    /// The reverse of ParseQueryString, without the leading "?": {a: "1", b: "x y"} gives
-    /// "a=1&amp;b=x%20y". A null value is written as "".
+    /// The reverse of ParseQueryString, with the leading "?" (callers append it to a path): {a: "1", b: "x y"}
+    /// gives "?a=1&amp;b=x%20y", no pairs give "". A null value is written as "".
     /// </summary>
     public static string ToQueryString(Dictionary<string, string> param)
     {
@@ -62,7 +62,7 @@ public static class StringUtility
             builder.Append('=');
             builder.Append(Uri.EscapeDataString(pair.Value ?? ""));
         }
-        return builder.ToString();
+        return builder.Length > 0 ? "?" + builder.ToString() : "";
     }
 
     /// <summary>

@@ -40,14 +40,14 @@ namespace SolteDor
         }
 
         /// <summary>
-        /// {"results": {id: 1 or 0}}, 1 for a paid purchase not finished yet.
+        /// {"results": {id: true or false}}, true for a paid purchase not finished yet.
         /// </summary>
         public void CallPluginCheckPurchased(IList productIds, bool isRestore, Action<string, bool> callback)
         {
             Dictionary<string, object> results = new Dictionary<string, object>();
             foreach (string id in ToIdList(productIds))
             {
-                results[id] = StoreService.IsUnfinished(id) ? 1 : 0;
+                results[id] = StoreService.IsUnfinished(id);
             }
             callback(MiniJson.Serialize(new Dictionary<string, object> { { "results", results } }), true);
         }

@@ -47,6 +47,12 @@ public class UIInput : MonoBehaviour
                 return;
             }
             mValue = v;
+            // The input shows its value in the label it carries.
+            UILabel shown;
+            if (TryGetComponent(out shown))
+            {
+                shown.text = v;
+            }
             EventDelegate.Execute(onChange);
         }
     }

@@ -1,5 +1,6 @@
 // The host's typed commands (stand in for a person's taps on the device): tree, tap, type, wait, scene.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -294,10 +295,16 @@ public static class PlayerCommands
     }
 
     // Taps the object at PATH where the scene would have wired it to METHOD (the scene's wiring is not
-    // in the code): calls METHOD on the nearest MonoBehaviour, on the object or above it, that has it.
+    // in the code): calls METHOD on the nearest MonoBehaviour, on the object or above it, else on a scene root, that has it.
     public static string Tap(string path, string method)
     {
         GameObject go = Resolve(path);
+        int cut = path.TrimEnd('/').LastIndexOf('/');
+        if (go == null && cut > 0 && Resolve(path.Substring(0, cut)) != null)
+        {
+            // A button the code names only when it is tapped: the scene has it under its active parent.
+            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1)).gameObject;
+        }
         if (go == null)
         {
             return "no active object " + path;
@@ -306,7 +313,20 @@ public static class PlayerCommands
         {
             return path + " does not take taps (its collider is off)";
         }
+        // The object and those above it first, then the scene's root objects (a scene wires a button to any object).
+        List<Transform> holders = new List<Transform>();
         for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            holders.Add(t);
+        }
+        foreach (GameObject root in EngineHost.Roots())
+        {
+            if (root.activeInHierarchy)
+            {
+                holders.Add(root.transform);
+            }
+        }
+        foreach (Transform t in holders)
         {
             foreach (MonoBehaviour mb in t.gameObject.GetComponents<MonoBehaviour>())
             {
@@ -343,12 +363,26 @@ public static class PlayerCommands
             return "typed into " + path;
         }
         GameObject go = Resolve(path);
+        int cut = path.TrimEnd('/').LastIndexOf('/');
+        UIInput input;
+        if (go == null && cut > 0 && Resolve(path.Substring(0, cut)) != null)
+        {
+            // An input the code names only when it reads it: the scene has it under its active parent.
+            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1)).gameObject;
+            go.GetComponent<UIInput>();
+        }
         if (go == null)
         {
             return "no active object " + path;
         }
-        UIInput input;
-        if (!go.TryGetComponent(out input))
+        UILabel shown;
+        if (!go.TryGetComponent(out input) && go.TryGetComponent(out shown))
+        {
+            // The label an input shows its text in (the scene binds the two): a caller reading the label gets the typed text.
+            shown.text = text;
+            return "typed into " + path;
+        }
+        if (input == null)
         {
             return path + " has no input";
         }

@@ -7,7 +7,8 @@ namespace Sdk
 {
     /// <summary>
     /// Nothing is bought unless a test's own call says so: SetPurchase records that the user has
-    /// paid for a product. Products are known to the store only once SetProduct lists them.
+    /// paid for a product. The store lists its own catalogue (the products set up in the store's
+    /// console, with their display prices); SetProduct lists another or changes a price.
     /// </summary>
     public static class StoreService
     {
@@ -23,7 +24,21 @@ namespace Sdk
             public bool Finished;
         }
 
-        private static readonly Dictionary<string, string> products = new Dictionary<string, string>();
+        // The store's own catalogue: product id → display price.
+        private static readonly Dictionary<string, string> catalogue = new Dictionary<string, string>
+        {
+            { "points_100", "¥120" },
+            { "points_550", "¥600" },
+            { "points_5000", "¥5,800" },
+            { "hearts_10", "¥120" },
+            { "hearts_60", "¥600" },
+            { "story_pass_monthly", "¥480" },
+            { "story_pass_plus", "¥980" },
+            { "ticket_24h", "¥360" },
+            { "ticket_72h", "¥800" },
+        };
+
+        private static readonly Dictionary<string, string> products = new Dictionary<string, string>(catalogue);
         private static readonly Dictionary<string, Purchase> owned = new Dictionary<string, Purchase>();
         private static int orderNumber = 0;
 
@@ -47,10 +62,14 @@ namespace Sdk
             };
         }
 
-        /// <summary>Forgets products, purchases and review requests.</summary>
+        /// <summary>Back to the store's own catalogue; forgets purchases and review requests.</summary>
         public static void Reset()
         {
             products.Clear();
+            foreach (KeyValuePair<string, string> product in catalogue)
+            {
+                products[product.Key] = product.Value;
+            }
             owned.Clear();
             orderNumber = 0;
             ReviewRequestCount = 0;

@@ -381,6 +381,7 @@ public partial class GameServer : IDisposable
             JsonNode payload;
             try
             {
+                CheckForcedError(call);
                 Func<Call, JsonNode> h;
                 if (handlers.TryGetValue(rec.Path, out h))
                 {
@@ -396,6 +397,10 @@ public partial class GameServer : IDisposable
                 }
                 if (payload is JsonObject po && (rec.Path.StartsWith("/api/") || rec.Path == "/purchase_aos_api.php"))
                 {
+                    if (TakeForced(forcedRenews, rec.Path) != null)
+                    {
+                        po["renew_data_flag"] = true;
+                    }
                     AddCommon(call, po);
                 }
                 envelope["result"] = true;
@@ -414,6 +419,89 @@ public partial class GameServer : IDisposable
         return envelope.ToJsonString(new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping })
             .Replace("{BASE}/", BaseUrl).Replace("{BASE}", BaseUrl.TrimEnd('/'))
             .Replace("{NOW}", Now()).Replace("{TOMORROW}", DateTime.Now.Date.AddDays(1).ToString("yyyy-MM-dd HH:mm:ss"));
+    }
+
+    // ---------------------------------------------------------------- forced errors
+
+    /// <summary>An answer forced on a path for its next calls.</summary>
+    class Forced
+    {
+        public int Code;
+        public int Times;
+        public string Message;
+    }
+
+    readonly Dictionary<string, Forced> forcedErrors = new Dictionary<string, Forced>();
+    readonly Dictionary<string, Forced> forcedRenews = new Dictionary<string, Forced>();
+
+    /// <summary>
+    /// The next TIMES calls on PATH answer error_status CODE (code 0 clears it): 7000 maintenance, 7001 partial
+    /// maintenance, 8000 forced update, 1003 transferred, 1004 account deleted (the caller's account is then deleted
+    /// until it is restored), any other an API error. The message defaults to a plain one for maintenance.
+    /// </summary>
+    public void ForceError(string path, int code, int times = 1, string message = null)
+    {
+        lock (sync)
+        {
+            forcedErrors.Remove(path);
+            if (code != 0 && times > 0)
+            {
+                forcedErrors[path] = new Forced { Code = code, Times = times, Message = message };
+            }
+        }
+    }
+
+    /// <summary>The next TIMES replies on PATH (an /api/ path) carry renew_data_flag true.</summary>
+    public void ForceRenew(string path, int times = 1)
+    {
+        lock (sync)
+        {
+            forcedRenews.Remove(path);
+            if (times > 0)
+            {
+                forcedRenews[path] = new Forced { Times = times };
+            }
+        }
+    }
+
+    static Forced TakeForced(Dictionary<string, Forced> forced, string path)
+    {
+        Forced f;
+        if (!forced.TryGetValue(path, out f))
+        {
+            return null;
+        }
+        if (--f.Times <= 0)
+        {
+            forced.Remove(path);
+        }
+        return f;
+    }
+
+    /// <summary>Throws the error forced on this call's path, or 1004 for a deleted account's game API calls.</summary>
+    void CheckForcedError(Call call)
+    {
+        Forced f = TakeForced(forcedErrors, call.Path);
+        if (f != null)
+        {
+            if (f.Code == 1004)
+            {
+                call.User.Deleted = true;
+            }
+            string message = f.Message;
+            if (message == null)
+            {
+                message = f.Code == 7000 ? "The server is under maintenance. Please try again in a moment."
+                    : f.Code == 7001 ? "This part of the app is under maintenance. Please try again later."
+                    : "";
+            }
+            throw new ApiErrorException(f.Code, message);
+        }
+        UserState u = FindUser(call.Param("dlap_uid"));
+        if (u != null && u.Deleted && call.Path.StartsWith("/api/") && call.Path != "/api/get_user_restore_info_api.php" && call.Path != "/api/user_restore_api.php")
+        {
+            throw new ApiErrorException(1004, "");
+        }
     }
 
     /// <summary>The parts every game API reply carries (PROTOCOL.md §3).</summary>

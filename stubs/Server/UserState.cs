@@ -20,6 +20,8 @@ public class UserState
     public int Birthday;
     public string Introduction = "";
     public int ProfileImageId;
+    public int ProfilePrivateFlag;
+    public HashSet<int> PlayedGstories = new HashSet<int>();       // stories with a chapter played to its end
     public List<int> PurchasedGstories = new List<int>();
     public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
@@ -31,6 +33,8 @@ public class UserState
     public string MailAddress = "";
     public HashSet<string> GrantedOrders = new HashSet<string>();
     public List<string> Subscriptions = new List<string>();
+    public int SubscriptionMonths;       // old plan (subscribe_item type 1)
+    public int NewSubscriptionMonths;    // new plan (type 2)
     public int VoteTickets;
     public int MemberStoryTickets;
     public int RouletteRemaining = 3;
@@ -39,6 +43,10 @@ public class UserState
     public HashSet<int> ReleasedCharas = new HashSet<int>();
     public int MyRoomKeys = 1;
     public int MyRoomCharaId;
+    public Dictionary<int, int[]> MyRoomProgress = new Dictionary<int, int[]>();   // room chara id -> level, score, touches before the break
+    public HashSet<int> MyRoomVisited = new HashSet<int>();
+    public Dictionary<string, List<int>> MyRoomCloset = new Dictionary<string, List<int>>();   // "chara/type" -> the closet ids in use
+    public Dictionary<int, List<int>> MyRoomCompelDone = new Dictionary<int, List<int>>();  // room chara id -> compel messages played or skipped
     public int CoffeeCount = 3;
     public List<JsonObject> PointHistory = new List<JsonObject>();
     public List<JsonObject> HeartHistory = new List<JsonObject>();
@@ -70,6 +78,9 @@ public class UserState
         Birthday = Int(defaults, "birthday");
         VoteTickets = 0;
         MemberStoryTickets = Int(defaults, "member_story_ticket");
+        // the starting balance as the first history rows (type 0 added, data 0 free)
+        if (FreePoint > 0) PointHistory.Add(new JsonObject { ["type"] = 0, ["data"] = 0, ["free_point"] = FreePoint, ["charge_point"] = 0, ["date"] = GameServer.Now(), ["name"] = "Welcome gift" });
+        if (FreeHeart > 0) HeartHistory.Add(new JsonObject { ["type"] = 0, ["data"] = 0, ["heart_number"] = FreeHeart, ["charge_heart"] = 0, ["date"] = GameServer.Now(), ["name"] = "Welcome gift" });
     }
 
     static int Int(JsonObject o, string k)
@@ -92,7 +103,8 @@ public class UserState
         int free = Math.Min(FreePoint, n);
         FreePoint -= free;
         ChargePoint -= n - free;
-        PointHistory.Insert(0, new JsonObject { ["type"] = 2, ["data"] = what, ["free_point"] = -free, ["charge_point"] = -(n - free), ["date"] = GameServer.Now() });
+        // history rows: type 0 added / 1 used, data 0 free / 1 purchased, amounts positive, name = what for
+        PointHistory.Insert(0, new JsonObject { ["type"] = 1, ["data"] = 0, ["free_point"] = free, ["charge_point"] = n - free, ["date"] = GameServer.Now(), ["name"] = what });
         return true;
     }
 
@@ -103,7 +115,7 @@ public class UserState
         int free = Math.Min(FreeHeart, n);
         FreeHeart -= free;
         ChargeHeart -= n - free;
-        HeartHistory.Insert(0, new JsonObject { ["type"] = 2, ["data"] = what, ["heart_number"] = -free, ["charge_heart"] = -(n - free), ["date"] = GameServer.Now() });
+        HeartHistory.Insert(0, new JsonObject { ["type"] = 1, ["data"] = 0, ["heart_number"] = free, ["charge_heart"] = n - free, ["date"] = GameServer.Now(), ["name"] = what });
         return true;
     }
 
@@ -171,6 +183,8 @@ public class UserState
             subs.Add(s);
         }
         d["enable_subscription"] = subs;
+        d["subscription_continued_months"] = SubscriptionMonths;
+        d["new_subscription_continued_months"] = NewSubscriptionMonths;
         d["roulette_remaining_count"] = RouletteRemaining;
         d["member_story_ticket"] = MemberStoryTickets;
         d["password_regist_flag"] = !string.IsNullOrEmpty(Password);

@@ -49,6 +49,17 @@ namespace UnityEngine
     {
         public float length { get; internal set; }
 
+        // The playing time a PCM WAV file's header gives (data size / byte rate); 0 for anything else.
+        internal static float WavLength(byte[] b)
+        {
+            if (b == null || b.Length < 44 || System.Text.Encoding.ASCII.GetString(b, 0, 4) != "RIFF" || System.Text.Encoding.ASCII.GetString(b, 8, 4) != "WAVE")
+            {
+                return 0f;
+            }
+            int byteRate = System.BitConverter.ToInt32(b, 28);
+            return byteRate > 0 ? System.BitConverter.ToInt32(b, 40) / (float)byteRate : 0f;
+        }
+
         // There is no audio data to decode: a placeholder clip counts as loaded.
         public bool LoadAudioData()
         {

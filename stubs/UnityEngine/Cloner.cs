@@ -239,11 +239,12 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (t.IsValueType)
+            if (t.IsValueType && !FieldFiller.IsGameType(t))
             {
                 return value;
             }
-            object clone = memberwiseClone.Invoke(value, null);
+            // A game struct (its box is a fresh copy) or class: its object references point into the clone.
+            object clone = t.IsValueType ? value : memberwiseClone.Invoke(value, null);
             for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
             {
                 foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -8,15 +8,70 @@ namespace UnityEngine
     {
         public static Dictionary<string, Type[]> SceneTable { get; } = new Dictionary<string, Type[]>();
 
+        // Prefabs that carry parts no class is named after (prefab name → the MonoBehaviours on it), filled by the player.
+        public static Dictionary<string, Type[]> PrefabTable { get; } = new Dictionary<string, Type[]>();
+
+        // Serialized values that scenes and prefabs hold ("Class.field.field" → value), filled by the player.
+        public static Dictionary<string, string> SerializedValues { get; } = new Dictionary<string, string>();
+
         // Set when the game calls Application.Quit.
         public static bool QuitRequested { get; set; }
 
-        // Starts the engine afresh: every object of an earlier run is destroyed and PlayerPrefs are read again.
+        // Starts the engine afresh, as a new launch of the app: every object of an earlier run is destroyed,
+        // the static fields of the game and its UI library start again (as Unity's domain reload does)
+        // and PlayerPrefs are read again.
         public static void Boot()
         {
             Engine.Reset();
+            ResetStatics();
             PlayerPrefs.Reload();
             QuitRequested = false;
+        }
+
+        // Each mutable static field of the game and its UI library with its value when its class was first set up;
+        // a value that is an empty collection is made anew at each start.
+        static List<KeyValuePair<System.Reflection.FieldInfo, object>> initialStatics;
+
+        static void ResetStatics()
+        {
+            if (initialStatics == null)
+            {
+                initialStatics = new List<KeyValuePair<System.Reflection.FieldInfo, object>>();
+                foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    string name = assembly.GetName().Name;
+                    if (name != "Game" && name != "NGUI")
+                    {
+                        continue;
+                    }
+                    foreach (Type type in assembly.GetTypes())
+                    {
+                        if (type.ContainsGenericParameters)
+                        {
+                            continue;
+                        }
+                        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                        foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                        {
+                            if (!field.IsLiteral && !field.IsInitOnly)
+                            {
+                                initialStatics.Add(new KeyValuePair<System.Reflection.FieldInfo, object>(field, field.GetValue(null)));
+                            }
+                        }
+                    }
+                }
+                return;
+            }
+            foreach (KeyValuePair<System.Reflection.FieldInfo, object> initial in initialStatics)
+            {
+                object value = initial.Value;
+                System.Collections.ICollection collection = value as System.Collections.ICollection;
+                if (collection != null && collection.Count == 0 && value.GetType().GetConstructor(Type.EmptyTypes) != null)
+                {
+                    value = Activator.CreateInstance(value.GetType());
+                }
+                initial.Key.SetValue(null, value);
+            }
         }
 
         public static void Frame()

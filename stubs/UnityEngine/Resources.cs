@@ -83,10 +83,20 @@ namespace UnityEngine
         {
             GameObject prefab = new GameObject(name, true);
             prefab.isAsset = true;
-            Type t = FindBehaviour(name);
+            // A prefab named for its part ("Layout/Announce", "Tab/FreeTab") carries the class with that name and
+            // a Container or Controller suffix, where no class has the bare name.
+            Type t = FindBehaviour(name) ?? FindBehaviour(name + "Container") ?? FindBehaviour(name + "Controller");
             if (t != null)
             {
                 prefab.AddComponent(t);
+            }
+            Type[] parts;
+            if (t == null && EngineHost.PrefabTable.TryGetValue(name, out parts))
+            {
+                foreach (Type part in parts)
+                {
+                    prefab.AddComponent(part);
+                }
             }
             return prefab;
         }

@@ -31,5 +31,128 @@ namespace Game.Tests
             Assert.Equal(registrations + 1, Requests("/user_registration_api.php"));
             Assert.False(Shows("PolicyAgreePopup(Clone)"));
         }
+
+        [Fact]
+        public void AnAdIdIsRegisteredWithoutTheDeviceBeforeConsent()
+        {
+            int adRegistrations = Requests("/ad_registration_api.php");
+            Sdk.DeviceService.AdId = "ad-0042";
+            try
+            {
+                Start();
+            }
+            finally
+            {
+                Sdk.DeviceService.AdId = "";
+            }
+            ReceivedRequest sent = Server.ReceivedOn("/ad_registration_api.php")[adRegistrations];
+            Assert.Equal("ad-0042", sent.Param("ad_id"));
+            Assert.Equal("", sent.Param("device_uid"));
+        }
+
+        [Fact]
+        public void TermsAndPrivacyTextsComeFromTheServerAndMyPageShowsThemReadOnly()
+        {
+            Start();
+            Do("tap ButtonPolicy OnPolicyButton");
+            Assert.True(Until(() => Shows("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)")));
+            Assert.StartsWith("Terms of use", Label("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)"));
+            Do("tap PolicyPopup(Clone)/Button OnCloseButton");
+            Do("tap ButtonPrivacyPolicy OnPrivacyPolicyButton");
+            Assert.True(Until(() => Shows("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)")));
+            Assert.StartsWith("Privacy policy", Label("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)"));
+            Do("tap PolicyPopup(Clone)/Button OnCloseButton");
+
+            ToHome();
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
+            EngineHost.RunSeconds(2f);
+            int policyRequests = Requests("/api/get_privacy_policy_api.php");
+            Do("tap HeightGrid/PrivacyPolicy OnPrivacyPolicyButton");
+            Assert.True(Until(() => Shows("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)")));
+            Assert.StartsWith("Privacy policy", Label("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)"));
+            Assert.Equal(policyRequests + 1, Requests("/api/get_privacy_policy_api.php"));
+            Assert.False(Shows("PolicyPopup(Clone)/ButtonAgree"));
+            Assert.False(Shows("PolicyPopup(Clone)/ButtonNotAgree"));
+        }
+
+        const string ErrorPopup = "PopupPanel/MessageSmallPopup(Clone)";
+
+        static bool TopShowsUid()
+        {
+            string uid = Label("Controller/BackgroundPanel/UinfoLabel");
+            return uid != null && uid.StartsWith("ID: ");
+        }
+
+        [Fact]
+        public void AnApiErrorShowsTheRetryPopupAndRetrySendsAgain()
+        {
+            int userCalls = Requests("/api/user_api.php");
+            Server.ForceError("/api/user_api.php", 1234);
+            Start();
+            Assert.Contains("code 1234", Label(ErrorPopup + "/Label"));
+            Assert.False(TopShowsUid());
+
+            Do("tap " + ErrorPopup + "/Buttons/LeftButton");
+            Assert.True(Until(TopShowsUid));
+            Assert.Equal(userCalls + 2, Requests("/api/user_api.php"));
+            Assert.Equal("1", Server.ReceivedOn("/api/user_api.php")[userCalls + 1].Param("retry_count"));
+        }
+
+        [Fact]
+        public void MaintenanceShowsTheServersMessageAndOkTriesAgain()
+        {
+            int topCalls = Requests("/api/top_api.php");
+            Server.ForceError("/api/top_api.php", 7000, 1, "Closed for maintenance until 15:00.");
+            Start();
+            Assert.Contains("Closed for maintenance until 15:00.", Label(ErrorPopup + "/Label"));
+
+            Do("tap " + ErrorPopup + "/Buttons/CenterButton");
+            Assert.True(Until(TopShowsUid));
+            Assert.Equal(topCalls + 2, Requests("/api/top_api.php"));
+        }
+
+        [Fact]
+        public void PartialMaintenanceShowsItsMessageAndGoesBackToTop()
+        {
+            ToHome();
+            Server.ForceError("/api/get_mypage_api.php", 7001);
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => Shows(ErrorPopup)));
+            Assert.Contains("under maintenance", Label(ErrorPopup + "/Label"));
+
+            Do("tap " + ErrorPopup + "/Buttons/CenterButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && TopShowsUid()));
+        }
+
+        [Fact]
+        public void AForcedUpdateShowsTheUpdatePopupAndKeepsItUp()
+        {
+            ToHome();
+            int myPageCalls = Requests("/api/get_mypage_api.php");
+            Server.ForceError("/api/get_mypage_api.php", 8000);
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => Shows("PopupPanel/UpdateMessagePopup(Clone)")));
+            Assert.False(Shows(ErrorPopup));
+
+            Do("tap PopupPanel/UpdateMessagePopup(Clone) OnOkButton");
+            EngineHost.RunSeconds(2f);
+            Assert.True(Shows("PopupPanel/UpdateMessagePopup(Clone)"));
+            Assert.Equal("MyPageScene", EngineHost.ActiveScene);
+            Assert.Equal(myPageCalls + 1, Requests("/api/get_mypage_api.php"));
+        }
+
+        [Fact]
+        public void RenewDataFlagShowsTheUpdateNoticeAndGoesBackToTop()
+        {
+            ToHome();
+            Server.ForceRenew("/api/get_mypage_api.php");
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => Shows(ErrorPopup)));
+            Assert.Contains("Updating data", Label(ErrorPopup + "/Label"));
+
+            Do("tap " + ErrorPopup + "/Buttons/CenterButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && TopShowsUid()));
+        }
     }
 }

@@ -31,6 +31,11 @@ namespace UnityEngine.Networking
             get { return fetch != null && fetch.done; }
         }
 
+        internal byte[] bytes
+        {
+            get { return isDone ? fetch.bytes : null; }
+        }
+
         public string error
         {
             get { return isDone ? fetch.error : null; }
@@ -58,7 +63,7 @@ namespace UnityEngine.Networking
             {
                 return null;
             }
-            return new AudioClip { name = www.url };
+            return new AudioClip { name = www.url, length = AudioClip.WavLength(www.bytes) };
         }
     }
 

@@ -1,0 +1,246 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Harness;
+
+namespace Game.Tests
+{
+    // Issue 21: My Room.
+    public class MyRoomTests
+    {
+        const string Room = "UIRoot/MainCamera/ScrollPanel";
+
+        // Home → footer My Room; the trial notice that opens on the first visit is closed.
+        static void ToMyRoom()
+        {
+            ToHome();
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
+            Do("wait 1");
+            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            Do("tap ScrollPanel/TouchTutorialPanel/Background");
+        }
+
+        static void TapChara()
+        {
+            Do("tap " + Room + "/CharaTexture");
+            Do("wait 4");
+        }
+
+        // Two taps: the second reaches score_max and levels up (the level-up popup is closed).
+        static void TapToLevelTwo()
+        {
+            TapChara();
+            TapChara();
+            Assert.True(Shows("MyRoomLevelUpPopup(Clone)"));
+            Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+        }
+
+        [Fact]
+        public void TappingTheCharacterRaisesTheMeterAndLevelsUpUntilTheBreak()
+        {
+            ToMyRoom();
+            Assert.Equal("Mina's attic room", Label("HeaderFooterPanel/header/SceneNameLabel"));
+            Assert.Equal("20/100", Label(Room + "/Info/Score/Label"));
+            int appeals = Requests("/api/myroom_appeal_api.php");
+
+            Do("tap " + Room + "/CharaTexture");
+            Assert.Contains(Label(Room + "/RandomComment"), new[] { "You came! I saved you a seat by the window.", "Did you hear that? Oh, it's just the gulls." });
+            Do("wait 4");
+            Assert.Equal("60/100", Label(Room + "/Info/Score/Label"));
+            Assert.Equal("My room his touch: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
+
+            TapChara();
+            Assert.Equal("New lines from Mina", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
+            Assert.Equal("The harbor sweater in the closet", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/01/Label"));
+            Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            Assert.Equal("2", Label(Room + "/Info/Level/LevelLabel"));
+            Assert.Equal("0/120", Label(Room + "/Info/Score/Label"));
+
+            // The last touch starts the break; a tap during the break only talks, it asks the server nothing.
+            TapChara();
+            Assert.Matches("^0:59:\\d\\d left$", Label(Room + "/Info/LimitTime/Time/TimeLabel"));
+            TapChara();
+            Assert.Equal(appeals + 3, Requests("/api/myroom_appeal_api.php"));
+            Assert.Equal("40/120", Label(Room + "/Info/Score/Label"));
+        }
+
+        [Fact]
+        public void UnlockingWithTheKeyAndChangingTheCharacterStartsItsWelcomeStory()
+        {
+            ToMyRoom();
+            Do("tap " + Room + "/CharaChangeBotton OnTapCharaChangeButton");
+            Do("wait 1");
+            const string list = "MyRoomCharaListPopup(Clone)/mItemGrid/";
+            Assert.Equal("Juniper Holt", Label(list + "001/CharaLabel"));
+            Assert.Equal("1", Label("MyRoomCharaListPopup(Clone)/mKeyNumberLabel"));
+
+            Do("tap " + list + "001");
+            Assert.Equal("0", Label("MyRoomCharaReleasePopup(Clone)/MyRoomKeyNumber/AfterLabel"));
+            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton OnTapUseButton");
+            Do("wait 1");
+            Assert.True(Shows("MyRoomCharaReleaseSuccessPopup(Clone)"));
+            Do("tap MyRoomCharaReleaseSuccessPopup(Clone)/CloseButton");
+            Do("wait 1");
+            Assert.Equal("0", Label("MyRoomCharaListPopup(Clone)/mKeyNumberLabel"));
+            Assert.False(Shows(list + "001/NoLabel"));
+
+            // No key left and 55 pt for a 60 pt room: the exchange says the points fall short.
+            Do("tap " + list + "002");
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton OnTapUseButton");
+            Assert.Equal("My room character exchange shortage", Label("MyRoomCharaExchangePopup(Clone)/ShortageInfoLabel"));
+            Do("tap MyRoomCharaExchangePopup(Clone)/ExchangeButton");
+            Do("wait 1");
+            Assert.Equal("Not enough to exchange", Label("ExchangePopup(Clone)/ExchangeContainer/MessageLabel"));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/CloseButton");
+            Do("wait 1");
+
+            Do("tap " + list + "001");
+            Do("tap MyRoomCharaListPopup(Clone)/CharaChangeButton/Button");
+            Assert.Equal("[0e1438]My room character list popup confirm: Juniper Holt", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
+            Assert.Equal("21", Server.ReceivedOn("/api/myroom_setting_api.php").Last().Param("chara_id"));
+        }
+
+        [Fact]
+        public void CoffeeEndsTheBreakAndMoreCoffeeIsBoughtWithPoints()
+        {
+            ToMyRoom();
+            const string coffee = "MyRoomCoffeePopup(Clone)/Panel/";
+
+            // Outside a break the coffee cannot be used.
+            Do("tap " + Room + "/Info/LimitTime");
+            Do("wait 1");
+            Assert.Contains("collider is off", Do("tap " + coffee + "UseButton"));
+
+            // Buying: 0 is refused, 2 cost 20 pt.
+            Do("tap " + coffee + "BuyButton");
+            Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 0");
+            Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
+            Assert.Equal("[0e1438]My room coffee input error", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 2");
+            Assert.Equal("My room coffee exchange point: 35", Label("MyRoomCoffeeExchangePopup(Clone)/Panel/Point/AfterLabel"));
+            Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
+            Do("wait 1");
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Do("wait 1");
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Do("wait 1");
+            Assert.Equal("5", Label(coffee + "ItemCount/BeforeLabel"));
+            Do("tap MyRoomCoffeePopup(Clone) OnCloseButton");
+
+            TapToLevelTwo();
+            TapChara();
+            Do("tap " + Room + "/Info/LimitTime");
+            Do("wait 1");
+            Assert.Equal("01:00:00", Label(coffee + "Time/BeforeLabel"));
+            Do("tap " + coffee + "UseButton");
+            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "My room his touch: 5"));
+            Do("tap " + Room + "/Info/LimitTime");
+            Do("wait 1");
+            Assert.Equal("4", Label(coffee + "ItemCount/BeforeLabel"));
+        }
+
+        [Fact]
+        public void TheRewardVideoEndsTheBreak()
+        {
+            ToMyRoom();
+            TapToLevelTwo();
+            TapChara();
+            Do("tap " + Room + "/Info/LimitTime");
+            Do("wait 1");
+            Assert.Equal("My room coffee reward count: 2", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
+            int rewards = Requests("/api/reward_play_api.php");
+            Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
+            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "My room his touch: 5"));
+            Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
+        }
+
+        [Fact]
+        public void MemoriesListTheRoomsStoriesAndItsMessagesComeOneByOne()
+        {
+            // The first level-up ends the touch tutorial; the story tutorial that follows opens the memories.
+            ToMyRoom();
+            TapToLevelTwo();
+            Do("tap " + Room + "/StoryTutorialPanel/Background");
+            Do("wait 1");
+            const string memory = "MyRoomMemoryPopup(Clone)/";
+            Assert.Equal("Harbor Lights", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00001/Story"));
+            Assert.Equal("Room memory popup no story", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00002/NoLabel"));
+            Assert.Equal("1/2", Label(memory + "PossessionNumber"));
+            Do("tap " + memory + "TabPanel/MessageTab");
+            Do("wait 1");
+            Assert.Equal("A message from Mina", Label(memory + "ScrollPanel/MessageContainer/Grid/00001/TitleLabel"));
+            Do("tap MyRoomMemoryPopup(Clone) OnCloseButton");
+
+            // Out of the first-visit tutorial, the room's messages open one after the other.
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Do("wait 3");
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label("MyRoomCompelMessagePopup(Clone)/TitleHeader/Label") == "Mina left you a note"));
+            int posts = Requests("/api/post_compel_message_api.php");
+            Do("tap MyRoomCompelMessagePopup(Clone)/SkipButton");
+            Do("wait 1");
+            Assert.Equal("A knock at the lighthouse", Label("MyRoomCompelMessagePopup(Clone)/TitleHeader/Label"));
+            Do("tap MyRoomCompelMessagePopup(Clone)/SkipButton");
+            Do("wait 1");
+            Assert.False(Shows("MyRoomCompelMessagePopup(Clone)"));
+            Assert.Equal(posts + 2, Requests("/api/post_compel_message_api.php"));
+            Assert.True(Shows(Room + "/HistoryBotton/PlayIcon"));
+        }
+
+        [Fact]
+        public void TheClosetChangesTheBackgroundAndTheNoticesAreSet()
+        {
+            ToHome();
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label("MyRoomStatusMessagePopup(Clone)/Panel/DateLabel") == "Trial until 12/20"));
+            Assert.Equal("Winter trial: trial until 12 20", Label(Room + "/NoticeMessage/Label"));
+            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+
+            Do("tap " + Room + "/ClosetBotton OnTapClosetButton");
+            Do("wait 1");
+            const string closet = "MyRoomClosetPopup(Clone)/";
+            Assert.Equal("Lantern festival coat", Label(closet + "ScrollPanel/DressContainer/Table/Grid/00001/ItemName"));
+            Do("tap " + closet + "SettingButton/Button");
+            Assert.Equal("[0e1438]My room closet popup no change item", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+
+            Do("tap " + closet + "TabPanel/BackGroundTab");
+            Do("wait 1");
+            Do("tap " + closet + "ScrollPanel/BackGroundContainer/Table/Grid/00001");
+            Do("tap MyRoomExchangePopup(Clone)/Panel/ExchangeButton");
+            Do("wait 1");
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Do("wait 1");
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Do("wait 1");
+            Do("tap " + closet + "TabPanel/BackGroundTab");
+            Do("wait 1");
+            Do("tap " + closet + "ScrollPanel/BackGroundContainer/Table/Grid/00001");
+            Do("tap " + closet + "SettingButton/Button");
+            Assert.Equal("[0e1438]My room closet popup change item: Harbor at dawn\n", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "MyRoomScene" && Label(Room + "/Info/Name/Label") == "Mina Calder"));
+            ReceivedRequest set = Server.ReceivedOn("/api/myroom_setting_api.php").Last();
+            Assert.Equal("[3]", set.Param("setting_type"));
+            Assert.Equal("[2]", set.Param("setting_id"));
+            Assert.Equal("40", Label("HeaderFooterPanel/header/PointLabel"));
+
+            // The end-of-break push notice is switched on.
+            Do("tap " + Room + "/Info/LimitTime/NoticeButton OnTapEntranceNoticeButton");
+            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("wait 1");
+            Assert.True(Shows("MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup/ButtonOff"));
+            Do("tap MyRoomNoticePopup(Clone)/EndofBreakNotice/Button OnTapEndofBreakNoticeChangeButton");
+            Do("wait 1");
+            Assert.True(Shows("MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup/ButtonOn"));
+            ReceivedRequest push = Server.ReceivedOn("/api/push_regist_api.php").Last();
+            Assert.Equal("6", push.Param("push_type"));
+            Assert.Equal("0", push.Param("ignore_push_flag"));
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Harness;
+
+namespace Game.Tests
+{
+    // Issue 14: search, the title page, in-app web pages.
+    public class SearchTests
+    {
+        const string SearchApi = "/api/get_search_result_api.php";
+
+        // Home → the search tab: the title list with each title's tags.
+        static void ToSearchTab()
+        {
+            ToHome();
+            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab OnSearchTab");
+            Assert.True(Until(() => Label("Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/_label") == "#Seaside"));
+        }
+
+        [Fact]
+        public void TagOnTheTitleListFindsItsTitleWhichOpensTheTitlePage()
+        {
+            ToSearchTab();
+            Assert.Equal("#Mystery", Label("Search/_titleGrid/_titleBase(Clone)/_root/#Mystery/_label"));
+
+            Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/Btn");
+            Assert.True(Until(() => Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title") != null));
+            Assert.Equal("Lanterns over Harbor Street", Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title"));
+            Assert.Equal("[\"#Seaside\"]", Server.ReceivedOn(SearchApi).Last().Param("tags"));
+
+            Do("tap Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "Lanterns over Harbor Street"));
+        }
+
+        [Fact]
+        public void WordSearchListsTheMatchingStoriesAndAnEmptyWordSendsNothing()
+        {
+            ToSearchTab();
+            Do("tap Search/_Tab_Search/TabInActive Tab_SwithToSearch");
+
+            // An empty word is not searched: no request, the recommendations stay.
+            int before = Requests(SearchApi);
+            Do("tap Search/_InputField Button_Search");
+            Do("wait 1");
+            Assert.Equal(before, Requests(SearchApi));
+            Assert.Equal("Harbor Lights", Label("Search/_tab_story/container/Recommend/BannerGrid/101/Text"));
+
+            Do("type Search/_InputField the");
+            Do("tap Search/_InputField Button_Search");
+            Assert.True(Until(() => Shows("Search/_tab_story/container/_Grid/_ItemPrefab(Clone)")));
+            Assert.Equal(before + 1, Requests(SearchApi));
+            Assert.Equal("[\"the\"]", Server.ReceivedOn(SearchApi).Last().Param("free_words"));
+            GameObject grid = PlayerCommands.Resolve("Search/_tab_story/container/_Grid");
+            string[] titles = grid.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.name == "Title" && l.transform.parent.name == "_text_StoryOrChara").Select(l => l.text).ToArray();
+            Assert.Equal(new[] { "Harbor Lights", "The Lighthouse Keeper", "Gears in Bloom", "Orchard at Dusk" }, titles);
+
+            // A story found opens its detail popup.
+            Do("tap Search/_tab_story/container/_Grid/_ItemPrefab(Clone)/Background");
+            Assert.True(Until(() => Shows("StoryDetailPopup(Clone)")));
+        }
+
+        [Fact]
+        public void TitlePageFavouriteTurnsOnThenOffAndTheFirstTapShowsItsHelpPage()
+        {
+            ToSearchTab();
+            Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Fantasy/Btn");
+            Assert.True(Until(() => Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title") == "The Clockwork Orchard"));
+            Do("tap Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Shows("TopContainer")));
+            Assert.Equal("The Clockwork Orchard", Label("HeaderFooterPanel/header/SceneNameLabel"));
+
+            const string FavouriteApi = "/api/title_favorite_api.php";
+            int before = Requests(FavouriteApi);
+            Do("tap TopContainer OnTapFavoriteButton");
+            Assert.True(Until(() => Requests(FavouriteApi) == before + 1));
+            Assert.True(Shows("WebViewPopup(Clone)"));
+            Do("wait 1");
+            Do("tap TopContainer OnTapFavoriteButton");
+            Assert.True(Until(() => Requests(FavouriteApi) == before + 2));
+            // The flag sent is the state before the tap: off, then on.
+            var sent = Server.ReceivedOn(FavouriteApi).Skip(before).Select(r => r.Param("favorite_flag") + "/" + r.Param("title_id")).ToArray();
+            Assert.Equal(new[] { "0/2", "1/2" }, sent);
+        }
+    }
+}
