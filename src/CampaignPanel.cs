@@ -143,6 +143,7 @@ public class CampaignPanel : MonoBehaviour
                 continue;
             }
             GameObject row = NGUITools.AddChild(grid.gameObject, rowBase);
+            row.name = pair.Key.ToString();
             row.SetActive(true);
             rowList.Add(row);
             row.transform.Find("NameLabel").GetComponent<UILabel>().text = titleDto.Name;
@@ -180,6 +181,7 @@ public class CampaignPanel : MonoBehaviour
         foreach (GiftDto dto in GiftDao.GiftBoxPopupList)
         {
             GameObject row = NGUITools.AddChild(grid.gameObject, rowBase);
+            row.name = dto.UStockId.ToString();
             row.SetActive(true);
             rowList.Add(row);
             row.transform.Find("NameLabel").GetComponent<UILabel>().text = dto.ItemName;

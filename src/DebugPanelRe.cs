@@ -479,7 +479,7 @@ public class DebugPanelRe : UnityEngine.MonoBehaviour
 			{ 2, "端末内素材リセット" },
 			{ 3, "UIDリセット" }
 		};
-		childItemButtonActionList = new System.Collections.Generic.List<string> { "OnTapAllRest", "OnTapFileRest", "OnTapPrefs" };
+		childItemButtonActionList = new System.Collections.Generic.List<string> { "OnTapAllRest", "OnTapFileRest", "OnTapPrefsRest" };
 		CreateMenu(DebugButtonType.RESET.ToString(), 1, childItemDic, childItemButtonActionList);
 	}
 

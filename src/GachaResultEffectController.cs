@@ -4,8 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The gacha result reveal: the prizes appear one by one as icons, each tappable for its details.
-/// Every reveal reports the running count; the end is reported once all are shown.
+/// The gacha result reveal: the prizes appear one by one as icons, each tappable for its details,
+/// and the character shows the latest one with her comment (GachaResultCharaViewController).
+/// Every reveal reports the running count; the end is reported once all are shown, after the
+/// list of a multi draw (GachaEventResultPopup).
 /// </summary>
 public class GachaResultEffectController : MonoBehaviour
 {
@@ -19,6 +21,9 @@ public class GachaResultEffectController : MonoBehaviour
 
     [SerializeField]
     private GameObject itemBase;
+
+    [SerializeField]
+    private GachaResultCharaViewController charaView;
 
     private IList<GetItemInfoDto> itemList;
 
@@ -73,10 +78,12 @@ public class GachaResultEffectController : MonoBehaviour
 
     private IEnumerator PlayEffect()
     {
+        // Each prize comes after the interval, so the first count reported follows the scene's
+        // own meter setting (GachaEventResultSceneController sets it to the count before the draw).
         while (showCount < itemList.Count)
         {
-            ShowItem();
             yield return new WaitForSeconds(ITEM_INTERVAL);
+            ShowItem();
         }
         Finish();
     }
@@ -85,6 +92,7 @@ public class GachaResultEffectController : MonoBehaviour
     {
         GetItemInfoDto dto = itemList[showCount];
         GameObject icon = NGUITools.AddChild(itemGrid.gameObject, itemBase);
+        icon.name = showCount.ToString("00");
         icon.SetActive(true);
         icon.transform.Find("Label").GetComponent<UILabel>().text = dto.ItemName;
         UITexture texture = icon.transform.Find("Icon").GetComponent<UITexture>();
@@ -94,6 +102,7 @@ public class GachaResultEffectController : MonoBehaviour
         }));
         EventDelegate.Add(icon.GetComponent<UIEventTrigger>().onClick, () => onClickItemIcon(dto));
         itemGrid.Reposition();
+        StartCoroutine(charaView.SetInfo(dto, onClickItemIcon));
         showCount++;
         addItemCount(showCount);
     }
@@ -101,6 +110,12 @@ public class GachaResultEffectController : MonoBehaviour
     private void Finish()
     {
         isFinish = true;
+        // 複数回ガチャは獲得一覧を表示
+        if (itemList.Count > 1)
+        {
+            CommonPopupManager.ShowPopup(Resources.Load<GameObject>(PortalConfig.POPUP_GACHA_MULTI_RESULT), null)
+                .GetComponent<GachaEventResultPopup>().ShowGachaResultPopup();
+        }
         onFinish();
     }
 }

@@ -1,6 +1,6 @@
 /// <summary>
 /// The language the texts are shown in. none and ja are the game's own language, for which no
-/// translation is asked for.
+/// translation is asked for; en is the one translation the server offers.
 /// </summary>
 public static class LanguageManager
 {
@@ -11,6 +11,7 @@ public static class LanguageManager
     {
         none = 0,
         ja = 1,
+        en = 2,
     }
 
     public static LanguageCode currentLanguage = LanguageCode.none;

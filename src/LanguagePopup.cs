@@ -22,6 +22,8 @@ public class LanguagePopup : MonoBehaviour
     public void ShowLanguagePopup()
     {
         titleLabel.text = Message.Language;
+        // Nothing is asked for unless a language other than the current one is picked.
+        MyPageSceneController.changeDefaultLang = false;
         languageBase.SetActive(false);
         foreach (LanguageManager.LanguageCode code in Enum.GetValues(typeof(LanguageManager.LanguageCode)))
         {
@@ -33,8 +35,8 @@ public class LanguagePopup : MonoBehaviour
             button.SetActive(true);
             button.name = code.ToString();
             button.transform.Find("Label").GetComponent<UILabel>().text = code.ToString();
-            // The current language is marked.
-            button.transform.Find("Check").gameObject.SetActive(code == LanguageManager.currentLanguage);
+            // The current language is marked (none is the game's own language, ja).
+            button.transform.Find("Check").gameObject.SetActive(IsCurrent(code));
             EventDelegate eventDelegate = new EventDelegate(this, "OnTapLanguage");
             eventDelegate.parameters[0].value = code;
             button.GetComponent<UIEventTrigger>().onClick.Add(eventDelegate);
@@ -47,12 +49,17 @@ public class LanguagePopup : MonoBehaviour
     /// </summary>
     public void OnTapLanguage(LanguageManager.LanguageCode code)
     {
-        if (code != LanguageManager.currentLanguage)
+        if (!IsCurrent(code))
         {
             LanguageManager.currentLanguage = code;
             MyPageSceneController.changeDefaultLang = true;
         }
         CommonPopupManager.ClosePopup();
+    }
+
+    private static bool IsCurrent(LanguageManager.LanguageCode code)
+    {
+        return code == LanguageManager.currentLanguage || (code == LanguageManager.LanguageCode.ja && LanguageManager.isDefault());
     }
 
     public void OnCloseButton()

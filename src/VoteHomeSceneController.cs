@@ -107,6 +107,28 @@ public class VoteHomeSceneController : MonoBehaviour
         voteInfoGrid.Reposition();
 
         StartCoroutine(CommonSceneManager.StartScene());
+
+        // 投票ホーム初着: the tutorial's first page, once a vote.
+        if (UserDao.GetDtoVoteTutoriaDisplay(voteDto.MVoteId, VoteTutorialType.VoteHomeFirstTime))
+        {
+            ShowTutorial(VoteTutorialType.VoteHomeFirstTime, TUTORIAL_PAGE_HOME, null);
+        }
+    }
+
+    // The vote tutorial's pages (vote_common.php tf=): the first for the vote home, the second for the vote page.
+    private const string TUTORIAL_PAGE_HOME = "40cn90ZV90cYRvdnlibF8w";
+    private const string TUTORIAL_PAGE_VOTE = "40cn90ZV90cYRvdnlibF8y";
+
+    /// <summary>
+    /// Shows a page of the vote tutorial and registers it as seen (VoteTutorialUpdateDao), so the
+    /// server's u_vote_tutorial keeps it from showing again for this vote.
+    /// </summary>
+    private void ShowTutorial(VoteTutorialType type, string page, System.Action onClose)
+    {
+        int voteId = VoteHomeDao.MVoteEventDto.MVoteId;
+        GameObject popup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/WebViewPopup"), onClose);
+        popup.GetComponent<WebViewPopup>().SetUrl(string.Format("/webview/vote_event/vote_common.php?vote={0}&tf={1}", voteId, page));
+        StartCoroutine(VoteTutorialUpdateDao.Using(voteId, type));
     }
 
     private IEnumerator UpdateTicketTask()
@@ -118,7 +140,7 @@ public class VoteHomeSceneController : MonoBehaviour
 
     private void SetTicketLabel()
     {
-        ticketLabel.text = string.Format(Message.VoteCommonRankingTicket, VoteHomeDao.TotalTicketCount.ToString("#,0"));
+        ticketLabel.text = string.Format(Message.VoteCommonTicketItemLabel, VoteHomeDao.TotalTicketCount.ToString("#,0"));
     }
 
     /// <summary>
@@ -126,6 +148,15 @@ public class VoteHomeSceneController : MonoBehaviour
     /// </summary>
     public void OnTapVoteOffice()
     {
+        // 投票ページ初着: the tutorial's second page first, then the vote page.
+        if (VoteHomeDao.MVoteEventDto != null && UserDao.GetDtoVoteTutoriaDisplay(VoteHomeDao.MVoteEventDto.MVoteId, VoteTutorialType.VoteFirstTime))
+        {
+            ShowTutorial(VoteTutorialType.VoteFirstTime, TUTORIAL_PAGE_VOTE, () =>
+            {
+                StartCoroutine(CommonSceneManager.LoadScene(SceneName.VoteOfficeScene));
+            });
+            return;
+        }
         StartCoroutine(CommonSceneManager.LoadScene(SceneName.VoteOfficeScene));
     }
 

@@ -42,5 +42,20 @@ namespace SolteDor
         {
             get { return API_URL_ROOT + "/dlc/vguard/"; }
         }
+
+        /// <summary>
+        /// The link-banner service's host, named in TALSARIXLinkUtility; its paths are asked of the URL in
+        /// GAME_LINK_URL (default: the game server's, whose stand-in answers them).
+        /// </summary>
+        public const string LINK_HOST_URL = "https://ads.example";
+
+        public static string LINK_URL_ROOT
+        {
+            get
+            {
+                string url = Environment.GetEnvironmentVariable("GAME_LINK_URL");
+                return string.IsNullOrEmpty(url) ? API_URL_ROOT : url.TrimEnd('/');
+            }
+        }
     }
 }

@@ -43,7 +43,12 @@ namespace SolteDor
         /// </summary>
         public void SetURL(string path)
         {
-            if (path.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || path.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            if (path.StartsWith(VCAppConfig.LINK_HOST_URL + "/", StringComparison.OrdinalIgnoreCase))
+            {
+                // the link-banner service: asked where the settings point
+                url = VCAppConfig.LINK_URL_ROOT + path.Substring(VCAppConfig.LINK_HOST_URL.Length);
+            }
+            else if (path.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || path.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
                 url = path;
             }

@@ -7,8 +7,9 @@ using UnityEngine;
 namespace SolteDor
 {
     /// <summary>
-    /// The persisted key store. Values are strings kept in one JSON file under
-    /// Application.persistentDataPath, apart from PlayerPrefs, so DeleteAll clears only this store.
+    /// The persisted key store (the game's saved prefs). Values are strings kept as one JSON entry of
+    /// PlayerPrefs, so PlayerPrefs.DeleteAll (the debug panels' UID and all resets) clears them with the
+    /// rest, while DeleteAll here clears only this store.
     /// A missing key reads as "".
     /// </summary>
     public static class VCPermanentData
@@ -24,7 +25,7 @@ namespace SolteDor
             AES_KEY,
         }
 
-        private const string FILE_NAME = "VCPermanentData.json";
+        private const string PREFS_KEY = "VCPermanentData";
 
         private static Dictionary<string, object> data = null;
         private static string loadedPath = null;
@@ -100,22 +101,13 @@ namespace SolteDor
             SetData(key, MiniJson.Serialize(values));
         }
 
-        private static string FilePath()
-        {
-            return Path.Combine(Application.persistentDataPath, FILE_NAME);
-        }
-
         // Read again when the data folder has changed since the last load.
         private static Dictionary<string, object> Load()
         {
-            string path = FilePath();
+            string path = Application.persistentDataPath;
             if (data == null || loadedPath != path)
             {
-                data = null;
-                if (File.Exists(path))
-                {
-                    data = MiniJson.Deserialize(File.ReadAllText(path)) as Dictionary<string, object>;
-                }
+                data = MiniJson.Deserialize(PlayerPrefs.GetString(PREFS_KEY, "")) as Dictionary<string, object>;
                 if (data == null)
                 {
                     data = new Dictionary<string, object>();
@@ -127,9 +119,7 @@ namespace SolteDor
 
         private static void Save()
         {
-            string path = FilePath();
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, MiniJson.Serialize(data));
+            PlayerPrefs.SetString(PREFS_KEY, MiniJson.Serialize(data));
         }
     }
 }

@@ -24,6 +24,16 @@ public class UILabel : UIWidget
     NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
     UIFont mFont;
 
+    // The label an input shows its value in (UIInput.value writes it): a label found beside an input starts with that value.
+    void Awake()
+    {
+        UIInput input;
+        if (TryGetComponent(out input))
+        {
+            mText = input.value;
+        }
+    }
+
     public string text
     {
         get { return mText; }

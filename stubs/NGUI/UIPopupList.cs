@@ -52,6 +52,18 @@ public class UIPopupList : MonoBehaviour
         }
     }
 
+    // NGUI sets a value chosen before the list started again when it starts, so onChange fires once the list
+    // is live (a popup that fills its list and adds its listener before the first frame gets its list drawn).
+    void Start()
+    {
+        if (!string.IsNullOrEmpty(mSelectedItem))
+        {
+            string chosen = mSelectedItem;
+            mSelectedItem = null;
+            Set(chosen);
+        }
+    }
+
     public void Clear()
     {
         items.Clear();

@@ -35,7 +35,8 @@ public static class PlayerCommands
                 result = Tree(rest.Length == 0 ? null : rest);
                 break;
             case "tap":
-                int gap = rest.IndexOf(' ');
+                // an IMGUI control's text may hold spaces ("gui:BGM MUTE"): all of it is the control
+                int gap = rest.StartsWith("gui:") ? -1 : rest.IndexOf(' ');
                 result = gap < 0 ? Tap(rest) : Tap(rest.Substring(0, gap), rest.Substring(gap + 1).Trim());
                 break;
             case "type":
@@ -175,6 +176,12 @@ public static class PlayerCommands
         if (go.TryGetComponent(out label) && label.enabled)
         {
             sb.Append(" \"").Append((label.text ?? "").Replace("\n", "\\n")).Append('"');
+        }
+        UnityEngine.UI.Text uiText;
+        if (go.TryGetComponent(out uiText) && uiText.enabled)
+        {
+            // uGUI text (the SDK sample scenes)
+            sb.Append(" \"").Append((uiText.text ?? "").Replace("\n", "\\n")).Append('"');
         }
         UIInput input;
         if (go.TryGetComponent(out input))
@@ -374,6 +381,17 @@ public static class PlayerCommands
         if (go == null)
         {
             return "no active object " + path;
+        }
+        UIPopupList list;
+        if (go.TryGetComponent(out list))
+        {
+            // A pull-down: TEXT is the item picked (its onChange fires).
+            if (!list.items.Contains(text))
+            {
+                return path + " has no item " + text;
+            }
+            list.Set(text, true);
+            return "picked " + text + " in " + path;
         }
         UILabel shown;
         if (!go.TryGetComponent(out input) && go.TryGetComponent(out shown))

@@ -332,7 +332,7 @@ public partial class GameServer : IDisposable
         int status = 200;
         if (rec.Path.EndsWith(".php", StringComparison.Ordinal))
         {
-            bytes = Encoding.UTF8.GetBytes(Api(rec));
+            bytes = Encoding.UTF8.GetBytes(rec.Path.StartsWith("/lead/") ? LeadLinks(rec) : Api(rec));
             type = "application/json; charset=utf-8";
         }
         else
@@ -407,6 +407,12 @@ public partial class GameServer : IDisposable
                 envelope["error_status"] = 0;
                 envelope["error_message"] = "";
                 envelope["data"] = payload;
+                UserState caller = FindUser(call.Param("dlap_uid"));
+                if (caller != null && (rec.Path == "/api/home_recommend_api.php" || rec.Path == "/api/user_api.php"))
+                {
+                    // Home has taken its start-up data (it asks for recommendations next), or the app started again.
+                    caller.HomeBonusReply = null;
+                }
             }
             catch (ApiErrorException e)
             {
@@ -504,12 +510,24 @@ public partial class GameServer : IDisposable
         }
     }
 
+    /// <summary>m_function_l_id -> enable_flag laid over common_master_data's on top_api (a feature turned off or on).</summary>
+    public readonly Dictionary<int, int> FunctionFlags = new Dictionary<int, int>();
+
     /// <summary>The parts every game API reply carries (PROTOCOL.md §3).</summary>
     void AddCommon(Call call, JsonObject payload)
     {
         if (call.Path == "/api/top_api.php")
         {
-            payload["common_master_data"] = DataFile("common/common_master_data") ?? new JsonObject();
+            JsonObject master = DataFile("common/common_master_data") as JsonObject ?? new JsonObject();
+            lock (FunctionFlags)
+            {
+                foreach (JsonNode f in master["m_function_l"] as JsonArray ?? new JsonArray())
+                {
+                    int flag;
+                    if (FunctionFlags.TryGetValue((int)f["m_function_l_id"], out flag)) f["enable_flag"] = flag;
+                }
+            }
+            payload["common_master_data"] = master;
         }
         JsonObject config = DataFile("common/config_data") as JsonObject ?? new JsonObject();
         JsonObject other = config["other"] as JsonObject;
@@ -526,6 +544,25 @@ public partial class GameServer : IDisposable
         payload["config_data"] = config;
 
         JsonObject user = call.User.CommonUserData(this);
+        // The chapter each title's reading goes on from, by name (Home's "continue" panel shows it).
+        JsonObject continueNames = new JsonObject();
+        foreach (var kv in call.User.TitleContinue)
+        {
+            JsonObject e = Entries("api/get_script_api")[kv.Value.ToString()] as JsonObject;
+            JsonNode name = e != null ? StoryNames(e)["chapter_name"] : null;
+            if (name != null) continueNames[kv.Key] = name.DeepClone();
+        }
+        user["title_continue_name"] = continueNames;
+        // The profile (names, nickname, birthday) comes with the loads of the user's data and with the calls that
+        // save it: the profile form writes UserDao ahead of the confirmed save and reads it back for the save itself.
+        if (call.Path != "/api/user_api.php" && call.Path != "/api/top_api.php" && call.Path != "/api/home_common_api.php"
+            && call.Path != "/api/post_profile_api.php" && call.Path != "/api/profile_edit_api.php")
+        {
+            foreach (string k in new[] { "last_name", "first_name", "nickname", "birthday" })
+            {
+                user.Remove(k);
+            }
+        }
         if (payload["common_user_data"] is JsonObject ownUser)
         {
             Merge(user, ownUser);

@@ -10,6 +10,7 @@ internal static class Program
         int port = 8080;
         string dataDir = null;
         List<string> forced = new List<string>();
+        bool debugUsers = false;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--port" && i + 1 < args.Length)
@@ -20,6 +21,10 @@ internal static class Program
             {
                 dataDir = args[++i];
             }
+            else if (args[i] == "--debug-users")
+            {
+                debugUsers = true;
+            }
             else if ((args[i] == "--force-error" || args[i] == "--force-renew") && i + 1 < args.Length)
             {
                 forced.Add(args[i] + " " + args[++i]);
@@ -29,6 +34,7 @@ internal static class Program
         using (GameServer server = new GameServer(port, dataDir))
         {
             server.Log = Console.Out;
+            server.EveryoneDebug = debugUsers;
             foreach (string f in forced)
             {
                 Force(server, f);

@@ -22,12 +22,16 @@ public class UserState
     public int ProfileImageId;
     public int ProfilePrivateFlag;
     public HashSet<int> PlayedGstories = new HashSet<int>();       // stories with a chapter played to its end
+    public HashSet<int> ClearedChallenges = new HashSet<int>();    // challenges cleared by story_end (m_challenge_id)
     public List<int> PurchasedGstories = new List<int>();
     public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
     public List<int[]> Tutorials = new List<int[]>();           // display_flag, title_id, tutorial_id
     public List<int[]> VoteTutorials = new List<int[]>();       // m_vote_id, tutorial_type
-    public List<int[]> PushNotices = new List<int[]>();         // push type, title id, ignore flag
+    // push type, title id, ignore flag; a new user gets all notices, general news, membership and the free daily
+    // story on, and Harbor Street's title news (the My Room notices are asked for in My Room)
+    public List<int[]> PushNotices = new List<int[]> { new[] { 1, 0, 0 }, new[] { 2, 0, 0 }, new[] { 3, 1, 0 }, new[] { 4, 0, 0 }, new[] { 5, 0, 0 } };
+    public List<int> NewsPopups = new List<int>();       // news notices (npid) not yet opened; post_notification_api clears them
     public string PrivateCode;
     public string Password;
     public string MailAddress = "";
@@ -36,10 +40,15 @@ public class UserState
     public int SubscriptionMonths;       // old plan (subscribe_item type 1)
     public int NewSubscriptionMonths;    // new plan (type 2)
     public int VoteTickets;
+    public List<int> VotedCharas = new List<int>();     // vote chara ids, the latest vote first
     public int MemberStoryTickets;
     public int RouletteRemaining = 3;
+    public List<JsonObject> Gifts;       // the gift box (stock_receive_api), from the data file on first use
+    public List<JsonObject> PendingRewards = new List<JsonObject>();   // coupons got, sent as get_reward_data at the next launch (user_api)
     public int DailyFreeExchanges;
     public Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
+    public HashSet<int> ReleasedGachas = new HashSet<int>();      // back-number gacha series opened with points
+    public HashSet<int> UsedGachaCoupons = new HashSet<int>();    // gacha coupons (m_get_item_id) used, one draw each
     public HashSet<int> ReleasedCharas = new HashSet<int>();
     public int MyRoomKeys = 1;
     public int MyRoomCharaId;
@@ -48,16 +57,26 @@ public class UserState
     public Dictionary<string, List<int>> MyRoomCloset = new Dictionary<string, List<int>>();   // "chara/type" -> the closet ids in use
     public Dictionary<int, List<int>> MyRoomCompelDone = new Dictionary<int, List<int>>();  // room chara id -> compel messages played or skipped
     public int CoffeeCount = 3;
+    public bool DebugUser;               // a developer's account: the debug button API works on it
     public List<JsonObject> PointHistory = new List<JsonObject>();
     public List<JsonObject> HeartHistory = new List<JsonObject>();
     public Dictionary<string, int> TitleContinue = new Dictionary<string, int>();      // title id -> scenario id
     public Dictionary<string, int> GstoryContinue = new Dictionary<string, int>();     // gstory id -> scenario id
+    public Dictionary<string, int> ContinueStoryType = new Dictionary<string, int>();  // that scenario id -> its chapter's story type (5 chat, 6 comic)
     public bool Deleted;
     public string LastLoginBonusDay;
     public int LoginCount;
+    public int SeriesLogins;             // logins since the stamp-card series (beginner, comeback) started for this user
+    public JsonObject HomeBonusReply;    // the bonus part of the home reply that granted the day's bonus, until Home moves on
     public int LatestGstory;
     public int LatestTitle;
     public Dictionary<string, int> TitleContinueGstory = new Dictionary<string, int>();
+    // unlimited_ticket_info while a reading ticket is held: m_unlimited_ticket_id, ticket_use_status (1 in use,
+    // 2 time over), limit_time, now_time, limit_time_interval (hours), ticket_name; null when none
+    public JsonObject UnlimitedTicket;
+    public JsonObject UsedBeginnerTicket;    // used_beginner_ticket_data while a beginner ticket runs (same fields, m_get_item_id for the ticket id)
+    public HashSet<int> PlayLimited = new HashSet<int>();        // stories this user reads under the play limit (story_detail's _play_limit_info)
+    public HashSet<int> ReleasedScenarios = new HashSet<int>();  // chapters opened early by paying the play limit
 
     readonly JsonObject defaults;
 
@@ -119,6 +138,17 @@ public class UserState
         return true;
     }
 
+    /// <summary>A reading ticket of HOURS from now (status 1, in use), as the shop's unlimited tickets give.</summary>
+    public void GiveUnlimitedTicket(int ticketId, string name, int hours)
+    {
+        DateTime now = DateTime.Now;
+        UnlimitedTicket = new JsonObject
+        {
+            ["m_unlimited_ticket_id"] = ticketId, ["ticket_use_status"] = 1, ["ticket_name"] = name, ["limit_time_interval"] = hours,
+            ["limit_time"] = now.AddHours(hours).ToString("yyyy-MM-dd HH:mm:ss"), ["now_time"] = now.ToString("yyyy-MM-dd HH:mm:ss")
+        };
+    }
+
     public void SetTutorial(int titleId, int tutorialId, int displayFlag)
     {
         Tutorials.RemoveAll(t => t[1] == titleId && t[2] == tutorialId);
@@ -177,6 +207,19 @@ public class UserState
             gc[kv.Key] = kv.Value;
         }
         d["gstory_continue"] = gc;
+        // The chapter to continue with is played in its own mode: chat and comic chapters by their story type.
+        JsonObject gct = d["gstory_continue_chapter_story_type"] as JsonObject ?? new JsonObject();
+        foreach (var kv in GstoryContinue.Where(x => ContinueStoryType.ContainsKey(x.Value.ToString())))
+        {
+            gct[kv.Key] = ContinueStoryType[kv.Value.ToString()];
+        }
+        d["gstory_continue_chapter_story_type"] = gct;
+        JsonObject tct = d["title_continue_chapter_story_type"] as JsonObject ?? new JsonObject();
+        foreach (var kv in TitleContinue.Where(x => ContinueStoryType.ContainsKey(x.Value.ToString())))
+        {
+            tct[kv.Key] = ContinueStoryType[kv.Value.ToString()];
+        }
+        d["title_continue_chapter_story_type"] = tct;
         JsonArray subs = d["enable_subscription"] as JsonArray ?? new JsonArray();
         foreach (string s in Subscriptions)
         {
@@ -187,6 +230,8 @@ public class UserState
         d["new_subscription_continued_months"] = NewSubscriptionMonths;
         d["roulette_remaining_count"] = RouletteRemaining;
         d["member_story_ticket"] = MemberStoryTickets;
+        if (UnlimitedTicket != null) d["unlimited_ticket_info"] = UnlimitedTicket.DeepClone();
+        if (UsedBeginnerTicket != null) d["used_beginner_ticket_data"] = UsedBeginnerTicket.DeepClone();
         d["password_regist_flag"] = !string.IsNullOrEmpty(Password);
         return d;
     }

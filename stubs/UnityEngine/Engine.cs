@@ -735,6 +735,7 @@ namespace UnityEngine
                 if (!mb.started && !mb.destroyed && mb.awoken && mb.enabledFlag && mb.gameObject.activeInHierarchy)
                 {
                     mb.started = true;
+                    mb.startedAt = Time.time;
                     FieldFiller.FillPending(mb);
                     Message(mb, "Start");
                 }
@@ -744,6 +745,16 @@ namespace UnityEngine
                 if (mb.started && !mb.destroyed && mb.enabledFlag && mb.gameObject.activeInHierarchy)
                 {
                     Message(mb, "Update");
+                }
+            }
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                KeyValuePair<float, string> clip;
+                if (mb.started && !mb.animationEventSent && !mb.destroyed && mb.gameObject.activeInHierarchy
+                    && EngineHost.AnimationEvents.TryGetValue(mb.GetType().Name, out clip) && Time.time - mb.startedAt >= clip.Key)
+                {
+                    mb.animationEventSent = true;
+                    Message(mb, clip.Value);
                 }
             }
             RunInvokes();

@@ -14,6 +14,10 @@ namespace UnityEngine
         // Serialized values that scenes and prefabs hold ("Class.field.field" → value), filled by the player.
         public static Dictionary<string, string> SerializedValues { get; } = new Dictionary<string, string>();
 
+        // Animation clips that play as a prefab opens and call back at their end (MonoBehaviour class → clip seconds
+        // and the event's method), filled by the player: the animation event Unity sends from the clip.
+        public static Dictionary<string, KeyValuePair<float, string>> AnimationEvents { get; } = new Dictionary<string, KeyValuePair<float, string>>();
+
         // Set when the game calls Application.Quit.
         public static bool QuitRequested { get; set; }
 
@@ -29,7 +33,8 @@ namespace UnityEngine
         }
 
         // Each mutable static field of the game and its UI library with its value when its class was first set up;
-        // a value that is an empty collection is made anew at each start.
+        // a collection is kept as a copy of its first contents and made anew from it at each start (the game
+        // fills its static lists in place, so the first object would carry one run's contents into the next).
         static List<KeyValuePair<System.Reflection.FieldInfo, object>> initialStatics;
 
         static void ResetStatics()
@@ -55,7 +60,7 @@ namespace UnityEngine
                         {
                             if (!field.IsLiteral && !field.IsInitOnly)
                             {
-                                initialStatics.Add(new KeyValuePair<System.Reflection.FieldInfo, object>(field, field.GetValue(null)));
+                                initialStatics.Add(new KeyValuePair<System.Reflection.FieldInfo, object>(field, Fresh(field.GetValue(null))));
                             }
                         }
                     }
@@ -64,13 +69,34 @@ namespace UnityEngine
             }
             foreach (KeyValuePair<System.Reflection.FieldInfo, object> initial in initialStatics)
             {
-                object value = initial.Value;
-                System.Collections.ICollection collection = value as System.Collections.ICollection;
-                if (collection != null && collection.Count == 0 && value.GetType().GetConstructor(Type.EmptyTypes) != null)
-                {
-                    value = Activator.CreateInstance(value.GetType());
-                }
-                initial.Key.SetValue(null, value);
+                initial.Key.SetValue(null, Fresh(initial.Value));
+            }
+        }
+
+        // A new collection with the same contents (other values as they are).
+        static object Fresh(object value)
+        {
+            System.Collections.ICollection collection = value as System.Collections.ICollection;
+            if (collection == null)
+            {
+                return value;
+            }
+            if (value is Array)
+            {
+                return ((Array)value).Clone();
+            }
+            Type type = value.GetType();
+            if (collection.Count == 0 && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                return Activator.CreateInstance(type);
+            }
+            try
+            {
+                return Activator.CreateInstance(type, value);
+            }
+            catch (Exception)
+            {
+                return value;
             }
         }
 

@@ -9,6 +9,8 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
         internal bool onEnableCalled;
+        internal float startedAt;
+        internal bool animationEventSent;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

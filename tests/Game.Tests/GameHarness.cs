@@ -27,8 +27,9 @@ namespace Game.Tests
             }
         }
 
-        // A new install at TopScene; keepData starts again on the data folder of the run before (a restart).
-        public static void Start(bool keepData = false)
+        // A new install at TopScene; keepData starts again on the data folder of the run before (a restart);
+        // scene starts at another scene of the table instead, as the player's --scene does (developer screens).
+        public static void Start(bool keepData = false, string scene = "TopScene")
         {
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
             if (!keepData || Environment.GetEnvironmentVariable("GAME_DATA_DIR") == null)
@@ -38,7 +39,7 @@ namespace Game.Tests
             }
             SceneTable.Fill();
             EngineHost.Boot();
-            EngineHost.LoadScene("TopScene");
+            EngineHost.LoadScene(scene);
             EngineHost.RunSeconds(3f);
         }
 

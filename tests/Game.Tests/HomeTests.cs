@@ -41,6 +41,15 @@ namespace Game.Tests
             }));
         }
 
+        // The user has been through the first-run tutorial, and starts the app again a day later.
+        static void NextDay(UserState user)
+        {
+            user.SetTutorial(0, 1, 1);
+            user.LastLoginBonusDay = null;
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+        }
+
         [Fact]
         public void HomeListsTheStandInsStoriesOnEachTab()
         {
@@ -88,7 +97,7 @@ namespace Game.Tests
             Do("tap " + Free + "0000_0003/MoreStory/Label");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") != null));
             Assert.Equal("Harbor Lights", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/0/Story"));
-            Assert.Equal("50 pt", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"));
+            Assert.True("50 pt" == Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"), "DIAG " + Do("tree SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid") + " purchased=" + string.Join(",", UserDao.PurchaseGstoryList ?? new System.Collections.Generic.List<int>()));
             Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
             Assert.True(Until(() => !Shows("SeeMorePopup(Clone)")));
 
@@ -107,6 +116,149 @@ namespace Game.Tests
             // Type 1: a jump to the scene named in the data.
             string tapped = Do("tap " + banners + "0");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"), tapped + " / " + EngineHost.ActiveScene);
+        }
+
+        [Fact]
+        public void DailyFreeSkipsTheWaitWithHeartsAndTheNextCharactersChapterStarts()
+        {
+            const string Info = "DailyFreePopup(Clone)/scrollPanel/InformationPanel/";
+            const string Confirm = "DaiiyFreeExchangeComfirmPopup(Clone)/mExchangeContainer/";
+            Home();
+            Do("tap " + Free + "0000_0004/BannerGrid/0");
+            Assert.True(Until(() => Label(Info + "CharaLabel") == "Mina Calder"));
+            Assert.Equal("Harbor Lights", Label(Info + "StoryLabel"));
+            Assert.Equal("Chapter 2: The key", Label("DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/02/Label"));
+            Do("tap WebViewPopup(Clone) OnCloseButton");   // the first visit's help page
+
+            // Two hearts are too few for the skip (3): the server says so and the button is greyed out.
+            CurrentUser().FreeHeart = 2;
+            Do("tap " + Info + "Button0");
+            Assert.True(Until(() => Label(Confirm + "ExchangeButton/Label") == "Skip for 3 hearts"));
+            Assert.False(PlayerCommands.Resolve(Confirm + "ExchangeButton").GetComponent<UIButton>().isEnabled);
+            Do("tap " + Confirm + "CloseButton OnCloseButton");
+
+            // With ten hearts the skip goes through, and the next character's story is the day's free one.
+            CurrentUser().FreeHeart = 10;
+            Assert.True(Until(() => Label(Info + "CharaLabel") == "Mina Calder" && Shows("WebViewPopup(Clone)")));
+            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("tap " + Info + "Button0");
+            Assert.True(Until(() => Shows(Confirm + "ExchangeButton")));
+            Do("tap " + Confirm + "ExchangeButton OnExchangeButton");
+            Assert.True(Until(() => Label("DaiiyFreeExchangeComfirmPopup(Clone)/succesMessageContainer/MessageLabel") == "Exchange for 3 hearts"));
+            Assert.Equal(7, CurrentUser().FreeHeart);
+            Do("tap DaiiyFreeExchangeComfirmPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => Label(Info + "CharaLabel") == "Juniper Holt"));
+            Assert.Equal("Gears in Bloom", Label(Info + "StoryLabel"));
+            Do("tap DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0));
+            Assert.Equal("20101", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+        }
+
+        [Fact]
+        public void TimeSaleCountsDownAndUnlocksItsStoryAtTheSalePrice()
+        {
+            const string Sale = "StoryTimeSalePopup(Clone)/";
+            Home();
+            Do("tap " + Sale + " OnCloseButton");   // the sale popped up at the start
+            Do("tap IconButtonGroup/Grid/SaleButton");
+            Assert.True(Until(() => Label(Sale + "SalePopup/TitleLabel") == "Orchard at Dusk"));
+            System.TimeSpan left = System.TimeSpan.Parse(Label(Sale + "TimeText"));
+            Do("wait 2");
+            Assert.Equal(left - System.TimeSpan.FromSeconds(2), System.TimeSpan.Parse(Label(Sale + "TimeText")));
+
+            // A coupon could pay; "No" leads to the points exchange at the sale price (50 pt, not 60).
+            Do("tap " + Sale + "SalePopup/StoryPurchaseButton");
+            Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
+            Assert.Equal("202", Server.ReceivedOn("/api/get_exchange_item_id_api.php").Last().Param("m_gstory_id"));
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "50 pt"));
+            // Closing without exchanging leaves the story unbought and the sale on offer.
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/CloseButton OnCloseButton");
+            Do("wait 1");
+            Assert.DoesNotContain(202, CurrentUser().PurchasedGstories);
+            Assert.True(Shows("IconButtonGroup/Grid/SaleButton"));
+
+            Do("tap IconButtonGroup/Grid/SaleButton");
+            Assert.True(Until(() => Shows(Sale + "SalePopup/StoryPurchaseButton")));
+            Do("tap " + Sale + "SalePopup/StoryPurchaseButton");
+            Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton OnExchangeButton");
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == "Exchanged. You now have 5 pt."));
+            Assert.Contains(202, CurrentUser().PurchasedGstories);
+            // Once bought, the sale closes on the story's detail.
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton OnCloseButton");
+            Assert.True(Until(() => !Shows(Sale) && Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Orchard at Dusk"));
+        }
+
+        [Fact]
+        public void TheNextDaysStartGivesTheBeginnerComebackLoginAndSetBonusesOnce()
+        {
+            ToHome();
+            UserState user = CurrentUser();
+            NextDay(user);
+
+            // The beginner series opens with its effect, then its stamp card: day 1 stamped, 10 pt.
+            Assert.True(Until(() => Shows("BeginnerLoginBonusEffectPopup(Clone)")));
+            Assert.True(Until(() => Label("BeginnerLoginBonusPopup(Clone)/getPointHeartLabel") == "10pt"));
+            Assert.Equal("Story ticket ×1", Label("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell3/itemLabel"));
+            Do("tap BeginnerLoginBonusPopup(Clone)/okButton");
+            Assert.True(Until(() => Label("ComeBackBonusPopup(Clone)/getPointHeartLabel") == "20pt"));
+            Assert.Equal("Day 2", Label("ComeBackBonusPopup(Clone)/cellGrid/StampCell2/dayLabel"));
+            Do("tap ComeBackBonusPopup(Clone)/okButton");
+            // The daily login bonus (day 2 of the week: 5 pt), then the set of the sale period.
+            Assert.True(Until(() => Label("LoginBonusPopup(Clone)/getPointLabel") == "5"));
+            Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
+            Assert.True(Until(() => Label("LoginBonusSetPopup(Clone)/TermLabel") == "2026-12-01 to 2027-01-31"));
+            Do("tap LoginBonusSetPopup(Clone) OnCloseButton");
+            Assert.Equal(55 + 10 + 20 + 5, user.FreePoint);
+
+            // Starting again the same day gives nothing more.
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Assert.False(Shows("BeginnerLoginBonusPopup(Clone)") || Shows("LoginBonusPopup(Clone)") || Shows("BeginnerLoginBonusEffectPopup(Clone)"));
+            Assert.Equal(90, user.FreePoint);
+        }
+
+        [Fact]
+        public void TheDaysFirstStartShowsItsNoticesTheFavouritesAndTheStoryToGoOn()
+        {
+            ToHome();
+            UserState user = CurrentUser();
+            user.TitleFavorites["2"] = 1;
+            user.TitleContinue["1"] = 10102;   // Harbor Lights was left before chapter 2
+            user.LatestGstory = 101;
+            user.LatestTitle = 1;
+            NextDay(user);
+            Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/okButton")));
+            Do("tap BeginnerLoginBonusPopup(Clone)/okButton");
+            Assert.True(Until(() => Shows("ComeBackBonusPopup(Clone)/okButton")));
+            Do("tap ComeBackBonusPopup(Clone)/okButton");
+            Assert.True(Until(() => Shows("LoginBonusPopup(Clone)")));
+            Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
+
+            // The day's two notices open in the web view one after the other, then the favourite titles' list.
+            Assert.True(Until(() => Shows("WebViewPopup(Clone)") && Object.FindObjectOfType<WebViewObject>().Url.Contains("/webview/news.php")));
+            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => Shows("WebViewPopup(Clone)") && Object.FindObjectOfType<WebViewObject>().Url.Contains("/webview/event_info.php")));
+            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => Shows("FavoriteTitleListPopup(Clone)/scrollPanel/Grid/002")));
+            Do("tap FavoriteTitleListPopup(Clone) OnTapCloseButton");
+
+            // Then the panel to go on reading, which starts the chapter left off.
+            Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The key"));
+            Do("tap ContinueStoryPanel/ContinueStory/StartButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0));
+            Assert.Equal("10102", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+
+            // Starting again the same day brings no notices.
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Do("wait 2");
+            Assert.False(Shows("WebViewPopup(Clone)") || Shows("FavoriteTitleListPopup(Clone)"));
         }
 
         [Fact]

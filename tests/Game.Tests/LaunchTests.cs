@@ -78,6 +78,21 @@ namespace Game.Tests
 
         const string ErrorPopup = "PopupPanel/MessageSmallPopup(Clone)";
 
+        // Not agreeing only says the terms are needed: the popup stays, nothing is stored, the next start asks again.
+        [Fact]
+        public void RefusingTheTermsKeepsThePopupAndStoresNoAgreement()
+        {
+            Start();
+            Do("tap PolicyAgreePopup(Clone) OnNotAgreeButton");
+            Assert.Equal("[0e1438]You need to agree to the terms to play.", Label(ErrorPopup + "/Label"));
+            Do("tap " + ErrorPopup + "/Buttons/CenterButton");
+            Assert.True(Shows("PolicyAgreePopup(Clone)"));
+            Assert.False(SolteDor.VCPermanentData.HasKeyAndNullOrEmptyCheck("POLICY_VERSION"));
+
+            Start(keepData: true);
+            Assert.True(Shows("PolicyAgreePopup(Clone)"));
+        }
+
         static bool TopShowsUid()
         {
             string uid = Label("Controller/BackgroundPanel/UinfoLabel");

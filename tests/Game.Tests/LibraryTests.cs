@@ -85,6 +85,25 @@ namespace Game.Tests
             Assert.False(PlayerCommands.Resolve("Controller/conditionPanel/NewStoryTab").GetComponent<UIButton>().isEnabled);
         }
 
+        [Fact]
+        public void BookmarkedTitlesListTheirNewStoriesAndOpenTheTitlePage()
+        {
+            ToHome();
+            CurrentUser().TitleFavorites["1"] = 1;
+            CurrentUser().TitleFavorites["2"] = 1;
+            ToBookshelf();
+            Do("tap Controller/conditionPanel/MenuHeader OnTapMenuButton");
+            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Bookmark OnTapBookmarkTitleTab");
+            Assert.Equal("Lanterns over Harbor Street", Label("Controller/scrollPanel/TitleGrid/1/TitleText"));
+            Assert.False(Shows("Controller/scrollPanel/TextureFavoriteNoImage"));
+            Do("tap Controller/conditionPanel/NewStoryTab OnTapNewStoryTab");
+            Assert.Equal(new[] { "Harbor Lights", "Gears in Bloom" }, StoryNames());
+
+            Do("tap Controller/conditionPanel/TitleListTab OnTapBookmarkTitleTab");
+            Do("tap Controller/scrollPanel/TitleGrid/2/Button");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "The Clockwork Orchard"));
+        }
+
         static void ToAlbum(string title)
         {
             ToHome();

@@ -57,18 +57,67 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AMissionJumpsToTheShop()
+        public void MissionsJumpToAStoryTheShopDailyFreeSettingsAndATitle()
         {
             OpenMissions();
-            Tap(Menu + "ScrollPanel/NormalChallengeContainer/Grid/00001");
+            const string Normal = Menu + "ScrollPanel/NormalChallengeContainer/Grid/";
+            Tap(Normal + "00000");
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
+            Tap("StoryDetailPopup(Clone) OnCloseButton");
+
+            Tap(Normal + "00005");
+            Assert.Equal("Free today: chapter 1", Label("DailyFreePopup(Clone)/scrollPanel/InformationPanel/CaptionLabel"));
+            Tap("DailyFreePopup(Clone) OnCloseButton");
+
+            Tap(Normal + "00006");
+            Assert.True(Shows("NotificationSettingPopup(Clone)/settingPanel"));
+            Tap("NotificationSettingPopup(Clone) OnCloseButton");
+
+            Tap(Normal + "00001");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
+            Tap("ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Tap("ShopPopup(Clone)/CloseButton");
+
+            // The title jump asks first: "No" stays, "Yes" opens the title page.
+            Tap(Normal + "00003");
+            Assert.EndsWith("Open this title's page?", Label("MessageSmallPopup(Clone)/Label"));
+            Tap("MessageSmallPopup(Clone)/Buttons/RightButton");
+            Assert.Equal("HomeScene", EngineHost.ActiveScene);
+            Tap(Normal + "00003");
+            Tap("MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
+        }
+
+        [Fact]
+        public void TheGiftTabReceivesGiftsIntoTheBalance()
+        {
+            OpenMissions();
+            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
+            Tap(Menu + "GiftPanel OnOpenGiftButton");
+            const string Gifts = "HeaderFooterPanel/CampaignPanel/GiftTab/Grid/";
+            Assert.True(Until(() => Label(Gifts + "5/NameLabel") == "Autumn reading coupon"));
+            Assert.Equal("From the Harbor Lights team", Label(Gifts + "1/SendLabel"));
+
+            Tap(Gifts + "1/ReceiveButton");
+            Assert.Equal("Received 30 pt", Label("GiftGetPopup(Clone)/PointLabel"));
+            Assert.Equal("1", LastParam("/api/stock_receive_api.php", "u_stock_id"));
+            Assert.False(Shows(Gifts + "1"));
+            Assert.Equal("85", Label("HeaderFooterPanel/header/PointLabel"));
+            Tap("GiftGetPopup(Clone) OnCloseButton");
+            Tap(Gifts + "2/ReceiveButton");
+            Assert.Equal("Received 5 hearts", Label("GiftGetPopup(Clone)/PointLabel"));
+
+            // Closing the panel goes back to the missions.
+            Tap("GiftGetPopup(Clone) OnCloseButton");
+            Tap("HeaderFooterPanel/CampaignPanel OnCloseButton");
+            Assert.True(Shows(Menu + "ControllePanel/RewardButton"));
         }
 
         [Fact]
         public void TheRouletteSpinsAfterTheVideoAndShowsThePrize()
         {
             OpenMissions();
-            Assert.Equal("Challenge reward remaining: 3", Label(Menu + "ControllePanel/RewardButton/Label"));
+            Assert.Equal(string.Format(Message.ChallengeRewardRemaining, 3), Label(Menu + "ControllePanel/RewardButton/Label"));
             Tap(Menu + "ControllePanel/RewardButton OnRewardButton");
             const string Roulette = "RoulettePopup(Clone)/";
             Assert.True(Until(() => Label(Roulette + "RouletteContainer/CountIcon/Label") != null));
@@ -82,20 +131,126 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CampaignListShowsTitlesWithRunningCampaigns()
+        public void WithNoSpinsLeftTheRouletteOffersNoVideo()
+        {
+            ToHome();
+            lock (Server.Received)
+            {
+                Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid")).RouletteRemaining = 0;
+            }
+            EngineHost.RunSeconds(5f);
+            Tap("HeaderFooterPanel/footer/ChallengeButton");
+            Assert.True(Until(() => Label(Menu + "ControllePanel/RewardButton/Label") == Message.ChallengeRewardEnd));
+            Tap(Menu + "ControllePanel/RewardButton OnRewardButton");
+            Assert.True(Until(() => Shows("RoulettePopup(Clone)/RouletteContainer/Button/ButtonNoViewing")));
+            Assert.False(Shows("RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing"));
+            Assert.False(Shows("RoulettePopup(Clone)/RouletteContainer/CountIcon"));
+        }
+
+        [Fact]
+        public void CampaignListSortsTitlesAndACampaignOpensItsPage()
         {
             ToHome();
             Tap("HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             EngineHost.RunSeconds(2f);
             Tap("ScrollPanel/BlockButton/SideGrid/Campaign OnCampaignButton");
-            Assert.True(Shows("CampaignListPopup(Clone)/campaignPanel/TitleGrid/1/Button"));
-            Assert.True(Shows("CampaignListPopup(Clone)/campaignPanel/TitleGrid/2/Button"));
+            const string Titles = "CampaignListPopup(Clone)/campaignPanel/TitleGrid";
+            Assert.True(Shows(Titles + "/1/Button"));
+            // Newest campaign first (title 2's started later); ending soonest first puts title 1 (ends earlier) on top.
+            Assert.Equal("2", PlayerCommands.Resolve(Titles).transform.GetChild(0).name);
+            Assert.StartsWith("picked", Do("type CampaignListPopup(Clone)/SortPullDownBase/SortPullDown " + Message.CampaignNearofEndSelectLabel));
+            Assert.Equal("1", PlayerCommands.Resolve(Titles).transform.GetChild(0).name);
 
-            Tap("CampaignListPopup(Clone)/campaignPanel/TitleGrid/1/Button");
+            Tap(Titles + "/1/Button");
             Assert.Equal("Harbor Street winter lanterns", Label("CampaignPopup(Clone)/scrollPanel/CampaignGrid/1/Label"));
             // The campaign already received is not among the running ones.
             Assert.DoesNotContain("launch gift", Do("tree CampaignPopup(Clone)"));
+            Tap("CampaignPopup(Clone)/scrollPanel/CampaignGrid/1");
+            Assert.True(Shows("WebViewPopup(Clone)"));
+            Assert.Contains("/webview/campaign_item.php?ca=", Object.FindObjectOfType<WebViewObject>().Url);
+        }
+
+        [Fact]
+        public void CouponsFromGiftsArriveAtTheNextStartAndLeadToTheirStoriesGachaAndTitle()
+        {
+            // Three coupon gifts received, then the first-run intro taken into a prologue (the start-up notices
+            // come only once it is done), and the game started again.
+            lock (Server.FunctionFlags)
+            {
+                Server.FunctionFlags[15] = 1;   // the first-run prologue list (the beginner renewal)
+            }
+            try
+            {
+                ToHome();
+            }
+            finally
+            {
+                lock (Server.FunctionFlags)
+                {
+                    Server.FunctionFlags.Remove(15);
+                }
+            }
+            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            Tap("HeaderFooterPanel/footer/ChallengeButton");
+            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
+            Tap(Menu + "GiftPanel OnOpenGiftButton");
+            foreach (string gift in new[] { "3", "4", "5", "6" })
+            {
+                Tap("HeaderFooterPanel/CampaignPanel/GiftTab/Grid/" + gift + "/ReceiveButton");
+            }
+            Tap("HeaderFooterPanel/CampaignPanel OnCloseButton");
+            Tap("ChallengePopup(Clone)/CloseButton");
+            const string List = "PopupPanel/SelectPrologueTutorialPanel(Clone)/";
+            Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
+            Assert.True(Until(() => Shows(List + "grid/1/Grid/1/Button")));
+            Do("tap " + List + "grid/1/Grid/1/Button");
+            Assert.True(Until(() => Shows(List + "confirmPopupTemp/ConfirmPopup")));
+            Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+
+            // The story coupon: its stories, narrowed to a title, open their detail.
+            const string Reward = "RewardGetPopup(Clone)/";
+            const string Coupon = "CouponDetailPopup(Clone)/";
+            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            Assert.Equal("Winter lanterns: you got Half-price story coupon x1.", Label(Reward + "DetailLabel"));
+            Tap(Reward + "CheckButton");
+            Assert.Equal("Stories this coupon is good for", Label(Coupon + "targetLabel"));
+            Assert.Equal("The Lighthouse Keeper", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
+            Assert.Equal("Orchard at Dusk", Label(Coupon + "storyContainer/StoryGrid/001/Name"));
+            Tap(Coupon + "grid/2/Button");
+            Assert.Equal("Orchard at Dusk", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
+            Assert.False(Shows(Coupon + "storyContainer/StoryGrid/001"));
+            Tap(Coupon + "storyContainer/StoryGrid/000");
+            Assert.True(Until(() => Shows("StoryDetailPopup(Clone)")));
+            Tap("StoryDetailPopup(Clone) OnCloseButton");
+            Tap(Coupon + "closeButton OnCloseButton");
+            Tap(Reward + "CancelButton OnCloseButton");
+
+            // The gacha coupon leads to its gacha.
+            Assert.Contains("Free gacha draw", Label(Reward + "DetailLabel"));
+            Tap(Reward + "CheckButton");
+            Assert.Equal("Gachas this coupon is good for", Label(Coupon + "targetLabel"));
+            Assert.True(Shows(Coupon + "gachaContainer/GachaGrid/0001"));
+            Assert.Equal("902", LastParam("/api/get_coupon_detail_api.php", "m_get_item_id"));
+            Tap(Coupon + "closeButton OnCloseButton");
+            Tap(Reward + "CancelButton OnCloseButton");
+
+            // A coupon the server no longer lists: its detail closes at once, and the notice with it.
+            Assert.Contains("Autumn reading coupon", Label(Reward + "DetailLabel"));
+            Tap(Reward + "CheckButton");
+            Assert.False(Shows(Coupon));
+
+            // The reading ticket leads to the title of the story last read with it.
+            Assert.Equal("Welcome: you got Beginner reading ticket x1.", Label(Reward + "DetailLabel"));
+            Tap(Reward + "CheckButton");
+            Assert.Equal("The Lighthouse Keeper", Label(Coupon + "ticketContainer/NextStoryContainer/StoryLabel"));
+            Tap(Coupon + "ticketContainer/NextStoryContainer/Button");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
         }
     }
 }

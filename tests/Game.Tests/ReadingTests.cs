@@ -35,10 +35,20 @@ namespace Game.Tests
         static void StartChapter(string banner, string story)
         {
             ToHome();
+            OpenChapter(banner, story);
+            GiveName();
+        }
+
+        static void OpenChapter(string banner, string story)
+        {
             Assert.True(Until(() => Shows(banner)));
             Do("tap " + banner);
             Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == story));
             Do("tap " + Detail + "StoryTab/StoryGrid/01");
+        }
+
+        static void GiveName()
+        {
             Assert.True(Until(() => Shows(Name + "ButtonOk")));
             Do("wait 1");
             Do("type " + Name + "firstName Aoi");
@@ -57,10 +67,9 @@ namespace Game.Tests
             }
             foreach (Transform item in root.transform)
             {
-                foreach (string part in new[] { "_label_text", "_label" })
+                foreach (Transform t in item)
                 {
-                    Transform t = item.Find(part);
-                    if (t != null && t.gameObject.activeInHierarchy && t.GetComponent<UILabel>().text != "")
+                    if ((t.name == "_label_text" || t.name == "_label") && t.gameObject.activeInHierarchy && t.GetComponent<UILabel>().text != "")
                     {
                         texts.Add(t.GetComponent<UILabel>().text);
                     }
@@ -77,7 +86,7 @@ namespace Game.Tests
         }
 
         // Issue 9's test: the chat script (two sheets after a choice) through ScriptEngineChatController and ChatController.
-        [Fact(Skip = "being written")]
+        [Fact]
         public void ChatStoryShowsLinesInOrderRecordsTheChoiceAndEnds()
         {
             StartChapter("Announce/BannerGrid/0", "Harbor Lights");
@@ -85,6 +94,7 @@ namespace Game.Tests
             Assert.Equal("Are you awake? Every lantern on Harbor Street just went dark.", ChatItems()[0]);
             Assert.Equal("Lanterns over Harbor Street  1話", Label("Controller/_StoryTitle"));
             Assert.Equal("10101", LastParam("/api/story_start_api.php", "scenario_id"));
+            Do("wait 1");
 
             // Four taps show the other lines, a fifth the choices.
             for (int i = 0; i < 5; i++)
@@ -114,12 +124,52 @@ namespace Game.Tests
             TapChat();
             Assert.Equal("One lantern at the far end of the street flickers back on.", ChatItems().Last());
 
-            // The end: story_end_api gets the choice (sheet 1, first choice), then the clear scene and back to the title.
+            // The end: story_end_api gets the choice (sheet 1, first choice), then the clear scene and the story's title page.
             TapChat();
             Assert.True(Until(() => Requests("/api/story_end_api.php") == ends + 1));
             Assert.Equal("{\"1\":1}", LastParam("/api/story_end_api.php", "choice_answer"));
             Assert.Equal("10101", LastParam("/api/story_end_api.php", "scenario_id"));
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
+
+            // The title page reads on: the chapter story_end_api named, in chat mode again.
+            Do("tap MainContainer/StoryGrid/000/ReadButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 1));
+            Assert.Equal("Morning. The lanterns are fine today, but someone left a key on my stall.", ChatItems()[0]);
+            Assert.Equal("10102", LastParam("/api/get_script_api.php", "scenario_id"));
+        }
+
+        // Chat mode: the menu's finish (after a No) leaves a chapter read part way for the scene it was started
+        // from; starting it again offers to resume, and Yes shows the lines read so far, then the next.
+        [Fact]
+        public void AChatLeftByTheMenuResumesWhereItStopped()
+        {
+            StartChapter("Announce/BannerGrid/0", "Harbor Lights");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 1));
+            Do("wait 1");
+            TapChat();
+            TapChat();
+            int ends = Requests("/api/story_end_api.php");
+            Do("tap Controller/_collider Toggle");
+            Do("wait 1");
+            Do("tap Controller/_panel Button_Finish");
+            Do("tap Controller/_NoButton");
+            Do("wait 1");
+            Assert.Equal("PlaySceneChatMode", EngineHost.ActiveScene);
+            Do("tap Controller/_collider Toggle");
+            Do("wait 1");
+            Do("tap Controller/_panel Button_Finish");
+            Do("tap Controller/_YesButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
+            Assert.Equal(ends, Requests("/api/story_end_api.php"));
+
+            OpenChapter("Announce/BannerGrid/0", "Harbor Lights");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Buttons/LeftButton/Label") == "Yes"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 3));
+            Assert.Equal("The market below your window is a row of grey shapes.", ChatItems()[2]);
+            Do("wait 1");
+            TapChat();
+            Assert.Equal("I shouldn't have asked. It's late.", ChatItems().Last());
         }
 
         // Novel mode: the name is asked first (an empty one is refused), then one line a tap, story_start and
@@ -170,6 +220,57 @@ namespace Game.Tests
             Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
         }
 
+        // After the end: a reader who bought the story is offered its next chapter beside other stories (one shows its
+        // detail); Read plays the chapter story_end_api named, whose end clears a challenge and asks for a rating,
+        // and the reader is back at Home.
+        [Fact]
+        public void AReaderWhoBoughtTheStoryIsLedToTheNextChapterAndBackHome()
+        {
+            ToHome();
+            Assert.True(Until(() => Shows(Popular + "02")));
+            Do("tap " + Popular + "02");
+            Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
+            Do("tap " + Detail + "InformationPanel/Button2");
+            Do("tap GstoryExchangePopup(Clone)/PointButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Do("tap " + Detail + "StoryTab/StoryGrid/01");
+            GiveName();
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") != null && Label("Controller/_TextLabel") != ""));
+            for (int i = 0; i < 5; i++)
+            {
+                Do("tap Controller/_TapArea");
+            }
+
+            const string Offer = "GstoryReccomendPopup/";
+            Assert.True(Until(() => EngineHost.ActiveScene == "ClearPopupScene" && Label(Offer + "NextGstoryPanel/TitleLabel") == "The Lighthouse Keeper"));
+            Assert.Equal("Orchard at Dusk", Label(Offer + "ReccomendPanel/Table/202/StoryLabel"));
+            Do("tap " + Offer + "ReccomendPanel/Table/202");
+            Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/MessageLabel") == "The orchard's secret continues"));
+            Do("tap ReccomendDetailPopup(Clone) OnCloseButton");
+            Do("tap " + Offer + "NextGstoryPanel/ReadButton OnStoryButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The visitor was soaked through and holding a key with a lighthouse engraved on it."));
+            Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
+
+            int points = CurrentUser().Points;
+            Do("tap Controller/_TapArea");
+            Do("tap Controller/_TapArea");
+            Do("tap Controller/_TapArea");
+            Assert.True(Until(() => Label("ChallengeClearPopup(Clone)/message/GetItemLabel") == "Challenge clear point get: 5"));
+            Assert.Equal("Read on", Label("ChallengeClearPopup(Clone)/header/Label"));
+            Assert.Equal(points + 5, CurrentUser().Points);
+            Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
+
+            // The story's last chapter asks for a rating; four stars are sent, and the reader is back at Home.
+            Assert.True(Until(() => Label("ReviewPopup/ReviewPanel/TitleLabel") == "The Lighthouse Keeper"));
+            Do("tap ReviewPopup/ReviewPanel/Star4");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
+            Assert.Equal("4", LastParam("/api/story_rating_regist_api.php", "rating_number"));
+            Assert.Equal("102", LastParam("/api/story_rating_regist_api.php", "m_gstory_id"));
+        }
+
         // Normal mode: a choice first goes to story_choice_answer_api, which takes its hearts; without
         // enough hearts the selector stays, with them the choice goes through to its sheet.
         [Fact]
@@ -202,15 +303,25 @@ namespace Game.Tests
             Assert.Equal("{\"1\":2}", LastParam("/api/story_end_api.php", "choice_answer"));
         }
 
-        // Comic mode: each text of the script is one page, laid out in order.
+        // Comic mode: each text of the script is one page (from the DLC), laid out in order.
         [Fact]
         public void ComicStoryLaysOutItsPages()
         {
+            int downloads = Requests("/download_api.php");
             StartChapter(Popular + "03", "Gears in Bloom");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && PlayerCommands.Resolve("Controller/_ChildRoot") != null
                 && PlayerCommands.Resolve("Controller/_ChildRoot").transform.childCount == 3));
             Assert.Equal("20101", LastParam("/api/story_start_api.php", "scenario_id"));
             Assert.True(Shows("Controller/_ChildRoot/ComicPage(Clone)/_Page"));
+            Assert.True(Requests("/download_api.php") > downloads);
+
+            // The first comic shows its guide; a tap on a page hides it and the header, a second brings the header back.
+            Assert.True(Shows("Controller/_Guide"));
+            Do("tap Controller/_ChildRoot/ComicPage(Clone) onTap");
+            Assert.False(Shows("Controller/_Guide"));
+            Assert.False(Shows("Controller/_Header"));
+            Do("tap Controller/_ChildRoot/ComicPage(Clone) onTap");
+            Assert.True(Shows("Controller/_Header"));
         }
     }
 }

@@ -98,6 +98,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MyPagesShopButtonOpensTheShopOnThePass()
+        {
+            Home();
+            Tap("HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
+            Tap("ScrollPanel/TopButton/ShopButton OnShopButton");
+            Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
+            Tap("ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Assert.True(Until(() => Label(Scroll + "SubscribeContainer/30_BuyNewPlan/BuyButton/Label") == "Join Story Pass Plus: ¥980 a month"));
+            Assert.False(Shows(Scroll + "PointContainer"));
+        }
+
+        [Fact]
         public void UnlimitedTicketsAreListedAndAPaidOneIsSentToTheServer()
         {
             OpenShopFromHeader();
@@ -107,6 +120,8 @@ namespace Game.Tests
             Assert.Equal("Weekend Pass\n(72 hours)", Label(Scroll + "TicketContainer/001/Name"));
 
             int purchases = Requests("/purchase_aos_api.php");
+            Tap(Scroll + "TicketContainer/000/BuyButton");
+            Assert.Equal(purchases, Requests("/purchase_aos_api.php"));
             StoreService.SetPurchase("ticket_24h");
             Tap(Scroll + "TicketContainer/000/BuyButton");
             Assert.True(Until(() => Requests("/purchase_aos_api.php") == purchases + 1 && !StoreService.IsUnfinished("ticket_24h")));
@@ -125,6 +140,12 @@ namespace Game.Tests
             Assert.Equal("350 pt", Label("ShopSubscriptionSelectPopup(Clone)/Scroll/IconPoint/Item"));
             Assert.Equal("150 pt + 35 hearts", Label("ShopSubscriptionSelectPopup(Clone)/Scroll/IconHalf/Item"));
             Tap("ShopSubscriptionSelectPopup(Clone)/Scroll/IconHalf/Tap");
+            Assert.True(Shows("ShopSubscriptionConfirmPopup(Clone)"));
+
+            // Unpaid, the store cancels: no receipt reaches the server and the confirmation stays.
+            int purchases = Requests("/purchase_aos_api.php");
+            Tap("ShopSubscriptionConfirmPopup(Clone)/YesButton");
+            Assert.Equal(purchases, Requests("/purchase_aos_api.php"));
             Assert.True(Shows("ShopSubscriptionConfirmPopup(Clone)"));
 
             StoreService.SetPurchase("story_pass_plus");

@@ -50,6 +50,7 @@ namespace Game.Tests
             Assert.Equal("Chapter 1: Lights out\n(Free chapter)", Label(Detail + "StoryTab/StoryGrid/01/Label"));
             Assert.Equal("Reviews (1)", Label(Info + "ReviewButton/Label"));
             Assert.True(Shows(Detail + "AlbumTab/ThumbnailGrid/01"));
+            Assert.False(Shows(Detail + "PreviousPanel"));   // the first story of its title has none before it
 
             // Favourite: the server gets the flag before the tap and answers the new one.
             Do("tap " + Info + "Button3");
@@ -59,6 +60,9 @@ namespace Game.Tests
             Do("tap " + Info + "BestStoryPanel/BestListPopup SelectBest2");
             Assert.True(Until(() => Requests("/api/best_story_regist_api.php") > 0 && LastParam("/api/best_story_regist_api.php", "gstory_id") == "101"));
             Assert.Equal("2", LastParam("/api/best_story_regist_api.php", "rank"));
+            Do("tap " + Info + "Button0 OnTapTitleGuide");
+            Assert.Contains("/webview/common_title.php?", Object.FindObjectOfType<WebViewObject>().Url);
+            Do("tap WebViewPopup(Clone) OnCloseButton");
 
             // Next: a paid story with a free first chapter; previous goes back.
             NextStory("The Lighthouse Keeper");
@@ -214,6 +218,198 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("BundleDetailPopup(Clone)/scrollPanel/InformationPanel/Mask")));
             Assert.Contains("collider is off", Do("tap BundleDetailPopup(Clone)/scrollPanel/InformationPanel/Button2"));
             Assert.Equal(30, CurrentUser().Points);
+        }
+
+        [Fact]
+        public void TheReadingTicketOpensItsTitlesStoriesAndNotOthers()
+        {
+            // A day pass bought in the shop (the store stand-in told this purchase is paid).
+            ToHome();
+            Do("wait 5");
+            Do("tap HeaderFooterPanel/header/PointLabel OnPointClick");
+            Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
+            Do("tap ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Do("wait 2");
+            Do("tap ShopPopup(Clone)/ShopMenu/TabPanel/ShopTab/UnlimitedTicketTab");
+            const string pass = "ShopPopup(Clone)/ShopMenu/ShopScroll/TicketContainer/000/";
+            Assert.True(Until(() => Label(pass + "Name") == "Day Pass (24 hours)"));
+            Sdk.StoreService.SetPurchase("ticket_24h");
+            Do("tap " + pass + "BuyButton");
+            Assert.True(Until(() => CurrentUser().UnlimitedTicket != null && !Sdk.StoreService.IsUnfinished("ticket_24h")));
+            Sdk.StoreService.Reset();
+            Do("tap ShopPopup(Clone) OnCloseButton");
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => Label("HeaderFooterPanel/header/UnlimitedTicketLabel")?.EndsWith("left") == true));
+            Do("tap HeaderFooterPanel/header/UnlimitedTicketLabel OnUnlimitedTicketClick");
+            const string titles = "UnlimitedTicketTitlePopup(Clone)/scrollPanel/TitleGrid/";
+            Assert.True(Until(() => Label(titles + "001/Label") == "The Clockwork Orchard"));
+            Assert.Equal("Lanterns over Harbor Street", Label(titles + "000/Label"));
+            Do("tap " + titles + "000/Button");
+            const string stories = "UnlimitedTicketPopup(Clone)/scrollPanel/StoryGrid/";
+            Assert.True(Until(() => Label(stories + "001/Label") == "The Lighthouse Keeper"));
+            Assert.Equal("Harbor Lights", Label(stories + "000/Label"));
+
+            // A paid chapter of a story on the ticket reads without an exchange.
+            Do("tap " + stories + "001/Button");
+            Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The visitor\n(Free chapter)"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel" && Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "10202"));
+            Assert.Equal(55, CurrentUser().Points);
+        }
+
+        [Fact]
+        public void AStoryOffTheReadingTicketKeepsItsPrice()
+        {
+            ToHome();
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            OpenFromHome("04", "Orchard at Dusk");
+            Assert.Equal("1", LastParam("/api/get_unlimited_ticket_story_list_api.php", "m_unlimited_ticket_id"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "50 pt"));
+        }
+
+        [Fact]
+        public void AStoryIsGiftedBySupportIdAndAnUnknownIdIsRefused()
+        {
+            ToHome();
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => Label("ScrollPanel/Button/HeightGrid/SupportId/Id") != null));
+            string friendId = Label("ScrollPanel/Button/HeightGrid/SupportId/Id");
+            UserState friend = CurrentUser();
+
+            OpenHarborLights();
+            NextStory("The Lighthouse Keeper");
+            Do("tap " + Detail + "SNSPanel/GiftButton OnTapGiftButton");
+            Assert.Equal("[0e1438]Gift remind: The Lighthouse Keeper", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            const string gift = "GiftPopup(Clone)/";
+            Do("type " + gift + "Gift/SupportIdInput/LabelSupportId 39393939");
+            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + Message.SupportIdErrorMessage));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+
+            Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
+            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
+            Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
+            Do("tap " + gift + "Confirm/Button OnTapSendButton");
+            Assert.True(Until(() => Shows("GiftCompletePopup(Clone)")));
+            Assert.Contains(102, friend.PurchasedGstories);
+            Assert.Equal(25, CurrentUser().Points);
+        }
+
+        [Fact]
+        public void AnOwnedStoryDownloadsAllItsChaptersAtOnce()
+        {
+            ToHome();
+            CurrentUser().PurchasedGstories.Add(102);
+            OpenFromHome("02", "The Lighthouse Keeper");
+            Assert.Equal(Message.StoryDownload, Label(Info + "Button3/Label"));
+
+            Do("tap " + Info + "Button3");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + Message.BulkDownloadComp));
+            Assert.Equal("2/2", Label("BulkStoryDownloadPanel(Clone)/countInfo"));
+            Assert.Equal("102", LastParam("/api/get_script_list_api.php", "gstory_id"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Assert.True(Until(() => Label(Info + "Button3/Label") == Message.ReStoryDownload));
+            string story = System.IO.Path.Combine(Application.persistentDataPath, "Story", "1", "102");
+            Assert.Equal(new[] { "910201.bytes", "910202.bytes" }, System.IO.Directory.GetFiles(story).Select(System.IO.Path.GetFileName).OrderBy(f => f));
+        }
+
+        [Fact]
+        public void TheDetailsAlbumSavesAPicturePlaysAMovieAndKeepsALockedOneShut()
+        {
+            OpenHarborLights();
+            Assert.Contains("cannot be tapped", Do("tap " + Detail + "AlbumTab/ThumbnailGrid/03"));
+            Do("tap " + Detail + "AlbumTab/ThumbnailGrid/01");
+            Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + Message.SavedMessage));
+            Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/Still/album_101_1.png"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Do("tap AlbumDownloadPopup(Clone) OnCloseButton");
+
+            // The movie plays in the movie scene, then Home comes back with the detail open again.
+            bool sawMovie = false;
+            Do("tap " + Detail + "AlbumTab/ThumbnailGrid/02");
+            Assert.True(Until(() => (sawMovie |= EngineHost.ActiveScene == "MovieScene") && EngineHost.ActiveScene == "HomeScene" && Label(Info + "StoryLabel") == "Harbor Lights"));
+        }
+
+        [Fact]
+        public void APlayLimitedChapterOpensEarlyForPointsAndTooFewOffersTheShop()
+        {
+            ToHome();
+            CurrentUser().PlayLimited.Add(102);
+            CurrentUser().FreePoint = 5;
+            OpenFromHome("02", "The Lighthouse Keeper");
+            Assert.Equal("Read chapter Chapter 2: The visitor", Label(Info + "Button2/Label"));
+            Assert.EndsWith(" left", Label(Info + "Button2/Remaining"));
+
+            Do("tap " + Info + "Button2");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + string.Format(Message.TimeRelease_LackPt, 10, 5)));
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => Shows("ShopPopup(Clone)")));
+            Assert.Equal(5, CurrentUser().Points);
+            Do("tap ShopPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => Label(Info + "Button2/Label") == "Read chapter Chapter 2: The visitor"));
+
+            CurrentUser().FreePoint = 55;
+            Do("tap " + Info + "Button2");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/LoveChoiceMessageLabel")));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "10202"));
+            Assert.Equal("1022", LastParam("/api/post_play_limit_release_api.php", "chapter_id"));
+            Assert.Equal(45, CurrentUser().Points);
+        }
+
+        [Fact]
+        public void ReadingAPlayLimitedStoryFromTheStartResetsItsWait()
+        {
+            ToHome();
+            CurrentUser().PlayLimited.Add(102);
+            OpenFromHome("02", "The Lighthouse Keeper");
+            Do("tap " + Info + "Button1");
+            Assert.Equal("[0e1438]" + Message.FirstRemind, Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene") && Requests("/api/post_play_limit_reset_api.php") > 0 && Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "10201"));
+            Assert.Equal("102", LastParam("/api/post_play_limit_reset_api.php", "gstory_id"));
+        }
+
+        // Orchard at Dusk's buy button → the coupon list → its second coupon, the beginner reading ticket.
+        static void ChooseTheBeginnerTicket()
+        {
+            OpenFromHome("04", "Orchard at Dusk");
+            Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton OnTapExchangeButton");
+            Assert.True(Until(() => Label("CouponStoryListPopup(Clone)/couponPanel/Grid/0001/Name") == "Beginner reading ticket"));
+            Do("tap CouponStoryListPopup(Clone)/couponPanel/Grid/0001/TapField");
+            Do("tap CouponStoryListPopup(Clone)/SelectButton");
+            Assert.Equal("Valid for 3:0", Label("BeginnerTicketUsePopup(Clone)/verticalPanel/LimitLabel"));
+        }
+
+        [Fact]
+        public void TheBeginnerTicketFromTheCouponListOpensEveryChapter()
+        {
+            ToHome();
+            ChooseTheBeginnerTicket();
+            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
+            Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The door\n(Free chapter)"));
+            Assert.Equal("902", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            Assert.True(Until(() => Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "20202"));
+            Assert.Equal(55, CurrentUser().Points);
+        }
+
+        [Fact]
+        public void TheBeginnerTicketWaitsWhileAReadingTicketRuns()
+        {
+            ToHome();
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            ChooseTheBeginnerTicket();
+            int exchanges = Requests("/api/post_exchange_item_api.php");
+            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
+            Assert.Contains("\"" + Message.BeginnerTicketUsingNotice + "\"", Do("tree MessagePopup(Clone)"));
+            Assert.Equal(exchanges, Requests("/api/post_exchange_item_api.php"));
+            Assert.Null(CurrentUser().UsedBeginnerTicket);
         }
     }
 }

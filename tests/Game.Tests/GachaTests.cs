@@ -1,0 +1,241 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.Harness;
+
+namespace Game.Tests
+{
+    // Issue 22: gacha events (and My Room's bonus chance after a paid draw, issue 21).
+    public class GachaTests
+    {
+        const string Room = "UIRoot/MainCamera/ScrollPanel";
+        const string Top = "UIRoot/MainCamera/ScrollPanel/";
+        const string Exchange = "GachaPlayExchangePopup(Clone)/";
+        const string Detail = "GachaItemDetailPopup(Clone)/";
+
+        // Home → footer My Room (the trial notice and touch tutorial closed) → the event button → the event list.
+        static void ToEventList()
+        {
+            ToHome();
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
+            Do("wait 1");
+            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            Do("tap ScrollPanel/TouchTutorialPanel/Background");
+            Do("tap " + Room + "/EventsBotton OnTapEventButton");
+            Assert.True(Until(() => Label("Controller/eventGrid/1/TitleLabel") != null));
+        }
+
+        static void OpenEvent(int id)
+        {
+            Do("tap Controller/eventGrid/" + id);
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/GachaCaption")));
+        }
+
+        // The confirmation's OK, then the draw effect (waited out) to the result.
+        static void Draw()
+        {
+            Do("tap " + Exchange + "ExchangeButton OnGachaPlayExecute");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventResultScene"));
+            Do("wait 2");
+        }
+
+        static void FreeDrawThenTop()
+        {
+            OpenEvent(1);
+            Do("tap Controller/gachaTexture");
+            Draw();
+            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
+        }
+
+        [Fact]
+        public void TheEventButtonListsTheEventsAndEachOpensItsTop()
+        {
+            ToEventList();
+            Assert.Equal("Lantern Festival", Label("Controller/eventGrid/1/TitleLabel"));
+            Assert.Equal("Winter Tales", Label("Controller/eventGrid/2/TitleLabel"));
+            Assert.Equal("Summer Nights", Label("Controller/eventGrid/3/TitleLabel"));
+            Assert.Equal("Ends 1/31 23:59", Label("Controller/eventGrid/1/EndDateLabel"));
+
+            OpenEvent(1);
+            Assert.Equal("Gacha event discount free play: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
+            Assert.Equal("Gacha event item complete number: 4", Label("Controller/infoItemComplete/Meter/MeterNumber/MaxLabel"));
+            Do("tap Controller/backSceneButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventListScene" && Label("Controller/eventGrid/2/TitleLabel") != null));
+            OpenEvent(2);
+            Assert.Equal("Gacha event release gacha point: 40", Label("Controller/gachaTexture/GachaCaption/ReleaseBackGround/Label"));
+            Assert.Equal("2", Server.ReceivedOn("/api/gacha_top_api.php").Last().Param("m_gacha_series_id"));
+        }
+
+        [Fact]
+        public void DrawsShowThePrizesAndTheirDetailsUntilTheHeartsRunOut()
+        {
+            ToEventList();
+            OpenEvent(1);
+            // The first draw is free: the effect, then the prize with Mina's comment.
+            Do("tap Controller/gachaTexture");
+            Assert.Equal("Hearts: 10 → 10", Label(Exchange + "UseHeartLabel"));
+            Draw();
+            Assert.Equal("Story: The Night Market", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
+            Assert.StartsWith("A story just for us?", Label("Controller/effectController/charaView/charaCommentLabel"));
+            Do("tap Controller/effectController/charaView/buttonItemThumbnail");
+            Assert.Equal("A short story with Mina at the night market.", Label(Detail + "ItemDetail"));
+            Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
+
+            // Two draws for 10 hearts: the list of both prizes, the meter at 3 of 4.
+            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Assert.True(Until(() => Label(Top + "MultiGachaTexture/GachaCaption/GachaBackGround/Label") == "Gacha event gacha use heart: 10"));
+            Do("tap " + Top + "MultiGachaTexture");
+            Assert.Equal("Hearts: 10 → 0", Label(Exchange + "UseHeartLabel"));
+            Draw();
+            Assert.Equal("Festival coat", Label("GachaEventResultPopup(Clone)/ItemList/RareItemBase/ItemName"));
+            Assert.Equal("Festival lines", Label("GachaEventResultPopup(Clone)/Grid/0001/ItemName"));
+            Do("tap GachaEventResultPopup(Clone) OnCloseButton");
+            Assert.Equal("3", Label("Controller/meterObject/MeterNumber/GetLabel"));
+            Assert.Equal("2", Server.ReceivedOn("/api/gacha_play_api.php").Last().Param("play_number"));
+
+            // Juniper's coat: her room is not open yet, so the closet button tells so.
+            Do("tap Controller/effectController/itemGrid/00");
+            Do("tap " + Detail + "GoButton");
+            Assert.Equal("Gacha item detail notice header: Juniper Holt", Label("GachaItemDetailNoticePopup(Clone)/Header"));
+            Do("tap GachaItemDetailNoticePopup(Clone) OnCloseButton");
+            Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
+
+            // No hearts left: one more draw (the coupon declined) asks for the shop instead.
+            Do("tap Controller/gachaTopButton OnGachaTopButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
+            int plays = Requests("/api/gacha_play_api.php");
+            Do("tap " + Top + "SubGachaTexture");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Assert.Equal("[0e1438]You need 5 hearts but have 0.", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.False(Shows("GachaPlayExchangePopup(Clone)"));
+            Assert.Equal(plays, Requests("/api/gacha_play_api.php"));
+        }
+
+        [Fact]
+        public void ACouponPaysADrawOnceChosen()
+        {
+            ToEventList();
+            FreeDrawThenTop();
+            Assert.Equal("Gacha event coupon balloon", Label(Top + "SubGachaTexture/CouponBalloon/Label"));
+            Do("tap " + Top + "SubGachaTexture");
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            const string coupons = "CouponGachaListPopup(Clone)/";
+            Assert.Equal("Free gacha draw", Label(coupons + "couponPanel/Grid/0000/Name"));
+            // Deciding with no coupon chosen is refused.
+            Do("tap " + coupons + "SelectButton");
+            Assert.Equal("[0e1438]Choose a coupon first.", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Do("tap " + coupons + "couponPanel/Grid/0000/TapField");
+            Do("tap " + coupons + "SelectButton");
+            Assert.Equal("Coupons: 1 → 0", Label(Exchange + "UseHeartLabel"));
+            // The effect skipped: straight to the result.
+            Do("tap " + Exchange + "SkipEffectCheck OnSkipEffectCheck");
+            Do("tap " + Exchange + "ExchangeButton OnGachaPlayExecute");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventResultScene"));
+            Do("wait 2");
+            Assert.Equal("Festival coat", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
+            Assert.Equal("902", Server.ReceivedOn("/api/gacha_play_api.php").Last().Param("coupon_m_get_item_id"));
+            Assert.Equal("10", Label("HeaderFooterPanel/header/HeartLabel"));
+            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
+            Assert.False(Shows(Top + "SubGachaTexture/CouponBalloon"));
+        }
+
+        // Back numbers are opened with points: too few points for one, the other opened and drawn from.
+        [Fact]
+        public void ABackNumberOpensForItsPointsAndTooFewPointsAreRefused()
+        {
+            ToEventList();
+            OpenEvent(3);
+            Do("tap Controller/gachaTexture");
+            Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
+            Assert.Equal("[0e1438]You need 60 pt but have 55 pt.", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Assert.False(Shows("GachaReleaseExchangePopup(Clone)"));
+            Do("tap GachaEventReleasePopup(Clone) OnCloseButton");
+
+            Do("tap Controller/backSceneButton");
+            Assert.True(Until(() => Label("Controller/eventGrid/2/TitleLabel") != null));
+            OpenBackNumber(2);
+            Assert.Equal("15", Label("HeaderFooterPanel/header/PointLabel"));
+            Assert.Equal("Gacha event discount free play: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
+        }
+
+        // Event N's release: its popup, the confirmation, the success message → its top, now running.
+        static void OpenBackNumber(int id)
+        {
+            OpenEvent(id);
+            Do("tap Controller/gachaTexture");
+            Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
+            Assert.Equal("Points: 55 pt → 15 pt", Label("GachaReleaseExchangePopup(Clone)/UseHeartLabel"));
+            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
+            Do("wait 1");
+            Assert.Equal("[0e1438]Gacha release success: Winter Tales", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/FreeGachaObject")));
+        }
+
+        [Fact]
+        public void ThePrizeListShowsWhatIsDrawnAndTheCompletedIllustrationIsSaved()
+        {
+            ToEventList();
+            OpenBackNumber(2);
+            Do("tap Controller/gachaTexture");
+            Draw();
+            Do("tap Controller/itemListButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventItemListScene" && Label("Controller/conditionPanel/Meter/MeterNumber/GetLabel") == "1"));
+            const string grid = "Controller/scrollPanel/Grid/";
+            Assert.Equal("Story: Snow on the Pier", Label(grid + "001/ItemName"));
+            Assert.False(Shows(grid + "001/Mask"));
+            Assert.True(Shows(grid + "002/Mask"));
+            // A prize not drawn yet: its detail, its button off.
+            Do("tap " + grid + "002");
+            Assert.Equal("Illustration: Frozen harbor", Label(Detail + "ItemName"));
+            Assert.Contains("collider is off", Do("tap " + Detail + "GoButton"));
+            Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
+            Do("tap Controller/scrollPanel/Odds/Button");
+            Assert.True(Shows("WebViewPopup(Clone)"));
+            Do("tap WebViewPopup(Clone) OnCloseButton");
+
+            // The second (and last) prize completes the illustration, which is then saved.
+            Do("tap Controller OnEventTopButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/GachaCaption")));
+            Do("tap Controller/gachaTexture");
+            Draw();
+            Do("tap Controller/itemListButton");
+            Assert.True(Until(() => Label("Controller/conditionPanel/Meter/MeterNumber/GetLabel") == "2"));
+            Do("tap Controller/conditionPanel/CompIllustButton OnCompIllustButton");
+            Assert.True(Until(() => Shows("Controller/completePanel/Container/SaveButton")));
+            Do("tap Controller/completePanel/Container/SaveButton OnSaveCompleteIllust");
+            Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton OnSaveButton");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Saved."));
+        }
+
+        // Issue 21: after a draw paid with hearts, a non-member is offered My Room's bonus chance; turning it down
+        // is asked once more, then sent, and the event's top follows.
+        [Fact]
+        public void APaidDrawOffersTheBonusChanceAndItCanBeTurnedDown()
+        {
+            ToEventList();
+            FreeDrawThenTop();
+            Do("tap " + Top + "SubGachaTexture");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Assert.Equal("Hearts: 10 → 5", Label(Exchange + "UseHeartLabel"));
+            Draw();
+            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("wait 1");
+            Assert.Equal("My room bonus chance message 2: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
+            Assert.Equal("My room bonus chance box: 5", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));
+            Assert.Equal("GachaEventResultScene", EngineHost.ActiveScene);
+            Do("tap MyRoomBonusChancePopup(Clone) OnCancelButton");
+            Assert.Equal("[0e1438]My room bonus chance remind", Label("MessageSmallPopup(Clone)/Label"));
+            int rejects = Requests("/api/post_bonus_chance_reject_api.php");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene"));
+            Assert.Equal(rejects + 1, Requests("/api/post_bonus_chance_reject_api.php"));
+            Assert.Equal("1", Server.ReceivedOn("/api/post_bonus_chance_reject_api.php").Last().Param("m_gacha_series_id"));
+        }
+    }
+}
