@@ -813,8 +813,8 @@ public static class Message
     public static string TicketReadingStory = "The story you are reading";
     public static string TicketRecommend = "Titles to read with this ticket";
     public static string TimeRelease_AlreadyReleased = "Time release already released";
-    public static string TimeRelease_Confirm = "Unlock now for {0} pt? You have {1} pt.";
-    public static string TimeRelease_Confirm_Popup = "Unlock now for {0} pt? You have {1} pt.";
+    public static string TimeRelease_Confirm = "Unlock \"{1}\" now for {0} pt?";
+    public static string TimeRelease_Confirm_Popup = "\"{1}\" opens in {0}.";
     public static string TimeRelease_LackPt = "You need {0} pt but have {1} pt.";
     public static string TimeRelease_NotReread = "Time release not reread";
     public static string TimeReleased_ByExPt = "Unlocked with {0} pt.";

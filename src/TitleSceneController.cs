@@ -74,6 +74,22 @@ public class TitleSceneController : MonoBehaviour
         ChangeTab((TAB)tab);
     }
 
+    // The tab buttons of the scene (ControllPanel/Tabs): top, main story, side stories.
+    public void OnTopTab()
+    {
+        ChangeTab(TAB.TOP);
+    }
+
+    public void OnMainTab()
+    {
+        ChangeTab(TAB.MAIN);
+    }
+
+    public void OnSubTab()
+    {
+        ChangeTab(TAB.SUB);
+    }
+
     /// <summary>
     /// ドラッグ開始
     /// </summary>

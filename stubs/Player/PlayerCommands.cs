@@ -1,4 +1,4 @@
-// The host's typed commands (stand in for a person's taps on the device): tree, tap, type, wait, scene.
+// The host's typed commands (stand in for a person's taps on the device): tree, tap, type, scroll, wait, scene.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -43,6 +43,16 @@ public static class PlayerCommands
                 int split = rest.IndexOf(' ');
                 result = split < 0 ? "usage: type PATH TEXT" : Type(rest.Substring(0, split), rest.Substring(split + 1));
                 break;
+            case "scroll":
+                string[] words = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                float dx, dy;
+                if (words.Length != 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                    || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy))
+                {
+                    return "usage: scroll PATH DX DY";
+                }
+                result = Scroll(words[0], dx, dy);
+                break;
             case "wait":
                 float seconds;
                 if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
@@ -57,7 +67,7 @@ public static class PlayerCommands
                 QuitRequested = true;
                 return "";
             default:
-                return "commands: tree [PATH] | tap PATH [METHOD] | type PATH TEXT | wait SECONDS | scene | quit";
+                return "commands: tree [PATH] | tap PATH [METHOD] | type PATH TEXT | scroll PATH DX DY | wait SECONDS | scene | quit";
         }
         EngineHost.RunFrames(FramesBetweenCommands);
         return result;
@@ -74,12 +84,14 @@ public static class PlayerCommands
     }
 
     // The active object at PATH ("A/B/C" from a root, or the end of such a path anywhere); nothing is made.
+    // "Name#N" is the N-th active object of that name among its siblings (as tree numbers them: Name, Name#2, …).
     public static GameObject Resolve(string path)
     {
         string[] parts = path.Trim('/').Split('/');
-        foreach (GameObject root in EngineHost.Roots())
+        List<GameObject> roots = new List<GameObject>(EngineHost.Roots()).FindAll(r => r.activeInHierarchy);
+        foreach (GameObject root in roots)
         {
-            GameObject found = Search(root, parts);
+            GameObject found = Search(root, parts, roots);
             if (found != null)
             {
                 return found;
@@ -88,13 +100,80 @@ public static class PlayerCommands
         return null;
     }
 
-    static GameObject Search(GameObject go, string[] parts)
+    // The name and the N of "Name#N" (N is 0 when the part has no number: any object of the name).
+    static string NameOf(string part, out int nth)
+    {
+        nth = 0;
+        int hash = part.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(part.Substring(hash + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) && nth > 0)
+        {
+            return part.Substring(0, hash);
+        }
+        nth = 0;
+        return part;
+    }
+
+    // The objects beside GO (the same parent, or the roots) that are active; GO is among them.
+    static List<GameObject> Siblings(GameObject go, List<GameObject> roots)
+    {
+        return go.transform.parent == null ? roots : ActiveChildren(go.transform.parent.gameObject);
+    }
+
+    static List<GameObject> ActiveChildren(GameObject go)
+    {
+        List<GameObject> list = new List<GameObject>();
+        for (int i = 0; i < go.transform.childCount; i++)
+        {
+            GameObject c = go.transform.GetChild(i).gameObject;
+            if (c.activeInHierarchy)
+            {
+                list.Add(c);
+            }
+        }
+        return list;
+    }
+
+    // 1 for the first active object of its name among its siblings, 2 for the second, …
+    static int Rank(GameObject go, List<GameObject> siblings)
+    {
+        int n = 0;
+        foreach (GameObject s in siblings)
+        {
+            if (s.name == go.name)
+            {
+                n++;
+            }
+            if (s == go)
+            {
+                return n;
+            }
+        }
+        return n;
+    }
+
+    // A path ending in "Name#N" names one of objects that exist: none is made for it.
+    static bool Numbered(string path)
+    {
+        int nth;
+        string[] parts = path.TrimEnd('/').Split('/');
+        NameOf(parts[parts.Length - 1], out nth);
+        return nth > 0;
+    }
+
+    static bool Matches(GameObject go, string part, Func<List<GameObject>> siblings)
+    {
+        int nth;
+        string name = NameOf(part, out nth);
+        return go.name == name && (nth == 0 || Rank(go, siblings()) == nth);
+    }
+
+    static GameObject Search(GameObject go, string[] parts, List<GameObject> roots)
     {
         if (!go.activeInHierarchy)
         {
             return null;
         }
-        if (go.name == parts[0])
+        if (Matches(go, parts[0], () => Siblings(go, roots)))
         {
             GameObject end = Descend(go, parts, 1);
             if (end != null)
@@ -104,7 +183,7 @@ public static class PlayerCommands
         }
         for (int i = 0; i < go.transform.childCount; i++)
         {
-            GameObject found = Search(go.transform.GetChild(i).gameObject, parts);
+            GameObject found = Search(go.transform.GetChild(i).gameObject, parts, roots);
             if (found != null)
             {
                 return found;
@@ -119,10 +198,10 @@ public static class PlayerCommands
         {
             return go;
         }
-        for (int i = 0; i < go.transform.childCount; i++)
+        List<GameObject> children = ActiveChildren(go);
+        foreach (GameObject child in children)
         {
-            GameObject child = go.transform.GetChild(i).gameObject;
-            if (child.name == parts[index] && child.activeInHierarchy)
+            if (Matches(child, parts[index], () => children))
             {
                 GameObject end = Descend(child, parts, index + 1);
                 if (end != null)
@@ -140,9 +219,10 @@ public static class PlayerCommands
         StringBuilder sb = new StringBuilder();
         if (path == null)
         {
-            foreach (GameObject root in EngineHost.Roots())
+            List<GameObject> roots = new List<GameObject>(EngineHost.Roots()).FindAll(r => r.activeInHierarchy);
+            foreach (GameObject root in roots)
             {
-                Print(root, 0, sb);
+                Print(root, 0, sb, Rank(root, roots));
             }
             foreach (GUIControl c in GUI.Drawn)
             {
@@ -156,18 +236,23 @@ public static class PlayerCommands
             {
                 return "no active object " + path;
             }
-            Print(go, 0, sb);
+            Print(go, 0, sb, Rank(go, Siblings(go, new List<GameObject>(EngineHost.Roots()).FindAll(r => r.activeInHierarchy))));
         }
         return sb.ToString().TrimEnd('\n');
     }
 
-    static void Print(GameObject go, int depth, StringBuilder sb)
+    // RANK numbers an object that shares its name with active siblings before it (Name#2: a path can name it so).
+    static void Print(GameObject go, int depth, StringBuilder sb, int rank)
     {
         if (!go.activeInHierarchy)
         {
             return;
         }
         sb.Append(' ', depth * 2).Append(go.name);
+        if (rank > 1)
+        {
+            sb.Append('#').Append(rank);
+        }
         if (CanTap(go))
         {
             sb.Append(" [tap]");
@@ -189,9 +274,10 @@ public static class PlayerCommands
             sb.Append(" [input \"").Append(input.value).Append("\"]");
         }
         sb.Append('\n');
-        for (int i = 0; i < go.transform.childCount; i++)
+        List<GameObject> children = ActiveChildren(go);
+        foreach (GameObject child in children)
         {
-            Print(go.transform.GetChild(i).gameObject, depth + 1, sb);
+            Print(child, depth + 1, sb, Rank(child, children));
         }
     }
 
@@ -307,7 +393,7 @@ public static class PlayerCommands
     {
         GameObject go = Resolve(path);
         int cut = path.TrimEnd('/').LastIndexOf('/');
-        if (go == null && cut > 0 && Resolve(path.Substring(0, cut)) != null)
+        if (go == null && cut > 0 && !Numbered(path) && Resolve(path.Substring(0, cut)) != null)
         {
             // A button the code names only when it is tapped: the scene has it under its active parent.
             go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1)).gameObject;
@@ -360,6 +446,41 @@ public static class PlayerCommands
         return "no " + method + " on " + path + " or above it";
     }
 
+    // Drags the scroll view at PATH, or the one PATH is in, by DX, DY (DY > 0 moves the content up, towards its end)
+    // and lets go: a touch goes down, moves over a few frames and is lifted, as the view's own Press/Drag take it.
+    public static string Scroll(string path, float dx, float dy)
+    {
+        GameObject go = Resolve(path);
+        if (go == null)
+        {
+            return "no active object " + path;
+        }
+        UIScrollView view = null;
+        for (Transform t = go.transform; t != null && view == null; t = t.parent)
+        {
+            t.gameObject.TryGetComponent(out view);
+        }
+        if (view == null)
+        {
+            return path + " is not in a scroll view";
+        }
+        if (!view.enabled)
+        {
+            return path + " does not scroll (its scroll view is off)";
+        }
+        const int steps = 5;
+        view.Press(true);
+        EngineHost.RunFrames(1);
+        for (int i = 0; i < steps; i++)
+        {
+            view.Drag(new Vector2(dx / steps, dy / steps));
+            EngineHost.RunFrames(1);
+        }
+        view.Press(false);
+        UIScrollBar bar = view.verticalScrollBar as UIScrollBar;
+        return "scrolled " + path + (bar == null ? "" : string.Format(CultureInfo.InvariantCulture, " (bar {0:0.##}, size {1:0.##})", bar.value, bar.barSize));
+    }
+
     // Types TEXT into the UIInput at PATH (its onChange fires) and submits it (onSubmit).
     public static string Type(string path, string text)
     {
@@ -372,7 +493,7 @@ public static class PlayerCommands
         GameObject go = Resolve(path);
         int cut = path.TrimEnd('/').LastIndexOf('/');
         UIInput input;
-        if (go == null && cut > 0 && Resolve(path.Substring(0, cut)) != null)
+        if (go == null && cut > 0 && !Numbered(path) && Resolve(path.Substring(0, cut)) != null)
         {
             // An input the code names only when it reads it: the scene has it under its active parent.
             go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1)).gameObject;

@@ -330,7 +330,12 @@ public partial class GameServer : IDisposable
         byte[] bytes;
         string type;
         int status = 200;
-        if (rec.Path.EndsWith(".php", StringComparison.Ordinal))
+        if (rec.Path.StartsWith("/webview/", StringComparison.Ordinal) && rec.Path.EndsWith(".php", StringComparison.Ordinal))
+        {
+            bytes = Encoding.UTF8.GetBytes(WebPage(rec));
+            type = "text/html; charset=utf-8";
+        }
+        else if (rec.Path.EndsWith(".php", StringComparison.Ordinal))
         {
             bytes = Encoding.UTF8.GetBytes(rec.Path.StartsWith("/lead/") ? LeadLinks(rec) : Api(rec));
             type = "application/json; charset=utf-8";

@@ -214,12 +214,18 @@ public class UserState
             gct[kv.Key] = ContinueStoryType[kv.Value.ToString()];
         }
         d["gstory_continue_chapter_story_type"] = gct;
+        // A title's continue entry has both its story types (the title page reads them for every title read on):
+        // the chapter's own (0 when a plain chapter), and the kind of story (0: a story of the title, no special one).
         JsonObject tct = d["title_continue_chapter_story_type"] as JsonObject ?? new JsonObject();
-        foreach (var kv in TitleContinue.Where(x => ContinueStoryType.ContainsKey(x.Value.ToString())))
+        JsonObject tst = d["title_continue_story_type"] as JsonObject ?? new JsonObject();
+        foreach (var kv in TitleContinue)
         {
-            tct[kv.Key] = ContinueStoryType[kv.Value.ToString()];
+            int type;
+            tct[kv.Key] = ContinueStoryType.TryGetValue(kv.Value.ToString(), out type) ? type : 0;
+            tst[kv.Key] = 0;
         }
         d["title_continue_chapter_story_type"] = tct;
+        d["title_continue_story_type"] = tst;
         JsonArray subs = d["enable_subscription"] as JsonArray ?? new JsonArray();
         foreach (string s in Subscriptions)
         {

@@ -22,9 +22,15 @@ namespace UnityEngine
             this.height = height;
         }
 
-        // Nothing is decoded: the texture stays blank; true when there were bytes.
+        // Nothing is decoded: the texture stays blank, taking a PNG's size from its header as Unity takes the image's;
+        // true when there were bytes.
         public bool LoadImage(byte[] bytes)
         {
+            if (bytes != null && bytes.Length >= 24 && bytes[0] == 0x89 && bytes[1] == (byte)'P' && bytes[12] == (byte)'I' && bytes[15] == (byte)'R')
+            {
+                width = (bytes[16] << 24) | (bytes[17] << 16) | (bytes[18] << 8) | bytes[19];
+                height = (bytes[20] << 24) | (bytes[21] << 16) | (bytes[22] << 8) | bytes[23];
+            }
             return bytes != null && bytes.Length > 0;
         }
     }

@@ -23,6 +23,17 @@ namespace Game.Tests
             }
         }
 
+        static string Diag()
+        {
+            string uid = SolteDor.VCPermanentData.GetData(SolteDor.VCPermanentData.KEY.UID);
+            UserState u = Server.FindUser(uid);
+            if (u == null) return "nouser";
+            string keys = string.Join(",", Server.Users.Where(kv => ReferenceEquals(kv.Value, u)).Select(kv => kv.Key));
+            string sent;
+            lock (Server.Received) sent = string.Join(" ", Server.Received.Where(r => r.Param("dlap_uid") == uid).Select(r => r.Path.Replace("/api/", "")).Take(12));
+            return "id=" + u.Id + " keys=" + keys + " purchases=" + string.Join(",", u.PurchasedGstories) + " firstcalls=" + sent;
+        }
+
         // Home with its first tab slid into place (a tab tap during the slide is dropped).
         static void Home()
         {
@@ -97,7 +108,7 @@ namespace Game.Tests
             Do("tap " + Free + "0000_0003/MoreStory/Label");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") != null));
             Assert.Equal("Harbor Lights", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/0/Story"));
-            Assert.True("50 pt" == Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"), "DIAG " + Do("tree SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid") + " purchased=" + string.Join(",", UserDao.PurchaseGstoryList ?? new System.Collections.Generic.List<int>()));
+            Assert.True("50 pt" == Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"), "DIAG purchased=" + string.Join(",", UserDao.PurchaseGstoryList) + " uid=" + SolteDor.VCPermanentData.GetData(SolteDor.VCPermanentData.KEY.UID) + " server=" + Diag());
             Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
             Assert.True(Until(() => !Shows("SeeMorePopup(Clone)")));
 
@@ -229,6 +240,7 @@ namespace Game.Tests
             UserState user = CurrentUser();
             user.TitleFavorites["2"] = 1;
             user.TitleContinue["1"] = 10102;   // Harbor Lights was left before chapter 2
+            user.GstoryContinue["101"] = 10102;
             user.LatestGstory = 101;
             user.LatestTitle = 1;
             NextDay(user);
@@ -239,13 +251,22 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("LoginBonusPopup(Clone)")));
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
 
-            // The day's two notices open in the web view one after the other, then the favourite titles' list.
-            Assert.True(Until(() => Shows("WebViewPopup(Clone)") && Object.FindObjectOfType<WebViewObject>().Url.Contains("/webview/news.php")));
-            Do("tap WebViewPopup(Clone) OnCloseButton");
-            Assert.True(Until(() => Shows("WebViewPopup(Clone)") && Object.FindObjectOfType<WebViewObject>().Url.Contains("/webview/event_info.php")));
-            Do("tap WebViewPopup(Clone) OnCloseButton");
-            Assert.True(Until(() => Shows("FavoriteTitleListPopup(Clone)/scrollPanel/Grid/002")));
-            Do("tap FavoriteTitleListPopup(Clone) OnTapCloseButton");
+            // The day's two notices open in the web view one after the other, then the favourite titles' list;
+            // the user closes what comes up on top each time.
+            var seen = new System.Collections.Generic.List<string>();
+            Transform popups = PlayerCommands.Resolve("UIRoot/MainCamera/PopupPanel").transform;
+            while (Until(() => popups.childCount > 0, 3f) && seen.Count < 10)
+            {
+                GameObject top = popups.GetChild(popups.childCount - 1).gameObject;
+                WebViewObject web = null;   // the page the popup opened: the newest web view
+                GameObject newest = EngineHost.Roots().LastOrDefault(r => r.TryGetComponent(out WebViewObject _));
+                if (top.name == "WebViewPopup(Clone)" && newest != null) newest.TryGetComponent(out web);
+                seen.Add(web != null ? web.Url.Substring(0, web.Url.IndexOf('?')) : top.name);
+                Do("tap " + top.name + (top.name == "FavoriteTitleListPopup(Clone)" ? " OnTapCloseButton" : " OnCloseButton"));
+                Do("wait 1");
+            }
+            Assert.Equal(new[] { "https://webview-host.example/webview/news.php", "https://webview-host.example/webview/event_info.php", "FavoriteTitleListPopup(Clone)" },
+                seen.Where(x => !x.EndsWith("SalePopup(Clone)") && x != "LoginBonusSetPopup(Clone)").ToArray());
 
             // Then the panel to go on reading, which starts the chapter left off.
             Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The key"));

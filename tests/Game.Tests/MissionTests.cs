@@ -174,7 +174,7 @@ namespace Game.Tests
         [Fact]
         public void CouponsFromGiftsArriveAtTheNextStartAndLeadToTheirStoriesGachaAndTitle()
         {
-            // Three coupon gifts received, then the first-run intro taken into a prologue (the start-up notices
+            // Four coupon gifts received, then the first-run intro taken into a prologue (the start-up notices
             // come only once it is done), and the game started again.
             lock (Server.FunctionFlags)
             {
@@ -217,7 +217,7 @@ namespace Game.Tests
             const string Coupon = "CouponDetailPopup(Clone)/";
             Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
             Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
-            Assert.Equal("Winter lanterns: you got Half-price story coupon x1.", Label(Reward + "DetailLabel"));
+            Assert.True(Until(() => Label(Reward + "DetailLabel") == "Winter lanterns: you got Half-price story coupon x1."));
             Tap(Reward + "CheckButton");
             Assert.Equal("Stories this coupon is good for", Label(Coupon + "targetLabel"));
             Assert.Equal("The Lighthouse Keeper", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
@@ -243,7 +243,7 @@ namespace Game.Tests
             // A coupon the server no longer lists: its detail closes at once, and the notice with it.
             Assert.Contains("Autumn reading coupon", Label(Reward + "DetailLabel"));
             Tap(Reward + "CheckButton");
-            Assert.False(Shows(Coupon));
+            Assert.False(Shows("CouponDetailPopup(Clone)"));
 
             // The reading ticket leads to the title of the story last read with it.
             Assert.Equal("Welcome: you got Beginner reading ticket x1.", Label(Reward + "DetailLabel"));

@@ -138,6 +138,28 @@ namespace Game.Tests
             Assert.Equal("10102", LastParam("/api/get_script_api.php", "scenario_id"));
         }
 
+        // Chat mode: the second choice takes its own branch (sheet 3), and story_end_api gets it.
+        [Fact]
+        public void ChatsSecondChoiceTakesItsOwnBranch()
+        {
+            StartChapter("Announce/BannerGrid/0", "Harbor Lights");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 1));
+            Do("wait 1");
+            for (int i = 0; i < 5; i++)
+            {
+                TapChat();
+            }
+            int ends = Requests("/api/story_end_api.php");
+            Do("tap " + Chat + "/ChatSelectItem(Clone)#2 Button_Selected");
+            Assert.True(Until(() => ChatItems().Count == 6));
+            Assert.Equal("Okay. Tell me if you see anyone near the fish stalls.", ChatItems()[5]);
+            TapChat();
+            Assert.Equal("You see a small light moving between the stalls, and then it is gone.", ChatItems().Last());
+            TapChat();
+            Assert.True(Until(() => Requests("/api/story_end_api.php") == ends + 1));
+            Assert.Equal("{\"1\":2}", LastParam("/api/story_end_api.php", "choice_answer"));
+        }
+
         // Chat mode: the menu's finish (after a No) leaves a chapter read part way for the scene it was started
         // from; starting it again offers to resume, and Yes shows the lines read so far, then the next.
         [Fact]
@@ -218,6 +240,26 @@ namespace Game.Tests
             Do("tap NextStoryFreePopup/NextGstoryPanel/ReadButton OnStoryButton");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]This chapter has not been unlocked."));
             Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
+        }
+
+        // Novel mode: the menu's finish asks first; No reads on, Yes leaves for Home without story_end_api.
+        [Fact]
+        public void NovelLeftByItsMenuAsksFirstThenGoesHome()
+        {
+            StartChapter(Popular + "02", "The Lighthouse Keeper");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The third winter at the lighthouse began like the other two: with wind."));
+            int ends = Requests("/api/story_end_api.php");
+            Do("tap Controller/_panel FinishDialogShow");
+            Assert.True(Shows("Controller/_panel#2"));
+            Do("tap Controller/_NoButton");
+            Assert.False(Shows("Controller/_panel#2"));
+            Do("tap Controller/_TapArea");
+            Assert.Equal("Theo counted the steps up to the lamp room, as he did every evening.", Label("Controller/_TextLabel"));
+
+            Do("tap Controller/_panel FinishDialogShow");
+            Do("tap Controller/_YesButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
+            Assert.Equal(ends, Requests("/api/story_end_api.php"));
         }
 
         // After the end: a reader who bought the story is offered its next chapter beside other stories (one shows its
@@ -322,6 +364,32 @@ namespace Game.Tests
             Assert.False(Shows("Controller/_Header"));
             Do("tap Controller/_ChildRoot/ComicPage(Clone) onTap");
             Assert.True(Shows("Controller/_Header"));
+        }
+
+        // Comic mode's end: a drag past the last page (not one short of it) asks to finish; No stays and asks again
+        // at the next drag past it; Yes sends story_end_api and goes on to the title page.
+        [Fact]
+        public void ComicDraggedPastItsLastPageAsksThenEnds()
+        {
+            const string Last = "Controller/_ChildRoot/ComicPage(Clone)#3";
+            const string Ask = "MessageSmallPopup(Clone)/";
+            StartChapter(Popular + "03", "Gears in Bloom");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && Shows(Last)));
+            int ends = Requests("/api/story_end_api.php");
+            Do("scroll " + Last + " 0 2000");
+            Assert.False(Shows(Ask + "Label"));
+            Do("scroll " + Last + " 0 1000");
+            Assert.Equal("[0e1438]" + Message.ComicStoryPopup, Label(Ask + "Label"));
+            Do("tap " + Ask + "Buttons/RightButton");
+            Assert.False(Shows(Ask + "Label"));
+            Do("scroll " + Last + " 0 600");
+            Assert.True(Shows(Ask + "Label"));
+            Assert.Equal(ends, Requests("/api/story_end_api.php"));
+
+            Do("tap " + Ask + "Buttons/LeftButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "The Clockwork Orchard"));
+            Assert.Equal(ends + 1, Requests("/api/story_end_api.php"));
+            Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
         }
     }
 }

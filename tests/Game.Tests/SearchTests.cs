@@ -61,6 +61,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWebPagesInAppLinksOpenPopupsAndStartAStory()
+        {
+            // Home's feature tab: its third banner opens the server's page in the in-app web view.
+            ToHome();
+            const string Feature = "ScrollPanel/ContentsPanel/SlideContainer/FeatureContainer/Feature";
+            Assert.True(Until(() =>
+            {
+                Do("tap ScrollPanel/Tabs/FeatureTab OnFeatureTab");
+                EngineHost.RunSeconds(1f);
+                return Shows(Feature + "/ContentsTable/0002/BannerGrid/2");
+            }));
+            Do("tap " + Feature + "/ContentsTable/0002/BannerGrid/2");
+            Assert.True(Until(() => Shows("WebViewPopup(Clone)") && Shows("OrchardAtDusk")));
+
+            Do("tap OrchardAtDusk");
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Orchard at Dusk"));
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap PopularStories");
+            Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") == "Orchard at Dusk"));
+            Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
+            Do("tap PointShop");
+            Assert.True(Until(() => Shows("ShopPopup(Clone)")));
+            Do("tap ShopPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => !Shows("ShopPopup(Clone)")));
+
+            // A link without the story it names does nothing.
+            Do("tap OldLink");
+            Do("wait 1");
+            Assert.False(Shows("StoryDetailPopup(Clone)"));
+
+            Do("tap ReadTheFirstNight");
+            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene") && Requests("/api/get_script_api.php") > 0));
+            Assert.Equal("10101", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+        }
+
+        [Fact]
         public void TitlePageFavouriteTurnsOnThenOffAndTheFirstTapShowsItsHelpPage()
         {
             ToSearchTab();
