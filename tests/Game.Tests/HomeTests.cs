@@ -23,17 +23,6 @@ namespace Game.Tests
             }
         }
 
-        static string Diag()
-        {
-            string uid = SolteDor.VCPermanentData.GetData(SolteDor.VCPermanentData.KEY.UID);
-            UserState u = Server.FindUser(uid);
-            if (u == null) return "nouser";
-            string keys = string.Join(",", Server.Users.Where(kv => ReferenceEquals(kv.Value, u)).Select(kv => kv.Key));
-            string sent;
-            lock (Server.Received) sent = string.Join(" ", Server.Received.Where(r => r.Param("dlap_uid") == uid).Select(r => r.Path.Replace("/api/", "")).Take(12));
-            return "id=" + u.Id + " keys=" + keys + " purchases=" + string.Join(",", u.PurchasedGstories) + " firstcalls=" + sent;
-        }
-
         // Home with its first tab slid into place (a tab tap during the slide is dropped).
         static void Home()
         {
@@ -108,7 +97,7 @@ namespace Game.Tests
             Do("tap " + Free + "0000_0003/MoreStory/Label");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") != null));
             Assert.Equal("Harbor Lights", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/0/Story"));
-            Assert.True("50 pt" == Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"), "DIAG purchased=" + string.Join(",", UserDao.PurchaseGstoryList) + " uid=" + SolteDor.VCPermanentData.GetData(SolteDor.VCPermanentData.KEY.UID) + " server=" + Diag());
+            Assert.Equal("50 pt", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"));
             Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
             Assert.True(Until(() => !Shows("SeeMorePopup(Clone)")));
 
@@ -127,6 +116,16 @@ namespace Game.Tests
             // Type 1: a jump to the scene named in the data.
             string tapped = Do("tap " + banners + "0");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"), tapped + " / " + EngineHost.ActiveScene);
+
+            // Back home, the news banners: type 3 opens the title page named in the data, type 8 the gacha's top.
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("ScrollPanel/Announce/BannerGrid/1")));
+            Do("tap ScrollPanel/Announce/BannerGrid/1");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "The Clockwork Orchard"));
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("ScrollPanel/Announce/BannerGrid/2")));
+            Do("tap ScrollPanel/Announce/BannerGrid/2");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene"));
         }
 
         [Fact]

@@ -97,6 +97,51 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TitlePageListsEachCharactersStoriesOffersACouponAndGoesOnReading()
+        {
+            ToHome();
+            UserState user;
+            lock (Server.Received) user = Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
+            user.TitleContinue["1"] = 10102;   // Harbor Lights was read up to chapter 2
+            user.GstoryContinue["101"] = 10102;
+            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab OnSearchTab");
+            Assert.True(Until(() => Shows("Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/Btn")));
+            Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/Btn");
+            Assert.True(Until(() => Shows("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background")));
+            Do("tap Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Shows("TopContainer/PrologueButtonGrid/0")));
+            Assert.Equal("[ffffff]Continue scenario name: Chapter 2: The key", Label("TopContainer/PrologueButtonGrid/0/ContinueTitleLabel"));
+
+            // The main story: the title's two characters, each with their stories.
+            const string Main = "MainContainer/";
+            Do("tap ControllPanel/Tabs/MainTab OnMainTab");
+            Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "Harbor Lights"));
+            Assert.Equal("Mina Calder", Label(Main + "CharaContainer/CharaButton/Name"));
+            Assert.Equal("/2", Label(Main + "CharaContainer/CountMax"));
+            Do("tap " + Main + "CharaContainer/RightButton OnRightCharaButton");
+            Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "The Lighthouse Keeper"));
+            Assert.Equal("Theo Varga", Label(Main + "CharaContainer/CharaButton/Name"));
+            Do("tap " + Main + "CharaContainer/CharaButton OnIntroductionButton");
+            Assert.True(Until(() => Shows("CharaIntroductionPopup(Clone)")));
+            Do("tap CharaIntroductionPopup(Clone) OnCloseButton");
+
+            // Unlocking asks the server for the story's coupons: with one, the coupon is offered first.
+            Assert.Equal("30 pt", Label(Main + "StoryGrid/000/ExchangeButton/Label"));
+            Do("tap " + Main + "StoryGrid/000/ExchangeButton");
+            Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
+            Assert.Equal("102", Server.ReceivedOn("/api/get_coupon_list_api.php").Last().Param("m_gstory_id"));
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "Exchange episode name: The Lighthouse Keeper"));
+            Do("tap GstoryExchangePopup(Clone) OnCloseButton");
+
+            // Back on the top, "continue" starts the chapter the reading stopped at.
+            Do("tap ControllPanel/Tabs/TopTab OnTopTab");
+            Do("tap TopContainer/PrologueButtonGrid/0");
+            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene") && Requests("/api/get_script_api.php") > 0));
+            Assert.Equal("10102", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+        }
+
+        [Fact]
         public void TitlePageFavouriteTurnsOnThenOffAndTheFirstTapShowsItsHelpPage()
         {
             ToSearchTab();
