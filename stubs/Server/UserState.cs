@@ -236,6 +236,12 @@ public class UserState
         d["new_subscription_continued_months"] = NewSubscriptionMonths;
         d["roulette_remaining_count"] = RouletteRemaining;
         d["member_story_ticket"] = MemberStoryTickets;
+        // A reading ticket past its limit_time has run out (status 2): the client tells the user at Home's start.
+        if (UnlimitedTicket != null && (int)UnlimitedTicket["ticket_use_status"] == 1 && UnlimitedTicket["limit_time"] != null
+            && DateTime.Parse(UnlimitedTicket["limit_time"].ToString(), System.Globalization.CultureInfo.InvariantCulture) <= DateTime.Now)
+        {
+            UnlimitedTicket["ticket_use_status"] = 2;
+        }
         if (UnlimitedTicket != null) d["unlimited_ticket_info"] = UnlimitedTicket.DeepClone();
         if (UsedBeginnerTicket != null) d["used_beginner_ticket_data"] = UsedBeginnerTicket.DeepClone();
         d["password_regist_flag"] = !string.IsNullOrEmpty(Password);

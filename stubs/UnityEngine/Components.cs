@@ -29,7 +29,8 @@ namespace UnityEngine
 
         public bool Play(string animation)
         {
-            return false;
+            // No states, but a clip the table names sends its animation events ("Class.clip").
+            return Animator.SendClipEvents(transform, animation);
         }
 
         public IEnumerator GetEnumerator()
@@ -45,6 +46,29 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            SendClipEvents(transform, name);
+        }
+
+        // The clip a trigger (or Animation.Play) starts sends its animation events (EngineHost.AnimationEvents
+        // "Class.Clip": the clip's seconds and its events' methods) to the MonoBehaviour of that class on this object or above.
+        internal static bool SendClipEvents(Transform from, string clipName)
+        {
+            bool found = false;
+            for (Transform t = from; t != null; t = t.parent)
+            {
+                foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+                {
+                    if (EngineHost.AnimationEvents.TryGetValue(mb.GetType().Name + "." + clipName, out KeyValuePair<float, string> clip))
+                    {
+                        found = true;
+                        foreach (string method in clip.Value.Split(','))
+                        {
+                            mb.Invoke(method.Trim(), clip.Key);
+                        }
+                    }
+                }
+            }
+            return found;
         }
     }
 

@@ -219,10 +219,26 @@ namespace Game.Tests
             Do("tap ComeBackBonusPopup(Clone)/okButton");
             // The daily login bonus (day 2 of the week: 5 pt), then the set of the sale period.
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/getPointLabel") == "5"));
+            // Its clip, as the result starts, counts the header's points up by the bonus.
+            Assert.Equal("55", Label("LoginBonusPopup(Clone)/headerPointLabel"));
+            Assert.True(Until(() => Label("LoginBonusPopup(Clone)/headerPointLabel") == "60", 5f));
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
             Assert.True(Until(() => Label("LoginBonusSetPopup(Clone)/TermLabel") == "2026-12-01 to 2027-01-31"));
+            Assert.StartsWith("Day 1: 5 pt\nDay 3: 30 pt\n\n2 days in total: 2 hearts\n", Label("LoginBonusSetPopup(Clone)/Label"));
             Do("tap LoginBonusSetPopup(Clone) OnCloseButton");
             Assert.Equal(55 + 10 + 20 + 5, user.FreePoint);
+
+            // With no story to go on, the start-up notices end with the day's score notice; opening it puts it away.
+            Transform popups = PlayerCommands.Resolve("UIRoot/MainCamera/PopupPanel").transform;
+            while (Until(() => popups.childCount > 0 && popups.GetChild(popups.childCount - 1).name.StartsWith("WebViewPopup"), 3f))
+            {
+                Do("tap WebViewPopup(Clone) OnCloseButton");
+            }
+            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            Assert.True(Until(() => Label("ScoreClearStoryPanel/ScoreClearStory/Caption") == "The Lighthouse Keeper opens at score 300"));
+            Assert.Equal("Theo Varga reached score 300", Label("ScoreClearStoryPanel/ScoreClearStory/Label"));
+            Do("tap ScoreClearStoryPanel/ScoreClearStory PlayHeartGetEffect");
+            Assert.True(Until(() => !Shows("ScoreClearStoryPanel"), 3f));
 
             // Starting again the same day gives nothing more.
             Start(keepData: true);
@@ -242,6 +258,8 @@ namespace Game.Tests
             user.GstoryContinue["101"] = 10102;
             user.LatestGstory = 101;
             user.LatestTitle = 1;
+            user.GiveUnlimitedTicket(1, "Day Pass", 24);
+            user.UnlimitedTicket["limit_time"] = System.DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss");   // it ran out overnight
             NextDay(user);
             Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/okButton")));
             Do("tap BeginnerLoginBonusPopup(Clone)/okButton");
@@ -250,8 +268,9 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("LoginBonusPopup(Clone)")));
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
 
-            // The day's two notices open in the web view one after the other, then the favourite titles' list;
-            // the user closes what comes up on top each time.
+            // The day's two notices open in the web view one after the other, then the favourite titles' list under the
+            // my room trial's notice; under them, the ticket that ran out (its "Finish" leads to the shop's word).
+            // The user closes what comes up on top each time.
             var seen = new System.Collections.Generic.List<string>();
             Transform popups = PlayerCommands.Resolve("UIRoot/MainCamera/PopupPanel").transform;
             while (Until(() => popups.childCount > 0, 3f) && seen.Count < 10)
@@ -260,12 +279,14 @@ namespace Game.Tests
                 WebViewObject web = null;   // the page the popup opened: the newest web view
                 GameObject newest = EngineHost.Roots().LastOrDefault(r => r.TryGetComponent(out WebViewObject _));
                 if (top.name == "WebViewPopup(Clone)" && newest != null) newest.TryGetComponent(out web);
-                seen.Add(web != null ? web.Url.Substring(0, web.Url.IndexOf('?')) : top.name);
-                Do("tap " + top.name + (top.name == "FavoriteTitleListPopup(Clone)" ? " OnTapCloseButton" : " OnCloseButton"));
+                seen.Add(web != null ? web.Url.Substring(0, web.Url.IndexOf('?')) : Label(top.name + "/Label") ?? Label(top.name + "/Panel/DateLabel") ?? top.name);
+                Do("tap " + top.name + (top.name == "FavoriteTitleListPopup(Clone)" ? " OnTapCloseButton" : top.name == "MessageSmallPopup(Clone)"
+                    ? (Shows(top.name + "/Buttons/RightButton") ? "/Buttons/RightButton" : "/Buttons/CenterButton") : " OnCloseButton"));
                 Do("wait 1");
             }
-            Assert.Equal(new[] { "https://webview-host.example/webview/news.php", "https://webview-host.example/webview/event_info.php", "FavoriteTitleListPopup(Clone)" },
-                seen.Where(x => !x.EndsWith("SalePopup(Clone)") && x != "LoginBonusSetPopup(Clone)").ToArray());
+            Assert.Equal(new[] { "https://webview-host.example/webview/news.php", "https://webview-host.example/webview/event_info.php", "Trial until 12/20",
+                    "FavoriteTitleListPopup(Clone)", "[0e1438]Day Pass (24:00:00) has run out.", "[0e1438]New tickets are on sale in the shop." },
+                seen.Where(x => !x.EndsWith("SalePopup(Clone)") && !x.StartsWith("Day 1:")).ToArray());
 
             // Then the panel to go on reading, which starts the chapter left off.
             Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The key"));
@@ -278,7 +299,52 @@ namespace Game.Tests
             Do("tap Controller/BackgroundPanel OnTapBackground");
             Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
             Do("wait 2");
-            Assert.False(Shows("WebViewPopup(Clone)") || Shows("FavoriteTitleListPopup(Clone)"));
+            Assert.False(Shows("WebViewPopup(Clone)") || Shows("FavoriteTitleListPopup(Clone)") || Shows("MyRoomStatusMessagePopup(Clone)"));
+        }
+
+        [Fact]
+        public void TheNextFreeChapterLeftAtTheClearSceneIsOfferedAtHomeOnce()
+        {
+            ToHome();
+            CurrentUser().SetTutorial(0, 1, 1);
+            // The Lighthouse Keeper's first chapter read to its end: the clear scene offers the next one, free.
+            string banner = Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/02";
+            Assert.True(Until(() => Shows(banner)));
+            Do("tap " + banner);
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
+            Do("tap StoryDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Do("wait 1");
+            Do("type NameInputPopup(Clone)/firstName Aoi");
+            Do("type NameInputPopup(Clone)/lastName Mori");
+            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
+            for (int i = 0; i < 5; i++)
+            {
+                Do("tap Controller/_TapArea");
+            }
+            Assert.True(Until(() => Label("NextStoryFreePopup/NextGstoryPanel/TitleLabel") == "The Lighthouse Keeper"));
+
+            // The app is closed there. On its next start Home first offers the chapter to go on with; closed, the
+            // next visit to Home offers the free one.
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The visitor"));
+            Do("tap ContinueStoryPanel OnCloseButton");
+            Assert.False(Shows("NextFreeStoryPanel"));
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => Label("NextFreeStoryPanel/NextFreeStory/Name") == "The Lighthouse Keeper"));
+            Do("tap NextFreeStoryPanel OnCloseButton");
+
+            // Once a start is enough: back at Home, it is not offered again.
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+            Do("wait 2");
+            Assert.False(Shows("NextFreeStoryPanel"));
         }
 
         [Fact]

@@ -391,5 +391,114 @@ namespace Game.Tests
             Assert.Equal(ends + 1, Requests("/api/story_end_api.php"));
             Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
         }
+
+        const string Clear = "StoryClearPopup(Clone)/";
+        const string Sale = Clear + "GStoryPopup/followExchange/";
+
+        // A reader without the story ends its free first chapter; the clear scene's offer of the next one is closed.
+        static void EndTheFreePart(string banner, string story, params string[] taps)
+        {
+            StartChapter(banner, story);
+            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("PlayScene") && Label("Controller/_TextLabel") != null && Label("Controller/_TextLabel") != ""));
+            foreach (string tap in taps)
+            {
+                Do("tap " + tap);
+                Do("wait 1");
+            }
+            Assert.True(Until(() => Shows(Clear + "NextStoryFreePopup/NextGstoryPanel/ReadButton")));
+            Do("tap " + Clear + "NextStoryFreePopup/CloseButton OnTapCloseutton");
+        }
+
+        // After the free part (story_end_api's gstory_popup_flag: the next chapter is locked for this reader) the
+        // story is offered for sale; its chapter alone is not sold, and the story bought with points reads on.
+        [Fact]
+        public void AtTheEndOfTheFreePartTheStoryIsOfferedAndBoughtReadsOn()
+        {
+            EndTheFreePart(Popular + "02", "The Lighthouse Keeper", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea");
+            Assert.True(Until(() => Label(Sale + "StoryObject/TitleLabel") == "The Lighthouse Keeper"));
+            Assert.StartsWith("Chapter 2: The visitor", Label(Sale + "StoryObject/MessageLabel"));
+            Assert.Equal("1022", LastParam("/api/story_end_next_detail_api.php", "next_chapter_id"));
+            Assert.Equal("All purchase: 30", Label(Sale + "ButtonObject/StoryPurchaseButton/Label"));
+            Assert.Equal("Chapter no purchase: 2", Label(Sale + "ButtonObject/ChapterPurchaseButton/Label"));
+            Assert.Contains("collider is off", Do("tap " + Sale + "ButtonObject/ChapterPurchaseButton"));
+
+            Do("tap " + Sale + "ButtonObject/StoryPurchaseButton");
+            Do("tap GstoryExchangePopup(Clone)/PointButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The visitor was soaked through and holding a key with a lighthouse engraved on it."));
+            Assert.Contains(102, CurrentUser().PurchasedGstories);
+            Assert.Equal(25, CurrentUser().Points);
+        }
+
+        // Issue 15: the offer of a story with coupons asks to use one; the clear scene's own coupon list wants a
+        // choice first, and the half-price coupon unlocks the story for 0 pt and its next chapter plays.
+        [Fact]
+        public void TheOfferAfterTheFreePartTakesACouponFromItsList()
+        {
+            const string List = "CouponNextStoryListPopup(Clone)/";
+            EndTheFreePart(Popular + "04", "Orchard at Dusk", "Controller/_TapArea", "Controller/_TapArea", "Controller/_ChoiceRoot/Choice0", "Controller/_TapArea", "Controller/_TapArea");
+            Assert.True(Until(() => Label(Sale + "StoryObject/TitleLabel") == "Orchard at Dusk"));
+            Do("tap " + Sale + "ButtonObject/StoryPurchaseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton OnTapExchangeButton");
+            Assert.Equal("Half-price story coupon", Label(List + "couponPanel/Grid/0000/Name"));
+            Assert.Equal("Beginner reading ticket", Label(List + "couponPanel/Grid/0001/Name"));
+
+            Do("tap " + List + "SelectButton");
+            Assert.Equal("[0e1438]Choose a coupon first.", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+
+            Do("tap " + List + "couponPanel/Grid/0000/TapField");
+            Do("tap " + List + "SelectButton");
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "0 pt"));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
+            Assert.Equal("901", LastParam("/api/post_exchange_item_api.php", "coupon_m_get_item_id"));
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlayScene" && LastParam("/api/get_script_api.php", "scenario_id") == "20202"));
+        }
+
+        // story_end_api's recommend_count (3): the client counts the clears, and from the third on, after a chapter
+        // with nothing to follow, shows stories related to the one read; the second clear shows none.
+        [Fact]
+        public void FromTheThirdClearALastChapterShowsRelatedStories()
+        {
+            ToHome();
+            CurrentUser().PurchasedGstories.Add(102);
+            Assert.True(Until(() => Shows(Popular + "02")));
+            Do("tap " + Popular + "02");
+            Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            GiveName();
+            for (int clear = 1; clear <= 3; clear++)
+            {
+                if (clear > 1)
+                {
+                    Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows(Detail + "StoryTab/StoryGrid/02")));
+                    Do("tap " + Detail + "StoryTab/StoryGrid/02");
+                }
+                Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The visitor was soaked through and holding a key with a lighthouse engraved on it."));
+                Do("tap Controller/_TapArea");
+                Do("tap Controller/_TapArea");
+                Do("tap Controller/_TapArea");
+                if (clear == 1)
+                {
+                    Assert.True(Until(() => Shows("ChallengeClearPopup(Clone)/closeZone")));
+                    Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
+                }
+                Assert.True(Until(() => Shows("ReviewPopup/ReviewPanel/Star4")));
+                Do("tap ReviewPopup/ReviewPanel/Star4");
+            }
+            Assert.True(Until(() => Label(Clear + "ReccomendPopup/ReccomendPanel/Table/202/StoryLabel") == "Orchard at Dusk"));
+            Assert.Equal("The Lighthouse Keeper", Label(Clear + "ReccomendPopup/ReccomendPanel/Table/102/StoryLabel"));
+            Assert.Equal("1", LastParam("/api/get_recommend_api.php", "title_id"));
+            Do("tap " + Clear + "ReccomendPopup/ReccomendPanel/Table/202");
+            Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/MessageLabel") == "The orchard's secret continues"));
+            Do("tap ReccomendDetailPopup(Clone) OnCloseButton");
+            Do("tap " + Clear + "ClosePanel OnTapCloseutton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
+        }
     }
 }

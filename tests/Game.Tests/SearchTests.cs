@@ -60,11 +60,15 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("StoryDetailPopup(Clone)")));
         }
 
-        [Fact]
-        public void AWebPagesInAppLinksOpenPopupsAndStartAStory()
+        // Home's feature tab: its third banner opens the server's page in the in-app web view.
+        internal static void OpenFeaturePage()
         {
-            // Home's feature tab: its third banner opens the server's page in the in-app web view.
             ToHome();
+            TapFeatureBanner();
+        }
+
+        internal static void TapFeatureBanner()
+        {
             const string Feature = "ScrollPanel/ContentsPanel/SlideContainer/FeatureContainer/Feature";
             Assert.True(Until(() =>
             {
@@ -74,7 +78,12 @@ namespace Game.Tests
             }));
             Do("tap " + Feature + "/ContentsTable/0002/BannerGrid/2");
             Assert.True(Until(() => Shows("WebViewPopup(Clone)") && Shows("OrchardAtDusk")));
+        }
 
+        [Fact]
+        public void AWebPagesInAppLinksOpenPopupsAndStartAStory()
+        {
+            OpenFeaturePage();
             Do("tap OrchardAtDusk");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Orchard at Dusk"));
             Do("tap StoryDetailPopup(Clone) OnCloseButton");
@@ -94,6 +103,60 @@ namespace Game.Tests
             Do("tap ReadTheFirstNight");
             Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene") && Requests("/api/get_script_api.php") > 0));
             Assert.Equal("10101", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+        }
+
+        [Fact]
+        public void AWebPagesCouponSetAndMissionLinksOpenTheirPopupsAndOnesWithoutTheirIdsDoNothing()
+        {
+            OpenFeaturePage();
+            const string Coupon = "CouponDetailPopup(Clone)/";
+            Do("tap HalfPriceCoupon");
+            Assert.True(Until(() => Label(Coupon + "commonObj/Name") == "Half-price story coupon"));
+            Do("tap " + Coupon + "closeButton OnCloseButton");
+            Do("tap ReadingTicket");
+            Assert.True(Until(() => Label(Coupon + "ticketContainer/NextStoryContainer/StoryLabel") == "The Lighthouse Keeper"));
+            Assert.Equal("Beginner reading ticket", Label(Coupon + "commonObj/Name"));
+            Do("tap " + Coupon + "closeButton OnCloseButton");
+            Assert.True(Until(() => !Shows("CouponDetailPopup(Clone)")));
+
+            Do("tap DuskAndLighthouseSet");
+            Assert.True(Until(() => Label("BundleDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/00001/Label") == "Orchard at Dusk"));
+            Assert.Equal("The Lighthouse Keeper", Label("BundleDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/00000/Label"));
+            Do("tap BundleDetailPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => !Shows("BundleDetailPopup(Clone)")));
+
+            // A coupon link without its type and a set link without its id open nothing.
+            int details = Requests("/api/get_coupon_detail_api.php");
+            Do("tap CouponWithoutType");
+            Do("tap SetWithoutId");
+            Do("wait 1");
+            Assert.False(Shows("CouponDetailPopup(Clone)") || Shows("BundleDetailPopup(Clone)"));
+            Assert.Equal(details, Requests("/api/get_coupon_detail_api.php"));
+
+            Do("tap Missions");
+            Assert.True(Until(() => Label("ChallengePopup(Clone)/ChallengeMenu/ScrollPanel/NormalChallengeContainer/Grid/00001/Name/Label") == "Top up once"));
+            Assert.Equal("Read one chapter", Label("ChallengePopup(Clone)/ChallengeMenu/ScrollPanel/NormalChallengeContainer/Grid/00000/Name/Label"));
+        }
+
+        [Fact]
+        public void AWebPagesMovieLinkPlaysItAndHomeOpensThePageAgain()
+        {
+            OpenFeaturePage();
+            // A trailer link without its movie plays nothing.
+            Do("tap TrailerWithoutMovie");
+            Do("wait 1");
+            Assert.False(Shows("DownloadMoviePanel(Clone)"));
+            Assert.Equal("HomeScene", EngineHost.ActiveScene);
+
+            bool sawMovie = false;
+            Do("tap OrchardTrailer");
+            Assert.True(Until(() => (sawMovie |= EngineHost.ActiveScene == "MovieScene") && EngineHost.ActiveScene == "HomeScene" && Shows("HarborTrailer")));
+            Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/movie/webview_movie/orchard_trailer.mp4"));
+            sawMovie = false;
+            Do("wait 2");
+            Do("tap HarborTrailer");
+            Assert.True(Until(() => (sawMovie |= EngineHost.ActiveScene == "MovieScene") && EngineHost.ActiveScene == "HomeScene" && Shows("OrchardTrailer")));
+            Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/movie/webview_movie/harbor_trailer.mp4"));
         }
 
         [Fact]

@@ -111,6 +111,41 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AWebPagesPassLinkOffersThePlansToJoinAndAMemberTheShopsPassTab()
+        {
+            StoreService.Reset();
+            SearchTests.OpenFeaturePage();
+            Tap("JoinThePass");
+            Assert.True(Until(() => Shows("ShopSubscriptionPopup(Clone)/AgeVerify")));
+            Tap("ShopSubscriptionPopup(Clone)/AgeVerify OnAgeType3Button");
+            const string Plan = "ShopSubscriptionPopup(Clone)/ShopMenu/Scroll/SubscribeContainer/30_BuyNewPlan/";
+            Assert.True(Until(() => Label(Plan + "BuyButton/Label") == "Join Story Pass Plus: ¥980 a month"));
+            Assert.Equal("350 pt", Label(Plan + "Texture/IconPoint/Item"));
+            Assert.Equal("150 pt + 35 hearts", Label(Plan + "Texture/IconHalf/Item"));
+
+            // Unpaid, the store cancels and nothing is sent; paid, the pass is joined and the shop shows the member.
+            Tap(Plan + "BuyButton");
+            Tap("ShopSubscriptionSelectPopup(Clone)/Scroll/IconPoint/Tap");
+            int purchases = Requests("/purchase_aos_api.php");
+            Tap("ShopSubscriptionConfirmPopup(Clone)/YesButton");
+            Assert.Equal(purchases, Requests("/purchase_aos_api.php"));
+            StoreService.SetPurchase("story_pass_plus");
+            Tap("ShopSubscriptionConfirmPopup(Clone)/YesButton");
+            Assert.True(Until(() => Label(Shop + "NewSubscriptionStatus/Label") == "Member" && !Shows("ShopSubscriptionPopup(Clone)")));
+            Assert.Equal("1", LastParam("/api/post_subscription_select_api.php", "m_subscription_select_id"));
+
+            // A member following the link again gets the shop on its pass tab.
+            Tap("ShopPopup(Clone) OnCloseButton");
+            Assert.True(Until(() => !Shows("ShopPopup(Clone)")));
+            // Joining closed the popups under the shop, the web page with them: its banner opens it again.
+            Assert.False(Shows("WebViewPopup(Clone)"));
+            SearchTests.TapFeatureBanner();
+            Tap("JoinThePass");
+            Assert.True(Until(() => Shows(Scroll + "SubscribeContainer/40_MemberInfo") && !Shows(Scroll + "PointContainer")));
+            Assert.False(Shows("ShopSubscriptionPopup(Clone)"));
+        }
+
+        [Fact]
         public void UnlimitedTicketsAreListedAndAPaidOneIsSentToTheServer()
         {
             OpenShopFromHeader();
