@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -77,6 +78,24 @@ namespace Game.Tests
             GameObject go = PlayerCommands.Resolve(path);
             UILabel label;
             return go != null && go.TryGetComponent(out label) ? label.text : null;
+        }
+
+        // The value of NAME in the last request on PATH.
+        public static string LastParam(string path, string name)
+        {
+            lock (Server.Received)
+            {
+                return Server.ReceivedOn(path).Last().Param(name);
+            }
+        }
+
+        // The server's record of the user of the latest request.
+        public static UserState CurrentUser()
+        {
+            lock (Server.Received)
+            {
+                return Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
+            }
         }
 
         public static int Requests(string path)

@@ -15,14 +15,6 @@ namespace Game.Tests
         const string Ranking = "ScrollPanel/ContentsPanel/SlideContainer/RankingContainer/Ranking/Ranking/StoryBannerTable/";
 
         // The server's record of the user this install registered.
-        static UserState CurrentUser()
-        {
-            lock (Server.Received)
-            {
-                return Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
-            }
-        }
-
         // Home with its first tab slid into place (a tab tap during the slide is dropped).
         static void Home()
         {

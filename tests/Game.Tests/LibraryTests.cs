@@ -9,14 +9,6 @@ namespace Game.Tests
     public class LibraryTests
     {
         // The server's record of the user this install registered.
-        static UserState CurrentUser()
-        {
-            lock (Server.Received)
-            {
-                return Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
-            }
-        }
-
         static void ToBookshelf()
         {
             Do("tap HeaderFooterPanel/footer/BookshelfButton");

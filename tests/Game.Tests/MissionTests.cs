@@ -17,14 +17,6 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
         }
 
-        static string LastParam(string path, string name)
-        {
-            lock (Server.Received)
-            {
-                return Server.ReceivedOn(path).Last().Param(name);
-            }
-        }
-
         static void OpenMissions()
         {
             ToHome();

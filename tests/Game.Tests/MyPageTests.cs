@@ -43,14 +43,6 @@ namespace Game.Tests
             }
         }
 
-        static string LastParam(string path, string name)
-        {
-            lock (Server.Received)
-            {
-                return Server.ReceivedOn(path).Last().Param(name);
-            }
-        }
-
         static UserState Me()
         {
             lock (Server.Received)

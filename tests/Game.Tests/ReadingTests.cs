@@ -13,23 +13,7 @@ namespace Game.Tests
         const string Name = "NameInputPopup(Clone)/";
         const string Chat = "Controller/_ChildRoot";
 
-        static string LastParam(string path, string name)
-        {
-            lock (Server.Received)
-            {
-                return Server.ReceivedOn(path).Last().Param(name);
-            }
-        }
-
         const string Popular = "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/";
-
-        static UserState CurrentUser()
-        {
-            lock (Server.Received)
-            {
-                return Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
-            }
-        }
 
         // From Home, a banner or story list opens the detail; its first chapter is started and a name given.
         static void StartChapter(string banner, string story)

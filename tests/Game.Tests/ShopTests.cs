@@ -20,14 +20,6 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
         }
 
-        static string LastParam(string path, string name)
-        {
-            lock (Server.Received)
-            {
-                return Server.ReceivedOn(path).Last().Param(name);
-            }
-        }
-
         // Home with its start-up popups opened (the shop goes above them).
         static void Home()
         {

@@ -11,22 +11,6 @@ namespace Game.Tests
         const string Detail = "StoryDetailPopup(Clone)/scrollPanel/";
         const string Info = Detail + "InformationPanel/";
 
-        static UserState CurrentUser()
-        {
-            lock (Server.Received)
-            {
-                return Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
-            }
-        }
-
-        static string LastParam(string path, string name)
-        {
-            lock (Server.Received)
-            {
-                return Server.ReceivedOn(path).Last().Param(name);
-            }
-        }
-
         // Home's first announce banner opens the detail of "Harbor Lights"; its tutorial is tapped away.
         static void OpenHarborLights()
         {
