@@ -1,4 +1,5 @@
-// Stands in for unity-webview's WebViewObject: keeps the page address, margins and visibility and prints them; there is no browser.
+// Stands in for unity-webview's WebViewObject: keeps the page address, margins and visibility and prints them; there is
+// no browser: the page is fetched and each of its in-app ("unity:") links becomes a child object a tap follows.
 using System;
 using UnityEngine;
 
