@@ -59,12 +59,12 @@ namespace Game.Tests
             Assert.Equal("Ends 1/31 23:59", Label("Controller/eventGrid/1/EndDateLabel"));
 
             OpenEvent(1);
-            Assert.Equal("Gacha event discount free play: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
-            Assert.Equal("Gacha event item complete number: 4", Label("Controller/infoItemComplete/Meter/MeterNumber/MaxLabel"));
+            Assert.Equal("Free draws: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
+            Assert.Equal("/4", Label("Controller/infoItemComplete/Meter/MeterNumber/MaxLabel"));
             Do("tap Controller/backSceneButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventListScene" && Label("Controller/eventGrid/2/TitleLabel") != null));
             OpenEvent(2);
-            Assert.Equal("Gacha event release gacha point: 40", Label("Controller/gachaTexture/GachaCaption/ReleaseBackGround/Label"));
+            Assert.Equal("40 pt to unlock", Label("Controller/gachaTexture/GachaCaption/ReleaseBackGround/Label"));
             Assert.Equal("2", Server.ReceivedOn("/api/gacha_top_api.php").Last().Param("m_gacha_series_id"));
         }
 
@@ -85,7 +85,7 @@ namespace Game.Tests
 
             // Two draws for 10 hearts: the list of both prizes, the meter at 3 of 4.
             Do("tap Controller/eventTopButtonObject OnEventTopButton");
-            Assert.True(Until(() => Label(Top + "MultiGachaTexture/GachaCaption/GachaBackGround/Label") == "Gacha event gacha use heart: 10"));
+            Assert.True(Until(() => Label(Top + "MultiGachaTexture/GachaCaption/GachaBackGround/Label") == "Uses 10 hearts"));
             Do("tap " + Top + "MultiGachaTexture");
             Assert.Equal("Hearts: 10 → 0", Label(Exchange + "UseHeartLabel"));
             Draw();
@@ -98,7 +98,7 @@ namespace Game.Tests
             // Juniper's coat: her room is not open yet, so the closet button tells so.
             Do("tap Controller/effectController/itemGrid/00");
             Do("tap " + Detail + "GoButton");
-            Assert.Equal("Gacha item detail notice header: Juniper Holt", Label("GachaItemDetailNoticePopup(Clone)/Header"));
+            Assert.Equal("Juniper Holt is locked", Label("GachaItemDetailNoticePopup(Clone)/Header"));
             Do("tap GachaItemDetailNoticePopup(Clone) OnCloseButton");
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
 
@@ -118,7 +118,7 @@ namespace Game.Tests
         {
             ToEventList();
             FreeDrawThenTop();
-            Assert.Equal("Gacha event coupon balloon", Label(Top + "SubGachaTexture/CouponBalloon/Label"));
+            Assert.Equal("Coupon available!", Label(Top + "SubGachaTexture/CouponBalloon/Label"));
             Do("tap " + Top + "SubGachaTexture");
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             const string coupons = "CouponGachaListPopup(Clone)/";
@@ -160,7 +160,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label("Controller/eventGrid/2/TitleLabel") != null));
             OpenBackNumber(2);
             Assert.Equal("15", Label("HeaderFooterPanel/header/PointLabel"));
-            Assert.Equal("Gacha event discount free play: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
+            Assert.Equal("Free draws: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
         }
 
         // Event N's release: its popup, the confirmation, the success message → its top, now running.
@@ -172,7 +172,7 @@ namespace Game.Tests
             Assert.Equal("Points: 55 pt → 15 pt", Label("GachaReleaseExchangePopup(Clone)/UseHeartLabel"));
             Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
             Do("wait 1");
-            Assert.Equal("[0e1438]Gacha release success: Winter Tales", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]\"Winter Tales\" is now unlocked.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/FreeGachaObject")));
         }
@@ -227,10 +227,10 @@ namespace Game.Tests
             Do("tap Controller/eventTopButtonObject OnEventTopButton");
             Do("wait 1");
             Assert.Equal("My room bonus chance message 2: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
-            Assert.Equal("My room bonus chance box: 5", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));
+            Assert.Equal("5 hearts", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));
             Assert.Equal("GachaEventResultScene", EngineHost.ActiveScene);
             Do("tap MyRoomBonusChancePopup(Clone) OnCancelButton");
-            Assert.Equal("[0e1438]My room bonus chance remind", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]If you close this, the bonus chance will be lost. Close anyway?", Label("MessageSmallPopup(Clone)/Label"));
             int rejects = Requests("/api/post_bonus_chance_reject_api.php");
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene"));

@@ -177,7 +177,7 @@ namespace Game.Tests
             Assert.Equal("Hale Ada", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/NameLabel"));
             Assert.Equal("1995/07/23", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/BirthdayLabel"));
             Do("tap " + Check + "ProfileCheck/ButtonRegist OnRegistButton");
-            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Story review check complete"));
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
             Assert.Equal("2", LastParam("/api/profile_edit_api.php", "profile_image_id"));
             Do("tap " + Popup + "/Buttons/CenterButton");
 
@@ -298,7 +298,7 @@ namespace Game.Tests
             Do("tap StoryReviewReportPopup(Clone)/ButtonRegist OnPressOkButton");
             Assert.True(Until(() => Label(Check + "ReportCheck/ScrollPanel/ReportComment") == "Names a real person."));
             Do("tap " + Check + "ReportCheck/ButtonRegist OnRegistButton");
-            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Story review check complete"));
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.True(Until(() => !Shows("StoryReviewReportPopup(Clone)") && Row("Night owl") != null));
             var report = Server.ReviewReports.Last();
@@ -327,7 +327,7 @@ namespace Game.Tests
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What a stupid ending");
             Do("tap " + block + "ReviewComment/ScrollPanel/Comment OnChangeComment");
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton OnTapEdit");
-            Assert.True(Until(() => Label(Check + "ReviewCheck/NoteLabel") == "Story review check NG word"));
+            Assert.True(Until(() => Label(Check + "ReviewCheck/NoteLabel") == "Your review contains words that cannot be used."));
             Assert.Contains("collider is off", Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton"));
             Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
 
@@ -336,7 +336,7 @@ namespace Game.Tests
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton OnTapEdit");
             Assert.True(Until(() => Label(Check + "ReviewCheck/ScrollPanel/ReviewText") == "What an ending" && Label(Check + "ReviewCheck/NoteLabel") == ""));
             Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton");
-            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Story review check complete"));
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.True(Until(() => !Shows("StoryReviewEditPopup(Clone)") && Label(Reviews + "000/Info/ReviewTitle") == "Stayed up late"));
             Assert.Equal("What an ending", Label(Reviews + "000/Review/ReviewComment"));

@@ -119,10 +119,10 @@ namespace Game.Tests
             Do("tap " + coffee + "BuyButton");
             Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 0");
             Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
-            Assert.Equal("[0e1438]My room coffee input error", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]Please enter a number from 1 to 999.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 2");
-            Assert.Equal("My room coffee exchange point: 35", Label("MyRoomCoffeeExchangePopup(Clone)/Panel/Point/AfterLabel"));
+            Assert.Equal("35 pt", Label("MyRoomCoffeeExchangePopup(Clone)/Panel/Point/AfterLabel"));
             Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
             Do("wait 1");
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
@@ -152,7 +152,7 @@ namespace Game.Tests
             TapChara();
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
-            Assert.Equal("My room coffee reward count: 2", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
+            Assert.Equal("2 left today", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
             int rewards = Requests("/api/reward_play_api.php");
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "My room his touch: 5"));
@@ -169,7 +169,7 @@ namespace Game.Tests
             Do("wait 1");
             const string memory = "MyRoomMemoryPopup(Clone)/";
             Assert.Equal("Harbor Lights", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00001/Story"));
-            Assert.Equal("Room memory popup no story", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00002/NoLabel"));
+            Assert.Equal("Not unlocked yet", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00002/NoLabel"));
             Assert.Equal("1/2", Label(memory + "PossessionNumber"));
             Do("tap " + memory + "TabPanel/MessageTab");
             Do("wait 1");
@@ -206,7 +206,7 @@ namespace Game.Tests
             const string closet = "MyRoomClosetPopup(Clone)/";
             Assert.Equal("Lantern festival coat", Label(closet + "ScrollPanel/DressContainer/Table/Grid/00001/ItemName"));
             Do("tap " + closet + "SettingButton/Button");
-            Assert.Equal("[0e1438]My room closet popup no change item", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]Nothing has been changed.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
 
             Do("tap " + closet + "TabPanel/BackGroundTab");
@@ -222,7 +222,7 @@ namespace Game.Tests
             Do("wait 1");
             Do("tap " + closet + "ScrollPanel/BackGroundContainer/Table/Grid/00001");
             Do("tap " + closet + "SettingButton/Button");
-            Assert.Equal("[0e1438]My room closet popup change item: Harbor at dawn\n", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]Change to the following?\nHarbor at dawn\n", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyRoomScene" && Label(Room + "/Info/Name/Label") == "Mina Calder"));
             ReceivedRequest set = Server.ReceivedOn("/api/myroom_setting_api.php").Last();

@@ -284,7 +284,7 @@ namespace Game.Tests
             Do("tap Controller/_TapArea");
             Do("tap Controller/_TapArea");
             Do("tap Controller/_TapArea");
-            Assert.True(Until(() => Label("ChallengeClearPopup(Clone)/message/GetItemLabel") == "Challenge clear point get: 5"));
+            Assert.True(Until(() => Label("ChallengeClearPopup(Clone)/message/GetItemLabel") == "You got 5 pt!"));
             Assert.Equal("Read on", Label("ChallengeClearPopup(Clone)/header/Label"));
             Assert.Equal(points + 5, CurrentUser().Points);
             Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
@@ -402,8 +402,8 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Sale + "StoryObject/TitleLabel") == "The Lighthouse Keeper"));
             Assert.StartsWith("Chapter 2: The visitor", Label(Sale + "StoryObject/MessageLabel"));
             Assert.Equal("1022", LastParam("/api/story_end_next_detail_api.php", "next_chapter_id"));
-            Assert.Equal("All purchase: 30", Label(Sale + "ButtonObject/StoryPurchaseButton/Label"));
-            Assert.Equal("Chapter no purchase: 2", Label(Sale + "ButtonObject/ChapterPurchaseButton/Label"));
+            Assert.Equal("All chapters: 30 pt", Label(Sale + "ButtonObject/StoryPurchaseButton/Label"));
+            Assert.Equal("Chapter 2: not sold separately", Label(Sale + "ButtonObject/ChapterPurchaseButton/Label"));
             Assert.Contains("collider is off", Do("tap " + Sale + "ButtonObject/ChapterPurchaseButton"));
 
             Do("tap " + Sale + "ButtonObject/StoryPurchaseButton");

@@ -264,7 +264,7 @@ namespace Game.Tests
             OpenHarborLights();
             NextStory("The Lighthouse Keeper");
             Do("tap " + Detail + "SNSPanel/GiftButton OnTapGiftButton");
-            Assert.Equal("[0e1438]Gift remind: The Lighthouse Keeper", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]Send \"The Lighthouse Keeper\" as a gift?", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             const string gift = "GiftPopup(Clone)/";
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId 39393939");

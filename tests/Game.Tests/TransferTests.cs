@@ -110,13 +110,13 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("TransferPopup(Clone)")));
             int registers = Requests("/api/user_transfer_info_register_api.php");
             Register("abc", "secret1");
-            Assert.Equal("[0e1438]Transfer info error", Label(Popup + "/Label"));
+            Assert.Equal("[0e1438]Please enter an ID and password of 6 to 24 letters or numbers. The two passwords must match.", Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/CenterButton");
 
             Do("type register_input_id/Label taken77");
             Do("tap TransferInfo/Button_register OnRegisterButton");
             Do("tap " + Popup + "/Buttons/LeftButton");
-            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Transfer ID duplicate"));
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]This ID is already in use. Please choose another one."));
             Assert.Equal(registers, Requests("/api/user_transfer_info_register_api.php"));
         }
 
