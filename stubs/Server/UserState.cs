@@ -155,6 +155,17 @@ public class UserState
         Tutorials.Add(new[] { displayFlag, titleId, tutorialId });
     }
 
+    // Adds the entries to the object under key in d (made when d has none).
+    static void AddEntries(JsonObject d, string key, IEnumerable<KeyValuePair<string, int>> entries)
+    {
+        JsonObject o = d[key] as JsonObject ?? new JsonObject();
+        foreach (var kv in entries)
+        {
+            o[kv.Key] = kv.Value;
+        }
+        d[key] = o;
+    }
+
     /// <summary>common_user_data (PROTOCOL.md §3) as this user stands now.</summary>
     public JsonObject CommonUserData(GameServer server)
     {
@@ -183,37 +194,12 @@ public class UserState
             purchased.Add(g);
         }
         d["purchase_gstory_list"] = purchased;
-        JsonObject fav = d["title_favorite_list"] as JsonObject ?? new JsonObject();
-        foreach (var kv in TitleFavorites.Where(x => x.Value == 1))
-        {
-            fav[kv.Key] = kv.Value;
-        }
-        d["title_favorite_list"] = fav;
-        JsonObject tc = d["title_continue"] as JsonObject ?? new JsonObject();
-        foreach (var kv in TitleContinue)
-        {
-            tc[kv.Key] = kv.Value;
-        }
-        d["title_continue"] = tc;
-        JsonObject tcg = d["title_continue_gstory"] as JsonObject ?? new JsonObject();
-        foreach (var kv in TitleContinueGstory)
-        {
-            tcg[kv.Key] = kv.Value;
-        }
-        d["title_continue_gstory"] = tcg;
-        JsonObject gc = d["gstory_continue"] as JsonObject ?? new JsonObject();
-        foreach (var kv in GstoryContinue)
-        {
-            gc[kv.Key] = kv.Value;
-        }
-        d["gstory_continue"] = gc;
+        AddEntries(d, "title_favorite_list", TitleFavorites.Where(x => x.Value == 1));
+        AddEntries(d, "title_continue", TitleContinue);
+        AddEntries(d, "title_continue_gstory", TitleContinueGstory);
+        AddEntries(d, "gstory_continue", GstoryContinue);
         // The chapter to continue with is played in its own mode: chat and comic chapters by their story type.
-        JsonObject gct = d["gstory_continue_chapter_story_type"] as JsonObject ?? new JsonObject();
-        foreach (var kv in GstoryContinue.Where(x => ContinueStoryType.ContainsKey(x.Value.ToString())))
-        {
-            gct[kv.Key] = ContinueStoryType[kv.Value.ToString()];
-        }
-        d["gstory_continue_chapter_story_type"] = gct;
+        AddEntries(d, "gstory_continue_chapter_story_type", GstoryContinue.Where(x => ContinueStoryType.ContainsKey(x.Value.ToString())).Select(kv => new KeyValuePair<string, int>(kv.Key, ContinueStoryType[kv.Value.ToString()])));
         // A title's continue entry has both its story types (the title page reads them for every title read on):
         // the chapter's own (0 when a plain chapter), and the kind of story (0: a story of the title, no special one).
         JsonObject tct = d["title_continue_chapter_story_type"] as JsonObject ?? new JsonObject();

@@ -16,12 +16,7 @@ namespace Game.Tests
         // Home → footer My Room (the trial notice and touch tutorial closed) → the event button → the event list.
         static void ToEventList()
         {
-            ToHome();
-            Do("tap HeaderFooterPanel/footer/VipButton");
-            Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
-            Do("wait 1");
-            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
-            Do("tap ScrollPanel/TouchTutorialPanel/Background");
+            MyRoomTests.ToMyRoom();
             Do("tap " + Room + "/EventsBotton OnTapEventButton");
             Assert.True(Until(() => Label("Controller/eventGrid/1/TitleLabel") != null));
         }

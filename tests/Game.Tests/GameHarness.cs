@@ -61,6 +61,13 @@ namespace Game.Tests
             return PlayerCommands.Execute(command);
         }
 
+        // A tap that must land; then the animations it starts are let run.
+        public static void Tap(string what)
+        {
+            Assert.StartsWith("tapped", Do("tap " + what));
+            EngineHost.RunSeconds(2f);
+        }
+
         // Runs frames until the condition holds (false after maxSeconds of game time).
         public static bool Until(Func<bool> condition, float maxSeconds = 30f)
         {

@@ -10,13 +10,6 @@ namespace Game.Tests
     {
         const string Menu = "ChallengePopup(Clone)/ChallengeMenu/";
 
-        // A tap that must land; then the animations it starts are let run.
-        static void Tap(string what)
-        {
-            Assert.StartsWith("tapped", Do("tap " + what));
-            EngineHost.RunSeconds(2f);
-        }
-
         static void OpenMissions()
         {
             ToHome();

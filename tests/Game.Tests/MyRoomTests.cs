@@ -11,7 +11,7 @@ namespace Game.Tests
         const string Room = "UIRoot/MainCamera/ScrollPanel";
 
         // Home → footer My Room; the trial notice that opens on the first visit is closed.
-        static void ToMyRoom()
+        internal static void ToMyRoom()
         {
             ToHome();
             Do("tap HeaderFooterPanel/footer/VipButton");

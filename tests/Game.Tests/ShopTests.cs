@@ -13,13 +13,6 @@ namespace Game.Tests
         const string Scroll = Shop + "ShopScroll/";
         const string Tabs = Shop + "TabPanel/ShopTab/";
 
-        // A tap that must land; then the tab/popup animations it starts are let run.
-        static void Tap(string what)
-        {
-            Assert.StartsWith("tapped", Do("tap " + what));
-            EngineHost.RunSeconds(2f);
-        }
-
         // Home with its start-up popups opened (the shop goes above them).
         static void Home()
         {
