@@ -221,7 +221,7 @@ namespace Game.Tests
             Draw();
             Do("tap Controller/eventTopButtonObject OnEventTopButton");
             Do("wait 1");
-            Assert.Equal("My room bonus chance message 2: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
+            Assert.Equal("Become a member now to get free draws: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
             Assert.Equal("5 hearts", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));
             Assert.Equal("GachaEventResultScene", EngineHost.ActiveScene);
             Do("tap MyRoomBonusChancePopup(Clone) OnCancelButton");

@@ -59,7 +59,7 @@ namespace Game.Tests
             ToHome();
             CurrentUser().GstoryContinue["102"] = 10202;
             ToBookshelf();
-            Assert.Equal("Read more", Label("Controller/scrollPanel/StoryGrid/0000/ReadButton/Label"));
+            Assert.Equal("Continue reading", Label("Controller/scrollPanel/StoryGrid/0000/ReadButton/Label"));
             int scripts = Requests("/api/get_script_api.php");
             Do("tap Controller/scrollPanel/StoryGrid/0000/ReadButton");
             Assert.True(Until(() => Requests("/api/get_script_api.php") > scripts));

@@ -239,7 +239,7 @@ namespace Game.Tests
             // Turning every notice off is asked first; No changes nothing.
             int regs = Requests("/api/push_regist_api.php");
             Do("tap " + Push + "allNotification OnTapAllNotificationButton");
-            Assert.Equal("Notification attention", Label(Push + "guidePanel/AttentionMessage"));
+            Assert.Equal("Turn off all notifications? You may miss news and free stories.", Label(Push + "guidePanel/AttentionMessage"));
             Do("tap " + Push + "guidePanel/AttentionMessage/Buttons/RightButton OnCloseGuidePanel");
             EngineHost.RunSeconds(1f);
             Assert.Equal(regs, Requests("/api/push_regist_api.php"));

@@ -48,7 +48,7 @@ namespace Game.Tests
             Assert.Contains(Label(Room + "/RandomComment"), new[] { "You came! I saved you a seat by the window.", "Did you hear that? Oh, it's just the gulls." });
             Do("wait 4");
             Assert.Equal("60/100", Label(Room + "/Info/Score/Label"));
-            Assert.Equal("My room his touch: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
+            Assert.Equal("Taps until his break: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
 
             TapChara();
             Assert.Equal("New lines from Mina", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
@@ -89,7 +89,7 @@ namespace Game.Tests
             Do("tap " + list + "002");
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Do("tap MyRoomCharaReleasePopup(Clone)/UseButton OnTapUseButton");
-            Assert.Equal("My room character exchange shortage", Label("MyRoomCharaExchangePopup(Clone)/ShortageInfoLabel"));
+            Assert.Equal("Not enough points.", Label("MyRoomCharaExchangePopup(Clone)/ShortageInfoLabel"));
             Do("tap MyRoomCharaExchangePopup(Clone)/ExchangeButton");
             Do("wait 1");
             Assert.Equal("Not enough to exchange", Label("ExchangePopup(Clone)/ExchangeContainer/MessageLabel"));
@@ -98,7 +98,7 @@ namespace Game.Tests
 
             Do("tap " + list + "001");
             Do("tap MyRoomCharaListPopup(Clone)/CharaChangeButton/Button");
-            Assert.Equal("[0e1438]My room character list popup confirm: Juniper Holt", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]Change your room's character to Juniper Holt?", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
             Assert.Equal("21", Server.ReceivedOn("/api/myroom_setting_api.php").Last().Param("chara_id"));
@@ -138,7 +138,7 @@ namespace Game.Tests
             Do("wait 1");
             Assert.Equal("01:00:00", Label(coffee + "Time/BeforeLabel"));
             Do("tap " + coffee + "UseButton");
-            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "My room his touch: 5"));
+            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
             Assert.Equal("4", Label(coffee + "ItemCount/BeforeLabel"));
@@ -155,7 +155,7 @@ namespace Game.Tests
             Assert.Equal("2 left today", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
             int rewards = Requests("/api/reward_play_api.php");
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
-            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "My room his touch: 5"));
+            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
             Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
         }
 

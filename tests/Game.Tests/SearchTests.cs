@@ -173,7 +173,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background")));
             Do("tap Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Shows("TopContainer/PrologueButtonGrid/0")));
-            Assert.Equal("[ffffff]Continue scenario name: Chapter 2: The key", Label("TopContainer/PrologueButtonGrid/0/ContinueTitleLabel"));
+            Assert.Equal("[ffffff]Continue from: Chapter 2: The key", Label("TopContainer/PrologueButtonGrid/0/ContinueTitleLabel"));
 
             // The main story: the title's two characters, each with their stories.
             const string Main = "MainContainer/";
@@ -194,7 +194,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
             Assert.Equal("102", Server.ReceivedOn("/api/get_coupon_list_api.php").Last().Param("m_gstory_id"));
             Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
-            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "Exchange episode name: The Lighthouse Keeper"));
+            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
             Do("tap GstoryExchangePopup(Clone) OnCloseButton");
 
             // Back on the top, "continue" starts the chapter the reading stopped at.

@@ -72,7 +72,7 @@ namespace Game.Tests
             Assert.Equal("25", Label("HeaderFooterPanel/header/PointLabel"));
             Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
             Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The visitor\n(Unlocked)"));
-            Assert.Equal("Read more", Label(Info + "Button2/Label"));
+            Assert.Equal("Continue reading", Label(Info + "Button2/Label"));
 
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel"));
@@ -325,7 +325,7 @@ namespace Game.Tests
             CurrentUser().PlayLimited.Add(102);
             CurrentUser().FreePoint = 5;
             OpenFromHome("02", "The Lighthouse Keeper");
-            Assert.Equal("Read chapter Chapter 2: The visitor", Label(Info + "Button2/Label"));
+            Assert.Equal("Read Chapter 2: The visitor", Label(Info + "Button2/Label"));
             Assert.EndsWith(" left", Label(Info + "Button2/Remaining"));
 
             Do("tap " + Info + "Button2");
@@ -334,7 +334,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("ShopPopup(Clone)")));
             Assert.Equal(5, CurrentUser().Points);
             Do("tap ShopPopup(Clone) OnCloseButton");
-            Assert.True(Until(() => Label(Info + "Button2/Label") == "Read chapter Chapter 2: The visitor"));
+            Assert.True(Until(() => Label(Info + "Button2/Label") == "Read Chapter 2: The visitor"));
 
             CurrentUser().FreePoint = 55;
             Do("tap " + Info + "Button2");
