@@ -12,6 +12,7 @@ public static class SessionData
     /// <summary>
     /// The values of one scenario's progress. A new script response writes them again, so they are
     /// cleared before it; the chat and comic flags set by the caller that started the story stay.
+    /// The ids the script was asked for go too, so the next caller that names only its story gets it.
     /// </summary>
     private static readonly SessionDataKey[] SCENARIO_KEYS =
     {
@@ -20,6 +21,10 @@ public static class SessionData
         SessionDataKey.BRANCH_SCORE,
         SessionDataKey.SCORE,
         SessionDataKey.SCORE_BASE_LIST,
+        SessionDataKey.STORY_SCENARIO_ID,
+        SessionDataKey.STORY_GSTORY_ID,
+        SessionDataKey.STORY_TITLE_ID,
+        SessionDataKey.STORY_CHAPTER_ID,
     };
 
     /// <summary>

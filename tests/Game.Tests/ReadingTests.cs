@@ -417,6 +417,23 @@ namespace Game.Tests
             Assert.Equal(25, CurrentUser().Points);
         }
 
+        // Issue 32: closing the sale offer leads to free stories; one read from its detail is asked for by its story id
+        // alone and plays from its start, not the chapter read before.
+        [Fact]
+        public void AFreeStoryOfferedAfterTheFreePartPlaysThatStory()
+        {
+            const string Free = Clear + "FreeGstoryRecommendPopup/Table/201";
+            EndTheFreePart(Popular + "02", "The Lighthouse Keeper", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea");
+            Assert.True(Until(() => Shows(Sale + "ButtonObject/StoryPurchaseButton")));
+            Do("tap " + Clear + "ClosePanel OnTapCloseutton");
+            Assert.True(Until(() => Label(Free + "/StoryLabel") == "Gears in Bloom"));
+            Do("tap " + Free);
+            Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/TitleLabel") == "Gears in Bloom"));
+            Do("tap ReccomendDetailPopup(Clone) OnStoryButton");
+            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("PlayScene") && Label("Controller/_TextLabel") == "Juniper unscrews the bark panel of the oldest tree."));
+            Assert.Equal("0 201", LastParam("/api/get_script_api.php", "scenario_id") + " " + LastParam("/api/get_script_api.php", "gstory_id"));
+        }
+
         // Issue 15: the offer of a story with coupons asks to use one; the clear scene's own coupon list wants a
         // choice first, and the half-price coupon unlocks the story for 0 pt and its next chapter plays.
         [Fact]
