@@ -51,7 +51,7 @@ public class SelectPrologueTutorialConfirmPopup : MonoBehaviour
         //ボタン戻る
         var eventDelegate = new EventDelegate(this, "OnTapBackButton");
         // The method is looked up by name, so renaming OnTapBackButton breaks the button.
-        backButton.GetComponent<UIEventTrigger>().onClick.Add(eventDelegate);
+        EventDelegate.Set(backButton.GetComponent<UIEventTrigger>().onClick, eventDelegate);
 
         //ボタンOK
         var okButtonEventDelegate = new EventDelegate(this, "OnTapOkButton");
@@ -59,7 +59,7 @@ public class SelectPrologueTutorialConfirmPopup : MonoBehaviour
         // title id and index 1 is the layout.
         okButtonEventDelegate.parameters[0].value = titleId;
         okButtonEventDelegate.parameters[1].value = layoutDto;
-        okButton.GetComponent<UIEventTrigger>().onClick.Add(okButtonEventDelegate);
+        EventDelegate.Set(okButton.GetComponent<UIEventTrigger>().onClick, okButtonEventDelegate);
     }
 
     //OKボタンがおされたらチュートリアルを起動する

@@ -172,6 +172,12 @@ public class EventDelegate
         return added;
     }
 
+    public static void Set(List<EventDelegate> list, EventDelegate del)
+    {
+        list.Clear();
+        list.Add(del);
+    }
+
     public static EventDelegate Set(List<EventDelegate> list, Callback callback)
     {
         EventDelegate del = new EventDelegate(callback);

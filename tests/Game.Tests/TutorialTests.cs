@@ -157,8 +157,11 @@ namespace Game.Tests
             Assert.Equal("The Clockwork Orchard", Label(List + "confirmPopupTemp/ConfirmPopup/titleLabel"));
             Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Sent("/api/get_script_api.php").Count > 0));
-            Assert.Equal("201", Sent("/api/get_script_api.php").Last().Param("gstory_id"));
-            Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "1" && r.Param("display_flag") == "1");
+            EngineHost.RunSeconds(3f);
+            // Only the confirmed prologue starts, once (issue 32: the first choice's OK stayed wired).
+            Assert.Equal("201", Assert.Single(Sent("/api/get_script_api.php")).Param("gstory_id"));
+            ReceivedRequest regist = Assert.Single(Sent("/api/tutorial_regist_api.php"));
+            Assert.Equal("1 1", regist.Param("tutorial_id") + " " + regist.Param("display_flag"));
         }
     }
 }
