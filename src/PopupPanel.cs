@@ -5,6 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The one panel every popup is shown under (see CommonPopupManager). Open popups form a stack:
 /// Show puts a new popup on top, Close removes the top one and then runs its close callback.
+/// Once a close callback has shown a popup, that popup is the one to see: the other closes of the
+/// same callback chain (e.g. the caller closing its own popup again) leave the stack as it is.
 /// </summary>
 public class PopupPanel : MonoBehaviour
 {
@@ -29,6 +31,12 @@ public class PopupPanel : MonoBehaviour
 
     private List<PopupData> popupList = new List<PopupData>();
 
+    /// <summary>
+    /// How many close callbacks are running, and whether one of them has shown a popup.
+    /// </summary>
+    private int closeDepth;
+    private bool shownByClose;
+
     void Awake()
     {
         gameObject.name = "PopupPanel";
@@ -52,6 +60,7 @@ public class PopupPanel : MonoBehaviour
         data.popup = popup;
         data.close = close;
         popupList.Add(data);
+        shownByClose |= closeDepth > 0;
         return popup;
     }
 
@@ -60,7 +69,7 @@ public class PopupPanel : MonoBehaviour
     /// </summary>
     public void Close()
     {
-        if (popupList.Count == 0)
+        if (popupList.Count == 0 || shownByClose)
         {
             return;
         }
@@ -73,7 +82,16 @@ public class PopupPanel : MonoBehaviour
         Destroy(data.popup, CLOSE_SECONDS);
         if (data.close != null)
         {
-            data.close();
+            closeDepth++;
+            try
+            {
+                data.close();
+            }
+            finally
+            {
+                closeDepth--;
+                shownByClose &= closeDepth > 0;
+            }
         }
     }
 }
