@@ -352,6 +352,11 @@ public class GachaPlayDao
                         foreach (IDictionary<String, Object> getItemInfo in list)
                         {
                             getItemInfoList.Add(new GetItemInfoDto(getItemInfo));
+                            // The debug panel's gacha auto-play lists each prize it drew on its result page.
+                            if (DebugPanelRe.IsDebugGachaPlay)
+                            {
+                                SessionData.Set(SessionDataKey.DEBUG_GCHA_RESULT, SessionData.Get<string>(SessionDataKey.DEBUG_GCHA_RESULT) + getItemInfoList[getItemInfoList.Count - 1].ItemName + "\n");
+                            }
                         }
                     }
                 }
