@@ -14,6 +14,10 @@ public static class Program
             {
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", args[i + 1]);
             }
+            if (args[i] == "--webview")
+            {
+                Environment.SetEnvironmentVariable("GAME_WEBVIEW_URL", args[i + 1]);
+            }
             if (args[i] == "--scene")
             {
                 scene = args[i + 1];
