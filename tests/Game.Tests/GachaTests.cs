@@ -192,6 +192,8 @@ namespace Game.Tests
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
             Do("tap Controller/scrollPanel/Odds/Button");
             Assert.True(Shows("WebViewPopup(Clone)"));
+            // The odds page shows the figures its address carries, each encoded by the caller and again by the web view.
+            Assert.Contains("Text#2 \"Normal: 70%\"", Do("tree " + Object.FindObjectOfType<WebViewObject>().name));
             Do("tap WebViewPopup(Clone) OnCloseButton");
 
             // The second (and last) prize completes the illustration, which is then saved.

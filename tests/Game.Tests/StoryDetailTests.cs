@@ -56,6 +56,15 @@ namespace Game.Tests
             Do("tap " + Detail + "PreviousPanel/PreviousStoryButton OnTapPreviousStory");
             Assert.True(Until(() => Label(Info + "StoryLabel") == "Harbor Lights"));
             Assert.Equal("Remove from cart", Label(Info + "Button3/Label"));
+
+            // The title guide, a page of the code's own web host, comes from the server stand-in: the guide of the story's
+            // title, whose links act.
+            Do("tap " + Info + "Button0 OnTapTitleGuide");
+            WebViewObject guide = EngineHost.Roots().Last(r => r.TryGetComponent(out WebViewObject _)).GetComponent<WebViewObject>();
+            Assert.StartsWith("https://webview-host.example/webview/common_title.php?", guide.Url);
+            Assert.Contains("Heading \"Guide: Lanterns over Harbor Street\"", Do("tree " + guide.name));
+            Do("tap " + guide.name + "/TitlePage");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "Lanterns over Harbor Street"));
         }
 
         [Fact]
