@@ -79,6 +79,12 @@ public class PopupPanel : MonoBehaviour
         // own coroutine starts right after closing (e.g. a story start) still runs to the load.
         PopupData data = popupList[popupList.Count - 1];
         popupList.RemoveAt(popupList.Count - 1);
+        // It fades out over that time, so what follows its alpha (the web view drawn over the UI) hides with it.
+        TweenAlpha fade = data.popup.AddComponent<TweenAlpha>();
+        fade.from = 1f;
+        fade.to = 0f;
+        fade.duration = CLOSE_SECONDS;
+        fade.PlayForward();
         Destroy(data.popup, CLOSE_SECONDS);
         if (data.close != null)
         {

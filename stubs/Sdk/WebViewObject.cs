@@ -124,6 +124,8 @@ public class WebViewObject : MonoBehaviour
     public void SetVisibility(bool v)
     {
         Visible = v;
+        // A hidden native view shows nothing and takes no tap.
+        gameObject.SetActive(v);
         Debug.Log("[WebView] " + (v ? "show " : "hide ") + Url);
     }
 }
