@@ -31,6 +31,16 @@ namespace Game.Tests
             Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
             Assert.True(Until(() => Shows("ChallengeThanksPopup(Clone)")));
             Assert.Equal("3", LastParam("/api/check_challenge_api.php", "m_challenge_id"));
+            Assert.Equal("58", Label("HeaderFooterPanel/header/PointLabel"));
+            Assert.Equal("Say hello", (string)CurrentUser().PointHistory[0]["name"]);
+            Tap("ChallengeThanksPopup(Clone)/Button OnClose");
+
+            // Cleared: counted, and a second clear gives nothing.
+            Assert.True(Until(() => Label(Normal + "00002/Bar/Label") == "1/1"));
+            Tap(Normal + "00002");
+            Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Assert.True(Until(() => Shows("ChallengeThanksPopup(Clone)")));
+            Assert.Equal("58", Label("HeaderFooterPanel/header/PointLabel"));
             Tap("ChallengeThanksPopup(Clone)/Button OnClose");
 
             Assert.True(Until(() => Shows(Menu + "ControllePanel/Tab/LimitedChallengeTab")));
@@ -38,7 +48,9 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00001/Name/Label") == "Holiday greeting"));
             Assert.Equal("1/3", Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00000/Bar/Label"));
             Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
-            Assert.True(Until(() => Label(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00001/Name/Label") == "Agree to the terms"));
+            Assert.True(Until(() => Label(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00000/Name/Label") == "Say hello"));
+            Assert.True(Shows(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00000/NewClear"));
+            Assert.Equal("Agree to the terms", Label(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00002/Name/Label"));
         }
 
         [Fact]
