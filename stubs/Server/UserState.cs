@@ -50,7 +50,10 @@ public class UserState
     public int DailyFreeExchanges;
     public Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
     public HashSet<int> ReleasedGachas = new HashSet<int>();      // back-number gacha series opened with points
-    public HashSet<int> UsedGachaCoupons = new HashSet<int>();    // gacha coupons (m_get_item_id) used, one draw each
+    // coupons (m_get_item_id -> count) received from the gift box and used; a coupon list's count in the data is what a
+    // new user holds
+    public Dictionary<int, int> CouponsGot = new Dictionary<int, int>();
+    public Dictionary<int, int> CouponsUsed = new Dictionary<int, int>();
     public HashSet<int> ReleasedCharas = new HashSet<int>();
     public int MyRoomKeys = 1;
     public int MyRoomCharaId;
@@ -196,6 +199,14 @@ public class UserState
             purchased.Add(g);
         }
         d["purchase_gstory_list"] = purchased;
+        // A story bought is no longer on sale.
+        if (d["time_sale_list"] is JsonArray sales)
+        {
+            foreach (JsonNode sale in sales.Where(x => PurchasedGstories.Contains((int)x["gstory_id"])).ToList())
+            {
+                sales.Remove(sale);
+            }
+        }
         AddEntries(d, "title_favorite_list", TitleFavorites.Where(x => x.Value == 1));
         AddEntries(d, "title_continue", TitleContinue);
         AddEntries(d, "title_continue_gstory", TitleContinueGstory);

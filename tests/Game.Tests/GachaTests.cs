@@ -14,9 +14,9 @@ namespace Game.Tests
         const string Detail = "GachaItemDetailPopup(Clone)/";
 
         // Home → footer My Room (the trial notice and touch tutorial closed) → the event button → the event list.
-        static void ToEventList()
+        static void ToEventList(System.Action atHome = null)
         {
-            MyRoomTests.ToMyRoom();
+            MyRoomTests.ToMyRoom(atHome);
             Do("tap " + Room + "/EventsBotton OnTapEventButton");
             Assert.True(Until(() => Label("Controller/eventGrid/1/TitleLabel") != null));
         }
@@ -97,12 +97,11 @@ namespace Game.Tests
             Do("tap GachaItemDetailNoticePopup(Clone) OnCloseButton");
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
 
-            // No hearts left: one more draw (the coupon declined) asks for the shop instead.
+            // No hearts left (and no coupon received): one more draw asks for the shop instead.
             Do("tap Controller/gachaTopButton OnGachaTopButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
             int plays = Requests("/api/gacha_play_api.php");
             Do("tap " + Top + "SubGachaTexture");
-            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.Equal("[0e1438]You need 5 hearts but have 0.", Label("MessageSmallPopup(Clone)/Label"));
             Assert.False(Shows("GachaPlayExchangePopup(Clone)"));
             Assert.Equal(plays, Requests("/api/gacha_play_api.php"));
@@ -111,7 +110,12 @@ namespace Game.Tests
         [Fact]
         public void ACouponPaysADrawOnceChosen()
         {
+            // Not held before it is received from the gift box.
             ToEventList();
+            FreeDrawThenTop();
+            Assert.False(Shows(Top + "SubGachaTexture/CouponBalloon"));
+
+            ToEventList(() => MissionTests.ReceiveGifts("4"));
             FreeDrawThenTop();
             Assert.Equal("Coupon available!", Label(Top + "SubGachaTexture/CouponBalloon/Label"));
             Do("tap " + Top + "SubGachaTexture");

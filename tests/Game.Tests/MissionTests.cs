@@ -18,6 +18,20 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Menu + "ScrollPanel/NormalChallengeContainer/Grid/00001/Name/Label") != null));
         }
 
+        // Home → the missions' gift tab: the gifts received → Home.
+        internal static void ReceiveGifts(params string[] gifts)
+        {
+            Tap("HeaderFooterPanel/footer/ChallengeButton");
+            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
+            Tap(Menu + "GiftPanel OnOpenGiftButton");
+            foreach (string gift in gifts)
+            {
+                Tap("HeaderFooterPanel/CampaignPanel/GiftTab/Grid/" + gift + "/ReceiveButton");
+            }
+            Tap("HeaderFooterPanel/CampaignPanel OnCloseButton");
+            Tap("ChallengePopup(Clone)/CloseButton");
+        }
+
         [Fact]
         public void MissionsListTheirTabsAndATapMissionIsCleared()
         {
@@ -190,15 +204,7 @@ namespace Game.Tests
             }
             Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
             Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
-            Tap("HeaderFooterPanel/footer/ChallengeButton");
-            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
-            Tap(Menu + "GiftPanel OnOpenGiftButton");
-            foreach (string gift in new[] { "3", "4", "5", "6" })
-            {
-                Tap("HeaderFooterPanel/CampaignPanel/GiftTab/Grid/" + gift + "/ReceiveButton");
-            }
-            Tap("HeaderFooterPanel/CampaignPanel OnCloseButton");
-            Tap("ChallengePopup(Clone)/CloseButton");
+            ReceiveGifts("3", "4", "5", "6");
             const string List = "PopupPanel/SelectPrologueTutorialPanel(Clone)/";
             Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
             Assert.True(Until(() => Shows(List + "grid/1/Grid/1/Button")));

@@ -10,10 +10,11 @@ namespace Game.Tests
     {
         const string Room = "UIRoot/MainCamera/ScrollPanel";
 
-        // Home → footer My Room; the trial notice that opens on the first visit is closed.
-        internal static void ToMyRoom()
+        // Home (atHome done there first) → footer My Room; the trial notice that opens on the first visit is closed.
+        internal static void ToMyRoom(System.Action atHome = null)
         {
             ToHome();
+            atHome?.Invoke();
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
             Do("wait 1");

@@ -257,6 +257,7 @@ namespace Game.Tests
             Do("tap " + Popular + "02");
             Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
             Do("tap " + Detail + "InformationPanel/Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Do("tap GstoryExchangePopup(Clone)/PointButton");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
@@ -418,7 +419,7 @@ namespace Game.Tests
         }
 
         // Issue 15: the offer of a story with coupons asks to use one; the clear scene's own coupon list wants a
-        // choice first, and the half-price coupon unlocks the story for 0 pt and its next chapter plays.
+        // choice first, and the half-price coupon unlocks the story for half its price before the sale and its next chapter plays.
         [Fact]
         public void TheOfferAfterTheFreePartTakesACouponFromItsList()
         {
@@ -436,7 +437,7 @@ namespace Game.Tests
 
             Do("tap " + List + "couponPanel/Grid/0000/TapField");
             Do("tap " + List + "SelectButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "0 pt"));
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
             Assert.Equal("901", LastParam("/api/post_exchange_item_api.php", "coupon_m_get_item_id"));

@@ -64,6 +64,7 @@ namespace Game.Tests
             OpenHarborLights();
             NextStory("The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Do("tap GstoryExchangePopup(Clone)/PointButton");
             Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Assert.Equal("55 pt", Label("ExchangePopup(Clone)/ExchangeContainer/OwnPoint"));
@@ -109,9 +110,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ACouponUnlocksAStoryWithoutSpendingPoints()
+        public void AHalfPriceCouponUnlocksAStoryOnce()
         {
             ToHome();
+            // The start-up sale of the story (before it is bought) closed first.
+            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Info + "Button2");
             Assert.Equal("Coupons apply to the price before the sale (60 pt).", Label("GstoryExchangeCouponPopup(Clone)/AttentionLabel"));
@@ -125,12 +129,21 @@ namespace Game.Tests
 
             Do("tap CouponStoryListPopup(Clone)/couponPanel/Grid/0000/TapField");
             Do("tap CouponStoryListPopup(Clone)/SelectButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "0 pt"));
+            // Half the price before the sale.
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == "Exchanged. You now have 55 pt."));
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == "Exchanged. You now have 25 pt."));
             Assert.Equal("901", LastParam("/api/post_exchange_item_api.php", "coupon_m_get_item_id"));
             Assert.Contains(202, CurrentUser().PurchasedGstories);
-            Assert.Equal(55, CurrentUser().Points);
+            Assert.Equal(25, CurrentUser().Points);
+
+            // Used up: the next story's unlock offers no coupon.
+            Tap("ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Tap(Info + "CloseButton OnCloseButton");
+            OpenFromHome("02", "The Lighthouse Keeper");
+            Do("tap " + Info + "Button2");
+            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "Exchange episode name: The Lighthouse Keeper"));
+            Assert.False(Shows("GstoryExchangeCouponPopup(Clone)"));
         }
 
         [Fact]
@@ -139,6 +152,7 @@ namespace Game.Tests
             ToHome();
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Assert.Contains("collider is off", Do("tap GstoryExchangePopup(Clone)/TicketButton"));
             Do("tap GstoryExchangePopup(Clone)/CloseButton OnCloseButton");
             Do("tap " + Info + "CloseButton OnCloseButton");
@@ -147,6 +161,7 @@ namespace Game.Tests
             CurrentUser().SubscriptionMonths = 1;
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Do("tap GstoryExchangePopup(Clone)/TicketButton");
             Assert.True(Until(() => Shows("GstoryExchangeTicketPopup(Clone)")));
             Do("tap GstoryExchangeTicketPopup(Clone)/ExchangeButton OnExchangeButton");
@@ -377,7 +392,7 @@ namespace Game.Tests
             ChooseTheBeginnerTicket();
             Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
             Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The door\n(Free chapter)"));
-            Assert.Equal("902", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
+            Assert.Equal("904", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             Assert.True(Until(() => Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "20202"));
             Assert.Equal(55, CurrentUser().Points);
