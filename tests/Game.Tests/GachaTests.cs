@@ -160,6 +160,21 @@ namespace Game.Tests
             OpenBackNumber(2);
             Assert.Equal("15", Label("HeaderFooterPanel/header/PointLabel"));
             Assert.Equal("Free draws: 1", Label("Controller/gachaTexture/FreeGachaObject/DiscountLabel"));
+
+            // With 60 pt Summer Nights opens too, and draws its own prizes.
+            CurrentUser().FreePoint = 60;
+            Do("tap Controller/backSceneButton");
+            Assert.True(Until(() => Label("Controller/eventGrid/3/TitleLabel") != null));
+            OpenEvent(3);
+            Do("tap Controller/gachaTexture");
+            Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
+            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
+            Do("wait 1");
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/FreeGachaObject")));
+            Do("tap Controller/gachaTexture");
+            Draw();
+            Assert.Equal("Story: Fireflies in the Orchard", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
         }
 
         // Event N's release: its popup, the confirmation, the success message → its top, now running.
