@@ -299,7 +299,9 @@ namespace Game.Tests
         {
             ToHome();
             CurrentUser().SetTutorial(0, 1, 1);
-            // The Lighthouse Keeper's first chapter read to its end: the clear scene offers the next one, free.
+            // With a reading ticket running, The Lighthouse Keeper's first chapter read to its end: the clear scene
+            // offers the next one, free.
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
             string banner = Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/02";
             Assert.True(Until(() => Shows(banner)));
             Do("tap " + banner);

@@ -179,7 +179,7 @@ namespace Game.Tests
         }
 
         // Novel mode: the name is asked first (an empty one is refused), then one line a tap, story_start and
-        // story_end, the urge to read on, and the clear scene offering the next episode.
+        // story_end, the urge to read on, and the clear scene offering the story for sale.
         [Fact]
         public void NovelStoryAsksANameReadsLineByLineAndOffersTheNextEpisode()
         {
@@ -218,12 +218,10 @@ namespace Game.Tests
             Assert.Equal("10201", LastParam("/api/story_end_api.php", "scenario_id"));
             Assert.Null(LastParam("/api/story_end_api.php", "choice_answer"));
 
-            // The clear scene offers chapter 2, which story_end_api named; it is not unlocked, and the server refuses it.
+            // Chapter 2 is not unlocked for this reader: the clear scene offers the story for sale, not the chapter to read.
             Do("tap Controller/_TapArea");
-            Assert.True(Until(() => EngineHost.ActiveScene == "ClearPopupScene" && Label("NextStoryFreePopup/NextGstoryPanel/TitleLabel") == "The Lighthouse Keeper"));
-            Do("tap NextStoryFreePopup/NextGstoryPanel/ReadButton OnStoryButton");
-            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]This chapter has not been unlocked."));
-            Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
+            Assert.True(Until(() => EngineHost.ActiveScene == "ClearPopupScene" && Label(Sale + "StoryObject/TitleLabel") == "The Lighthouse Keeper"));
+            Assert.False(Shows("NextStoryFreePopup"));
         }
 
         // Novel mode: the menu's finish asks first; No reads on, Yes leaves for Home without story_end_api.
@@ -380,7 +378,8 @@ namespace Game.Tests
         const string Clear = "StoryClearPopup(Clone)/";
         const string Sale = Clear + "GStoryPopup/followExchange/";
 
-        // A reader without the story ends its free first chapter; the clear scene's offer of the next one is closed.
+        // A reader without the story ends its free first chapter: the clear scene offers the story for sale, and no
+        // locked chapter to read.
         static void EndTheFreePart(string banner, string story, params string[] taps)
         {
             StartChapter(banner, story);
@@ -390,8 +389,8 @@ namespace Game.Tests
                 Do("tap " + tap);
                 Do("wait 1");
             }
-            Assert.True(Until(() => Shows(Clear + "NextStoryFreePopup/NextGstoryPanel/ReadButton")));
-            Do("tap " + Clear + "NextStoryFreePopup/CloseButton OnTapCloseutton");
+            Assert.True(Until(() => Shows(Sale + "StoryObject/TitleLabel")));
+            Assert.False(Shows(Clear + "NextStoryFreePopup"));
         }
 
         // After the free part (story_end_api's gstory_popup_flag: the next chapter is locked for this reader) the
