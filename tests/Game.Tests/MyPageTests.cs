@@ -293,6 +293,11 @@ namespace Game.Tests
 
             Do("tap " + Row("Night owl") + "/Buttons/Report");
             Assert.True(Until(() => Label("StoryReviewReportPopup(Clone)/ReviewBlock/ReviewUserName/Label") == "Night owl"));
+            // No reason chosen: the check refuses the report.
+            Do("tap StoryReviewReportPopup(Clone)/ButtonRegist OnPressOkButton");
+            Assert.True(Until(() => Label(Check + "ReportCheck/NoteLabel") == Message.StoryReviewCheckReportEmptyMessage));
+            Assert.Contains("collider is off", Do("tap " + Check + "ReportCheck/ButtonRegist OnRegistButton"));
+            Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
             Do("tap StoryReviewReportPopup(Clone)/ReportBlock/ReportType/Type3/CheckBox");
             Do("type StoryReviewReportPopup(Clone)/ReportBlock/DetailInput/LabelDetail Names a real person.");
             Do("tap StoryReviewReportPopup(Clone)/ButtonRegist OnPressOkButton");
