@@ -56,6 +56,7 @@ namespace Game.Tests
             Do("tap " + Detail + "PreviousPanel/PreviousStoryButton OnTapPreviousStory");
             Assert.True(Until(() => Label(Info + "StoryLabel") == "Harbor Lights"));
             Assert.Equal("Remove from cart", Label(Info + "Button3/Label"));
+            Assert.True(Shows(Info + "ButtonBestStory/MarkSprite"));   // the rank chosen is kept
         }
 
         [Fact]
