@@ -62,6 +62,8 @@ public class UserState
     public Dictionary<string, List<int>> MyRoomCloset = new Dictionary<string, List<int>>();   // "chara/type" -> the closet ids in use
     public Dictionary<int, List<int>> MyRoomCompelDone = new Dictionary<int, List<int>>();  // room chara id -> compel messages played or skipped
     public int CoffeeCount = 3;
+    public string MyRoomVideoDay;        // the day of MyRoomVideos
+    public int MyRoomVideos;             // reward videos watched in My Room that day (use_type 2)
     public bool DebugUser;               // a developer's account: the debug button API works on it
     public List<JsonObject> PointHistory = new List<JsonObject>();
     public List<JsonObject> HeartHistory = new List<JsonObject>();

@@ -158,6 +158,16 @@ namespace Game.Tests
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "My room his touch: 5"));
             Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
+
+            // At the next break one video fewer is left today.
+            for (int i = 0; i < 5; i++)
+            {
+                TapChara();
+                Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            }
+            Do("tap " + Room + "/Info/LimitTime");
+            Do("wait 1");
+            Assert.Equal("1 left today", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
         }
 
         [Fact]
