@@ -366,6 +366,13 @@ namespace Game.Tests
             Do("tap " + Free + "0002/Banner ShowHomeRecommendPopup");
             Assert.True(Until(() => Label("HomeRecommendPopup(Clone)/titleLabel") == "Readers recommend"));
             Assert.Equal(2, PlayerCommands.Resolve("HomeRecommendPopup(Clone)/reviewGrid").transform.childCount);
+
+            // At the next start the favourite is still one.
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Label(rows + "2/FavoriteButton/Label") != null));
+            Assert.Equal(Message.RemoveFromCart, Label(rows + "2/FavoriteButton/Label"));
+            Assert.Equal(Message.AddToCart, Label(rows + "1/FavoriteButton/Label"));
         }
     }
 }
