@@ -83,7 +83,7 @@ public class UserState
     public JsonObject UnlimitedTicket;
     public JsonObject UsedBeginnerTicket;    // used_beginner_ticket_data while a beginner ticket runs (same fields, m_get_item_id for the ticket id)
     public Dictionary<int, int> BestStories = new Dictionary<int, int>();   // gstory id -> the rank (1-3) this user gave it as a best story
-    public HashSet<int> PlayLimited = new HashSet<int>();        // stories this user reads under the play limit (story_detail's _play_limit_info)
+    public HashSet<int> PlayLimited = new HashSet<int>();        // stories whose wait runs for this user (story_detail's _play_limit_info: from the end of its first chapter)
     public HashSet<int> ReleasedScenarios = new HashSet<int>();  // chapters opened early by paying the play limit
 
     readonly JsonObject defaults;
