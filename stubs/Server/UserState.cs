@@ -238,11 +238,15 @@ public class UserState
         d["new_subscription_continued_months"] = NewSubscriptionMonths;
         d["roulette_remaining_count"] = RouletteRemaining;
         d["member_story_ticket"] = MemberStoryTickets;
-        // A reading ticket past its limit_time has run out (status 2): the client tells the user at Home's start.
-        if (UnlimitedTicket != null && (int)UnlimitedTicket["ticket_use_status"] == 1 && UnlimitedTicket["limit_time"] != null
-            && DateTime.Parse(UnlimitedTicket["limit_time"].ToString(), System.Globalization.CultureInfo.InvariantCulture) <= DateTime.Now)
+        // A reading ticket (or beginner ticket) past its limit_time has run out (status 2): the client tells the user
+        // at Home's start.
+        foreach (JsonObject ticket in new[] { UnlimitedTicket, UsedBeginnerTicket })
         {
-            UnlimitedTicket["ticket_use_status"] = 2;
+            if (ticket != null && (int)ticket["ticket_use_status"] == 1 && ticket["limit_time"] != null
+                && DateTime.Parse(ticket["limit_time"].ToString(), System.Globalization.CultureInfo.InvariantCulture) <= DateTime.Now)
+            {
+                ticket["ticket_use_status"] = 2;
+            }
         }
         if (UnlimitedTicket != null) d["unlimited_ticket_info"] = UnlimitedTicket.DeepClone();
         if (UsedBeginnerTicket != null) d["used_beginner_ticket_data"] = UsedBeginnerTicket.DeepClone();

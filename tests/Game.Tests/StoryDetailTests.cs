@@ -397,6 +397,12 @@ namespace Game.Tests
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             Assert.True(Until(() => Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "20202"));
             Assert.Equal(55, CurrentUser().Points);
+
+            // Past its time the ticket has run out, and the next start at Home says so.
+            CurrentUser().UsedBeginnerTicket["limit_time"] = "2026-01-01 00:00:00";
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Beginner reading ticket (03:00:00) has run out."));
         }
 
         [Fact]
