@@ -22,7 +22,9 @@ public class UserState
     public int ProfileImageId;
     public int ProfilePrivateFlag;
     public HashSet<int> PlayedGstories = new HashSet<int>();       // stories with a chapter played to its end
-    public HashSet<int> ClearedChallenges = new HashSet<int>();    // challenges cleared by story_end (m_challenge_id)
+    // the missions cleared, as the clear tab lists them (get_clear_challenge_list_api's rows), newest first: from the
+    // data file on first use, then each clear; challenge_status 1 (new) until the clear tab has listed it, then 2
+    public List<JsonObject> ChallengeClears;
     public List<int> PurchasedGstories = new List<int>();
     public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
@@ -48,7 +50,10 @@ public class UserState
     public int DailyFreeExchanges;
     public Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
     public HashSet<int> ReleasedGachas = new HashSet<int>();      // back-number gacha series opened with points
-    public HashSet<int> UsedGachaCoupons = new HashSet<int>();    // gacha coupons (m_get_item_id) used, one draw each
+    // coupons (m_get_item_id -> count) received from the gift box and used; a coupon list's count in the data is what a
+    // new user holds
+    public Dictionary<int, int> CouponsGot = new Dictionary<int, int>();
+    public Dictionary<int, int> CouponsUsed = new Dictionary<int, int>();
     public HashSet<int> ReleasedCharas = new HashSet<int>();
     public int MyRoomKeys = 1;
     public int MyRoomCharaId;
@@ -57,6 +62,8 @@ public class UserState
     public Dictionary<string, List<int>> MyRoomCloset = new Dictionary<string, List<int>>();   // "chara/type" -> the closet ids in use
     public Dictionary<int, List<int>> MyRoomCompelDone = new Dictionary<int, List<int>>();  // room chara id -> compel messages played or skipped
     public int CoffeeCount = 3;
+    public string MyRoomVideoDay;        // the day of MyRoomVideos
+    public int MyRoomVideos;             // reward videos watched in My Room that day (use_type 2)
     public bool DebugUser;               // a developer's account: the debug button API works on it
     public List<JsonObject> PointHistory = new List<JsonObject>();
     public List<JsonObject> HeartHistory = new List<JsonObject>();
@@ -75,7 +82,8 @@ public class UserState
     // 2 time over), limit_time, now_time, limit_time_interval (hours), ticket_name; null when none
     public JsonObject UnlimitedTicket;
     public JsonObject UsedBeginnerTicket;    // used_beginner_ticket_data while a beginner ticket runs (same fields, m_get_item_id for the ticket id)
-    public HashSet<int> PlayLimited = new HashSet<int>();        // stories this user reads under the play limit (story_detail's _play_limit_info)
+    public Dictionary<int, int> BestStories = new Dictionary<int, int>();   // gstory id -> the rank (1-3) this user gave it as a best story
+    public HashSet<int> PlayLimited = new HashSet<int>();        // stories whose wait runs for this user (story_detail's _play_limit_info: from the end of its first chapter)
     public HashSet<int> ReleasedScenarios = new HashSet<int>();  // chapters opened early by paying the play limit
 
     readonly JsonObject defaults;
@@ -194,6 +202,14 @@ public class UserState
             purchased.Add(g);
         }
         d["purchase_gstory_list"] = purchased;
+        // A story bought is no longer on sale.
+        if (d["time_sale_list"] is JsonArray sales)
+        {
+            foreach (JsonNode sale in sales.Where(x => PurchasedGstories.Contains((int)x["gstory_id"])).ToList())
+            {
+                sales.Remove(sale);
+            }
+        }
         AddEntries(d, "title_favorite_list", TitleFavorites.Where(x => x.Value == 1));
         AddEntries(d, "title_continue", TitleContinue);
         AddEntries(d, "title_continue_gstory", TitleContinueGstory);
@@ -222,11 +238,15 @@ public class UserState
         d["new_subscription_continued_months"] = NewSubscriptionMonths;
         d["roulette_remaining_count"] = RouletteRemaining;
         d["member_story_ticket"] = MemberStoryTickets;
-        // A reading ticket past its limit_time has run out (status 2): the client tells the user at Home's start.
-        if (UnlimitedTicket != null && (int)UnlimitedTicket["ticket_use_status"] == 1 && UnlimitedTicket["limit_time"] != null
-            && DateTime.Parse(UnlimitedTicket["limit_time"].ToString(), System.Globalization.CultureInfo.InvariantCulture) <= DateTime.Now)
+        // A reading ticket (or beginner ticket) past its limit_time has run out (status 2): the client tells the user
+        // at Home's start.
+        foreach (JsonObject ticket in new[] { UnlimitedTicket, UsedBeginnerTicket })
         {
-            UnlimitedTicket["ticket_use_status"] = 2;
+            if (ticket != null && (int)ticket["ticket_use_status"] == 1 && ticket["limit_time"] != null
+                && DateTime.Parse(ticket["limit_time"].ToString(), System.Globalization.CultureInfo.InvariantCulture) <= DateTime.Now)
+            {
+                ticket["ticket_use_status"] = 2;
+            }
         }
         if (UnlimitedTicket != null) d["unlimited_ticket_info"] = UnlimitedTicket.DeepClone();
         if (UsedBeginnerTicket != null) d["used_beginner_ticket_data"] = UsedBeginnerTicket.DeepClone();

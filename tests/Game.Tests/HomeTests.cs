@@ -299,7 +299,9 @@ namespace Game.Tests
         {
             ToHome();
             CurrentUser().SetTutorial(0, 1, 1);
-            // The Lighthouse Keeper's first chapter read to its end: the clear scene offers the next one, free.
+            // With a reading ticket running, The Lighthouse Keeper's first chapter read to its end: the clear scene
+            // offers the next one, free.
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
             string banner = Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/02";
             Assert.True(Until(() => Shows(banner)));
             Do("tap " + banner);
@@ -364,6 +366,13 @@ namespace Game.Tests
             Do("tap " + Free + "0002/Banner ShowHomeRecommendPopup");
             Assert.True(Until(() => Label("HomeRecommendPopup(Clone)/titleLabel") == "Readers recommend"));
             Assert.Equal(2, PlayerCommands.Resolve("HomeRecommendPopup(Clone)/reviewGrid").transform.childCount);
+
+            // At the next start the favourite is still one.
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Label(rows + "2/FavoriteButton/Label") != null));
+            Assert.Equal(Message.RemoveFromCart, Label(rows + "2/FavoriteButton/Label"));
+            Assert.Equal(Message.AddToCart, Label(rows + "1/FavoriteButton/Label"));
         }
     }
 }

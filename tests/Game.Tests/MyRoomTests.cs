@@ -10,10 +10,11 @@ namespace Game.Tests
     {
         const string Room = "UIRoot/MainCamera/ScrollPanel";
 
-        // Home → footer My Room; the trial notice that opens on the first visit is closed.
-        internal static void ToMyRoom()
+        // Home (atHome done there first) → footer My Room; the trial notice that opens on the first visit is closed.
+        internal static void ToMyRoom(System.Action atHome = null)
         {
             ToHome();
+            atHome?.Invoke();
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
             Do("wait 1");
@@ -157,6 +158,16 @@ namespace Game.Tests
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
             Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
+
+            // At the next break one video fewer is left today.
+            for (int i = 0; i < 5; i++)
+            {
+                TapChara();
+                Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            }
+            Do("tap " + Room + "/Info/LimitTime");
+            Do("wait 1");
+            Assert.Equal("1 left today", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
         }
 
         [Fact]

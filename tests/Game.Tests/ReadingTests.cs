@@ -179,7 +179,7 @@ namespace Game.Tests
         }
 
         // Novel mode: the name is asked first (an empty one is refused), then one line a tap, story_start and
-        // story_end, the urge to read on, and the clear scene offering the next episode.
+        // story_end, the urge to read on, and the clear scene offering the story for sale.
         [Fact]
         public void NovelStoryAsksANameReadsLineByLineAndOffersTheNextEpisode()
         {
@@ -218,12 +218,10 @@ namespace Game.Tests
             Assert.Equal("10201", LastParam("/api/story_end_api.php", "scenario_id"));
             Assert.Null(LastParam("/api/story_end_api.php", "choice_answer"));
 
-            // The clear scene offers chapter 2, which story_end_api named; it is not unlocked, and the server refuses it.
+            // Chapter 2 is not unlocked for this reader: the clear scene offers the story for sale, not the chapter to read.
             Do("tap Controller/_TapArea");
-            Assert.True(Until(() => EngineHost.ActiveScene == "ClearPopupScene" && Label("NextStoryFreePopup/NextGstoryPanel/TitleLabel") == "The Lighthouse Keeper"));
-            Do("tap NextStoryFreePopup/NextGstoryPanel/ReadButton OnStoryButton");
-            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]This chapter has not been unlocked."));
-            Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
+            Assert.True(Until(() => EngineHost.ActiveScene == "ClearPopupScene" && Label(Sale + "StoryObject/TitleLabel") == "The Lighthouse Keeper"));
+            Assert.False(Shows("NextStoryFreePopup"));
         }
 
         // Novel mode: the menu's finish asks first; No reads on, Yes leaves for Home without story_end_api.
@@ -257,6 +255,7 @@ namespace Game.Tests
             Do("tap " + Popular + "02");
             Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
             Do("tap " + Detail + "InformationPanel/Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Do("tap GstoryExchangePopup(Clone)/PointButton");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
@@ -379,7 +378,8 @@ namespace Game.Tests
         const string Clear = "StoryClearPopup(Clone)/";
         const string Sale = Clear + "GStoryPopup/followExchange/";
 
-        // A reader without the story ends its free first chapter; the clear scene's offer of the next one is closed.
+        // A reader without the story ends its free first chapter: the clear scene offers the story for sale, and no
+        // locked chapter to read.
         static void EndTheFreePart(string banner, string story, params string[] taps)
         {
             StartChapter(banner, story);
@@ -389,8 +389,8 @@ namespace Game.Tests
                 Do("tap " + tap);
                 Do("wait 1");
             }
-            Assert.True(Until(() => Shows(Clear + "NextStoryFreePopup/NextGstoryPanel/ReadButton")));
-            Do("tap " + Clear + "NextStoryFreePopup/CloseButton OnTapCloseutton");
+            Assert.True(Until(() => Shows(Sale + "StoryObject/TitleLabel")));
+            Assert.False(Shows(Clear + "NextStoryFreePopup"));
         }
 
         // After the free part (story_end_api's gstory_popup_flag: the next chapter is locked for this reader) the
@@ -435,7 +435,7 @@ namespace Game.Tests
         }
 
         // Issue 15: the offer of a story with coupons asks to use one; the clear scene's own coupon list wants a
-        // choice first, and the half-price coupon unlocks the story for 0 pt and its next chapter plays.
+        // choice first, and the half-price coupon unlocks the story for half its price before the sale and its next chapter plays.
         [Fact]
         public void TheOfferAfterTheFreePartTakesACouponFromItsList()
         {
@@ -453,7 +453,7 @@ namespace Game.Tests
 
             Do("tap " + List + "couponPanel/Grid/0000/TapField");
             Do("tap " + List + "SelectButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "0 pt"));
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
             Assert.Equal("901", LastParam("/api/post_exchange_item_api.php", "coupon_m_get_item_id"));

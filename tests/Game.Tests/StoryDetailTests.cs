@@ -56,6 +56,7 @@ namespace Game.Tests
             Do("tap " + Detail + "PreviousPanel/PreviousStoryButton OnTapPreviousStory");
             Assert.True(Until(() => Label(Info + "StoryLabel") == "Harbor Lights"));
             Assert.Equal("Remove from cart", Label(Info + "Button3/Label"));
+            Assert.True(Shows(Info + "ButtonBestStory/MarkSprite"));   // the rank chosen is kept
 
             // The title guide, a page of the code's own web host, comes from the server stand-in: the guide of the story's
             // title, whose links act.
@@ -73,6 +74,7 @@ namespace Game.Tests
             OpenHarborLights();
             NextStory("The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Do("tap GstoryExchangePopup(Clone)/PointButton");
             Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Assert.Equal("55 pt", Label("ExchangePopup(Clone)/ExchangeContainer/OwnPoint"));
@@ -118,9 +120,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ACouponUnlocksAStoryWithoutSpendingPoints()
+        public void AHalfPriceCouponUnlocksAStoryOnce()
         {
             ToHome();
+            // The start-up sale of the story (before it is bought) closed first.
+            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Info + "Button2");
             Assert.Equal("Coupons apply to the price before the sale (60 pt).", Label("GstoryExchangeCouponPopup(Clone)/AttentionLabel"));
@@ -134,12 +139,21 @@ namespace Game.Tests
 
             Do("tap CouponStoryListPopup(Clone)/couponPanel/Grid/0000/TapField");
             Do("tap CouponStoryListPopup(Clone)/SelectButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "0 pt"));
+            // Half the price before the sale.
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == "Exchanged. You now have 55 pt."));
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == "Exchanged. You now have 25 pt."));
             Assert.Equal("901", LastParam("/api/post_exchange_item_api.php", "coupon_m_get_item_id"));
             Assert.Contains(202, CurrentUser().PurchasedGstories);
-            Assert.Equal(55, CurrentUser().Points);
+            Assert.Equal(25, CurrentUser().Points);
+
+            // Used up: the next story's unlock offers no coupon.
+            Tap("ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Tap(Info + "CloseButton OnCloseButton");
+            OpenFromHome("02", "The Lighthouse Keeper");
+            Do("tap " + Info + "Button2");
+            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "Exchange episode name: The Lighthouse Keeper"));
+            Assert.False(Shows("GstoryExchangeCouponPopup(Clone)"));
         }
 
         [Fact]
@@ -148,6 +162,7 @@ namespace Game.Tests
             ToHome();
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Assert.Contains("collider is off", Do("tap GstoryExchangePopup(Clone)/TicketButton"));
             Do("tap GstoryExchangePopup(Clone)/CloseButton OnCloseButton");
             Do("tap " + Info + "CloseButton OnCloseButton");
@@ -156,6 +171,7 @@ namespace Game.Tests
             CurrentUser().SubscriptionMonths = 1;
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
+            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Do("tap GstoryExchangePopup(Clone)/TicketButton");
             Assert.True(Until(() => Shows("GstoryExchangeTicketPopup(Clone)")));
             Do("tap GstoryExchangeTicketPopup(Clone)/ExchangeButton OnExchangeButton");
@@ -386,10 +402,16 @@ namespace Game.Tests
             ChooseTheBeginnerTicket();
             Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
             Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The door\n(Free chapter)"));
-            Assert.Equal("902", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
+            Assert.Equal("904", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             Assert.True(Until(() => Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "20202"));
             Assert.Equal(55, CurrentUser().Points);
+
+            // Past its time the ticket has run out, and the next start at Home says so.
+            CurrentUser().UsedBeginnerTicket["limit_time"] = "2026-01-01 00:00:00";
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Beginner reading ticket (03:00:00) has run out."));
         }
 
         [Fact]
