@@ -108,6 +108,7 @@ namespace UnityEngine
             go.placeholder = source.placeholder;
             go.claimed = source.claimed;
             go.fillChain = source.fillChain;
+            go.transform.movedAway = source.transform.movedAway == null ? null : new HashSet<string>(source.transform.movedAway);
             go.transform.localPosition = source.transform.localPosition;
             go.transform.localRotation = source.transform.localRotation;
             go.transform.localScale = source.transform.localScale;

@@ -8,6 +8,8 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
+        // Names of children the game's code moved elsewhere: Find no longer finds them here, and rule 4 makes none anew.
+        internal HashSet<string> movedAway;
 
         public Vector3 localPosition { get; set; } = Vector3.zero;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
@@ -53,6 +55,16 @@ namespace UnityEngine
         }
 
         public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p != this && !ReferenceEquals(p, parentTransform) && parentTransform != null)
+            {
+                (parentTransform.movedAway ??= new HashSet<string>()).Add(gameObject.name);
+            }
+            Move(p, worldPositionStays);
+        }
+
+        // Moves the object without the game's code asking (the stand-in placing what a scene holds).
+        internal void Move(Transform p, bool worldPositionStays)
         {
             if (p == this || ReferenceEquals(p, parentTransform))
             {
@@ -160,7 +172,8 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        // Finds a child by name or path (including inactive ones); rule 4: when nothing is found the path is made.
+        // Finds a child by name or path (including inactive ones); rule 4: when nothing is found the path is made,
+        // except where the code moved that child away (null, as Unity gives).
         public Transform Find(string path)
         {
             Transform found = FindExisting(path);
@@ -174,6 +187,10 @@ namespace UnityEngine
                         continue;
                     }
                     Transform next = found.FindExisting(part);
+                    if (next == null && found.movedAway != null && found.movedAway.Contains(part))
+                    {
+                        return null;
+                    }
                     if (next == null)
                     {
                         next = ClaimFieldObject(found, part);
@@ -210,7 +227,7 @@ namespace UnityEngine
                 if (g.placeholder && !g.claimed && g.name == name && !g.destroyed && !place.IsChildOf(c))
                 {
                     g.claimed = true;
-                    c.SetParent(place, false);
+                    c.Move(place, false);
                     return c;
                 }
             }
