@@ -301,6 +301,13 @@ public static class PlayerCommands
         return go.TryGetComponent(out collider) && !collider.enabled;
     }
 
+    // A greyed-out button (UIButton.isEnabled false) takes no tap, as NGUI's does.
+    static bool Greyed(GameObject go)
+    {
+        UIButton button;
+        return go.TryGetComponent(out button) && !button.isEnabled;
+    }
+
     public static bool CanTap(GameObject go)
     {
         foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
@@ -328,6 +335,15 @@ public static class PlayerCommands
             }
         }
         return false;
+    }
+
+    // The object's UIButton or UIEventTrigger calls METHOD on a tap.
+    static bool Wires(GameObject go, string method)
+    {
+        UIButton button;
+        UIEventTrigger trigger;
+        return (go.TryGetComponent(out button) && button.onClick.Exists(d => d.methodName == method))
+            || (go.TryGetComponent(out trigger) && trigger.onClick.Exists(d => d.methodName == method));
     }
 
     // The scene's usual wiring of a button whose list is empty: On<object name> on the nearest MonoBehaviour
@@ -369,6 +385,10 @@ public static class PlayerCommands
         {
             return path + " does not take taps (its collider is off)";
         }
+        if (Greyed(go))
+        {
+            return path + " does not take taps (its button is greyed out)";
+        }
         if (!HasReceiver(go) && WiredByName(go) != null)
         {
             return Tap(path, WiredByName(go));
@@ -395,16 +415,21 @@ public static class PlayerCommands
         int cut = path.TrimEnd('/').LastIndexOf('/');
         if (go == null && cut > 0 && !Numbered(path) && Resolve(path.Substring(0, cut)) != null)
         {
-            // A button the code names only when it is tapped: the scene has it under its active parent.
-            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1)).gameObject;
+            // A button the code names only when it is tapped: the scene has it under its active parent
+            // (one that is there but switched off takes no tap).
+            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1))?.gameObject;
         }
-        if (go == null)
+        if (go == null || !go.activeInHierarchy)
         {
             return "no active object " + path;
         }
         if (ColliderOff(go))
         {
             return path + " does not take taps (its collider is off)";
+        }
+        if (Greyed(go))
+        {
+            return path + " does not take taps (its button is greyed out)";
         }
         // The object and those above it first, then the scene's root objects (a scene wires a button to any object).
         List<Transform> holders = new List<Transform>();
@@ -431,6 +456,11 @@ public static class PlayerCommands
                 if (HasReceiver(go))
                 {
                     Tap(path);
+                    if (Wires(go, method))
+                    {
+                        // The object's own button is already wired to METHOD: the tap has called it.
+                        return "tapped " + path + " (" + mb.GetType().Name + "." + method + ")";
+                    }
                 }
                 try
                 {
@@ -496,10 +526,10 @@ public static class PlayerCommands
         if (go == null && cut > 0 && !Numbered(path) && Resolve(path.Substring(0, cut)) != null)
         {
             // An input the code names only when it reads it: the scene has it under its active parent.
-            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1)).gameObject;
-            go.GetComponent<UIInput>();
+            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1))?.gameObject;
+            go?.GetComponent<UIInput>();
         }
-        if (go == null)
+        if (go == null || !go.activeInHierarchy)
         {
             return "no active object " + path;
         }

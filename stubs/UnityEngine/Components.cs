@@ -22,9 +22,10 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
 
+        // The default clip (named "Play" in the table) sends its animation events.
         public bool Play()
         {
-            return clip != null;
+            return Animator.SendClipEvents(transform, "Play") || clip != null;
         }
 
         public bool Play(string animation)
@@ -50,7 +51,8 @@ namespace UnityEngine
         }
 
         // The clip a trigger (or Animation.Play) starts sends its animation events (EngineHost.AnimationEvents
-        // "Class.Clip": the clip's seconds and its events' methods) to the MonoBehaviour of that class on this object or above.
+        // "Class.Clip": the clip's seconds and its events' methods) to the MonoBehaviour of that class on this object or above;
+        // "+field" is an object the clip switches on (the object that serialized field of the class names).
         internal static bool SendClipEvents(Transform from, string clipName)
         {
             bool found = false;
@@ -63,12 +65,29 @@ namespace UnityEngine
                         found = true;
                         foreach (string method in clip.Value.Split(','))
                         {
-                            mb.Invoke(method.Trim(), clip.Key);
+                            if (method.Trim().StartsWith("+"))
+                            {
+                                object shown = mb.GetType().GetField(method.Trim().Substring(1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.GetValue(mb);
+                                mb.StartCoroutine(SwitchOn(shown as GameObject ?? (shown as Component)?.gameObject, clip.Key));
+                            }
+                            else
+                            {
+                                mb.Invoke(method.Trim(), clip.Key);
+                            }
                         }
                     }
                 }
             }
             return found;
+        }
+
+        static IEnumerator SwitchOn(GameObject go, float seconds)
+        {
+            yield return new WaitForSeconds(seconds);
+            if (go != null)
+            {
+                go.SetActive(true);
+            }
         }
     }
 

@@ -121,13 +121,22 @@ namespace UnityEngine
                     break;
                 }
             }
+            foreach (GameObject go in parts.Length > 1 && root == null ? AllSceneObjects() : new GameObject[0])
+            {
+                // A path from an object inside the scene ("MainCamera/…") goes on from that object.
+                if (go.name == parts[0] && !go.destroyed && go.activeInHierarchy)
+                {
+                    root = go;
+                    break;
+                }
+            }
             if (root == null)
             {
                 root = new GameObject(parts[0]);
                 root.placeholder = parts.Length == 1;
             }
             string rest = string.Join("/", parts, 1, parts.Length - 1);
-            return rest.Length == 0 ? root : root.transform.Find(rest).gameObject;
+            return rest.Length == 0 ? root : root.transform.Find(rest)?.gameObject;
         }
 
         // ---- components and messages ----
@@ -695,17 +704,22 @@ namespace UnityEngine
             }
             activeScene = name;
             Debug.Log("[engine] scene " + name);
-            GameObject root = new GameObject("Controller");
             Type[] types;
             if (!EngineHost.SceneTable.TryGetValue(name, out types))
             {
+                new GameObject("Controller");
                 Debug.LogError("[engine] no scene named " + name + " in the scene table");
                 return;
             }
+            EngineHost.SceneLoading?.Invoke(name);
+            // The scene's classes are all there before any of them awakes, as in a loaded scene.
+            GameObject root = new GameObject("Controller");
+            root.activeSelfFlag = false;
             foreach (Type t in types)
             {
                 root.AddComponent(t);
             }
+            root.SetActive(true);
         }
 
         internal static void Reset()

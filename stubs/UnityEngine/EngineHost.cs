@@ -18,6 +18,17 @@ namespace UnityEngine
         // and the event's method), filled by the player: the animation event Unity sends from the clip.
         public static Dictionary<string, KeyValuePair<float, string>> AnimationEvents { get; } = new Dictionary<string, KeyValuePair<float, string>>();
 
+        // The player's part: called once a game component's serialized fields are filled (it adds the parts the prefab
+        // or scene holds around that component), and as a scene loads, before its root's classes (the scene's own parts).
+        public static Action<Component> ComponentFilled { get; set; }
+        public static Action<string> SceneLoading { get; set; }
+
+        // A scene or prefab that holds no child NAME at PLACE: Find gives null there, as for a child the code moved away.
+        public static void Lacks(Transform place, string name)
+        {
+            (place.movedAway ??= new HashSet<string>()).Add(name);
+        }
+
         // Set when the game calls Application.Quit.
         public static bool QuitRequested { get; set; }
 

@@ -91,11 +91,14 @@ namespace UnityEngine
                 prefab.AddComponent(t);
             }
             Type[] parts;
-            if (t == null && EngineHost.PrefabTable.TryGetValue(name, out parts))
+            if (EngineHost.PrefabTable.TryGetValue(name, out parts))
             {
                 foreach (Type part in parts)
                 {
-                    prefab.AddComponent(part);
+                    if (prefab.FindComponent(part) == null)
+                    {
+                        prefab.AddComponent(part);
+                    }
                 }
             }
             return prefab;

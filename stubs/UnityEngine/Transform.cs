@@ -8,7 +8,8 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentTransform;
-        // Names of children the game's code moved elsewhere: Find no longer finds them here, and rule 4 makes none anew.
+        // Names of children the game's code moved elsewhere (or that the scene lacks): Find no longer finds them here,
+        // and rule 4 makes none anew.
         internal HashSet<string> movedAway;
 
         public Vector3 localPosition { get; set; } = Vector3.zero;

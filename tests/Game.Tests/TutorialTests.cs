@@ -91,7 +91,9 @@ namespace Game.Tests
             Do("tap HeaderFooterPanel/mask2");
             Assert.True(Until(() => Label(CoachMarks + "BeginnerItemMessageLabel/Label") == Message.TutorialMessage26));
             Assert.False(Shows(CoachMarks + "MessageLabel4"));
-            Do("tap " + CoachMarks + "Background OntapTutorialBackground");
+            // The background's button is off for these marks (only the highlighted mask takes the tap).
+            Assert.Contains("greyed out", Do("tap " + CoachMarks + "Background OntapTutorialBackground"));
+            Do("tap HeaderFooterPanel/maskBeginnerItem OntapTutorialBackground");
             Assert.True(Until(() => Label(CoachMarks + "MessageLabel5/Label") == Message.TutorialMessage25));
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "3");
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "23");
