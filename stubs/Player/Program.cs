@@ -1,7 +1,6 @@
 // The host's part (stands in for the Unity player): boots the engine stand-in at TopScene (or the scene --scene names) and reads typed commands; see README.
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public static class Program
 {
@@ -19,10 +18,7 @@ public static class Program
                 scene = args[i + 1];
             }
         }
-        SceneTable.Fill();
-        EngineHost.Boot();
-        SceneManager.LoadScene(scene);
-        EngineHost.RunSeconds(3f);
+        Start(scene);
         string line;
         while (!PlayerCommands.QuitRequested && !EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -37,5 +33,23 @@ public static class Program
             }
         }
         return 0;
+    }
+
+    // Boots the engine stand-in at SCENE; a developer's panel opens over the game once TopScene's start has run.
+    public static void Start(string scene)
+    {
+        SceneTable.Fill();
+        EngineHost.Boot();
+        if (SceneTable.OverGame(scene))
+        {
+            EngineHost.LoadScene("TopScene");
+            EngineHost.RunSeconds(3f);
+            EngineHost.AddScene(scene);
+        }
+        else
+        {
+            EngineHost.LoadScene(scene);
+        }
+        EngineHost.RunSeconds(3f);
     }
 }

@@ -686,9 +686,10 @@ namespace UnityEngine
 
         // ---- scenes ----
 
-        internal static void LoadScene(string name)
+        // ADDITIVE loads the scene over the open one, which stays the active scene.
+        internal static void LoadScene(string name, bool additive = false)
         {
-            foreach (GameObject go in roots.ToArray())
+            foreach (GameObject go in additive ? new GameObject[0] : roots.ToArray())
             {
                 if (!go.dontDestroyOnLoad)
                 {
@@ -702,8 +703,8 @@ namespace UnityEngine
                     destroyQueue.Remove(e);
                 }
             }
-            activeScene = name;
-            Debug.Log("[engine] scene " + name);
+            activeScene = additive ? activeScene : name;
+            Debug.Log("[engine] scene " + name + (additive ? " (over " + activeScene + ")" : ""));
             Type[] types;
             if (!EngineHost.SceneTable.TryGetValue(name, out types))
             {

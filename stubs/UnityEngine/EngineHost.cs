@@ -153,6 +153,12 @@ namespace UnityEngine
             Engine.LoadScene(name);
         }
 
+        // Loads a scene over the open one at once (additively, as Unity's LoadSceneMode.Additive).
+        public static void AddScene(string name)
+        {
+            Engine.LoadScene(name, true);
+        }
+
         public static string ActiveScene
         {
             get { return Engine.activeScene; }

@@ -38,10 +38,7 @@ namespace Game.Tests
                 string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             }
-            SceneTable.Fill();
-            EngineHost.Boot();
-            EngineHost.LoadScene(scene);
-            EngineHost.RunSeconds(3f);
+            Program.Start(scene);
         }
 
         // A new install taken through the terms to HomeScene, as a user taps it.
