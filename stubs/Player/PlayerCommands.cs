@@ -253,7 +253,7 @@ public static class PlayerCommands
         {
             sb.Append('#').Append(rank);
         }
-        if (CanTap(go))
+        if (CanTap(go) && !Greyed(go) && !ColliderOff(go))
         {
             sb.Append(" [tap]");
         }

@@ -52,6 +52,16 @@ namespace Game.Tests
             Assert.Equal("Harbor Lights", Label(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/01/Story"));
             Assert.Equal("Orchard at Dusk", Label(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/04/Story"));
             Assert.Equal("Comic", Label(Free + "0000_0002/TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/2/AdSprite/Label"));
+            // Two titles fit the layout: no "read more" under it.
+            Assert.False(Shows(Free + "0000_0002/MoreStory"));
+            // "Read for free" fills its row's two slots.
+            const string FreeRow = Free + "0001/storyGrid/Story2Base(Clone)/StoryBannerTable/StoryTable/01/";
+            Assert.Equal("Harbor Lights", Label(FreeRow + "Item1/Story"));
+            Assert.Equal("Gears in Bloom", Label(FreeRow + "Item2/Story"));
+            // The top carousel holds the announce layout's three banners only (the Feature tab's layout finds its
+            // templates gone).
+            Assert.True(Shows("ScrollPanel/Announce/BannerGrid/2"));
+            Assert.False(Shows("ScrollPanel/Announce/BannerGrid/3"));
 
             // New: the highly recommended story with its character's comment, and the latest releases under it.
             Tab("New");
@@ -137,6 +147,9 @@ namespace Game.Tests
             Do("tap " + Info + "Button0");
             Assert.True(Until(() => Label(Confirm + "ExchangeButton/Label") == "Skip for 3 hearts"));
             Assert.False(PlayerCommands.Resolve(Confirm + "ExchangeButton").GetComponent<UIButton>().isEnabled);
+            int skips = Requests("/api/use_daily_free_heart_exchange_api.php");
+            Assert.Contains("greyed out", Do("tap " + Confirm + "ExchangeButton OnExchangeButton"));
+            Assert.Equal(skips, Requests("/api/use_daily_free_heart_exchange_api.php"));
             Do("tap " + Confirm + "CloseButton OnCloseButton");
 
             // With ten hearts the skip goes through, and the next character's story is the day's free one.
@@ -205,15 +218,23 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("BeginnerLoginBonusEffectPopup(Clone)")));
             Assert.True(Until(() => Label("BeginnerLoginBonusPopup(Clone)/getPointHeartLabel") == "10pt"));
             Assert.Equal("Story ticket ×1", Label("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell3/itemLabel"));
+            // Today's cell is stamped by its clip, whose end counts the header up.
+            Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell1/stampSprite")
+                && (Label("BeginnerLoginBonusPopup(Clone)/headerPointContainer/PointLabel") ?? "") != ""));
+            Assert.False(Shows("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell2/stampSprite"));
             Do("tap BeginnerLoginBonusPopup(Clone)/okButton");
             Assert.True(Until(() => Label("ComeBackBonusPopup(Clone)/getPointHeartLabel") == "20pt"));
             Assert.Equal("Day 2", Label("ComeBackBonusPopup(Clone)/cellGrid/StampCell2/dayLabel"));
+            Assert.True(Until(() => Shows("ComeBackBonusPopup(Clone)/cellGrid/StampCell1/stampSprite")
+                && (Label("ComeBackBonusPopup(Clone)/headerPointContainer/PointLabel") ?? "") != ""));
             Do("tap ComeBackBonusPopup(Clone)/okButton");
             // The daily login bonus (day 2 of the week: 5 pt), then the set of the sale period.
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/getPointLabel") == "5"));
             // Its clip, as the result starts, counts the header's points up by the bonus.
             Assert.Equal("55", Label("LoginBonusPopup(Clone)/headerPointLabel"));
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/headerPointLabel") == "60", 5f));
+            Assert.True(Until(() => Shows("LoginBonusPopup(Clone)/cellGrid/StampCell2/stampSprite")));
+            Assert.False(Shows("LoginBonusPopup(Clone)/cellGrid/StampCell3/stampSprite"));
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
             Assert.True(Until(() => Label("LoginBonusSetPopup(Clone)/TermLabel") == "2026-12-01 to 2027-01-31"));
             Assert.StartsWith("Day 1: 5 pt\nDay 3: 30 pt\n\n2 days in total: 2 hearts\n", Label("LoginBonusSetPopup(Clone)/Label"));

@@ -130,6 +130,10 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("RoulettePopup(Clone)/RouletteContainer/Button/ButtonNoViewing")));
             Assert.False(Shows("RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing"));
             Assert.False(Shows("RoulettePopup(Clone)/RouletteContainer/CountIcon"));
+            // The hidden video button takes no tap: no spin is asked for.
+            int plays = Requests("/api/reward_play_api.php");
+            Assert.StartsWith("no active object", Do("tap RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing OnClickStart"));
+            Assert.Equal(plays, Requests("/api/reward_play_api.php"));
         }
 
         [Fact]

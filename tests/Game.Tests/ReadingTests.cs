@@ -115,6 +115,12 @@ namespace Game.Tests
             Assert.Equal("10101", LastParam("/api/story_end_api.php", "scenario_id"));
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
 
+            // The title page opens on its main story; its tab bar goes to the title's top and back.
+            Assert.True(Until(() => Shows("MainContainer/StoryGrid/000/ReadButton")));
+            Do("tap ControllPanel/Tabs/TopTab");
+            Assert.True(Until(() => Shows("TopContainer/PrologueButtonGrid/0")));
+            Do("tap ControllPanel/Tabs/MainTab");
+
             // The title page reads on: the chapter story_end_api named, in chat mode again.
             Do("tap MainContainer/StoryGrid/000/ReadButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 1));

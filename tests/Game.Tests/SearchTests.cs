@@ -18,6 +18,18 @@ namespace Game.Tests
             Assert.True(Until(() => Label("Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/_label") == "#Seaside"));
         }
 
+        // The search screen as a scene of its own (the list button, a web page's or a banner's jump to the title list)
+        // holds the search tab's parts: its title list with each title's tags.
+        [Fact]
+        public void TheListButtonOpensTheSearchScreensTitleList()
+        {
+            ToHome();
+            Do("tap HeaderFooterPanel/footer/ListButton OnListButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "SearchTop" && Label("Controller/_titleGrid/_titleBase(Clone)/NameLabel") == "Lanterns over Harbor Street"));
+            Assert.Equal("#Seaside", Label("Controller/_titleGrid/_titleBase(Clone)/_root/#Seaside/_label"));
+            Assert.Equal("The Clockwork Orchard", Label("Controller/_titleGrid/_titleBase(Clone)#2/NameLabel"));
+        }
+
         [Fact]
         public void TagOnTheTitleListFindsItsTitleWhichOpensTheTitlePage()
         {
@@ -181,6 +193,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "Harbor Lights"));
             Assert.Equal("Mina Calder", Label(Main + "CharaContainer/CharaButton/Name"));
             Assert.Equal("/2", Label(Main + "CharaContainer/CountMax"));
+            Assert.False(Shows(Main + "StoryGrid/000/ExchangeButton"));   // a free story is only read
             Do("tap " + Main + "CharaContainer/RightButton OnRightCharaButton");
             Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "The Lighthouse Keeper"));
             Assert.Equal("Theo Varga", Label(Main + "CharaContainer/CharaButton/Name"));
@@ -190,6 +203,7 @@ namespace Game.Tests
 
             // Unlocking asks the server for the story's coupons: with one, the coupon is offered first.
             Assert.Equal("30 pt", Label(Main + "StoryGrid/000/ExchangeButton/Label"));
+            Assert.False(Shows(Main + "StoryGrid/000/ExchangeButton/SaleObject"));   // its price is not on sale
             Do("tap " + Main + "StoryGrid/000/ExchangeButton");
             Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
             Assert.Equal("102", Server.ReceivedOn("/api/get_coupon_list_api.php").Last().Param("m_gstory_id"));

@@ -277,7 +277,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
             Do("tap " + gift + "Confirm/Button OnTapSendButton");
-            Assert.True(Until(() => Shows("GiftCompletePopup(Clone)")));
+            Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
             Assert.Contains(102, friend.PurchasedGstories);
             Assert.Equal(25, CurrentUser().Points);
         }
@@ -339,6 +339,11 @@ namespace Game.Tests
             CurrentUser().FreePoint = 55;
             Do("tap " + Info + "Button2");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/LoveChoiceMessageLabel")));
+            // The exchange pane alone, asking for the unlock with the points owned and left.
+            Assert.Equal(string.Format(Message.TimeRelease_Confirm, 10, "Chapter 2: The visitor"), Label("ExchangePopup(Clone)/ExchangeContainer/MessageLabel"));
+            Assert.Equal("55 pt", Label("ExchangePopup(Clone)/ExchangeContainer/OwnPoint"));
+            Assert.Equal("45 pt", Label("ExchangePopup(Clone)/ExchangeContainer/DiffPoint"));
+            Assert.False(Shows("ExchangePopup(Clone)/MessageContainer") || Shows("ExchangePopup(Clone)/MessageFreeStoryContainer"));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "10202"));
             Assert.Equal("1022", LastParam("/api/post_play_limit_release_api.php", "chapter_id"));
