@@ -423,15 +423,24 @@ namespace Game.Tests
             Assert.Equal(25, CurrentUser().Points);
         }
 
-        // Issue 32: closing the sale offer leads to free stories; one read from its detail is asked for by its story id
-        // alone and plays from its start, not the chapter read before.
+        // Issue 32: after a chapter whose next one is open (a reading ticket) the next-episode offer, closed, leads to free
+        // stories; one read from its detail is asked for by its story id alone and plays from its start, not the chapter
+        // read before.
         [Fact]
-        public void AFreeStoryOfferedAfterTheFreePartPlaysThatStory()
+        public void AFreeStoryOfferedAfterTheNextEpisodePlaysThatStory()
         {
             const string Free = Clear + "FreeGstoryRecommendPopup/Table/201";
-            EndTheFreePart(Popular + "02", "The Lighthouse Keeper", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea", "Controller/_TapArea");
-            Assert.True(Until(() => Shows(Sale + "ButtonObject/StoryPurchaseButton")));
-            Do("tap " + Clear + "ClosePanel OnTapCloseutton");
+            ToHome();
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            OpenChapter(Popular + "02", "The Lighthouse Keeper");
+            GiveName();
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
+            for (int i = 0; i < 5; i++)
+            {
+                Do("tap Controller/_TapArea");
+            }
+            Assert.True(Until(() => Shows(Clear + "NextStoryFreePopup/CloseButton")));
+            Do("tap " + Clear + "NextStoryFreePopup/CloseButton OnTapCloseutton");
             Assert.True(Until(() => Label(Free + "/StoryLabel") == "Gears in Bloom"));
             Do("tap " + Free);
             Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/TitleLabel") == "Gears in Bloom"));

@@ -152,7 +152,7 @@ namespace Game.Tests
             Tap(Info + "CloseButton OnCloseButton");
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
-            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "Exchange episode name: The Lighthouse Keeper"));
+            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
             Assert.False(Shows("GstoryExchangeCouponPopup(Clone)"));
         }
 
