@@ -354,6 +354,7 @@ namespace SearchTop
 
         private void SetSearchForm()
 		{
+			if(!contentsPanel) { return; }
 			Transform searchContainer = contentsPanel.Find("SlideContainer/SearchContainer");
 			// Pushes the contents panel to the spring limit of 212.
 			contentsPanel.localPosition = new Vector3 (contentsPanel.localPosition.x,ScrollSpringVerticalLimit,contentsPanel.localPosition.z);
@@ -362,6 +363,7 @@ namespace SearchTop
 		
 		private void SetCommentForm()
 		{
+			if(!contentsPanel) { return; }
 			Transform searchContainer = contentsPanel.Find("SlideContainer/SearchContainer");
 			contentsPanel.localPosition = new Vector3 (contentsPanel.localPosition.x,ScrollSpringVerticalLimit,contentsPanel.localPosition.z);
 		}

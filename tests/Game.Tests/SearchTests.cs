@@ -19,15 +19,22 @@ namespace Game.Tests
         }
 
         // The search screen as a scene of its own (the list button, a web page's or a banner's jump to the title list)
-        // holds the search tab's parts: its title list with each title's tags.
+        // holds the search tab's parts: its title list with each title's tags, a tag searching as on Home's tab.
         [Fact]
-        public void TheListButtonOpensTheSearchScreensTitleList()
+        public void TheListButtonOpensTheSearchScreensTitleListWhoseTagFindsItsTitle()
         {
             ToHome();
             Do("tap HeaderFooterPanel/footer/ListButton OnListButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "SearchTop" && Label("Controller/_titleGrid/_titleBase(Clone)/NameLabel") == "Lanterns over Harbor Street"));
             Assert.Equal("#Seaside", Label("Controller/_titleGrid/_titleBase(Clone)/_root/#Seaside/_label"));
             Assert.Equal("The Clockwork Orchard", Label("Controller/_titleGrid/_titleBase(Clone)#2/NameLabel"));
+
+            int before = Requests(SearchApi);
+            Do("tap Controller/_titleGrid/_titleBase(Clone)/_root/#Romance/Btn");
+            Assert.True(Until(() => Label("Controller/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title") == "Lanterns over Harbor Street"));
+            Assert.True(Shows("Controller/_Tab_Search/TabActive"));
+            Assert.Equal(before + 1, Requests(SearchApi));
+            Assert.Equal("[\"#Romance\"]", LastParam(SearchApi, "tags"));
         }
 
         [Fact]
