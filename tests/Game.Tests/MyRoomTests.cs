@@ -209,7 +209,7 @@ namespace Game.Tests
             ToHome();
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label("MyRoomStatusMessagePopup(Clone)/Panel/DateLabel") == "Trial until 12/20"));
-            Assert.Equal("Winter trial: trial until 12 20", Label(Room + "/NoticeMessage/Label"));
+            Assert.Equal("Winter trial: trial until 12/20", Label(Room + "/NoticeMessage/Label"));
             Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
 
             Do("tap " + Room + "/ClosetBotton OnTapClosetButton");

@@ -397,7 +397,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label("CouponStoryListPopup(Clone)/couponPanel/Grid/0001/Name") == "Beginner reading ticket"));
             Do("tap CouponStoryListPopup(Clone)/couponPanel/Grid/0001/TapField");
             Do("tap CouponStoryListPopup(Clone)/SelectButton");
-            Assert.Equal("Valid for 3:0", Label("BeginnerTicketUsePopup(Clone)/verticalPanel/LimitLabel"));
+            Assert.Equal("Valid for 3:00", Label("BeginnerTicketUsePopup(Clone)/verticalPanel/LimitLabel"));
         }
 
         [Fact]

@@ -139,14 +139,14 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
             Assert.Equal("Updated 12/12  12:00 (updated hourly)", Label("Controller/conditionPanel/UpdateDateLabel"));
             Assert.Equal("Mina Calder", Label(overall + "1/Name"));
-            Assert.Equal("60 votes", Label(overall + "4/Votes"));
+            Assert.Equal("Votes: 60", Label(overall + "4/Votes"));
 
             const string group = "UIRoot/MainCamera/ScrollPanel/GroupPanel/ContentsTable/";
             Do("tap Controller/conditionPanel/Tab/Multi/ChangeGroupButton OnGroupTab");
             Assert.True(Until(() => Label(group + "CharaScroll/Grid/1/Name") == "Mina Calder"));
             Do("tap " + group + "GroupSort/Grid/2");
             Assert.True(Until(() => Label(group + "CharaScroll/Grid/1/Name") == "Juniper Holt"));
-            Assert.Equal("38 votes", Label(group + "CharaScroll/Grid/2/Votes"));
+            Assert.Equal("Votes: 38", Label(group + "CharaScroll/Grid/2/Votes"));
 
             Do("tap " + group + "CharaScroll/Grid/2/Button");
             Assert.True(Until(() => Label(Vote + "charaObject/Name") == "Silas Brandt"));
