@@ -120,7 +120,7 @@ public static class Message
     public static string ConfirmButtonLabel = "Confirm";
     public static string ConfirmNow = "Check now";
     public static string ContinueSenarioNameLabel = "Continue from: {0}";
-    public static string CountDown = "{0}:{1}:{2}";
+    public static string CountDown = "{0}:{1:00}:{2:00}";
     public static string CouponAttentionMessage = "Coupons apply to the price before the sale ({0} pt).";
     public static string CouponCancel = "Cancel";
     public static string CouponCountNumber = "x{0}";
@@ -434,9 +434,9 @@ public static class Message
     public static string MyRoomTrialCpNoticeLabel = "{0}: trial until {1}/{2}";
     public static string MyRoomTrialNoticeLabel = "Trial until {0}/{1}";
     public static string MyRoomTutorialMessageEvent = "Check out the events to get items for your room!";
-    public static string MyRoomTutorialMessageStory = "Leveling up unlocks stories with him!";
+    public static string MyRoomTutorialMessageStory = "Leveling up unlocks more stories!";
     public static string MyRoomTutorialMessageStorySmall = "Tap to see your memories.";
-    public static string MyRoomTutorialMessageTouch = "Tap him to talk! Taps left until his break: {0}";
+    public static string MyRoomTutorialMessageTouch = "Tap to talk! Taps left before a break: {0}";
     public static string NameInputError = "Please enter a name.";
     public static string NameNotice = "Your name is used in the stories you read.";
     public static string NamePostComp = "Your name was saved.";
@@ -624,7 +624,7 @@ public static class Message
     public static string ShopHeaderTabHistory = "History";
     public static string ShopHeaderTabShop = "Shop";
     public static string ShopHeaderUnlimitedTicket = "Reading ticket";
-    public static string ShopHeaderUnlimitedTicketTime = "{0}:{1}:{2}";
+    public static string ShopHeaderUnlimitedTicketTime = "{0}:{1:00}:{2:00}";
     public static string ShopHowToHeart = "How hearts work";
     public static string ShopHowToPoint = "How points work";
     public static string ShopHowToSubscrive = "How the membership works";
@@ -632,7 +632,7 @@ public static class Message
     public static string ShopInvalid = "{0} expires on {1}";
     public static string ShopInvalidDouble = "{0} and {1} expire on {2}";
     public static string ShopLimitedItemCountDownDate = "{0} days left";
-    public static string ShopLimitedItemCountDownHour = "{0}:{1}:{2} left";
+    public static string ShopLimitedItemCountDownHour = "{0}:{1:00}:{2:00} left";
     public static string ShopLoginBonusSetDetial = "Details";
     public static string ShopMemberInfoBirthday = "Birthday: {0}/{1}/{2}";
     public static string ShopMemberInfoBirthdayCapiton = "Birthday bonus";
@@ -919,8 +919,8 @@ public static class Message
     public static string VoteStatusNotVote = "Voting is closed.";
     public static string VoteTicketAcquiredLabel = "Got {0} x{1}";
     public static string VoteTicketComfirmMessage = "\nCast your votes at the voting booth!";
-    public static string VoteTicketConfirmLabel = "Exchange {0} hearts for {1} tickets?";
-    public static string VoteTicketConfirmLabel2 = "Exchanged {0} hearts for {1} tickets.";
+    public static string VoteTicketConfirmLabel = "Exchange hearts for tickets? Hearts: {0}, tickets: {1}";
+    public static string VoteTicketConfirmLabel2 = "Exchanged. Hearts used: {0}, tickets received: {1}.";
     public static string VoteTicketConfirmSubLabel = "Hearts exchanged cannot be returned.";
     public static string VoteTicketExchangeButton = "Exchange";
     public static string VoteTicketExchangeHeart = "Hearts";
@@ -931,7 +931,7 @@ public static class Message
     public static string VoteTicketLabel = "How many hearts will you exchange?";
     public static string VoteTicketName = "{0} exchange";
     public static string VoteTicketShortageLabel = "Not enough hearts.";
-    public static string VoteTicketSubLabel = "1 heart = {0} tickets";
+    public static string VoteTicketSubLabel = "Tickets per heart: {0}";
     public static string VoteTicketSubMessage = "Use them at the vote office.";
     public static string VoteTitleSelectLabel = "By title";
     public static string VoteTitleSortDescriptionLabel = "Only the characters of the titles chosen are shown.";

@@ -91,7 +91,7 @@ namespace Game.Tests
 
             // 3 hearts at 2 tickets a heart.
             Do("tap Controller/TicketButton OnTapTicket");
-            Assert.Equal("Exchanged 3 hearts for 6 tickets.", ExchangeHearts("3"));
+            Assert.Equal("Exchanged. Hearts used: 3, tickets received: 6.", ExchangeHearts("3"));
             Assert.True(Until(() => Label("Controller/ticketLabel") == "Your tickets: 6"));
             Assert.Equal("7", Label("HeaderFooterPanel/header/HeartLabel"));
         }
@@ -111,7 +111,7 @@ namespace Game.Tests
             Do("tap " + Vote + "buttonSprite");
             Assert.Equal("[0e1438]Not enough vote tickets. Exchange hearts for tickets?", Label(Small + "Label"));
             Do("tap " + Small + "Buttons/LeftButton");
-            Assert.Equal("Exchanged 3 hearts for 6 tickets.", ExchangeHearts("3"));
+            Assert.Equal("Exchanged. Hearts used: 3, tickets received: 6.", ExchangeHearts("3"));
             Assert.Equal("Your tickets: 6", Label(Vote + "ticketItemLabel"));
             Assert.Equal(votes, Requests("/api/post_vote_ticket_api.php"));
 
