@@ -563,7 +563,7 @@ namespace SearchTop
 				GetScrollPanel();
 			}
 			// The comment tab leaves the outer contents panel scrollable.
-			contentsPanel.gameObject.GetComponent<UIScrollView>().enabled = true;
+			if(contentsPanel) { contentsPanel.gameObject.GetComponent<UIScrollView>().enabled = true; }
 
 			SetCommentForm();
 			
