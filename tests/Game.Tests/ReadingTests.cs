@@ -381,6 +381,30 @@ namespace Game.Tests
             Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
         }
 
+        // Issue 39: the second chapter's pages (4-6) come from the DLC as the first's do, so its last page is reached and
+        // the chapter ends.
+        [Fact]
+        public void ComicChapterTwoReachesItsEnd()
+        {
+            const string Last = "Controller/_ChildRoot/ComicPage(Clone)#3";
+            ToHome();
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            Assert.True(Until(() => Shows(Popular + "03")));
+            Do("tap " + Popular + "03");
+            Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            GiveName();
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && Shows(Last)));
+            Assert.Equal("20102", LastParam("/api/story_start_api.php", "scenario_id"));
+            int ends = Requests("/api/story_end_api.php");
+            Do("scroll " + Last + " 0 2000");
+            Do("scroll " + Last + " 0 1000");
+            Assert.Equal("[0e1438]" + Message.ComicStoryPopup, Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => Requests("/api/story_end_api.php") == ends + 1));
+            Assert.Equal("20102", LastParam("/api/story_end_api.php", "scenario_id"));
+        }
+
         const string Clear = "StoryClearPopup(Clone)/";
         const string Sale = Clear + "GStoryPopup/followExchange/";
 
