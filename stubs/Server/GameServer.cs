@@ -387,6 +387,7 @@ public partial class GameServer : IDisposable
             try
             {
                 CheckForcedError(call);
+                FindUser(call.Param("dlap_uid"))?.ForgetToldTickets(rec.Path, call.Param("action"));
                 Func<Call, JsonNode> h;
                 if (handlers.TryGetValue(rec.Path, out h))
                 {
@@ -548,7 +549,7 @@ public partial class GameServer : IDisposable
         }
         payload["config_data"] = config;
 
-        JsonObject user = call.User.CommonUserData(this);
+        JsonObject user = call.User.CommonUserData(this, call.Path);
         // The chapter each title's reading goes on from, by name (Home's "continue" panel shows it).
         JsonObject continueNames = new JsonObject();
         foreach (var kv in call.User.TitleContinue)

@@ -157,6 +157,33 @@ public class UserState
         };
     }
 
+    // A ticket as a reply gives it: now_time is the time of the reply (the header counts the time left down from it).
+    static JsonObject TicketReply(JsonObject ticket)
+    {
+        if (ticket == null) return null;
+        JsonObject r = (JsonObject)ticket.DeepClone();
+        r.Remove("_reported");
+        r.Remove("_home");
+        r["now_time"] = GameServer.Now();
+        return r;
+    }
+
+    // Calls the client makes only after Home's start has told the user of a ticket that ran out (the calls before that,
+    // Home's start-up and the logs of its bonus cards, must still carry it): the next screens, and the log of a tap.
+    static readonly string[] AfterHomeCalls = { "/api/story_detail_api.php", "/api/get_unlimited_ticket_story_list_api.php", "/api/get_mypage_api.php", "/api/user_api.php" };
+
+    /// <summary>
+    /// Before a call: a ticket that ran out is dropped once the user has been told of it, by Home (a Home start that
+    /// carried it, then a tap or one of AfterHomeCalls) or by a story detail (which tells before it asks).
+    /// </summary>
+    public void ForgetToldTickets(string path, string action)
+    {
+        bool afterHome = Array.IndexOf(AfterHomeCalls, path) >= 0 || (path == "/api/event_log_api.php" && (action == "button_tap" || action == "banner_tap"));
+        Func<JsonObject, bool> told = t => t != null && ((t["_home"] != null && afterHome) || (t["_reported"] != null && path == "/api/story_detail_api.php"));
+        if (told(UnlimitedTicket)) UnlimitedTicket = null;
+        if (told(UsedBeginnerTicket)) UsedBeginnerTicket = null;
+    }
+
     public void SetTutorial(int titleId, int tutorialId, int displayFlag)
     {
         Tutorials.RemoveAll(t => t[1] == titleId && t[2] == tutorialId);
@@ -175,7 +202,7 @@ public class UserState
     }
 
     /// <summary>common_user_data (PROTOCOL.md §3) as this user stands now.</summary>
-    public JsonObject CommonUserData(GameServer server)
+    public JsonObject CommonUserData(GameServer server, string path)
     {
         JsonObject d = (JsonObject)defaults.DeepClone();
         d["last_name"] = LastName;
@@ -239,7 +266,7 @@ public class UserState
         d["roulette_remaining_count"] = RouletteRemaining;
         d["member_story_ticket"] = MemberStoryTickets;
         // A reading ticket (or beginner ticket) past its limit_time has run out (status 2): the client tells the user
-        // at Home's start.
+        // at Home's start. It is reported until the user has been told (ForgetToldTickets); then null, as for no ticket.
         foreach (JsonObject ticket in new[] { UnlimitedTicket, UsedBeginnerTicket })
         {
             if (ticket != null && (int)ticket["ticket_use_status"] == 1 && ticket["limit_time"] != null
@@ -247,9 +274,14 @@ public class UserState
             {
                 ticket["ticket_use_status"] = 2;
             }
+            if (ticket != null && (int)ticket["ticket_use_status"] == 2)
+            {
+                ticket["_reported"] = true;
+                if (path == "/api/home_common_api.php") ticket["_home"] = true;
+            }
         }
-        if (UnlimitedTicket != null) d["unlimited_ticket_info"] = UnlimitedTicket.DeepClone();
-        if (UsedBeginnerTicket != null) d["used_beginner_ticket_data"] = UsedBeginnerTicket.DeepClone();
+        d["unlimited_ticket_info"] = TicketReply(UnlimitedTicket);
+        d["used_beginner_ticket_data"] = TicketReply(UsedBeginnerTicket);
         d["password_regist_flag"] = !string.IsNullOrEmpty(Password);
         return d;
     }
