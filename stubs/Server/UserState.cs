@@ -48,6 +48,7 @@ public class UserState
     public List<JsonObject> Gifts;       // the gift box (stock_receive_api), from the data file on first use
     public List<JsonObject> PendingRewards = new List<JsonObject>();   // coupons got, sent as get_reward_data at the next launch (user_api)
     public int DailyFreeExchanges;
+    public HashSet<int> TimeSalePopups = new HashSet<int>();     // stories whose sale has popped up for this user (user_time_sale_popup_flag_change_api)
     public Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
     public HashSet<int> ReleasedGachas = new HashSet<int>();      // back-number gacha series opened with points
     // coupons (m_get_item_id -> count) received from the gift box and used; a coupon list's count in the data is what a

@@ -253,10 +253,13 @@ namespace Game.Tests
             Do("tap ScoreClearStoryPanel/ScoreClearStory PlayHeartGetEffect");
             Assert.True(Until(() => !Shows("ScoreClearStoryPanel"), 3f));
 
-            // Starting again the same day gives nothing more.
+            // Starting again the same day gives nothing more, and the sale, which popped up once, stays in its icon.
+            int sales = Requests("/api/user_time_sale_api.php");
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Assert.True(Until(() => Requests("/api/user_time_sale_api.php") > sales));
+            Do("wait 2");
+            Assert.False(Shows("StoryTimeSalePopup(Clone)"));
             Assert.False(Shows("BeginnerLoginBonusPopup(Clone)") || Shows("LoginBonusPopup(Clone)") || Shows("BeginnerLoginBonusEffectPopup(Clone)"));
             Assert.Equal(90, user.FreePoint);
         }
@@ -307,12 +310,14 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0));
             Assert.Equal("10102", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
 
-            // Starting again the same day brings no notices.
+            // Starting again the same day brings no notices, nor the ticket that ran out again.
+            int sales = Requests("/api/user_time_sale_api.php");
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
+            Assert.True(Until(() => Requests("/api/user_time_sale_api.php") > sales));
             Do("wait 2");
             Assert.False(Shows("WebViewPopup(Clone)") || Shows("FavoriteTitleListPopup(Clone)") || Shows("MyRoomStatusMessagePopup(Clone)"));
+            Assert.False(Shows("MessageSmallPopup(Clone)") || Shows("StoryTimeSalePopup(Clone)"));
         }
 
         [Fact]

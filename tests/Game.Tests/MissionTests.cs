@@ -219,11 +219,9 @@ namespace Game.Tests
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
 
-            // The story coupon: its stories, narrowed to a title, open their detail.
+            // The story coupon: its stories, narrowed to a title, open their detail. (The sale popped up once already.)
             const string Reward = "RewardGetPopup(Clone)/";
             const string Coupon = "CouponDetailPopup(Clone)/";
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
-            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             Assert.True(Until(() => Label(Reward + "DetailLabel") == "Winter lanterns: you got Half-price story coupon x1."));
             Tap(Reward + "CheckButton");
             Assert.Equal("Stories this coupon is good for", Label(Coupon + "targetLabel"));
