@@ -49,13 +49,10 @@ namespace Game.Tests
             Assert.Equal("Say hello", (string)CurrentUser().PointHistory[0]["name"]);
             Tap("ChallengeThanksPopup(Clone)/Button OnClose");
 
-            // Cleared: counted, and a second clear gives nothing.
+            // Cleared: counted, and shown done: a tap asks nothing more.
             Assert.True(Until(() => Label(Normal + "00002/Bar/Label") == "1/1"));
-            Tap(Normal + "00002");
-            Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Assert.True(Until(() => Shows("ChallengeThanksPopup(Clone)")));
-            Assert.Equal("58", Label("HeaderFooterPanel/header/PointLabel"));
-            Tap("ChallengeThanksPopup(Clone)/Button OnClose");
+            Assert.EndsWith("cannot be tapped", Do("tap " + Normal + "00002"));
+            Assert.False(Shows("MessageSmallPopup(Clone)"));
 
             Assert.True(Until(() => Shows(Menu + "ControllePanel/Tab/LimitedChallengeTab")));
             Tap(Menu + "ControllePanel/Tab/LimitedChallengeTab OnLimitedChallengeButton");
