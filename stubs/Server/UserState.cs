@@ -147,6 +147,15 @@ public class UserState
         return true;
     }
 
+    /// <summary>Adds free points and hearts, each with its history row (type 0 added, data 0 free) named for what gave it.</summary>
+    public void AddFree(int point, int heart, string what)
+    {
+        FreePoint += point;
+        FreeHeart += heart;
+        if (point > 0) PointHistory.Insert(0, new JsonObject { ["type"] = 0, ["data"] = 0, ["free_point"] = point, ["charge_point"] = 0, ["date"] = GameServer.Now(), ["name"] = what });
+        if (heart > 0) HeartHistory.Insert(0, new JsonObject { ["type"] = 0, ["data"] = 0, ["heart_number"] = heart, ["charge_heart"] = 0, ["date"] = GameServer.Now(), ["name"] = what });
+    }
+
     /// <summary>A reading ticket of HOURS from now (status 1, in use), as the shop's unlimited tickets give.</summary>
     public void GiveUnlimitedTicket(int ticketId, string name, int hours)
     {

@@ -214,8 +214,11 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             Tap("ScrollPanel/TopButton/HistoryButton OnHistoryButton");
             const string History = Shop + "HistoryScroll/";
-            Assert.True(Until(() => Label(History + "PointHistoryContainer/Grid/00000/ReasonLabel") == "Welcome gift"));
-            Assert.Equal("+50 pt", Label(History + "PointHistoryContainer/Grid/00000/PointLabel"));
+            // The day's login bonus over the welcome gift: the rows add up to the balance (55 pt).
+            Assert.True(Until(() => Label(History + "PointHistoryContainer/Grid/00000/ReasonLabel") == "Login bonus: 5 points"));
+            Assert.Equal("+5 pt", Label(History + "PointHistoryContainer/Grid/00000/PointLabel"));
+            Assert.Equal("Welcome gift", Label(History + "PointHistoryContainer/Grid/00001/ReasonLabel"));
+            Assert.Equal("+50 pt", Label(History + "PointHistoryContainer/Grid/00001/PointLabel"));
 
             Tap(Shop + "TabPanel/HistoryTab/HeartHistoryTab");
             Assert.True(Until(() => Label(History + "HeartHistoryContainer/Grid/00000/ReasonLabel") == "Welcome gift"));
