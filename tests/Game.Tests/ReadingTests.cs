@@ -108,18 +108,20 @@ namespace Game.Tests
             TapChat();
             Assert.Equal("One lantern at the far end of the street flickers back on.", ChatItems().Last());
 
-            // The end: story_end_api gets the choice (sheet 1, first choice), then the clear scene and the story's title page.
+            // The end: story_end_api gets the choice (sheet 1, first choice), then the clear scene and back to Home, where the
+            // chat story (story type 5) was started; its detail leads to the title page.
             TapChat();
             Assert.True(Until(() => Requests("/api/story_end_api.php") == ends + 1));
             Assert.Equal("{\"1\":1}", LastParam("/api/story_end_api.php", "choice_answer"));
             Assert.Equal("10101", LastParam("/api/story_end_api.php", "scenario_id"));
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows(Detail + "TitlePanel/TitleButton")));
+            Do("tap " + Detail + "TitlePanel/TitleButton OnTapTitleButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
 
-            // The title page opens on its main story; its tab bar goes to the title's top and back.
-            Assert.True(Until(() => Shows("MainContainer/StoryGrid/000/ReadButton")));
-            Do("tap ControllPanel/Tabs/TopTab");
+            // The title page opens on its top; its tab bar goes to the main stories.
             Assert.True(Until(() => Shows("TopContainer/PrologueButtonGrid/0")));
             Do("tap ControllPanel/Tabs/MainTab");
+            Assert.True(Until(() => Shows("MainContainer/StoryGrid/000/ReadButton")));
 
             // The title page reads on: the chapter story_end_api named, in chat mode again.
             Do("tap MainContainer/StoryGrid/000/ReadButton");
@@ -356,7 +358,7 @@ namespace Game.Tests
         }
 
         // Comic mode's end: a drag past the last page (not one short of it) asks to finish; No stays and asks again
-        // at the next drag past it; Yes sends story_end_api and goes on to the title page.
+        // at the next drag past it; Yes sends story_end_api and goes back to Home, where the comic (story type 6) was started.
         [Fact]
         public void ComicDraggedPastItsLastPageAsksThenEnds()
         {
@@ -376,7 +378,7 @@ namespace Game.Tests
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
 
             Do("tap " + Ask + "Buttons/LeftButton");
-            Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "The Clockwork Orchard"));
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
             Assert.Equal(ends + 1, Requests("/api/story_end_api.php"));
             Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
         }
@@ -469,7 +471,7 @@ namespace Game.Tests
             Do("tap " + Free);
             Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/TitleLabel") == "Gears in Bloom"));
             Do("tap ReccomendDetailPopup(Clone) OnStoryButton");
-            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("PlayScene") && Label("Controller/_TextLabel") == "Juniper unscrews the bark panel of the oldest tree."));
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && Shows("Controller/_ChildRoot/ComicPage(Clone)#3")));   // a comic, as its detail starts it
             Assert.Equal("0 201", LastParam("/api/get_script_api.php", "scenario_id") + " " + LastParam("/api/get_script_api.php", "gstory_id"));
         }
 
