@@ -61,6 +61,22 @@ public partial class GameServer
         return row;
     }
 
+    /// <summary>The reviews of story GS as VIEWER sees them: the data set's and the users', newest first (sort 0) or most liked first (1).</summary>
+    List<JsonObject> ReviewRows(int gs, UserState viewer, int sort)
+    {
+        JsonArray data = Entries("api/review_list_api")[gs.ToString()]?["review_list"] as JsonArray ?? new JsonArray();
+        List<JsonObject> rows = data.Select(x => ReviewRow((JsonObject)x, viewer)).ToList();
+        rows.AddRange(UserReviews.Where(x => (int)x["m_gstory_id"] == gs).Select(x => ReviewRow(x, viewer)));
+        rows = sort == 1
+            ? rows.OrderByDescending(x => (int)x["total_like_count"]).ToList()
+            : rows.OrderByDescending(x => x["edit_date"].ToString(), StringComparer.Ordinal).ToList();
+        foreach (JsonObject row in rows)
+        {
+            row.Remove("m_gstory_id");
+        }
+        return rows;
+    }
+
     /// <summary>
     /// review_list_api.json's reviews of the story asked for with those users wrote, newest first (sort_type 0) or most
     /// liked first (1); my_review is the caller's own review, or the defaults to write one (story_clear_flag 1 once a
@@ -71,16 +87,7 @@ public partial class GameServer
         UserState u = c.User;
         JsonObject r = Lookup("api/review_list_api", c) as JsonObject ?? new JsonObject();
         int gs = c.Int("m_gstory_id");
-        List<JsonObject> rows = (r["review_list"] as JsonArray ?? new JsonArray()).Select(x => ReviewRow((JsonObject)x, u)).ToList();
-        rows.AddRange(UserReviews.Where(x => (int)x["m_gstory_id"] == gs).Select(x => ReviewRow(x, u)));
-        rows = c.Int("sort_type") == 1
-            ? rows.OrderByDescending(x => (int)x["total_like_count"]).ToList()
-            : rows.OrderByDescending(x => x["edit_date"].ToString(), StringComparer.Ordinal).ToList();
-        foreach (JsonObject row in rows)
-        {
-            row.Remove("m_gstory_id");
-        }
-        r["review_list"] = new JsonArray(rows.ToArray());
+        r["review_list"] = new JsonArray(ReviewRows(gs, u, c.Int("sort_type")).ToArray());
 
         JsonObject mine = UserReviews.FirstOrDefault(x => (int)x["m_gstory_id"] == gs && x["_uid"].ToString() == u.Uid);
         JsonObject my = new JsonObject

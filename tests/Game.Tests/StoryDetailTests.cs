@@ -32,7 +32,8 @@ namespace Game.Tests
         {
             OpenHarborLights();
             Assert.Equal("Chapter 1: Lights out\n(Free chapter)", Label(Detail + "StoryTab/StoryGrid/01/Label"));
-            Assert.Equal("Reviews (1)", Label(Info + "ReviewButton/Label"));
+            // As many reviews as its review list holds: the data set's two and those users wrote.
+            Assert.Equal("Reviews (" + (2 + Server.UserReviews.Count(r => (int)r["m_gstory_id"] == 101)) + ")", Label(Info + "ReviewButton/Label"));
             Assert.True(Shows(Detail + "AlbumTab/ThumbnailGrid/01"));
             Assert.False(Shows(Detail + "PreviousPanel"));   // the first story of its title has none before it
 
