@@ -49,13 +49,10 @@ namespace Game.Tests
             Assert.Equal("Say hello", (string)CurrentUser().PointHistory[0]["name"]);
             Tap("ChallengeThanksPopup(Clone)/Button OnClose");
 
-            // Cleared: counted, and a second clear gives nothing.
+            // Cleared: counted, and shown done: a tap asks nothing more.
             Assert.True(Until(() => Label(Normal + "00002/Bar/Label") == "1/1"));
-            Tap(Normal + "00002");
-            Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Assert.True(Until(() => Shows("ChallengeThanksPopup(Clone)")));
-            Assert.Equal("58", Label("HeaderFooterPanel/header/PointLabel"));
-            Tap("ChallengeThanksPopup(Clone)/Button OnClose");
+            Assert.EndsWith("cannot be tapped", Do("tap " + Normal + "00002"));
+            Assert.False(Shows("MessageSmallPopup(Clone)"));
 
             Assert.True(Until(() => Shows(Menu + "ControllePanel/Tab/LimitedChallengeTab")));
             Tap(Menu + "ControllePanel/Tab/LimitedChallengeTab OnLimitedChallengeButton");
@@ -219,11 +216,9 @@ namespace Game.Tests
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
 
-            // The story coupon: its stories, narrowed to a title, open their detail.
+            // The story coupon: its stories, narrowed to a title, open their detail. (The sale popped up once already.)
             const string Reward = "RewardGetPopup(Clone)/";
             const string Coupon = "CouponDetailPopup(Clone)/";
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
-            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             Assert.True(Until(() => Label(Reward + "DetailLabel") == "Winter lanterns: you got Half-price story coupon x1."));
             Tap(Reward + "CheckButton");
             Assert.Equal("Stories this coupon is good for", Label(Coupon + "targetLabel"));
