@@ -17,6 +17,8 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
         internal static string activeScene = "";
         internal static string pendingScene;
+        // Names of root objects the active scene does not hold: a Find of such a name gives null (EngineHost.Lacks).
+        internal static readonly HashSet<string> sceneLacks = new HashSet<string>();
 
         class InvokeEntry
         {
@@ -129,6 +131,10 @@ namespace UnityEngine
                     root = go;
                     break;
                 }
+            }
+            if (root == null && sceneLacks.Contains(parts[0]))
+            {
+                return null;
             }
             if (root == null)
             {
@@ -704,6 +710,10 @@ namespace UnityEngine
                 }
             }
             activeScene = additive ? activeScene : name;
+            if (!additive)
+            {
+                sceneLacks.Clear();
+            }
             Debug.Log("[engine] scene " + name + (additive ? " (over " + activeScene + ")" : ""));
             Type[] types;
             if (!EngineHost.SceneTable.TryGetValue(name, out types))
@@ -737,6 +747,7 @@ namespace UnityEngine
             FieldFiller.pending.Clear();
             activeScene = "";
             pendingScene = null;
+            sceneLacks.Clear();
         }
 
         // ---- the frame ----

@@ -23,9 +23,15 @@ namespace UnityEngine
         public static Action<Component> ComponentFilled { get; set; }
         public static Action<string> SceneLoading { get; set; }
 
-        // A scene or prefab that holds no child NAME at PLACE: Find gives null there, as for a child the code moved away.
+        // A scene or prefab that holds no child NAME at PLACE (PLACE null: the scene holds no object NAME, nor does
+        // GameObject.Find make one): Find gives null there, as for a child the code moved away.
         public static void Lacks(Transform place, string name)
         {
+            if (place == null)
+            {
+                Engine.sceneLacks.Add(name);
+                return;
+            }
             (place.movedAway ??= new HashSet<string>()).Add(name);
         }
 

@@ -196,6 +196,30 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && TopUid() == uid));
         }
 
+        // Issue 37: the restore scene holds no header, so nothing there calls the game API again.
+        [Fact]
+        public void ALaunchWithADeletedAccountReachesTheRestoreSceneOnceAndRestoresIt()
+        {
+            ToHome();
+            string uid = Server.ReceivedOn("/api/home_common_api.php")[^1].Param("dlap_uid");
+            Server.ForceError("/api/comeback_bonus_regist_api.php", 1004);
+            int views = Server.ReceivedOn("/api/event_log_api.php").FindAll(r => r.Param("screen") == "UserRestoreScene").Count;
+            Start(keepData: true);
+            Assert.True(Until(() => EngineHost.ActiveScene == "UserRestoreScene"));
+            EngineHost.RunSeconds(5f);
+            Assert.Equal(views + 1, Server.ReceivedOn("/api/event_log_api.php").FindAll(r => r.Param("screen") == "UserRestoreScene").Count);
+            Assert.False(Shows("Controller/ConfirmPanel"));
+
+            Do("tap AnnouncePanel/RestoreButton");
+            Assert.True(Until(() => Shows("Controller/ConfirmPanel") && !Shows("Controller/AnnouncePanel")));
+            EngineHost.RunSeconds(0.5f);
+            Do("tap ConfirmPanel/YesButton");
+            Assert.True(Until(() => Shows("Controller/ResultPanel") && !Shows("Controller/ConfirmPanel")));
+            Assert.False(Server.FindUser(uid).Deleted);
+            Do("tap ResultPanel/TopButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && TopUid() == uid));
+        }
+
         [Fact]
         public void ResetOnTheRestoreSceneRegistersANewAccount()
         {
