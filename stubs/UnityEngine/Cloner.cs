@@ -39,6 +39,7 @@ namespace UnityEngine
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone = CopyTree(source, map);
             clone.name = source.name + "(Clone)";
+            clone.cloned = true;
             foreach (KeyValuePair<Object, Object> pair in map)
             {
                 if (pair.Key is Component from && !(from is Transform))

@@ -644,6 +644,7 @@ namespace UnityEngine
                 if (go.transform.parent != null)
                 {
                     go.transform.parent.children.Remove(go.transform);
+                    (go.transform.parent.movedAway ??= new HashSet<string>()).Add(go.name);
                 }
                 roots.Remove(go);
                 foreach (GameObject g in all)

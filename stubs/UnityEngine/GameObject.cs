@@ -19,6 +19,8 @@ namespace UnityEngine
         internal int fillDepth;
         internal bool placeholder;
         internal bool claimed;
+        // Made by Instantiate (the root of the copy).
+        internal bool cloned;
         internal Type[] fillChain = Type.EmptyTypes;
         Transform transformComponent;
 

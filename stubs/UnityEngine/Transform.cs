@@ -174,7 +174,8 @@ namespace UnityEngine
         }
 
         // Finds a child by name or path (including inactive ones); rule 4: when nothing is found the path is made,
-        // except where the code moved that child away (null, as Unity gives).
+        // except where the code moved that child away or destroyed it, or where it would be a row of a list the code
+        // fills that the code did not make (null, as Unity gives).
         public Transform Find(string path)
         {
             Transform found = FindExisting(path);
@@ -188,7 +189,7 @@ namespace UnityEngine
                         continue;
                     }
                     Transform next = found.FindExisting(part);
-                    if (next == null && found.movedAway != null && found.movedAway.Contains(part))
+                    if (next == null && ((found.movedAway != null && found.movedAway.Contains(part)) || found.ListRow(part)))
                     {
                         return null;
                     }
@@ -206,6 +207,26 @@ namespace UnityEngine
                 }
             }
             return found;
+        }
+
+        // NAME is like the names the code gave the copies it put here (a row "0004" beside rows "0000"…"0003"): the
+        // rows of a list are the ones the code made.
+        bool ListRow(string name)
+        {
+            foreach (Transform c in children)
+            {
+                GameObject g = c.gameObject;
+                if (g.cloned && !g.destroyed && !g.name.EndsWith("(Clone)") && Digitless(g.name) == Digitless(name))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        static string Digitless(string name)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(name, "[0-9]", "");
         }
 
         // An object made for a serialized field (rule 3) beside one of the ancestors, or made at the root by a

@@ -68,6 +68,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(New + "0001/HighlyPanel/Story") != null));
             Assert.Equal("Gears in Bloom", Label(New + "0001/HighlyPanel/Story"));
             Assert.Equal("Free to read: a night of messages", Label(New + "0001/StoryList/StoryBannerTable/StoryPanel/StoryGrid/0001/CaptionLabel"));
+            Assert.False(Shows(New + "0001/StoryList/StoryBannerTable/StoryPanel/StoryGrid/0002"));
 
             Tab("Feature");
             Assert.True(Until(() => Label(Feature + "0001/ContentHeader/Label") == "Autumn in the orchard"));

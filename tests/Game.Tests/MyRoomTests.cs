@@ -232,6 +232,8 @@ namespace Game.Tests
             Do("tap " + closet + "TabPanel/BackGroundTab");
             Do("wait 1");
             Do("tap " + closet + "ScrollPanel/BackGroundContainer/Table/Grid/00001");
+            // The NEW badge the list dropped from the room already set does not come back.
+            Assert.False(Shows(closet + "ScrollPanel/BackGroundContainer/Table/Grid/00000/NewIcon"));
             Do("tap " + closet + "SettingButton/Button");
             Assert.Equal("[0e1438]Change to the following?\nHarbor at dawn\n", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
