@@ -1,4 +1,5 @@
-// Stands in for NGUI's UIInput: keeps the typed value (cut to characterLimit) and fires onChange and onSubmit.
+// Stands in for NGUI's UIInput: keeps the typed value (what its validation lets in, cut to characterLimit), shows it in
+// its label and fires onChange and onSubmit.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,12 +14,15 @@ public class UIInput : MonoBehaviour
     public enum Validation
     {
         None,
+        Integer,
         Alphanumeric
     }
 
     public KeyboardType keyboardType = KeyboardType.Default;
     public Validation validation = Validation.None;
     public int characterLimit;
+    // The label the input shows its value in (the prefab sets it; else the label on the input's own object).
+    public UILabel label;
     public Color activeTextColor = Color.white;
     public Color caretColor = Color.white;
     public Color selectionColor = Color.white;
@@ -34,9 +38,9 @@ public class UIInput : MonoBehaviour
         set
         {
             string v = value ?? "";
-            if (validation == Validation.Alphanumeric)
+            if (validation != Validation.None)
             {
-                v = LettersAndDigits(v);
+                v = Validate(v);
             }
             if (characterLimit > 0 && v.Length > characterLimit)
             {
@@ -47,9 +51,8 @@ public class UIInput : MonoBehaviour
                 return;
             }
             mValue = v;
-            // The input shows its value in the label it carries.
-            UILabel shown;
-            if (TryGetComponent(out shown))
+            UILabel shown = label;
+            if (shown != null || TryGetComponent(out shown))
             {
                 shown.text = v;
             }
@@ -57,12 +60,15 @@ public class UIInput : MonoBehaviour
         }
     }
 
-    static string LettersAndDigits(string text)
+    // The characters the validation lets in, as they are typed: digits (Integer: a minus sign first; Alphanumeric:
+    // letters a-z, A-Z).
+    string Validate(string text)
     {
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
         foreach (char c in text)
         {
-            if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9'))
+            if ((c >= '0' && c <= '9') || (validation == Validation.Integer && c == '-' && sb.Length == 0)
+                || (validation == Validation.Alphanumeric && ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z'))))
             {
                 sb.Append(c);
             }

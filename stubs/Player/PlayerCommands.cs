@@ -544,14 +544,7 @@ public static class PlayerCommands
             list.Set(text, true);
             return "picked " + text + " in " + path;
         }
-        UILabel shown;
-        if (!go.TryGetComponent(out input) && go.TryGetComponent(out shown))
-        {
-            // The label an input shows its text in (the scene binds the two): a caller reading the label gets the typed text.
-            shown.text = text;
-            return "typed into " + path;
-        }
-        if (input == null)
+        if (!go.TryGetComponent(out input))
         {
             return path + " has no input";
         }

@@ -331,8 +331,8 @@ namespace Game.Tests
             Do("tap StoryDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Do("wait 1");
-            Do("type NameInputPopup(Clone)/firstName Aoi");
-            Do("type NameInputPopup(Clone)/lastName Mori");
+            Do("type NameInputPopup(Clone)/firstNameInput Aoi");
+            Do("type NameInputPopup(Clone)/lastNameInput Mori");
             Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
             for (int i = 0; i < 5; i++)

@@ -116,13 +116,13 @@ namespace Game.Tests
             Do("wait 1");
             Assert.Contains("collider is off", Do("tap " + coffee + "UseButton"));
 
-            // Buying: 0 is refused, 2 cost 20 pt.
+            // Buying: 0 is refused, 2 cost 20 pt (the amount takes digits only).
             Do("tap " + coffee + "BuyButton");
             Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 0");
             Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
             Assert.Equal("[0e1438]Please enter a number from 1 to 999.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 2");
+            Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label x2");
             Assert.Equal("35 pt", Label("MyRoomCoffeeExchangePopup(Clone)/Panel/Point/AfterLabel"));
             Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
             Do("wait 1");

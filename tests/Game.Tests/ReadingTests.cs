@@ -35,8 +35,8 @@ namespace Game.Tests
         {
             Assert.True(Until(() => Shows(Name + "ButtonOk")));
             Do("wait 1");
-            Do("type " + Name + "firstName Aoi");
-            Do("type " + Name + "lastName Mori");
+            Do("type " + Name + "firstNameInput Aoi");
+            Do("type " + Name + "lastNameInput Mori");
             Do("tap " + Name + "ButtonOk OnPressOkButton");
         }
 
@@ -201,8 +201,8 @@ namespace Game.Tests
             Assert.Equal("[0e1438]Please enter a name.", Label("MessageSmallPopup(Clone)/Label"));
             Assert.Equal(profiles, Requests("/api/post_profile_api.php"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Do("type " + Name + "firstName Aoi");
-            Do("type " + Name + "lastName Mori");
+            Do("type " + Name + "firstNameInput Aoi");
+            Do("type " + Name + "lastNameInput Mori");
             Do("tap " + Name + "ButtonOk OnPressOkButton");
             Assert.Equal(profiles + 1, Requests("/api/post_profile_api.php"));
 
