@@ -253,7 +253,7 @@ public static class PlayerCommands
         {
             sb.Append('#').Append(rank);
         }
-        if (CanTap(go) && !Greyed(go) && !ColliderOff(go))
+        if (CanTap(go) && !Greyed(go) && !ColliderOff(go) && CoveredBy(go) == null)
         {
             sb.Append(" [tap]");
         }
@@ -299,6 +299,50 @@ public static class PlayerCommands
     {
         Collider collider;
         return go.TryGetComponent(out collider) && !collider.enabled;
+    }
+
+    // NGUI gives a touch to what is drawn on top: a popup open on a panel (the last one shown on the panel of the
+    // highest depth that holds one) covers every object outside it that no panel of a higher depth draws (an object is
+    // drawn at the highest depth of the panels it is in). A web view's page is the device's own view, over all of it,
+    // and a developer's panel is opened over the game. The popup covering GO, or null.
+    static GameObject CoveredBy(GameObject go)
+    {
+        if (go.GetComponentInParent<WebViewObject>() != null || Array.Exists(go.transform.root.GetComponents<MonoBehaviour>(), mb => SceneTable.OverGame(mb.GetType().Name)))
+        {
+            return null;
+        }
+        GameObject popup = null;
+        int depth = 0;
+        foreach (GameObject root in EngineHost.Roots())
+        {
+            foreach (UIPanel panel in root.GetComponentsInChildren<UIPanel>())
+            {
+                for (int i = 0; i < panel.transform.childCount && (popup == null || panel.depth > depth || popup.transform.parent == panel.transform); i++)
+                {
+                    GameObject child = panel.transform.GetChild(i).gameObject;
+                    if (child.activeInHierarchy && child.name.EndsWith("(Clone)"))
+                    {
+                        popup = child;
+                        depth = panel.depth;
+                    }
+                }
+            }
+        }
+        return popup != null && !go.transform.IsChildOf(popup.transform) && DrawDepth(go) <= depth ? popup : null;
+    }
+
+    static int DrawDepth(GameObject go)
+    {
+        int depth = 0;
+        UIPanel panel;
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.gameObject.TryGetComponent(out panel) && panel.depth > depth)
+            {
+                depth = panel.depth;
+            }
+        }
+        return depth;
     }
 
     // A greyed-out button (UIButton.isEnabled false) takes no tap, as NGUI's does.
@@ -389,6 +433,10 @@ public static class PlayerCommands
         {
             return path + " does not take taps (its button is greyed out)";
         }
+        if (CoveredBy(go) != null)
+        {
+            return path + " does not take taps (" + CoveredBy(go).name + " is open over it)";
+        }
         if (!HasReceiver(go) && WiredByName(go) != null)
         {
             return Tap(path, WiredByName(go));
@@ -430,6 +478,10 @@ public static class PlayerCommands
         if (Greyed(go))
         {
             return path + " does not take taps (its button is greyed out)";
+        }
+        if (CoveredBy(go) != null)
+        {
+            return path + " does not take taps (" + CoveredBy(go).name + " is open over it)";
         }
         // The object and those above it first, then the scene's root objects (a scene wires a button to any object).
         List<Transform> holders = new List<Transform>();

@@ -97,8 +97,11 @@ namespace Game.Tests
             Do("tap GachaItemDetailNoticePopup(Clone) OnCloseButton");
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
 
-            // No hearts left (and no coupon received): one more draw asks for the shop instead.
-            Do("tap Controller/gachaTopButton OnGachaTopButton");
+            // No hearts left (and no coupon received): one more draw asks for the shop instead. (The paid draw's bonus
+            // chance is turned down first, and the event's top follows.)
+            Assert.True(Until(() => Shows("MyRoomBonusChancePopup(Clone)")));
+            Do("tap MyRoomBonusChancePopup(Clone) OnCancelButton");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
             int plays = Requests("/api/gacha_play_api.php");
             Do("tap " + Top + "SubGachaTexture");

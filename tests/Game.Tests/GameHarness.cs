@@ -39,17 +39,94 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             }
             Program.Start(scene);
+            // From the second launch on, TopScene opens a note about the birthday once: it is closed as a user closes it.
+            if (keepData && Shows("PopupPanel/WebViewPopup(Clone)"))
+            {
+                Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
+            }
         }
 
-        // A new install taken through the terms to HomeScene, as a user taps it.
-        public static void ToHome()
+        // A new install taken through the terms to HomeScene, as a user taps it. Home opens the first-run tutorial over
+        // all of Home (its intro, then the choice of a first story); unless firstRun, the server runs without the
+        // beginner renewal (m_function_l 15) for this install, whose choice of stories the user may close, and the user
+        // closes a time sale Home opens, skips the intro and closes the choice, as one who looks round first does.
+        public static void ToHome(bool firstRun = false)
         {
-            Start();
+            lock (Server.FunctionFlags)
+            {
+                if (!firstRun)
+                {
+                    Server.FunctionFlags[15] = 0;
+                }
+            }
+            try
+            {
+                Start();
+            }
+            finally
+            {
+                lock (Server.FunctionFlags)
+                {
+                    if (!firstRun)
+                    {
+                        Server.FunctionFlags.Remove(15);
+                    }
+                }
+            }
             Do("tap ButtonPolicyCheck OnPolicyCheckButton");
             Do("tap ButtonPrivacyPolicyCheck OnPrivacyPolicyCheckButton");
             Do("tap ButtonAgree OnAgreeButton");
             Do("tap Controller/BackgroundPanel OnTapBackground");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+            if (!firstRun)
+            {
+                Assert.True(Until(() => Shows("PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/2/ButtonTitle")));
+                CloseHomePopups();
+            }
+        }
+
+        // A new install whose user has begun the prologue the first-run tutorial offers first (with the server's
+        // beginner renewal, its list of prologues), and starts the game again: Home, its popups closed.
+        public static void ToHomePastThePrologue()
+        {
+            const string List = "PopupPanel/SelectPrologueTutorialPanel(Clone)/";
+            ToHome(firstRun: true);
+            Assert.True(Until(() => Shows("PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/2/ButtonTitle")));
+            EngineHost.RunSeconds(2f);
+            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
+            Assert.True(Until(() => Shows(List + "grid/1/Grid/1/Button")));
+            Do("tap " + List + "grid/1/Grid/1/Button");
+            Assert.True(Until(() => Shows(List + "confirmPopupTemp/ConfirmPopup")));
+            Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+            CloseHomePopups();
+        }
+
+        // What Home opens over itself, closed as a user closes it: a time sale (as it loads), the notice of My Room's
+        // trial, and the tutorial's intro to a user who has not begun a story (skipped, then its title choice closed)
+        // where no other popup is over it.
+        public static void CloseHomePopups()
+        {
+            const string Intro = "PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/";
+            EngineHost.RunSeconds(2f);
+            if (Shows("PopupPanel/StoryTimeSalePopup(Clone)"))
+            {
+                Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            }
+            if (Shows("PopupPanel/MyRoomStatusMessagePopup(Clone)"))
+            {
+                Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            }
+            if (Shows(Intro + "0/LabelSkip") && Do("tap " + Intro + "0/LabelSkip OnSkipButton").StartsWith("tapped"))
+            {
+                Assert.True(Until(() => Shows("PopupPanel/SelectStoryTutorialPanel(Clone)/buttonTitleChoice")));
+                Do("tap PopupPanel/SelectStoryTutorialPanel(Clone)/buttonTitleChoice OnTapTitleChoice");
+                Assert.True(Until(() => !Shows("PopupPanel/SelectStoryTutorialPanel(Clone)")));
+            }
         }
 
         // One typed command, as the player runs it; returns what it prints.

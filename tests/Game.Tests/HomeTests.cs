@@ -95,6 +95,7 @@ namespace Game.Tests
             Do("tap ScrollPanel/Announce/BannerGrid/0");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
             Assert.Equal("101", Server.ReceivedOn("/api/story_detail_api.php").Last().Param("gstory_id"));
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
 
             // "See more" of a story layout lists its stories, with the sale price where one runs.
             Do("tap " + Free + "0000_0003/MoreStory/Label");
@@ -116,6 +117,7 @@ namespace Game.Tests
             // Type 7: the see-more popup of the layout named in the data (the titles).
             Do("tap " + banners + "3");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ContentHeader/Label") == "Our titles"));
+            Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
             // Type 1: a jump to the scene named in the data.
             string tapped = Do("tap " + banners + "0");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"), tapped + " / " + EngineHost.ActiveScene);
@@ -123,10 +125,12 @@ namespace Game.Tests
             // Back home, the news banners: type 3 opens the title page named in the data, type 8 the gacha's top.
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("ScrollPanel/Announce/BannerGrid/1")));
+            CloseHomePopups();
             Do("tap ScrollPanel/Announce/BannerGrid/1");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "The Clockwork Orchard"));
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("ScrollPanel/Announce/BannerGrid/2")));
+            CloseHomePopups();
             Do("tap ScrollPanel/Announce/BannerGrid/2");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene"));
         }
@@ -163,8 +167,9 @@ namespace Game.Tests
             Assert.True(Until(() => Label("DaiiyFreeExchangeComfirmPopup(Clone)/succesMessageContainer/MessageLabel") == "Exchange for 3 hearts"));
             Assert.Equal(7, CurrentUser().FreeHeart);
             Do("tap DaiiyFreeExchangeComfirmPopup(Clone) OnCloseButton");
-            Assert.True(Until(() => Label(Info + "CharaLabel") == "Juniper Holt"));
+            Assert.True(Until(() => Label(Info + "CharaLabel") == "Juniper Holt" && Shows("WebViewPopup(Clone)")));
             Assert.Equal("Gears in Bloom", Label(Info + "StoryLabel"));
+            Do("tap WebViewPopup(Clone) OnCloseButton");
             Do("tap DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0));
             Assert.Equal("20101", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
@@ -239,7 +244,6 @@ namespace Game.Tests
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
             Assert.True(Until(() => Label("LoginBonusSetPopup(Clone)/TermLabel") == "2026-12-01 to 2027-01-31"));
             Assert.StartsWith("Day 1: 5 pt\nDay 3: 30 pt\n\n2 days in total: 2 hearts\n", Label("LoginBonusSetPopup(Clone)/Label"));
-            Do("tap LoginBonusSetPopup(Clone) OnCloseButton");
             Assert.Equal(55 + 10 + 20 + 5, user.FreePoint);
 
             // With no story to go on, the start-up notices end with the day's score notice; opening it puts it away.
@@ -249,8 +253,10 @@ namespace Game.Tests
                 Do("tap WebViewPopup(Clone) OnCloseButton");
             }
             Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            Do("tap LoginBonusSetPopup(Clone) OnCloseButton");
             Assert.True(Until(() => Label("ScoreClearStoryPanel/ScoreClearStory/Caption") == "The Lighthouse Keeper opens at score 300"));
             Assert.Equal("Theo Varga reached score 300", Label("ScoreClearStoryPanel/ScoreClearStory/Label"));
+            CloseHomePopups();
             Do("tap ScoreClearStoryPanel/ScoreClearStory PlayHeartGetEffect");
             Assert.True(Until(() => !Shows("ScoreClearStoryPanel"), 3f));
 
@@ -346,12 +352,14 @@ namespace Game.Tests
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
             Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The visitor"));
+            CloseHomePopups();
             Do("tap ContinueStoryPanel OnCloseButton");
             Assert.False(Shows("NextFreeStoryPanel"));
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => Label("NextFreeStoryPanel/NextFreeStory/Name") == "The Lighthouse Keeper"));
+            CloseHomePopups();
             Do("tap NextFreeStoryPanel OnCloseButton");
 
             // Once a start is enough: back at Home, it is not offered again.
@@ -383,6 +391,7 @@ namespace Game.Tests
             Do("tap " + rows + "1/Read");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
             Assert.Equal("7001", Server.ReceivedOn("/api/add_review_search_history_api.php").Last().Param("u_story_review_id"));
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
 
             // View all: the popup of every recommended review.
             Do("tap " + Free + "0002/Banner ShowHomeRecommendPopup");

@@ -13,6 +13,9 @@ namespace Game.Tests
         {
             Do("tap HeaderFooterPanel/footer/BookshelfButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "BookshelfScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "Bookshelf"));
+            // The first visit opens the help page over the tutorial's overlay: both are closed.
+            Assert.True(Until(() => Shows("PopupPanel/WebViewPopup(Clone)")));
+            Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
             Do("tap BookshelfTutorial/BackGround");
         }
 

@@ -78,6 +78,7 @@ namespace Game.Tests
 
             Tap(Normal + "00005");
             Assert.Equal("Free today: chapter 1", Label("DailyFreePopup(Clone)/scrollPanel/InformationPanel/CaptionLabel"));
+            Tap("WebViewPopup(Clone) OnCloseButton");   // the first visit's help page
             Tap("DailyFreePopup(Clone) OnCloseButton");
 
             Tap(Normal + "00006");
@@ -189,33 +190,10 @@ namespace Game.Tests
         [Fact]
         public void CouponsFromGiftsArriveAtTheNextStartAndLeadToTheirStoriesGachaAndTitle()
         {
-            // Four coupon gifts received, then the first-run intro taken into a prologue (the start-up notices
-            // come only once it is done), and the game started again.
-            lock (Server.FunctionFlags)
-            {
-                Server.FunctionFlags[15] = 1;   // the first-run prologue list (the beginner renewal)
-            }
-            try
-            {
-                ToHome();
-            }
-            finally
-            {
-                lock (Server.FunctionFlags)
-                {
-                    Server.FunctionFlags.Remove(15);
-                }
-            }
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
-            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            // The first-run intro taken into a prologue (the start-up notices come only once it is done), four
+            // coupon gifts received, and the game started again.
+            ToHomePastThePrologue();
             ReceiveGifts("3", "4", "5", "6");
-            const string List = "PopupPanel/SelectPrologueTutorialPanel(Clone)/";
-            Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
-            Assert.True(Until(() => Shows(List + "grid/1/Grid/1/Button")));
-            Do("tap " + List + "grid/1/Grid/1/Button");
-            Assert.True(Until(() => Shows(List + "confirmPopupTemp/ConfirmPopup")));
-            Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
-            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
 

@@ -80,6 +80,7 @@ namespace Game.Tests
             Me().NewsPopups.Add(5);
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+            CloseHomePopups();
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene" && Requests("/api/post_notification_api.php") == news + 1));
             Assert.Equal("[5]", LastParam("/api/post_notification_api.php", "m_notification_popup_id"));
@@ -135,6 +136,7 @@ namespace Game.Tests
             // A story's detail now shows its caption in English.
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("Announce/BannerGrid/0")));
+            CloseHomePopups();
             Do("tap Announce/BannerGrid/0");
             const string caption = "StoryDetailPopup(Clone)/scrollPanel/InformationPanel/CaptionLabel";
             Assert.True(Until(() => Label(caption) != null && Label(caption).EndsWith("keep watch.")));

@@ -28,13 +28,23 @@ namespace Game.Tests
             Do("wait 4");
         }
 
-        // Two taps: the second reaches score_max and levels up (the level-up popup is closed).
+        // Taps until score_max is reached and the room levels up (the level-up popup is closed).
         static void TapToLevelTwo()
         {
             TapChara();
-            TapChara();
+            if (!Shows("MyRoomLevelUpPopup(Clone)"))
+            {
+                TapChara();
+            }
             Assert.True(Shows("MyRoomLevelUpPopup(Clone)"));
             Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+        }
+
+        // Once the touch tutorial is done, the room opens its intro as it starts again: it is skipped.
+        static void SkipIntro()
+        {
+            Assert.True(Until(() => Shows("TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip")));
+            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
         }
 
         [Fact]
@@ -140,6 +150,7 @@ namespace Game.Tests
             Assert.Equal("01:00:00", Label(coffee + "Time/BeforeLabel"));
             Do("tap " + coffee + "UseButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
+            SkipIntro();
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
             Assert.Equal("4", Label(coffee + "ItemCount/BeforeLabel"));
@@ -158,6 +169,7 @@ namespace Game.Tests
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
             Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
+            SkipIntro();
 
             // At the next break one video fewer is left today.
             for (int i = 0; i < 5; i++)
@@ -186,10 +198,12 @@ namespace Game.Tests
             Do("wait 1");
             Assert.Equal("A message from Mina", Label(memory + "ScrollPanel/MessageContainer/Grid/00001/TitleLabel"));
             Do("tap MyRoomMemoryPopup(Clone) OnCloseButton");
+            SkipIntro();
 
             // Out of the first-visit tutorial, the room's messages open one after the other.
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Do("wait 3");
+            CloseHomePopups();
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label("MyRoomCompelMessagePopup(Clone)/TitleHeader/Label") == "Mina left you a note"));
             int posts = Requests("/api/post_compel_message_api.php");

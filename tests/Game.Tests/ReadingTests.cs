@@ -173,8 +173,10 @@ namespace Game.Tests
             Do("tap Controller/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
-
-            OpenChapter("Announce/BannerGrid/0", "Harbor Lights");
+            // Home opens the story's detail again.
+            CloseHomePopups();
+            Assert.Equal("Harbor Lights", Label(Detail + "InformationPanel/StoryLabel"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/01");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Buttons/LeftButton/Label") == "Yes"));
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 3));
@@ -256,7 +258,7 @@ namespace Game.Tests
         [Fact]
         public void AReaderWhoBoughtTheStoryIsLedToTheNextChapterAndBackHome()
         {
-            ToHome();
+            ToHomePastThePrologue();
             Assert.True(Until(() => Shows(Popular + "02")));
             Do("tap " + Popular + "02");
             Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
@@ -481,7 +483,7 @@ namespace Game.Tests
         [Fact]
         public void FromTheThirdClearALastChapterShowsRelatedStories()
         {
-            ToHome();
+            ToHomePastThePrologue();
             CurrentUser().PurchasedGstories.Add(102);
             Assert.True(Until(() => Shows(Popular + "02")));
             Do("tap " + Popular + "02");
@@ -493,6 +495,7 @@ namespace Game.Tests
                 if (clear > 1)
                 {
                     Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows(Detail + "StoryTab/StoryGrid/02")));
+                    CloseHomePopups();
                     Do("tap " + Detail + "StoryTab/StoryGrid/02");
                 }
                 Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The visitor was soaked through and holding a key with a lighthouse engraved on it."));

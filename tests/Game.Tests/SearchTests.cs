@@ -234,6 +234,7 @@ namespace Game.Tests
             Assert.True(Until(() => Requests(FavouriteApi) == before + 1));
             Assert.True(Shows("WebViewPopup(Clone)"));
             Do("wait 1");
+            Do("tap WebViewPopup(Clone) OnCloseButton");
             Do("tap TopContainer OnTapFavoriteButton");
             Assert.True(Until(() => Requests(FavouriteApi) == before + 2));
             // The flag sent is the state before the tap: off, then on.

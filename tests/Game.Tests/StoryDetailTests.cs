@@ -123,9 +123,6 @@ namespace Game.Tests
         public void AHalfPriceCouponUnlocksAStoryOnce()
         {
             ToHome();
-            // The start-up sale of the story (before it is bought) closed first.
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
-            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Info + "Button2");
             Assert.Equal("Coupons apply to the price before the sale (60 pt).", Label("GstoryExchangeCouponPopup(Clone)/AttentionLabel"));
@@ -271,6 +268,9 @@ namespace Game.Tests
         {
             ToHome();
             CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            // The app learns of the ticket from the server's next reply: the detail, opened again, asks for its stories.
+            OpenFromHome("04", "Orchard at Dusk");
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Assert.Equal("1", LastParam("/api/get_unlimited_ticket_story_list_api.php", "m_unlimited_ticket_id"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");

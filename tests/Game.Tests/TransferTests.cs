@@ -240,9 +240,12 @@ namespace Game.Tests
             RegisterFromMyPage("gone55", "secret1");
             Do("tap " + Popup + "/Buttons/LeftButton");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Transfer ID gone55 registered: secret1"));
+            Do("tap " + Popup + "/Buttons/CenterButton");
+            Do("tap TransferPopup(Clone) OnCloseButton");
             // My Page's own footer button is greyed out there: My Page is opened again from Home.
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
+            CloseHomePopups();
             Server.ForceError("/api/get_mypage_api.php", 1004);
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "UserRestoreScene"));

@@ -26,7 +26,7 @@ namespace Game.Tests
             }
             try
             {
-                ToHome();
+                ToHome(firstRun: true);
             }
             finally
             {
@@ -45,6 +45,10 @@ namespace Game.Tests
             {
                 Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             }
+            if (Shows("PopupPanel/MyRoomStatusMessagePopup(Clone)"))
+            {
+                Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            }
         }
 
         // What this install sent on PATH.
@@ -56,18 +60,29 @@ namespace Game.Tests
             }
         }
 
+        // The game started again, to Home (its time sale and My Room's trial notice closed).
         static void Restart()
         {
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
             EngineHost.RunSeconds(2f);
+            if (Shows("PopupPanel/StoryTimeSalePopup(Clone)"))
+            {
+                Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            }
+            if (Shows("PopupPanel/MyRoomStatusMessagePopup(Clone)"))
+            {
+                Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            }
         }
 
         [Fact]
         public void FirstStartWalksTheIntroToAPrologueAndTheNextStartShowsTheCoachMarksInstead()
         {
             FirstHome();
+            // Home under the intro takes no tap (issue 37).
+            Assert.Contains("TutorialIntroPanel(Clone) is open over it", Do("tap HeaderFooterPanel/footer/MypageButton"));
             Do("tap " + Intro + "0/LabelNext OnNextButton");
             Do("tap " + Intro + "1/LabelNext OnNextButton");
             Do("tap " + Intro + "2/ButtonTitle OnStartTitleButton");
