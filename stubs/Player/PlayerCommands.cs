@@ -408,12 +408,25 @@ public static class PlayerCommands
         return null;
     }
 
+    // Runs what a touch sets off: an exception is logged and the player goes on, as Unity does with an event's.
+    static void Safely(Action action)
+    {
+        try
+        {
+            action();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+    }
+
     // Taps the object at PATH: SendMessage("OnClick") (UIButton and UIEventTrigger fire their onClick on it).
     public static string Tap(string path)
     {
         if (path.StartsWith("gui:"))
         {
-            GUI.Press(path.Substring(4));
+            Safely(() => GUI.Press(path.Substring(4)));
             return "tapped " + path;
         }
         GameObject go = Resolve(path);
@@ -445,12 +458,12 @@ public static class PlayerCommands
         UIButton button;
         if (go.TryGetComponent(out button) && OnClickOf(button.GetType()) == null && button.isEnabled)
         {
-            EventDelegate.Execute(button.onClick);
+            Safely(() => EventDelegate.Execute(button.onClick));
         }
         UIEventTrigger trigger;
         if (go.TryGetComponent(out trigger) && OnClickOf(trigger.GetType()) == null && trigger.enabled)
         {
-            EventDelegate.Execute(trigger.onClick);
+            Safely(() => EventDelegate.Execute(trigger.onClick));
         }
         return "tapped " + path;
     }
@@ -551,14 +564,14 @@ public static class PlayerCommands
             return path + " does not scroll (its scroll view is off)";
         }
         const int steps = 5;
-        view.Press(true);
+        Safely(() => view.Press(true));
         EngineHost.RunFrames(1);
         for (int i = 0; i < steps; i++)
         {
-            view.Drag(new Vector2(dx / steps, dy / steps));
+            Safely(() => view.Drag(new Vector2(dx / steps, dy / steps)));
             EngineHost.RunFrames(1);
         }
-        view.Press(false);
+        Safely(() => view.Press(false));
         UIScrollBar bar = view.verticalScrollBar as UIScrollBar;
         return "scrolled " + path + (bar == null ? "" : string.Format(CultureInfo.InvariantCulture, " (bar {0:0.##}, size {1:0.##})", bar.value, bar.barSize));
     }
@@ -569,7 +582,7 @@ public static class PlayerCommands
         int field;
         if (path.StartsWith("gui:") && int.TryParse(path.Substring(4), out field))
         {
-            GUI.Type(field, text);
+            Safely(() => GUI.Type(field, text));
             return "typed into " + path;
         }
         GameObject go = Resolve(path);
@@ -593,15 +606,15 @@ public static class PlayerCommands
             {
                 return path + " has no item " + text;
             }
-            list.Set(text, true);
+            Safely(() => list.Set(text, true));
             return "picked " + text + " in " + path;
         }
         if (!go.TryGetComponent(out input))
         {
             return path + " has no input";
         }
-        input.value = text;
-        EventDelegate.Execute(input.onSubmit);
+        Safely(() => input.value = text);
+        Safely(() => EventDelegate.Execute(input.onSubmit));
         return "typed into " + path;
     }
 }

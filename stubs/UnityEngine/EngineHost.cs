@@ -117,16 +117,24 @@ namespace UnityEngine
             }
         }
 
+        // One frame; an exception that leaves it is logged and the next frame runs, as Unity does.
         public static void Frame()
         {
-            Engine.Frame();
+            try
+            {
+                Engine.Frame();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         public static void RunFrames(int n)
         {
             for (int i = 0; i < n; i++)
             {
-                Engine.Frame();
+                Frame();
             }
         }
 
@@ -147,7 +155,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                Engine.Frame();
+                Frame();
             }
             return true;
         }
