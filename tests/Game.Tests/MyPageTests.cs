@@ -172,6 +172,12 @@ namespace Game.Tests
             Do("type FirstNameInput/LabelFirstName Hale");
             Do("type LastNameInput/LabelLastName Ada");
             Do("type YearInput/LabelYear 1995");
+            Do("type MonthInput/LabelMonth 4");
+            Do("type DayInput/LabelDay 31");
+            // A date that does not exist is refused while no birthday is set.
+            Do("tap " + Edit + "profilePopup/buttonOk OnPressOkButton");
+            Assert.Equal("[0e1438]" + Message.BirthDayInputError, Label(Popup + "/Label"));
+            Do("tap " + Popup + "/Buttons/CenterButton");
             Do("type MonthInput/LabelMonth 7");
             Do("type DayInput/LabelDay 23");
             Do("tap " + Edit + "profilePopup/buttonOk OnPressOkButton");

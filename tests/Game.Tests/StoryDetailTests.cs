@@ -301,6 +301,7 @@ namespace Game.Tests
             Do("tap " + gift + "Gift/Button OnTapConfirm");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
+            Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // no sale note: the server's attention_flag is off
             Do("tap " + gift + "Confirm/Button OnTapSendButton");
             Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
             Assert.Contains(102, friend.PurchasedGstories);

@@ -49,6 +49,7 @@ namespace Game.Tests
         // The open vote popup: a number of tickets picked on the drum roll, voted and confirmed; the thanks closed.
         static string CastVote(string range)
         {
+            Do("tap " + Vote + "drumRollObject");
             Do("tap " + Vote + "drumRollObject/RangeList/ScrollView/Grid/" + range);
             Do("tap " + Vote + "buttonSprite");
             Do("tap PopupPanel/VoteConfirmPopup(Clone)/buttonTrigger");
