@@ -253,7 +253,7 @@ public static class PlayerCommands
         {
             sb.Append('#').Append(rank);
         }
-        if (CanTap(go) && !Greyed(go) && !ColliderOff(go))
+        if (CanTap(go) && !Greyed(go) && !ColliderOff(go) && CoveredBy(go) == null)
         {
             sb.Append(" [tap]");
         }
@@ -299,6 +299,50 @@ public static class PlayerCommands
     {
         Collider collider;
         return go.TryGetComponent(out collider) && !collider.enabled;
+    }
+
+    // NGUI gives a touch to what is drawn on top: a popup open on a panel (the last one shown on the panel of the
+    // highest depth that holds one) covers every object outside it that no panel of a higher depth draws (an object is
+    // drawn at the highest depth of the panels it is in). A web view's page is the device's own view, over all of it,
+    // and a developer's panel is opened over the game. The popup covering GO, or null.
+    static GameObject CoveredBy(GameObject go)
+    {
+        if (go.GetComponentInParent<WebViewObject>() != null || Array.Exists(go.transform.root.GetComponents<MonoBehaviour>(), mb => SceneTable.OverGame(mb.GetType().Name)))
+        {
+            return null;
+        }
+        GameObject popup = null;
+        int depth = 0;
+        foreach (GameObject root in EngineHost.Roots())
+        {
+            foreach (UIPanel panel in root.GetComponentsInChildren<UIPanel>())
+            {
+                for (int i = 0; i < panel.transform.childCount && (popup == null || panel.depth > depth || popup.transform.parent == panel.transform); i++)
+                {
+                    GameObject child = panel.transform.GetChild(i).gameObject;
+                    if (child.activeInHierarchy && child.name.EndsWith("(Clone)"))
+                    {
+                        popup = child;
+                        depth = panel.depth;
+                    }
+                }
+            }
+        }
+        return popup != null && !go.transform.IsChildOf(popup.transform) && DrawDepth(go) <= depth ? popup : null;
+    }
+
+    static int DrawDepth(GameObject go)
+    {
+        int depth = 0;
+        UIPanel panel;
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.gameObject.TryGetComponent(out panel) && panel.depth > depth)
+            {
+                depth = panel.depth;
+            }
+        }
+        return depth;
     }
 
     // A greyed-out button (UIButton.isEnabled false) takes no tap, as NGUI's does.
@@ -364,12 +408,25 @@ public static class PlayerCommands
         return null;
     }
 
+    // Runs what a touch sets off: an exception is logged and the player goes on, as Unity does with an event's.
+    static void Safely(Action action)
+    {
+        try
+        {
+            action();
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+    }
+
     // Taps the object at PATH: SendMessage("OnClick") (UIButton and UIEventTrigger fire their onClick on it).
     public static string Tap(string path)
     {
         if (path.StartsWith("gui:"))
         {
-            GUI.Press(path.Substring(4));
+            Safely(() => GUI.Press(path.Substring(4)));
             return "tapped " + path;
         }
         GameObject go = Resolve(path);
@@ -389,6 +446,10 @@ public static class PlayerCommands
         {
             return path + " does not take taps (its button is greyed out)";
         }
+        if (CoveredBy(go) != null)
+        {
+            return path + " does not take taps (" + CoveredBy(go).name + " is open over it)";
+        }
         if (!HasReceiver(go) && WiredByName(go) != null)
         {
             return Tap(path, WiredByName(go));
@@ -397,12 +458,12 @@ public static class PlayerCommands
         UIButton button;
         if (go.TryGetComponent(out button) && OnClickOf(button.GetType()) == null && button.isEnabled)
         {
-            EventDelegate.Execute(button.onClick);
+            Safely(() => EventDelegate.Execute(button.onClick));
         }
         UIEventTrigger trigger;
         if (go.TryGetComponent(out trigger) && OnClickOf(trigger.GetType()) == null && trigger.enabled)
         {
-            EventDelegate.Execute(trigger.onClick);
+            Safely(() => EventDelegate.Execute(trigger.onClick));
         }
         return "tapped " + path;
     }
@@ -430,6 +491,10 @@ public static class PlayerCommands
         if (Greyed(go))
         {
             return path + " does not take taps (its button is greyed out)";
+        }
+        if (CoveredBy(go) != null)
+        {
+            return path + " does not take taps (" + CoveredBy(go).name + " is open over it)";
         }
         // The object and those above it first, then the scene's root objects (a scene wires a button to any object).
         List<Transform> holders = new List<Transform>();
@@ -499,14 +564,14 @@ public static class PlayerCommands
             return path + " does not scroll (its scroll view is off)";
         }
         const int steps = 5;
-        view.Press(true);
+        Safely(() => view.Press(true));
         EngineHost.RunFrames(1);
         for (int i = 0; i < steps; i++)
         {
-            view.Drag(new Vector2(dx / steps, dy / steps));
+            Safely(() => view.Drag(new Vector2(dx / steps, dy / steps)));
             EngineHost.RunFrames(1);
         }
-        view.Press(false);
+        Safely(() => view.Press(false));
         UIScrollBar bar = view.verticalScrollBar as UIScrollBar;
         return "scrolled " + path + (bar == null ? "" : string.Format(CultureInfo.InvariantCulture, " (bar {0:0.##}, size {1:0.##})", bar.value, bar.barSize));
     }
@@ -517,7 +582,7 @@ public static class PlayerCommands
         int field;
         if (path.StartsWith("gui:") && int.TryParse(path.Substring(4), out field))
         {
-            GUI.Type(field, text);
+            Safely(() => GUI.Type(field, text));
             return "typed into " + path;
         }
         GameObject go = Resolve(path);
@@ -541,22 +606,15 @@ public static class PlayerCommands
             {
                 return path + " has no item " + text;
             }
-            list.Set(text, true);
+            Safely(() => list.Set(text, true));
             return "picked " + text + " in " + path;
         }
-        UILabel shown;
-        if (!go.TryGetComponent(out input) && go.TryGetComponent(out shown))
-        {
-            // The label an input shows its text in (the scene binds the two): a caller reading the label gets the typed text.
-            shown.text = text;
-            return "typed into " + path;
-        }
-        if (input == null)
+        if (!go.TryGetComponent(out input))
         {
             return path + " has no input";
         }
-        input.value = text;
-        EventDelegate.Execute(input.onSubmit);
+        Safely(() => input.value = text);
+        Safely(() => EventDelegate.Execute(input.onSubmit));
         return "typed into " + path;
     }
 }

@@ -23,9 +23,15 @@ namespace UnityEngine
         public static Action<Component> ComponentFilled { get; set; }
         public static Action<string> SceneLoading { get; set; }
 
-        // A scene or prefab that holds no child NAME at PLACE: Find gives null there, as for a child the code moved away.
+        // A scene or prefab that holds no child NAME at PLACE (PLACE null: the scene holds no object NAME, nor does
+        // GameObject.Find make one): Find gives null there, as for a child the code moved away.
         public static void Lacks(Transform place, string name)
         {
+            if (place == null)
+            {
+                Engine.sceneLacks.Add(name);
+                return;
+            }
             (place.movedAway ??= new HashSet<string>()).Add(name);
         }
 
@@ -111,16 +117,24 @@ namespace UnityEngine
             }
         }
 
+        // One frame; an exception that leaves it is logged and the next frame runs, as Unity does.
         public static void Frame()
         {
-            Engine.Frame();
+            try
+            {
+                Engine.Frame();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         public static void RunFrames(int n)
         {
             for (int i = 0; i < n; i++)
             {
-                Engine.Frame();
+                Frame();
             }
         }
 
@@ -141,7 +155,7 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                Engine.Frame();
+                Frame();
             }
             return true;
         }

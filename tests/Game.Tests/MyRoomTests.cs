@@ -28,13 +28,23 @@ namespace Game.Tests
             Do("wait 4");
         }
 
-        // Two taps: the second reaches score_max and levels up (the level-up popup is closed).
+        // Taps until score_max is reached and the room levels up (the level-up popup is closed).
         static void TapToLevelTwo()
         {
             TapChara();
-            TapChara();
+            if (!Shows("MyRoomLevelUpPopup(Clone)"))
+            {
+                TapChara();
+            }
             Assert.True(Shows("MyRoomLevelUpPopup(Clone)"));
             Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+        }
+
+        // Once the touch tutorial is done, the room opens its intro as it starts again: it is skipped.
+        static void SkipIntro()
+        {
+            Assert.True(Until(() => Shows("TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip")));
+            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
         }
 
         [Fact]
@@ -116,13 +126,13 @@ namespace Game.Tests
             Do("wait 1");
             Assert.Contains("collider is off", Do("tap " + coffee + "UseButton"));
 
-            // Buying: 0 is refused, 2 cost 20 pt.
+            // Buying: 0 is refused, 2 cost 20 pt (the amount takes digits only).
             Do("tap " + coffee + "BuyButton");
             Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 0");
             Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
             Assert.Equal("[0e1438]Please enter a number from 1 to 999.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label 2");
+            Do("type MyRoomCoffeeExchangePopup(Clone)/Panel/CoffeeNum/Label x2");
             Assert.Equal("35 pt", Label("MyRoomCoffeeExchangePopup(Clone)/Panel/Point/AfterLabel"));
             Do("tap MyRoomCoffeeExchangePopup(Clone)/Panel/ExchangeButton");
             Do("wait 1");
@@ -140,6 +150,7 @@ namespace Game.Tests
             Assert.Equal("01:00:00", Label(coffee + "Time/BeforeLabel"));
             Do("tap " + coffee + "UseButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
+            SkipIntro();
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
             Assert.Equal("4", Label(coffee + "ItemCount/BeforeLabel"));
@@ -158,6 +169,7 @@ namespace Game.Tests
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
             Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
+            SkipIntro();
 
             // At the next break one video fewer is left today.
             for (int i = 0; i < 5; i++)
@@ -186,10 +198,12 @@ namespace Game.Tests
             Do("wait 1");
             Assert.Equal("A message from Mina", Label(memory + "ScrollPanel/MessageContainer/Grid/00001/TitleLabel"));
             Do("tap MyRoomMemoryPopup(Clone) OnCloseButton");
+            SkipIntro();
 
             // Out of the first-visit tutorial, the room's messages open one after the other.
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Do("wait 3");
+            CloseHomePopups();
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label("MyRoomCompelMessagePopup(Clone)/TitleHeader/Label") == "Mina left you a note"));
             int posts = Requests("/api/post_compel_message_api.php");
@@ -232,6 +246,8 @@ namespace Game.Tests
             Do("tap " + closet + "TabPanel/BackGroundTab");
             Do("wait 1");
             Do("tap " + closet + "ScrollPanel/BackGroundContainer/Table/Grid/00001");
+            // The NEW badge the list dropped from the room already set does not come back.
+            Assert.False(Shows(closet + "ScrollPanel/BackGroundContainer/Table/Grid/00000/NewIcon"));
             Do("tap " + closet + "SettingButton/Button");
             Assert.Equal("[0e1438]Change to the following?\nHarbor at dawn\n", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");

@@ -35,8 +35,8 @@ namespace Game.Tests
         {
             Assert.True(Until(() => Shows(Name + "ButtonOk")));
             Do("wait 1");
-            Do("type " + Name + "firstName Aoi");
-            Do("type " + Name + "lastName Mori");
+            Do("type " + Name + "firstNameInput Aoi");
+            Do("type " + Name + "lastNameInput Mori");
             Do("tap " + Name + "ButtonOk OnPressOkButton");
         }
 
@@ -175,8 +175,10 @@ namespace Game.Tests
             Do("tap Controller/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
-
-            OpenChapter("Announce/BannerGrid/0", "Harbor Lights");
+            // Home opens the story's detail again.
+            CloseHomePopups();
+            Assert.Equal("Harbor Lights", Label(Detail + "InformationPanel/StoryLabel"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/01");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Buttons/LeftButton/Label") == "Yes"));
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode" && ChatItems().Count == 3));
@@ -203,8 +205,8 @@ namespace Game.Tests
             Assert.Equal("[0e1438]Please enter a name.", Label("MessageSmallPopup(Clone)/Label"));
             Assert.Equal(profiles, Requests("/api/post_profile_api.php"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Do("type " + Name + "firstName Aoi");
-            Do("type " + Name + "lastName Mori");
+            Do("type " + Name + "firstNameInput Aoi");
+            Do("type " + Name + "lastNameInput Mori");
             Do("tap " + Name + "ButtonOk OnPressOkButton");
             Assert.Equal(profiles + 1, Requests("/api/post_profile_api.php"));
 
@@ -258,7 +260,7 @@ namespace Game.Tests
         [Fact]
         public void AReaderWhoBoughtTheStoryIsLedToTheNextChapterAndBackHome()
         {
-            ToHome();
+            ToHomePastThePrologue();
             Assert.True(Until(() => Shows(Popular + "02")));
             Do("tap " + Popular + "02");
             Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
@@ -507,7 +509,7 @@ namespace Game.Tests
         [Fact]
         public void FromTheThirdClearALastChapterShowsRelatedStories()
         {
-            ToHome();
+            ToHomePastThePrologue();
             CurrentUser().PurchasedGstories.Add(102);
             Assert.True(Until(() => Shows(Popular + "02")));
             Do("tap " + Popular + "02");
@@ -519,6 +521,7 @@ namespace Game.Tests
                 if (clear > 1)
                 {
                     Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows(Detail + "StoryTab/StoryGrid/02")));
+                    CloseHomePopups();
                     Do("tap " + Detail + "StoryTab/StoryGrid/02");
                 }
                 Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The visitor was soaked through and holding a key with a lighthouse engraved on it."));

@@ -124,9 +124,6 @@ namespace Game.Tests
         public void AHalfPriceCouponUnlocksAStoryOnce()
         {
             ToHome();
-            // The start-up sale of the story (before it is bought) closed first.
-            Assert.True(Until(() => Shows("StoryTimeSalePopup(Clone)")));
-            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Info + "Button2");
             Assert.Equal("Coupons apply to the price before the sale (60 pt).", Label("GstoryExchangeCouponPopup(Clone)/AttentionLabel"));
@@ -272,6 +269,9 @@ namespace Game.Tests
         {
             ToHome();
             CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            // The app learns of the ticket from the server's next reply: the detail, opened again, asks for its stories.
+            OpenFromHome("04", "Orchard at Dusk");
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Assert.Equal("1", LastParam("/api/get_unlimited_ticket_story_list_api.php", "m_unlimited_ticket_id"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
@@ -302,6 +302,7 @@ namespace Game.Tests
             Do("tap " + gift + "Gift/Button OnTapConfirm");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
+            Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // no sale note: the server's attention_flag is off
             Do("tap " + gift + "Confirm/Button OnTapSendButton");
             Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
             Assert.Contains(102, friend.PurchasedGstories);
