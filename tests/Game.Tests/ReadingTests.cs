@@ -393,9 +393,14 @@ namespace Game.Tests
             const string Last = "Controller/_ChildRoot/ComicPage(Clone)#3";
             ToHome();
             CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
-            Assert.True(Until(() => Shows(Popular + "03")));
-            Do("tap " + Popular + "03");
-            Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
+            // The app learns of the ticket from the server's next reply: the detail, opened again, lists its chapters free.
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.True(Until(() => Shows(Popular + "03")));
+                Do("tap " + Popular + "03");
+                Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
+                if (i == 0) Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            }
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             GiveName();
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && Shows(Last)));
