@@ -153,6 +153,7 @@ namespace Game.Tests
             // The first edit shows the profile rules first.
             Assert.True(Until(() => Shows(Check + "Policy/ScrollPanel/TextLabel")));
             Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
+            Assert.False(Shows(Edit + "selectImagePopup"));   // the icon list opens from the image
 
             Do("tap " + Edit + "profilePopup/Image OnTapImage");
             Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003402")));

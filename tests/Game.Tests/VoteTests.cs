@@ -38,6 +38,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows(Exchange + "ExchangeButton")));
             Do("type " + Exchange + "HeartNum/Label " + hearts);
             Do("tap " + Exchange + "ExchangeButton");
+            Assert.False(Shows(Confirm + "MessageContainer"));   // the result shows once exchanged
             Do("tap " + Confirm + "ExchangeContainer/ExchangeButton");
             Assert.True(Until(() => Shows(Confirm + "MessageContainer/MessageLabel")));
             string result = Label(Confirm + "MessageContainer/MessageLabel");
