@@ -65,7 +65,7 @@ public class VoteTicketConfirmPopup : MonoBehaviour {
         EventDelegate onClickUseButton = new EventDelegate(this, "OnTapUseButton");
         mExchangeButton.GetComponent<UIEventTrigger>().onClick.Add(onClickUseButton);
         EventDelegate onClickCloseButton = new EventDelegate(this, "OnTapCloseButton");
-        mCloseButton.GetComponent<UIEventTrigger>();
+        mCloseButton.GetComponent<UIEventTrigger>().onClick.Add(onClickCloseButton);
         EventDelegate onClickMessageCloseButtton = new EventDelegate(this, "OnTapMessageCloseButton");
         mMessageClosebutton.GetComponent<UIEventTrigger>().onClick.Add(onClickMessageCloseButtton);
     }

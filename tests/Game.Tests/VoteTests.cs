@@ -91,8 +91,13 @@ namespace Game.Tests
             Assert.Equal(exchanges, Requests("/api/use_vote_ticket_exchange_api.php"));
             Do("tap PopupPanel/VoteTicketExchangePopup(Clone)/ShortagePanel/CloseButton");
 
-            // 3 hearts at 2 tickets a heart.
+            // 3 hearts at 2 tickets a heart, once the confirmation's No has closed it without exchanging.
             Do("tap Controller/TicketButton OnTapTicket");
+            Do("type " + Exchange + "HeartNum/Label 3");
+            Do("tap " + Exchange + "ExchangeButton");
+            Assert.StartsWith("tapped", Do("tap " + Confirm + "ExchangeContainer/CloseButton"));
+            Assert.True(Until(() => !Shows(Confirm)));
+            Assert.Equal(exchanges, Requests("/api/use_vote_ticket_exchange_api.php"));
             Assert.Equal("Exchanged. Hearts used: 3, tickets received: 6.", ExchangeHearts("3"));
             Assert.True(Until(() => Label("Controller/ticketLabel") == "Your tickets: 6"));
             Assert.Equal("7", Label("HeaderFooterPanel/header/HeartLabel"));
