@@ -400,7 +400,7 @@ public static class Message
     public static string MyRoomExchangePopupComfirmMessage = "Exchange {0} pt for this {1}?";
     public static string MyRoomExchangePopupExchangeButton = "Get";
     public static string MyRoomExchangePopupPointLabel = "You have {0} pt";
-    public static string MyRoomKareTouchLabel = "Taps until his break: {0}";
+    public static string MyRoomKareTouchLabel = "Taps left before a break: {0}";
     public static string MyRoomLevelUpCharaLabel = "Your room with {0}";
     public static string MyRoomLevelUpFirstCharaLabel = "Your room with {0} is open!";
     public static string MyRoomLevelUpFirstLabel = "Your room has reached a new level!";

@@ -59,7 +59,7 @@ namespace Game.Tests
             Assert.Contains(Label(Room + "/RandomComment"), new[] { "You came! I saved you a seat by the window.", "Did you hear that? Oh, it's just the gulls." });
             Do("wait 4");
             Assert.Equal("60/100", Label(Room + "/Info/Score/Label"));
-            Assert.Equal("Taps until his break: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
+            Assert.Equal("Taps left before a break: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
 
             TapChara();
             Assert.Equal("New lines from Mina", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
@@ -149,7 +149,7 @@ namespace Game.Tests
             Do("wait 1");
             Assert.Equal("01:00:00", Label(coffee + "Time/BeforeLabel"));
             Do("tap " + coffee + "UseButton");
-            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
+            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps left before a break: 5"));
             SkipIntro();
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
@@ -167,7 +167,7 @@ namespace Game.Tests
             Assert.Equal("2 left today", Label("MyRoomCoffeePopup(Clone)/Panel/CountIcon/Label"));
             int rewards = Requests("/api/reward_play_api.php");
             Do("tap MyRoomCoffeePopup(Clone)/Panel/RewardButton");
-            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps until his break: 5"));
+            Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps left before a break: 5"));
             Assert.Equal(rewards + 1, Requests("/api/reward_play_api.php"));
             SkipIntro();
 
