@@ -174,22 +174,25 @@ public class UserState
         JsonObject r = (JsonObject)ticket.DeepClone();
         r.Remove("_reported");
         r.Remove("_home");
+        r.Remove("_mypage");
         r["now_time"] = GameServer.Now();
         return r;
     }
 
     // Calls the client makes only after Home's start has told the user of a ticket that ran out (the calls before that,
-    // Home's start-up and the logs of its bonus cards, must still carry it): the next screens, and the log of a tap.
-    static readonly string[] AfterHomeCalls = { "/api/story_detail_api.php", "/api/get_unlimited_ticket_story_list_api.php", "/api/get_mypage_api.php", "/api/user_api.php" };
+    // Home's start-up, the logs of its bonus cards and the next launch after Home was left during them, must still carry
+    // it): the next screens, and the log of a tap (Home logs its first tab just after it tells).
+    static readonly string[] AfterHomeCalls = { "/api/story_detail_api.php", "/api/get_unlimited_ticket_story_list_api.php", "/api/get_mypage_api.php" };
 
     /// <summary>
     /// Before a call: a ticket that ran out is dropped once the user has been told of it, by Home (a Home start that
-    /// carried it, then a tap or one of AfterHomeCalls) or by a story detail (which tells before it asks).
+    /// carried it, then a tap or one of AfterHomeCalls), by a story detail (which tells before it asks) or by My Page
+    /// (which tells as its reply comes).
     /// </summary>
     public void ForgetToldTickets(string path, string action)
     {
         bool afterHome = Array.IndexOf(AfterHomeCalls, path) >= 0 || (path == "/api/event_log_api.php" && (action == "button_tap" || action == "banner_tap"));
-        Func<JsonObject, bool> told = t => t != null && ((t["_home"] != null && afterHome) || (t["_reported"] != null && path == "/api/story_detail_api.php"));
+        Func<JsonObject, bool> told = t => t != null && ((t["_home"] != null && afterHome) || (t["_reported"] != null && path == "/api/story_detail_api.php") || t["_mypage"] != null);
         if (told(UnlimitedTicket)) UnlimitedTicket = null;
         if (told(UsedBeginnerTicket)) UsedBeginnerTicket = null;
     }
@@ -286,8 +289,10 @@ public class UserState
             }
             if (ticket != null && (int)ticket["ticket_use_status"] == 2)
             {
-                ticket["_reported"] = true;
+                // A log's reply comes after the screen that sent it has read the ticket: it tells a story detail nothing.
+                if (path != "/api/log_call_api.php" && path != "/api/event_log_api.php") ticket["_reported"] = true;
                 if (path == "/api/home_common_api.php") ticket["_home"] = true;
+                if (path == "/api/get_mypage_api.php") ticket["_mypage"] = true;
             }
         }
         d["unlimited_ticket_info"] = TicketReply(UnlimitedTicket);

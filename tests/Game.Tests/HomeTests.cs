@@ -327,6 +327,22 @@ namespace Game.Tests
             Assert.False(Shows("MessageSmallPopup(Clone)") || Shows("StoryTimeSalePopup(Clone)"));
         }
 
+        // Issue 39: Home tells of a ticket that ran out after the day's bonus cards; an app left during them tells it at
+        // its next start.
+        [Fact]
+        public void ATicketThatRanOutIsToldWhenHomeWasLeftBeforeTellingIt()
+        {
+            ToHome();
+            UserState user = CurrentUser();
+            user.GiveUnlimitedTicket(1, "Day Pass", 24);
+            user.UnlimitedTicket["limit_time"] = "2026-01-01 00:00:00";
+            NextDay(user);
+            Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/okButton")));
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Day Pass (24:00:00) has run out."));
+        }
+
         [Fact]
         public void TheNextFreeChapterLeftAtTheClearSceneIsOfferedAtHomeOnce()
         {

@@ -421,6 +421,47 @@ namespace Game.Tests
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Beginner reading ticket (03:00:00) has run out."));
         }
 
+        // Issue 39: a ticket that runs out while the app is open is told once, by the screen that tells first: a story
+        // detail opened once the news has come, or My Page as it opens; Home says nothing more.
+        [Fact]
+        public void ATicketThatRunsOutWhileTheAppIsOpenIsToldOnce()
+        {
+            const string Said = "MessageSmallPopup(Clone)/Label";
+            ToHome();
+            ChooseTheBeginnerTicket();
+            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
+            Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && CurrentUser().UsedBeginnerTicket != null));
+            CurrentUser().UsedBeginnerTicket["limit_time"] = "2026-01-01 00:00:00";
+            int told = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                Do("tap StoryDetailPopup(Clone) OnCloseButton");
+                Do("tap FreeContainer/Free/contentsTable/0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/04");
+                Assert.True(Until(() => Label(Info + "StoryLabel") == "Orchard at Dusk" || Label(Said) != null));
+                if (Label(Said) == "[0e1438]Beginner reading ticket (03:00:00) has run out.")
+                {
+                    told++;
+                    Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+                    Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+                    Assert.True(Until(() => Label(Info + "StoryLabel") == "Orchard at Dusk"));
+                }
+            }
+            Assert.Equal(1, told);
+
+            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
+            CurrentUser().UnlimitedTicket["limit_time"] = "2026-01-01 00:00:00";
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap HeaderFooterPanel/footer/MypageButton");
+            Assert.True(Until(() => Label(Said) == "[0e1438]Day Pass (24:00:00) has run out."));
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            int sales = Requests("/api/user_time_sale_api.php");
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => Requests("/api/user_time_sale_api.php") > sales));
+            Do("wait 2");
+            Assert.False(Shows("MessageSmallPopup(Clone)"));
+        }
+
         [Fact]
         public void TheBeginnerTicketWaitsWhileAReadingTicketRuns()
         {
