@@ -192,15 +192,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARewardChapterOfAStoryWithoutAdsSaysSo()
+        public void ARewardedChapterOfAStoryThatAllowsAdsPlaysAsARewardedStory()
         {
             ToHome();
             OpenFromHome("03", "Gears in Bloom");
-            int rewards = Requests("/api/reward_play_api.php");
+            Assert.Equal("Pages 4-6\n(Watch an ad)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
-            Assert.True(Until(() => Label("RewardPopup(Clone)/mMessageContainer/MessageLabel") == "No ad can be played for this chapter."));
-            Assert.False(Shows("RewardPopup(Clone)/mPlayRewardContainer"));
-            Assert.Equal(rewards, Requests("/api/reward_play_api.php"));
+            Assert.True(Until(() => Label("RewardPopup(Clone)/mPlayRewardContainer/MessageLabel") == "Watch a short ad to read Gears in Bloom pages 4-6?"));
+            Do("tap RewardPopup(Clone)/mPlayRewardButton OnPlayRewardButton");
+            Assert.True(Until(() => Requests("/api/reward_play_api.php") > 0));
+            Assert.Equal("2", LastParam("/api/reward_play_api.php", "reward_type"));
+            Assert.Equal("506", LastParam("/api/reward_play_api.php", "m_exchange_item_id"));
         }
 
         [Fact]
