@@ -397,34 +397,35 @@ namespace Game.Tests
         {
             ToHome();
             string rows = Free + "0002/Table/";
-            Assert.True(Until(() => Label(rows + "2/StoryTitle") != null));
+            // Each story's most liked review from its review list; Gears in Bloom has none, so it is left out.
+            Assert.True(Until(() => Label(rows + "1/StoryTitle") != null));
             Assert.Equal("Harbor Lights", Label(rows + "1/StoryTitle"));
-            Assert.Equal("Like 14", Label(rows + "1/LikeCount"));
-            Assert.Equal("Gears in Bloom", Label(rows + "2/StoryTitle"));
+            Assert.Equal("Read it in one go", Label(rows + "1/ReviewTitle"));
+            Assert.Equal("Like 7", Label(rows + "1/LikeCount"));
+            Assert.False(Shows(rows + "2"));
 
             // Favourite: the server gets the story and the state before the tap; the button turns to "remove".
-            Do("tap " + rows + "2/FavoriteButton");
-            Assert.True(Until(() => Label(rows + "2/FavoriteButton/Label") == Message.RemoveFromCart));
-            Assert.Equal("201", Server.ReceivedOn("/api/story_favorite_api.php").Last().Param("gstory_id"));
-            Assert.Equal(1, CurrentUser().GstoryFavorites["201"]);
+            Do("tap " + rows + "1/FavoriteButton");
+            Assert.True(Until(() => Label(rows + "1/FavoriteButton/Label") == Message.RemoveFromCart));
+            Assert.Equal("101", Server.ReceivedOn("/api/story_favorite_api.php").Last().Param("gstory_id"));
+            Assert.Equal(1, CurrentUser().GstoryFavorites["101"]);
 
             // Read: the story's detail, and the review goes into the search history.
             Do("tap " + rows + "1/Read");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
-            Assert.Equal("7001", Server.ReceivedOn("/api/add_review_search_history_api.php").Last().Param("u_story_review_id"));
+            Assert.Equal("8003", Server.ReceivedOn("/api/add_review_search_history_api.php").Last().Param("u_story_review_id"));
             Do("tap StoryDetailPopup(Clone) OnCloseButton");
 
             // View all: the popup of every recommended review.
             Do("tap " + Free + "0002/Banner ShowHomeRecommendPopup");
             Assert.True(Until(() => Label("HomeRecommendPopup(Clone)/titleLabel") == "Readers recommend"));
-            Assert.Equal(2, PlayerCommands.Resolve("HomeRecommendPopup(Clone)/reviewGrid").transform.childCount);
+            Assert.Equal(1, PlayerCommands.Resolve("HomeRecommendPopup(Clone)/reviewGrid").transform.childCount);
 
             // At the next start the favourite is still one.
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
-            Assert.True(Until(() => Label(rows + "2/FavoriteButton/Label") != null));
-            Assert.Equal(Message.RemoveFromCart, Label(rows + "2/FavoriteButton/Label"));
-            Assert.Equal(Message.AddToCart, Label(rows + "1/FavoriteButton/Label"));
+            Assert.True(Until(() => Label(rows + "1/FavoriteButton/Label") != null));
+            Assert.Equal(Message.RemoveFromCart, Label(rows + "1/FavoriteButton/Label"));
         }
     }
 }
