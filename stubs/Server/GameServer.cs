@@ -388,6 +388,7 @@ public partial class GameServer : IDisposable
             {
                 CheckForcedError(call);
                 FindUser(call.Param("dlap_uid"))?.ForgetToldTickets(rec.Path, call.Param("action"));
+                FindUser(call.Param("dlap_uid"))?.CountShownBonuses(rec.Path, call.Param("action"), call.Param("popup"));
                 Func<Call, JsonNode> h;
                 if (handlers.TryGetValue(rec.Path, out h))
                 {

@@ -76,6 +76,7 @@ public class UserState
     public int LoginCount;
     public int SeriesLogins;             // logins since the stamp-card series (beginner, comeback) started for this user
     public JsonObject HomeBonusReply;    // the bonus part of the home reply that granted the day's bonus, until Home moves on
+    public List<int[]> UncountedBonuses = new List<int[]>();   // the day's beginner (0), comeback (1) and login (2) bonuses {kind, point, heart} the client has not counted into its balance yet
     public int LatestGstory;
     public int LatestTitle;
     public Dictionary<string, int> TitleContinueGstory = new Dictionary<string, int>();
@@ -197,6 +198,17 @@ public class UserState
         if (told(UsedBeginnerTicket)) UsedBeginnerTicket = null;
     }
 
+    /// <summary>
+    /// Before a call: the client's log of a closed beginner card says it has counted that card; the log of the closed
+    /// login bonus, which it shows after the comeback cards, or a new start, that it has counted them all.
+    /// </summary>
+    public void CountShownBonuses(string path, string action, string popup)
+    {
+        bool closed = path == "/api/event_log_api.php" && action == "tutorial";
+        if (path == "/api/user_api.php" || (closed && popup == "LoginBonusPopup")) UncountedBonuses.Clear();
+        else if (closed && popup == "BeginnerLoginBonusPopup") UncountedBonuses.Remove(UncountedBonuses.FirstOrDefault(b => b[0] == 0));
+    }
+
     public void SetTutorial(int titleId, int tutorialId, int displayFlag)
     {
         Tutorials.RemoveAll(t => t[1] == titleId && t[2] == tutorialId);
@@ -222,9 +234,10 @@ public class UserState
         d["first_name"] = FirstName;
         d["nickname"] = Nickname;
         d["birthday"] = Birthday;
-        d["free_point"] = FreePoint;
+        // The client counts the day's bonuses up from the balance before them.
+        d["free_point"] = FreePoint - UncountedBonuses.Sum(b => b[1]);
         d["charge_point"] = ChargePoint;
-        d["heart"] = FreeHeart;
+        d["heart"] = FreeHeart - UncountedBonuses.Sum(b => b[2]);
         d["charge_heart"] = ChargeHeart;
         d["now_datetime"] = GameServer.Now();
         d["u_tutorial"] = new JsonArray(Tutorials.Select(t => (JsonNode)new JsonObject { ["display_flag"] = t[0], ["title_id"] = t[1], ["tutorial_id"] = t[2] }).ToArray());

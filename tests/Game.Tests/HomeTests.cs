@@ -224,21 +224,21 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("BeginnerLoginBonusEffectPopup(Clone)")));
             Assert.True(Until(() => Label("BeginnerLoginBonusPopup(Clone)/getPointHeartLabel") == "10pt"));
             Assert.Equal("Story ticket ×1", Label("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell3/itemLabel"));
-            // Today's cell is stamped by its clip, whose end counts the header up.
+            // Today's cell is stamped by its clip, whose end counts the header up from the balance before the bonus.
             Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell1/stampSprite")
-                && (Label("BeginnerLoginBonusPopup(Clone)/headerPointContainer/PointLabel") ?? "") != ""));
+                && Label("BeginnerLoginBonusPopup(Clone)/headerPointContainer/PointLabel") == "65"));
             Assert.False(Shows("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell2/stampSprite"));
             Do("tap BeginnerLoginBonusPopup(Clone)/okButton");
             Assert.True(Until(() => Label("ComeBackBonusPopup(Clone)/getPointHeartLabel") == "20pt"));
             Assert.Equal("Day 2", Label("ComeBackBonusPopup(Clone)/cellGrid/StampCell2/dayLabel"));
             Assert.True(Until(() => Shows("ComeBackBonusPopup(Clone)/cellGrid/StampCell1/stampSprite")
-                && (Label("ComeBackBonusPopup(Clone)/headerPointContainer/PointLabel") ?? "") != ""));
+                && Label("ComeBackBonusPopup(Clone)/headerPointContainer/PointLabel") == "85"));
             Do("tap ComeBackBonusPopup(Clone)/okButton");
             // The daily login bonus (day 2 of the week: 5 pt), then the set of the sale period.
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/getPointLabel") == "5"));
-            // Its clip, as the result starts, counts the header's points up by the bonus.
-            Assert.Equal("55", Label("LoginBonusPopup(Clone)/headerPointLabel"));
-            Assert.True(Until(() => Label("LoginBonusPopup(Clone)/headerPointLabel") == "60", 5f));
+            // Its clip, as the result starts, counts the header's points up by the bonus, from the balance after the cards.
+            Assert.Equal("85", Label("LoginBonusPopup(Clone)/headerPointLabel"));
+            Assert.True(Until(() => Label("LoginBonusPopup(Clone)/headerPointLabel") == "90", 5f));
             Assert.True(Until(() => Shows("LoginBonusPopup(Clone)/cellGrid/StampCell2/stampSprite")));
             Assert.False(Shows("LoginBonusPopup(Clone)/cellGrid/StampCell3/stampSprite"));
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
