@@ -59,6 +59,7 @@ public class UserState
     public int MyRoomKeys = 1;
     public int MyRoomCharaId;
     public Dictionary<int, int[]> MyRoomProgress = new Dictionary<int, int[]>();   // room chara id -> level, score, touches before the break
+    public Dictionary<int, DateTime> MyRoomBreakEnds = new Dictionary<int, DateTime>();   // room chara id -> when its break ends
     public HashSet<int> MyRoomVisited = new HashSet<int>();
     public Dictionary<string, List<int>> MyRoomCloset = new Dictionary<string, List<int>>();   // "chara/type" -> the closet ids in use
     public Dictionary<int, List<int>> MyRoomCompelDone = new Dictionary<int, List<int>>();  // room chara id -> compel messages played or skipped

@@ -74,6 +74,24 @@ namespace Game.Tests
             TapChara();
             Assert.Equal(appeals + 3, Requests("/api/myroom_appeal_api.php"));
             Assert.Equal("40/120", Label(Room + "/Info/Score/Label"));
+
+            // The break's end is kept: a visit later shows the time left from it, and once it has passed, the taps.
+            VisitAgainWithTheBreakEndingIn(20);
+            Assert.Matches("^0:19:\\d\\d left$", Label(Room + "/Info/LimitTime/Time/TimeLabel"));
+            VisitAgainWithTheBreakEndingIn(0);
+            Assert.Equal("Taps left before a break: 5", Label(Room + "/Info/LimitTime/Touch/Label"));
+        }
+
+        static void VisitAgainWithTheBreakEndingIn(int minutes)
+        {
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Do("wait 3");
+            CloseHomePopups();
+            CurrentUser().MyRoomBreakEnds[11] = System.DateTime.Now.AddMinutes(minutes);
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
+            Do("wait 1");
+            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");   // the intro opens on the first start after the touch tutorial
         }
 
         [Fact]
@@ -147,7 +165,7 @@ namespace Game.Tests
             TapChara();
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
-            Assert.Equal("01:00:00", Label(coffee + "Time/BeforeLabel"));
+            Assert.Matches("^00:59:\\d\\d$", Label(coffee + "Time/BeforeLabel"));
             Do("tap " + coffee + "UseButton");
             Assert.True(Until(() => Label(Room + "/Info/LimitTime/Touch/Label") == "Taps left before a break: 5"));
             SkipIntro();
