@@ -446,9 +446,10 @@ public static class PlayerCommands
         {
             return path + " does not take taps (its button is greyed out)";
         }
-        if (CoveredBy(go) != null)
+        GameObject cover = CoveredBy(go);
+        if (cover != null)
         {
-            return path + " does not take taps (" + CoveredBy(go).name + " is open over it)";
+            return path + " does not take taps (" + cover.name + " is open over it)";
         }
         if (!HasReceiver(go) && WiredByName(go) != null)
         {
@@ -492,9 +493,10 @@ public static class PlayerCommands
         {
             return path + " does not take taps (its button is greyed out)";
         }
-        if (CoveredBy(go) != null)
+        GameObject cover = CoveredBy(go);
+        if (cover != null)
         {
-            return path + " does not take taps (" + CoveredBy(go).name + " is open over it)";
+            return path + " does not take taps (" + cover.name + " is open over it)";
         }
         // The object and those above it first, then the scene's root objects (a scene wires a button to any object).
         List<Transform> holders = new List<Transform>();
