@@ -25,7 +25,7 @@ public class VCSampleSceneTop : MonoBehaviour
 
         // VC共通処理 WakeUp(起動処理)
         this.message.text = "WAKE UP";
-        yield return StartCoroutine(VCWakeUp.StartTask());
+        yield return StartCoroutine(VCWakeUp.StartTask((result, data, errorInfo) => Debug.Log("[VCSampleSceneTop]User Register: " + result)));
 
         // VC共通処理 Download(アセットダウンロード)
         this.message.text = "DOWNLOAD";
