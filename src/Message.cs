@@ -87,9 +87,9 @@ public static class Message
     public static string ChallengeClearHeartGet = "You got {0} hearts!";
     public static string ChallengeClearPointGet = "You got {0} pt!";
     public static string ChallengeClearPointHeartGet = "You got {0} pt and {1} hearts!";
-    public static string ChallengeLimitTimeDays = "{0} days left";
-    public static string ChallengeLimitTimeHours = "{0} hours left";
-    public static string ChallengeLimitTimeMinutes = "{0} minutes left";
+    public static string ChallengeLimitTimeDays = "Days left: {0}";
+    public static string ChallengeLimitTimeHours = "Hours left: {0}";
+    public static string ChallengeLimitTimeMinutes = "Minutes left: {0}";
     public static string ChallengeRewardEnd = "No roulette spins left today";
     public static string ChallengeRewardRemaining = "Roulette spins left today: {0}";
     public static string ChallengeThanksPopupLabel = "Mission cleared. Thank you!";
@@ -198,8 +198,8 @@ public static class Message
     public static string FreeAnnounceLabel = "All episodes free for a limited time";
     public static string FreeChapter = "Free chapter";
     public static string FreeStoryEndTime = "Free until {0}/{1} {2}:{3}";
-    public static string FreeStoryRemainingHour = "{0} hours left";
-    public static string FreeStoryRemainingMinutes = "{0} minutes left";
+    public static string FreeStoryRemainingHour = "Hours left: {0}";
+    public static string FreeStoryRemainingMinutes = "Minutes left: {0}";
     public static string FreeStoryRemainingNow = "Ending soon";
     public static string GachaEventAttention = "The items you got can be used in your room.";
     public static string GachaEventBackButton = "Back to the list";
@@ -551,7 +551,7 @@ public static class Message
     public static string RemoveFromCart = "Remove from cart";
     public static string ReturnTitleTopLabel = "Go to this title's page";
     public static string ReviewCount = "{0} ratings";
-    public static string ReviewNumber = "{0} reviews";
+    public static string ReviewNumber = "Reviews: {0}";
     public static string ReviewSeeMoreLabel = "See all reviews";
     public static string RewardCandyResultMessage = "The break could not be ended.";
     public static string RewardChapter = "Watch an ad";
@@ -701,7 +701,7 @@ public static class Message
     public static string ShopSubscriptionSelectTitle = "Monthly bonus";
     public static string ShopTabHeart = "Hearts";
     public static string ShopTabHeartHistory = "Hearts";
-    public static string ShopTabHistory = "History";
+    public static string ShopTabHistory = "Points";
     public static string ShopTabNewSubscribeHistory = "Story Pass Plus";
     public static string ShopTabPoint = "Points";
     public static string ShopTabSubscribeHistory = "Membership";
