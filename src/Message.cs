@@ -550,7 +550,7 @@ public static class Message
     public static string ReleaseSortLabel = "Release order";
     public static string RemoveFromCart = "Remove from cart";
     public static string ReturnTitleTopLabel = "Go to this title's page";
-    public static string ReviewCount = "{0} ratings";
+    public static string ReviewCount = "Ratings: {0}";
     public static string ReviewNumber = "Reviews: {0}";
     public static string ReviewSeeMoreLabel = "See all reviews";
     public static string RewardCandyResultMessage = "The break could not be ended.";
@@ -631,7 +631,7 @@ public static class Message
     public static string ShopHowToUnlimitedTicket = "How reading tickets work";
     public static string ShopInvalid = "{0} expires on {1}";
     public static string ShopInvalidDouble = "{0} and {1} expire on {2}";
-    public static string ShopLimitedItemCountDownDate = "{0} days left";
+    public static string ShopLimitedItemCountDownDate = "Days left: {0}";
     public static string ShopLimitedItemCountDownHour = "{0}:{1:00}:{2:00} left";
     public static string ShopLoginBonusSetDetial = "Details";
     public static string ShopMemberInfoBirthday = "Birthday: {0}/{1}/{2}";

@@ -14,7 +14,7 @@ namespace SolteDor
         /// update, then ad id registration. A null callback logs an error and ends before any step
         /// runs.
         /// </summary>
-        public static IEnumerator StartTask(Action<bool, string, ApiErrorInfo> userRegistrationApiResult = null)
+        public static IEnumerator StartTask(Action<bool, string, ApiErrorInfo> userRegistrationApiResult)
         {
             if (userRegistrationApiResult is null)
             {

@@ -148,7 +148,7 @@ namespace Game.Tests
         {
             ToMyPage();
             Do("tap SideGrid/Profile OnProfileButton");
-            Assert.True(Until(() => Label("StoryReviewUserPagePopup(Clone)/reviewCountLabel") == "0 ratings"));
+            Assert.True(Until(() => Label("StoryReviewUserPagePopup(Clone)/reviewCountLabel") == "Ratings: 0"));
             Do("tap StoryReviewUserPagePopup(Clone) OnEditButton");
             // The first edit shows the profile rules first.
             Assert.True(Until(() => Shows(Check + "Policy/ScrollPanel/TextLabel")));
