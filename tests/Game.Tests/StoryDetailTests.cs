@@ -304,11 +304,26 @@ namespace Game.Tests
             Do("tap " + gift + "Gift/Button OnTapConfirm");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
-            Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // no sale note: the server's attention_flag is off
+            Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // not on sale: no sale note
             Do("tap " + gift + "Confirm/Button OnTapSendButton");
             Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
             Assert.Contains(102, friend.PurchasedGstories);
             Assert.Equal(25, CurrentUser().Points);
+
+            // A story on sale (50 pt, 60 before) is gifted at its price before the sale, as the note says.
+            CurrentUser().FreePoint += 35;
+            Do("tap GiftCompletePopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            OpenFromHome("04", "Orchard at Dusk");
+            Do("tap " + Detail + "SNSPanel/GiftButton OnTapGiftButton");
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
+            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 60 pt: 60"));
+            Assert.True(Shows(gift + "Confirm/UseCoins/Exception"));
+            Do("tap " + gift + "Confirm/Button OnTapSendButton");
+            Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
+            Assert.Equal(0, CurrentUser().Points);
         }
 
         [Fact]
