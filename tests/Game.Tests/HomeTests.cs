@@ -243,8 +243,11 @@ namespace Game.Tests
             Assert.False(Shows("LoginBonusPopup(Clone)/cellGrid/StampCell3/stampSprite"));
             Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
             Assert.True(Until(() => Label("LoginBonusSetPopup(Clone)/TermLabel") == "2026-12-01 to 2027-01-31"));
-            Assert.StartsWith("Day 1: 5 pt\nDay 3: 30 pt\n\n2 days in total: 2 hearts\n", Label("LoginBonusSetPopup(Clone)/Label"));
+            // The set gives what the 2nd login has (2 hearts), with its history row.
+            Assert.Equal("2 days in total: 2 hearts\n\nYou received your login bonus!", Label("LoginBonusSetPopup(Clone)/Label"));
             Assert.Equal(55 + 10 + 20 + 5, user.FreePoint);
+            Assert.Equal(10 + 2, user.FreeHeart);
+            Assert.Equal("Login bonus set, total 2", (string)user.HeartHistory[0]["name"]);
 
             // With no story to go on, the start-up notices end with the day's score notice; opening it puts it away.
             Transform popups = PlayerCommands.Resolve("UIRoot/MainCamera/PopupPanel").transform;
@@ -309,7 +312,7 @@ namespace Game.Tests
             }
             Assert.Equal(new[] { "https://webview-host.example/webview/news.php", "https://webview-host.example/webview/event_info.php", "Trial until 12/20",
                     "FavoriteTitleListPopup(Clone)", "[0e1438]Day Pass (24:00:00) has run out.", "[0e1438]New tickets are on sale in the shop." },
-                seen.Where(x => !x.EndsWith("SalePopup(Clone)") && !x.StartsWith("Day 1:")).ToArray());
+                seen.Where(x => !x.EndsWith("SalePopup(Clone)") && !x.StartsWith("2 days in total")).ToArray());
 
             // Then the panel to go on reading, which starts the chapter left off.
             Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The key"));
