@@ -22,9 +22,9 @@ public class UserState
     public int ProfileImageId;
     public int ProfilePrivateFlag;
     public HashSet<int> PlayedGstories = new HashSet<int>();       // stories with a chapter played to its end
-    // the missions cleared, as the clear tab lists them (get_clear_challenge_list_api's rows), newest first: from the
-    // data file on first use, then each clear; challenge_status 1 (new) until the clear tab has listed it, then 2
-    public List<JsonObject> ChallengeClears;
+    // the missions this user cleared, as the clear tab lists them (get_clear_challenge_list_api's rows), newest first;
+    // challenge_status 1 (new) until the clear tab has listed it, then 2
+    public List<JsonObject> ChallengeClears = new List<JsonObject>();
     public List<int> PurchasedGstories = new List<int>();
     public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();

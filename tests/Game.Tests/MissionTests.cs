@@ -18,10 +18,21 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Menu + "ScrollPanel/NormalChallengeContainer/Grid/00001/Name/Label") != null));
         }
 
-        // Home → the missions' gift tab: the gifts received → Home.
+        // "Say hello" cleared (+3 pt), the missions opened again: a tab of clears, greyed while there are none, takes taps.
+        static void SayHello()
+        {
+            Tap(Menu + "ScrollPanel/NormalChallengeContainer/Grid/00002");
+            Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Tap("ChallengeThanksPopup(Clone)/Button OnClose");
+            Tap("ChallengePopup(Clone)/CloseButton");
+            Tap("HeaderFooterPanel/footer/ChallengeButton");
+        }
+
+        // Home → the missions' gift tab (by a clear): the gifts received → Home.
         internal static void ReceiveGifts(params string[] gifts)
         {
             Tap("HeaderFooterPanel/footer/ChallengeButton");
+            SayHello();
             Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
             Tap(Menu + "GiftPanel OnOpenGiftButton");
             foreach (string gift in gifts)
@@ -39,6 +50,7 @@ namespace Game.Tests
             const string Normal = Menu + "ScrollPanel/NormalChallengeContainer/Grid/";
             Assert.Equal("Read one chapter", Label(Normal + "00000/Name/Label"));
             Assert.Equal("+3 hearts", Label(Normal + "00001/Add/Label"));
+            Assert.Contains("collider is off", Do("tap " + Menu + "ControllePanel/Tab/ClearChallengeTab"));   // nothing cleared yet
 
             Tap(Normal + "00002");
             Assert.Contains("Say hello?", Label("MessageSmallPopup(Clone)/Label"));
@@ -58,10 +70,13 @@ namespace Game.Tests
             Tap(Menu + "ControllePanel/Tab/LimitedChallengeTab OnLimitedChallengeButton");
             Assert.True(Until(() => Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00001/Name/Label") == "Holiday greeting"));
             Assert.Equal("1/3", Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00000/Bar/Label"));
+            // Opened again, the clears' tab lists this user's one clear.
+            Tap("ChallengePopup(Clone)/CloseButton");
+            Tap("HeaderFooterPanel/footer/ChallengeButton");
             Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
             Assert.True(Until(() => Label(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00000/Name/Label") == "Say hello"));
             Assert.True(Shows(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00000/NewClear"));
-            Assert.Equal("Agree to the terms", Label(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00002/Name/Label"));
+            Assert.False(Shows(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00001"));
         }
 
         [Fact]
@@ -101,6 +116,7 @@ namespace Game.Tests
         public void TheGiftTabReceivesGiftsIntoTheBalance()
         {
             OpenMissions();
+            SayHello();
             Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
             Tap(Menu + "GiftPanel OnOpenGiftButton");
             const string Gifts = "HeaderFooterPanel/CampaignPanel/GiftTab/Grid/";
@@ -111,7 +127,7 @@ namespace Game.Tests
             Assert.Equal("Received 30 pt", Label("GiftGetPopup(Clone)/PointLabel"));
             Assert.Equal("1", LastParam("/api/stock_receive_api.php", "u_stock_id"));
             Assert.False(Shows(Gifts + "1"));
-            Assert.Equal("85", Label("HeaderFooterPanel/header/PointLabel"));
+            Assert.Equal("88", Label("HeaderFooterPanel/header/PointLabel"));
             Tap("GiftGetPopup(Clone) OnCloseButton");
             Tap(Gifts + "2/ReceiveButton");
             Assert.Equal("Received 5 hearts", Label("GiftGetPopup(Clone)/PointLabel"));
