@@ -99,7 +99,7 @@ namespace Game.Tests
             Do("tap " + List + "grid/1/Grid/1/Button");
             Assert.True(Until(() => Shows(List + "confirmPopupTemp/ConfirmPopup")));
             Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
-            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
+            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene")));
             Start(keepData: true);
             Do("tap Controller/BackgroundPanel OnTapBackground");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));

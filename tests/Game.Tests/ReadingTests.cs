@@ -383,24 +383,25 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
             Assert.Equal(ends + 1, Requests("/api/story_end_api.php"));
             Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
+            Assert.True(Shows(Detail + "StoryTab/StoryGrid/02/ContinueTexture"));   // its next chapter is Gears' own second
         }
 
         // Issue 39: the second chapter's pages (4-6) come from the DLC as the first's do, so its last page is reached and
-        // the chapter ends.
+        // the chapter ends. Issue 42: the chapter is unlocked for its points (an ad chapter would open in novel mode).
         [Fact]
         public void ComicChapterTwoReachesItsEnd()
         {
             const string Last = "Controller/_ChildRoot/ComicPage(Clone)#3";
             ToHome();
-            CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
-            // The app learns of the ticket from the server's next reply: the detail, opened again, lists its chapters free.
-            for (int i = 0; i < 2; i++)
-            {
-                Assert.True(Until(() => Shows(Popular + "03")));
-                Do("tap " + Popular + "03");
-                Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
-                if (i == 0) Do("tap StoryDetailPopup(Clone) OnCloseButton");
-            }
+            Assert.True(Until(() => Shows(Popular + "03")));
+            Do("tap " + Popular + "03");
+            Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/02/Label") == "Pages 4-6\n(20 pt)"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/02/Label") == "Pages 4-6\n(Unlocked)"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             GiveName();
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && Shows(Last)));

@@ -179,30 +179,29 @@ namespace Game.Tests
             Assert.Equal(55, CurrentUser().Points);
         }
 
+        // Issue 42: the ad chapter of a novel story, found by search: the ad watched opens it and it reads in novel mode.
         [Fact]
         public void WatchingAnAdStartsARewardChapter()
         {
-            OpenHarborLights();
-            Assert.Equal("Chapter 3: First light\n(Watch an ad)", Label(Detail + "StoryTab/StoryGrid/03/Label"));
-            Do("tap " + Detail + "StoryTab/StoryGrid/03");
-            Assert.True(Until(() => Label("RewardPopup(Clone)/mPlayRewardContainer/MessageLabel") == "Watch a short ad to read Harbor Lights chapter 3?"));
-            Do("tap RewardPopup(Clone)/mPlayRewardButton OnPlayRewardButton");
-            Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel" && Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "10103"));
-            Assert.Equal("505", LastParam("/api/reward_play_api.php", "m_exchange_item_id"));
-        }
-
-        [Fact]
-        public void ARewardedChapterOfAStoryThatAllowsAdsPlaysAsARewardedStory()
-        {
             ToHome();
-            OpenFromHome("03", "Gears in Bloom");
-            Assert.Equal("Pages 4-6\n(Watch an ad)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
-            Do("tap " + Detail + "StoryTab/StoryGrid/02");
-            Assert.True(Until(() => Label("RewardPopup(Clone)/mPlayRewardContainer/MessageLabel") == "Watch a short ad to read Gears in Bloom pages 4-6?"));
+            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab OnSearchTab");
+            Do("tap Search/_Tab_Search/TabInActive Tab_SwithToSearch");
+            Do("type Search/_InputField harvest");
+            Do("tap Search/_InputField Button_Search");
+            Assert.True(Until(() => Shows("Search/_tab_story/container/_Grid/_ItemPrefab(Clone)")));
+            Do("tap Search/_tab_story/container/_Grid/_ItemPrefab(Clone)/Background");
+            Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/01/Label") == "Chapter 1: The lantern walk\n(Watch an ad)"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/01");
+            Assert.True(Until(() => Label("RewardPopup(Clone)/mPlayRewardContainer/MessageLabel") == "Watch a short ad to read Harvest Evening?"));
             Do("tap RewardPopup(Clone)/mPlayRewardButton OnPlayRewardButton");
-            Assert.True(Until(() => Requests("/api/reward_play_api.php") > 0));
-            Assert.Equal("2", LastParam("/api/reward_play_api.php", "reward_type"));
-            Assert.Equal("506", LastParam("/api/reward_play_api.php", "m_exchange_item_id"));
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Do("wait 1");
+            Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
+            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode"
+                && Label("Controller/_TextLabel") == "On the last evening of harvest week, the valley carries its lanterns into the orchard."));
+            Assert.Equal("505", LastParam("/api/reward_play_api.php", "m_exchange_item_id"));
+            Assert.Equal("20401", LastParam("/api/get_script_api.php", "scenario_id"));
         }
 
         [Fact]
@@ -377,6 +376,17 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "10202"));
             Assert.Equal("1022", LastParam("/api/post_play_limit_release_api.php", "chapter_id"));
             Assert.Equal(45, CurrentUser().Points);
+
+            // Issue 42: the next visit lists the chapter paid for as unlocked, not priced again.
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Do("wait 1");
+            Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
+            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Shows("Controller/_panel")));
+            Do("tap Controller/_panel FinishDialogShow");
+            Do("tap Controller/_YesButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Info + "StoryLabel") == "The Lighthouse Keeper"));
+            Assert.Equal("Chapter 2: The visitor\n(Unlocked)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
         }
 
         [Fact]

@@ -90,13 +90,13 @@ namespace Game.Tests
             // The title choice lists the server's tutorial titles, each with its caption.
             Assert.True(Until(() => Label(Select + "scrollPanel/Grid/002/CaptionLabel") != null));
             Assert.False(Shows("PopupPanel/TutorialIntroPanel(Clone)"));
-            Assert.Equal("[ffffff]Start with a night of messages from Mina.", Label(Select + "scrollPanel/Grid/001/CaptionLabel"));
-            Assert.Equal("[fefae0]Or open the clockwork tree with Juniper.", Label(Select + "scrollPanel/Grid/002/CaptionLabel"));
+            Assert.Equal("[ffffff]Start with a winter night at the lighthouse with Theo.", Label(Select + "scrollPanel/Grid/001/CaptionLabel"));
+            Assert.Equal("[fefae0]Or wind every tree in one night with Juniper and Silas.", Label(Select + "scrollPanel/Grid/002/CaptionLabel"));
 
             // Title 1's prologue marks the first-run step and starts its prologue story.
             Do("tap " + Select + "scrollPanel/Grid/001/ProloguePanel/Button");
-            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Sent("/api/get_script_api.php").Count > 0));
-            Assert.Equal("101", Sent("/api/get_script_api.php").Last().Param("gstory_id"));
+            Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel" && Sent("/api/get_script_api.php").Count > 0));
+            Assert.Equal("102", Sent("/api/get_script_api.php").Last().Param("gstory_id"));
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "1" && r.Param("display_flag") == "1");
 
             // The next start skips the intro; the footer's coach marks come one by one, each marked as seen.
@@ -133,7 +133,7 @@ namespace Game.Tests
 
             Do("tap " + Quiz + "tutorialPanelBase/ProloguePanel/Button");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Sent("/api/get_script_api.php").Count > 0));
-            Assert.Equal("201", Sent("/api/get_script_api.php").Last().Param("gstory_id"));
+            Assert.Equal("203", Sent("/api/get_script_api.php").Last().Param("gstory_id"));
         }
 
         [Fact]
@@ -159,8 +159,8 @@ namespace Game.Tests
             FirstHome(renewal: true);
             Do("tap " + Intro + "0/LabelSkip OnSkipButton");
             Assert.True(Until(() => Label(List + "grid/1/Grid/2/Caption") != null));
-            Assert.Equal("Start with a night of messages from Mina.", Label(List + "grid/1/Grid/1/Caption"));
-            Assert.Equal("Or open the clockwork tree with Juniper.", Label(List + "grid/1/Grid/2/Caption"));
+            Assert.Equal("Start with a winter night at the lighthouse with Theo.", Label(List + "grid/1/Grid/1/Caption"));
+            Assert.Equal("Or wind every tree in one night with Juniper and Silas.", Label(List + "grid/1/Grid/2/Caption"));
 
             // Back on the confirmation changes nothing; OK on the other title marks the step and starts its prologue.
             Do("tap " + List + "grid/1/Grid/1/Button");
@@ -176,7 +176,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Sent("/api/get_script_api.php").Count > 0));
             EngineHost.RunSeconds(3f);
             // Only the confirmed prologue starts, once (issue 32: the first choice's OK stayed wired).
-            Assert.Equal("201", Assert.Single(Sent("/api/get_script_api.php")).Param("gstory_id"));
+            Assert.Equal("203", Assert.Single(Sent("/api/get_script_api.php")).Param("gstory_id"));
             ReceivedRequest regist = Assert.Single(Sent("/api/tutorial_regist_api.php"));
             Assert.Equal("1 1", regist.Param("tutorial_id") + " " + regist.Param("display_flag"));
         }
