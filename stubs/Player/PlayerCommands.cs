@@ -304,7 +304,8 @@ public static class PlayerCommands
     // NGUI gives a touch to what is drawn on top: a popup open on a panel (the last one shown on the panel of the
     // highest depth that holds one) covers every object outside it that no panel of a higher depth draws (an object is
     // drawn at the highest depth of the panels it is in). A web view's page is the device's own view, over all of it,
-    // and a developer's panel is opened over the game. The popup covering GO, or null.
+    // and a developer's panel is opened over the game. With no popup open, a dialog of the scene that is open (SceneTable)
+    // covers what is outside it. The popup covering GO, or null.
     static GameObject CoveredBy(GameObject go)
     {
         if (go.GetComponentInParent<WebViewObject>() != null || Array.Exists(go.transform.root.GetComponents<MonoBehaviour>(), mb => SceneTable.OverGame(mb.GetType().Name)))
@@ -327,6 +328,12 @@ public static class PlayerCommands
                     }
                 }
             }
+        }
+        if (popup == null && SceneTable.OpenDialog() != null)
+        {
+            // A dialog of the scene, open with no popup over it.
+            popup = SceneTable.OpenDialog();
+            depth = DrawDepth(popup);
         }
         return popup != null && !go.transform.IsChildOf(popup.transform) && DrawDepth(go) <= depth ? popup : null;
     }

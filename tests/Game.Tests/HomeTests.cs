@@ -236,6 +236,7 @@ namespace Game.Tests
             Do("tap ComeBackBonusPopup(Clone)/okButton");
             // The daily login bonus (day 2 of the week: 5 pt), then the set of the sale period.
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/getPointLabel") == "5"));
+            Assert.Equal("3", Label("LoginBonusPopup(Clone)/cellGrid/StampCell3/backgroundObjList2/dayLabelList2"));
             // Its clip, as the result starts, counts the header's points up by the bonus, from the balance after the cards.
             Assert.Equal("85", Label("LoginBonusPopup(Clone)/headerPointLabel"));
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/headerPointLabel") == "90", 5f));

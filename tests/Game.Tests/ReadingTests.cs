@@ -166,13 +166,13 @@ namespace Game.Tests
             Do("tap Controller/_collider Toggle");
             Do("wait 1");
             Do("tap Controller/_panel Button_Finish");
-            Do("tap Controller/_NoButton");
+            Do("tap Controller/_panel/_NoButton");
             Do("wait 1");
             Assert.Equal("PlaySceneChatMode", EngineHost.ActiveScene);
             Do("tap Controller/_collider Toggle");
             Do("wait 1");
             Do("tap Controller/_panel Button_Finish");
-            Do("tap Controller/_YesButton");
+            Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
             // Home opens the story's detail again.
@@ -243,13 +243,15 @@ namespace Game.Tests
             int ends = Requests("/api/story_end_api.php");
             Do("tap Controller/_panel FinishDialogShow");
             Assert.True(Shows("Controller/_panel#2"));
-            Do("tap Controller/_NoButton");
+            // The open dialog covers the story: the tap under it reads nothing on.
+            Do("tap Controller/_TapArea");
+            Do("tap Controller/_panel/_NoButton");
             Assert.False(Shows("Controller/_panel#2"));
             Do("tap Controller/_TapArea");
             Assert.Equal("Theo counted the steps up to the lamp room, as he did every evening.", Label("Controller/_TextLabel"));
 
             Do("tap Controller/_panel FinishDialogShow");
-            Do("tap Controller/_YesButton");
+            Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
         }

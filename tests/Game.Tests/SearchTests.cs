@@ -35,6 +35,9 @@ namespace Game.Tests
             Assert.True(Shows("Controller/_Tab_Search/TabActive"));
             Assert.Equal(before + 1, Requests(SearchApi));
             Assert.Equal("[\"#Romance\"]", LastParam(SearchApi, "tags"));
+            // Its footer leads back to Home.
+            Do("tap HeaderFooterPanel/footer/HomeButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
         }
 
         [Fact]

@@ -34,12 +34,13 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             Do("tap HeightGrid/TransferButton OnTransferButton");
             Assert.True(Until(() => Shows("TransferPopup(Clone)")));
+            Assert.False(Shows("TransferPopup(Clone)/register"));
             Register(id, password);
         }
 
         static void Register(string id, string password)
         {
-            Do("tap TransferPopup(Clone)/tab_register OnChangeButton");
+            Do("tap TransferPopup(Clone)/tab_transfer OnChangeButton");
             Do("type register_input_id/Label " + id);
             Do("type register_input_password/Label " + password);
             Do("type register_input_password_confirm/Label " + password);

@@ -195,8 +195,9 @@ namespace Game.Tests
         {
             ToVoteHome();
             ToOffice();
-            Do("tap Controller/multiPanel/SortPullDownBase/SortPullDown OnTapSortMenuButton");
-            Do("tap Controller/multiPanel/SortPullDownBase/SortMenuList/TitleSort OnTapTitleSortButton");
+            Assert.False(Shows("UIRoot/MainCamera/ScrollPanel/GroupPanel"));
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown OnTapSortMenuButton");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort OnTapTitleSortButton");
             const string sort = "PopupPanel/VoteTitleSortPopup(Clone)/";
             Assert.Equal("The Clockwork Orchard", Label(sort + "ScrollPanel/Grid/2/Label"));
             Do("tap " + sort + "ScrollPanel/Grid/2");
@@ -205,8 +206,8 @@ namespace Game.Tests
             Assert.True(Shows(Office + "3") && Shows(Office + "4"));
             Assert.False(Shows(Office + "1") || Shows(Office + "2"));
 
-            Do("tap Controller/multiPanel/SortPullDownBase/SortPullDown OnTapSortMenuButton");
-            Do("tap Controller/multiPanel/SortPullDownBase/SortMenuList/TitleSort OnTapTitleSortButton");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown OnTapSortMenuButton");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort OnTapTitleSortButton");
             Do("tap " + sort + "ResetButton OnResetButton");
             Do("tap " + sort + "DecideButton OnDecideButton");
             Do("wait 1");
