@@ -399,7 +399,7 @@ namespace Game.Tests
             Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Shows("Controller/_panel")));
             Do("tap Controller/_panel FinishDialogShow");
-            Do("tap Controller/_YesButton");
+            Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Info + "StoryLabel") == "The Lighthouse Keeper"));
             Assert.Equal("Chapter 2: The visitor\n(Unlocked)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
         }
