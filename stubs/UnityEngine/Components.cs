@@ -220,7 +220,12 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
-    public class SpriteRenderer : Component
+    // A renderer draws its object: each frame the engine sends OnWillRenderObject to the scripts of an active object that has one.
+    public class Renderer : Component
+    {
+    }
+
+    public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
     }

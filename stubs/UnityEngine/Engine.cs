@@ -734,6 +734,18 @@ namespace UnityEngine
             root.SetActive(true);
         }
 
+        static bool HasRenderer(GameObject go)
+        {
+            foreach (Component c in go.components)
+            {
+                if (c is Renderer && !c.destroyed)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         internal static void Reset()
         {
             foreach (GameObject go in roots.ToArray())
@@ -791,6 +803,14 @@ namespace UnityEngine
                 if (mb.started && !mb.destroyed && mb.enabledFlag && mb.gameObject.activeInHierarchy)
                 {
                     Message(mb, "LateUpdate");
+                }
+            }
+            // Rendering: Unity sends OnWillRenderObject to the scripts on an object whose renderer is drawn (one camera here).
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (!mb.destroyed && mb.enabledFlag && HasRenderer(mb.gameObject) && mb.gameObject.activeInHierarchy && FindMethod(mb.GetType(), "OnWillRenderObject", 0) != null)
+                {
+                    Message(mb, "OnWillRenderObject");
                 }
             }
             GUI.BeginFrame();
