@@ -45,6 +45,7 @@ namespace Game.Tests
         [Fact]
         public void HomeListsTheStandInsStoriesOnEachTab()
         {
+            int thumbnails = Requests("/gstory_101.png");
             Home();
             Assert.True(Until(() => Label(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/04/Story") != null));
             // The free tab opens first, with the common layouts (titles, popular stories) above its own.
@@ -58,6 +59,9 @@ namespace Game.Tests
             const string FreeRow = Free + "0001/storyGrid/Story2Base(Clone)/StoryBannerTable/StoryTable/01/";
             Assert.Equal("Harbor Lights", Label(FreeRow + "Item1/Story"));
             Assert.Equal("Gears in Bloom", Label(FreeRow + "Item2/Story"));
+            // Their thumbnails are asked for as they are drawn, and each Loading mark goes off as its image comes.
+            Assert.True(Until(() => !Shows(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/01/Loading") && !Shows(FreeRow + "Item1/Loading")));
+            Assert.True(Requests("/gstory_101.png") > thumbnails);
             // The top carousel holds the announce layout's three banners only (the Feature tab's layout finds its
             // templates gone).
             Assert.True(Shows("ScrollPanel/Announce/BannerGrid/2"));
