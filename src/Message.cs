@@ -315,8 +315,8 @@ public static class Message
     public static string LoginBonusSetCompleteLogin = "You logged in all {0} days. Set complete!";
     public static string LoginBonusSetCompleteLoginGetHeart = "Every day of the set: {0} hearts\n";
     public static string LoginBonusSetCompleteLoginGetPoint = "Every day of the set: {0} pt\n";
-    public static string LoginBonusSetCountDownCompleteBonus = "{0} more days to the set completion bonus";
-    public static string LoginBonusSetCountDownTotalBonus = "{0} more days to the next total-login bonus";
+    public static string LoginBonusSetCountDownCompleteBonus = "Days to the set completion bonus: {0}";
+    public static string LoginBonusSetCountDownTotalBonus = "Days to the next total-login bonus: {0}";
     public static string LoginBonusSetGet = "You received your login bonus!";
     public static string LoginBonusSetNormalLoginGetHeart = "Day {0}: {1} hearts\n";
     public static string LoginBonusSetNormalLoginGetPoint = "Day {0}: {1} pt\n";
@@ -758,7 +758,7 @@ public static class Message
     public static string StoryReviewCheckReviewButtonLabel = "Post";
     public static string StoryReviewCheckStarLabel = "Rating";
     public static string StoryReviewEditCommentButton = "Confirm";
-    public static string StoryReviewEditCommentChar = "{0} characters";
+    public static string StoryReviewEditCommentChar = "Characters: {0}";
     public static string StoryReviewEditHeaderLabel = "Write a review";
     public static string StoryReviewEditInitialComment = "Write your review";
     public static string StoryReviewEditInitialTitle = "Enter a title";
