@@ -58,7 +58,7 @@ namespace Game.Tests
             // "Read for free" fills its row's two slots.
             const string FreeRow = Free + "0001/storyGrid/Story2Base(Clone)/StoryBannerTable/StoryTable/01/";
             Assert.Equal("Harbor Lights", Label(FreeRow + "Item1/Story"));
-            Assert.Equal("Gears in Bloom", Label(FreeRow + "Item2/Story"));
+            Assert.Equal("Wind-Up Night", Label(FreeRow + "Item2/Story"));
             // Their thumbnails are asked for as they are drawn, and each Loading mark goes off as its image comes.
             Assert.True(Until(() => !Shows(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/01/Loading") && !Shows(FreeRow + "Item1/Loading")));
             Assert.True(Requests("/gstory_101.png") > thumbnails);
