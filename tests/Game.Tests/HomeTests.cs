@@ -52,7 +52,7 @@ namespace Game.Tests
             Assert.Equal("Popular stories", Label(Free + "0000_0003/ContentHeader/Label"));
             Assert.Equal("Harbor Lights", Label(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/01/Story"));
             Assert.Equal("Orchard at Dusk", Label(Free + "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/04/Story"));
-            Assert.Equal("Comic", Label(Free + "0000_0002/TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/2/AdSprite/Label"));
+            Assert.Equal("Comic & Novel", Label(Free + "0000_0002/TitleBannerTable/BannerPanel/BannerGridPanel/BannerGrid/2/AdSprite/Label"));
             // Two titles fit the layout: no "read more" under it.
             Assert.False(Shows(Free + "0000_0002/MoreStory"));
             // "Read for free" fills its row's two slots.
