@@ -25,6 +25,7 @@ public class UserState
     // the missions this user cleared, as the clear tab lists them (get_clear_challenge_list_api's rows), newest first;
     // challenge_status 1 (new) until the clear tab has listed it, then 2
     public List<JsonObject> ChallengeClears = new List<JsonObject>();
+    public Dictionary<int, int> ChallengeCounts = new Dictionary<int, int>();   // missions counted by an event (the data's _count): id -> count
     public List<int> PurchasedGstories = new List<int>();
     public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
@@ -69,6 +70,8 @@ public class UserState
     public bool DebugUser;               // a developer's account: the debug button API works on it
     public List<JsonObject> PointHistory = new List<JsonObject>();
     public List<JsonObject> HeartHistory = new List<JsonObject>();
+    public List<JsonObject> TicketHistory = new List<JsonObject>();         // reading tickets used (type 1 bought, 2 free), newest first
+    public List<JsonObject> SubscriptionHistory = new List<JsonObject>();   // the months of membership paid, newest first
     public Dictionary<string, int> TitleContinue = new Dictionary<string, int>();      // title id -> scenario id
     public Dictionary<string, int> GstoryContinue = new Dictionary<string, int>();     // gstory id -> scenario id
     public Dictionary<string, int> ContinueStoryType = new Dictionary<string, int>();  // that scenario id -> its chapter's story type (5 chat, 6 comic)
@@ -167,6 +170,13 @@ public class UserState
             ["m_unlimited_ticket_id"] = ticketId, ["ticket_use_status"] = 1, ["ticket_name"] = name, ["limit_time_interval"] = hours,
             ["limit_time"] = now.AddHours(hours).ToString("yyyy-MM-dd HH:mm:ss"), ["now_time"] = now.ToString("yyyy-MM-dd HH:mm:ss")
         };
+        AddTicketHistory(1, name, hours);
+    }
+
+    /// <summary>A row of the tickets used (get_unlimited_ticket_history_api): type 1 bought, 2 free.</summary>
+    public void AddTicketHistory(int type, string name, int hours)
+    {
+        TicketHistory.Insert(0, new JsonObject { ["type"] = type, ["use_date"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm"), ["name"] = name, ["limit_time_interval"] = hours });
     }
 
     // A ticket as a reply gives it: now_time is the time of the reply (the header counts the time left down from it).

@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows(Menu + "ControllePanel/Tab/LimitedChallengeTab")));
             Tap(Menu + "ControllePanel/Tab/LimitedChallengeTab OnLimitedChallengeButton");
             Assert.True(Until(() => Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00001/Name/Label") == "Holiday greeting"));
-            Assert.Equal("1/3", Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00000/Bar/Label"));
+            Assert.Equal("0/3", Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00000/Bar/Label"));
             // Opened again, the clears' tab lists this user's one clear.
             Tap("ChallengePopup(Clone)/CloseButton");
             Tap("HeaderFooterPanel/footer/ChallengeButton");

@@ -172,6 +172,7 @@ namespace Game.Tests
             Tap("ShopSubscriptionConfirmPopup(Clone)/YesButton");
             Assert.True(Until(() => Requests("/api/post_subscription_select_api.php") > 0 && LastParam("/api/post_subscription_select_api.php", "m_subscription_select_id") == "2"));
             Assert.Contains("story_pass_plus", LastParam("/purchase_aos_api.php", "purchase_data"));
+            Assert.Equal("Story Pass Plus ¥980", CurrentUser().SubscriptionHistory[0]["planname"] + " " + CurrentUser().SubscriptionHistory[0]["name"]);
 
             // A member: the shop opens again on the pass, now with the bonus type buttons.
             const string Buttons = Scroll + "SubscribeContainer/40_MemberInfo/Frame/NewPlan/Buttons/";
@@ -223,10 +224,10 @@ namespace Game.Tests
             Tap(Shop + "TabPanel/HistoryTab/HeartHistoryTab");
             Assert.True(Until(() => Label(History + "HeartHistoryContainer/Grid/00000/ReasonLabel") == "Welcome gift"));
             Tap(Shop + "TabPanel/HistoryTab/UnlimitedTicketHistoryTab");
-            Assert.True(Until(() => Label(History + "UnlimitedTicketHistoryContainer/Grid/00001/NameLabel") == "Weekly Reader Pass"));
-            Assert.Equal("24:00", Label(History + "UnlimitedTicketHistoryContainer/Grid/00000/TimeLabel"));
+            // A new account has used no ticket and paid for no pass.
+            Assert.True(Until(() => Label(History + "UnlimitedTicketHistoryContainer/Grid/Label") == Message.NoHistory));
             Tap(Shop + "TabPanel/HistoryTab/SubscribeHistoryTab");
-            Assert.True(Until(() => Label(History + "SubscribeHistoryContainer/Grid/00001/ReasonLabel") == "Story Pass"));
+            Assert.True(Until(() => Label(History + "SubscribeHistoryContainer/Grid/Label") == Message.NoHistory));
 
             // The balance detail from MyPage.
             Tap("ShopPopup(Clone)/CloseButton");
