@@ -572,6 +572,11 @@ public static class PlayerCommands
         {
             return path + " does not scroll (its scroll view is off)";
         }
+        GameObject cover = CoveredBy(go);
+        if (cover != null)
+        {
+            return path + " takes no touch (" + cover.name + " is open over it)";
+        }
         const int steps = 5;
         Safely(() => view.Press(true));
         EngineHost.RunFrames(1);
@@ -606,6 +611,11 @@ public static class PlayerCommands
         if (go == null || !go.activeInHierarchy)
         {
             return "no active object " + path;
+        }
+        GameObject covering = CoveredBy(go);
+        if (covering != null)
+        {
+            return path + " takes no touch (" + covering.name + " is open over it)";
         }
         UIPopupList list;
         if (go.TryGetComponent(out list))
