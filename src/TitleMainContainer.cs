@@ -699,7 +699,7 @@ public class TitleMainContainer : MonoBehaviour
 
     public void OnTapChara(int index)
     {
-        MGstoryDto dto = mMGstoryDtoList[index];
+        MCharaDto dto = mMCharaDtoList[index];
     }
 
     public void OnTapStory(int index)

@@ -204,6 +204,8 @@ namespace Game.Tests
             Assert.Equal("Mina Calder", Label(Main + "CharaContainer/CharaButton/Name"));
             Assert.Equal("/2", Label(Main + "CharaContainer/CountMax"));
             Assert.False(Shows(Main + "StoryGrid/000/ExchangeButton"));   // a free story is only read
+            // The second character's picture is wired to OnTapChara(1): it looks up that character, not a story of the first.
+            Assert.Null(Record.Exception(() => PlayerCommands.Resolve("MainContainer").GetComponent<TitleMainContainer>().OnTapChara(1)));
             Do("tap " + Main + "CharaContainer/RightButton OnRightCharaButton");
             Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "The Lighthouse Keeper"));
             Assert.Equal("Theo Varga", Label(Main + "CharaContainer/CharaButton/Name"));
