@@ -99,7 +99,7 @@ namespace Game.Tests
 
             Tap(Normal + "00001");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
-            Tap("ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Tap("ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Tap("ShopPopup(Clone)/CloseButton");
 
             // The title jump asks first: "No" stays, "Yes" opens the title page.

@@ -27,7 +27,7 @@ namespace Game.Tests
             Home();
             Tap("HeaderFooterPanel/header/PointLabel OnPointClick");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
-            Tap("ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Tap("ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Assert.True(Until(() => Label(Scroll + "PointContainer/001/BuyButton/Label") != null));
         }
 
@@ -63,7 +63,7 @@ namespace Game.Tests
             Home();
             Tap("HeaderFooterPanel/header/HeartLabel OnHeartClick");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
-            Tap("ShopPopup(Clone)/AgeVerify OnAgeType1Button");
+            Tap("ShopPopup(Clone)/AgeVerify/AgeType1Button");
             Assert.True(Until(() => Shows("MessageSmallPopup(Clone)")));
             Assert.Contains("¥5000 monthly limit", Label("MessageSmallPopup(Clone)/Label"));
             Tap("MessageSmallPopup(Clone)/Buttons/LeftButton");
@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             Tap("ScrollPanel/TopButton/ShopButton OnShopButton");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
-            Tap("ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Tap("ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Assert.True(Until(() => Label(Scroll + "SubscribeContainer/30_BuyNewPlan/BuyButton/Label") == "Join Story Pass Plus: ¥980 a month"));
             Assert.False(Shows(Scroll + "PointContainer"));
         }
@@ -102,7 +102,7 @@ namespace Game.Tests
             SearchTests.OpenFeaturePage();
             Tap("JoinThePass");
             Assert.True(Until(() => Shows("ShopSubscriptionPopup(Clone)/AgeVerify")));
-            Tap("ShopSubscriptionPopup(Clone)/AgeVerify OnAgeType3Button");
+            Tap("ShopSubscriptionPopup(Clone)/AgeVerify/AgeType3Button");
             const string Plan = "ShopSubscriptionPopup(Clone)/ShopMenu/Scroll/SubscribeContainer/30_BuyNewPlan/";
             Assert.True(Until(() => Label(Plan + "BuyButton/Label") == "Join Story Pass Plus: ¥980 a month"));
             Assert.Equal("350 pt", Label(Plan + "Texture/IconPoint/Item"));

@@ -236,7 +236,7 @@ namespace Game.Tests
             Do("wait 5");
             Do("tap HeaderFooterPanel/header/PointLabel OnPointClick");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
-            Do("tap ShopPopup(Clone)/AgeVerify OnAgeType3Button");
+            Do("tap ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Do("wait 2");
             Do("tap ShopPopup(Clone)/ShopMenu/TabPanel/ShopTab/UnlimitedTicketTab");
             const string pass = "ShopPopup(Clone)/ShopMenu/ShopScroll/TicketContainer/000/";

@@ -40,11 +40,11 @@ namespace Game.Tests
 
         static void Register(string id, string password)
         {
-            Do("tap TransferPopup(Clone)/tab_transfer OnChangeButton");
+            Do("tap TransferPopup(Clone)/tab_transfer");
             Do("type register_input_id/Label " + id);
             Do("type register_input_password/Label " + password);
             Do("type register_input_password_confirm/Label " + password);
-            Do("tap TransferInfo/Button_register OnRegisterButton");
+            Do("tap TransferInfo/Button_register");
         }
 
         // From TopScene: the transfer button, the transfer tab's id and password, submit and confirm.
@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("TransferPopup(Clone)")));
             Do("type transfer_input_id/Label " + id);
             Do("type transfer_input_password/Label " + password);
-            Do("tap transfer/Button_transfer OnSubmitButton");
+            Do("tap transfer/Button_transfer");
             Assert.Equal("[0e1438]Move your data with code " + id + "?", Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/LeftButton");
         }
@@ -115,7 +115,7 @@ namespace Game.Tests
             Do("tap " + Popup + "/Buttons/CenterButton");
 
             Do("type register_input_id/Label taken77");
-            Do("tap TransferInfo/Button_register OnRegisterButton");
+            Do("tap TransferInfo/Button_register");
             Do("tap " + Popup + "/Buttons/LeftButton");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]This ID is already in use. Please choose another one."));
             Assert.Equal(registers, Requests("/api/user_transfer_info_register_api.php"));

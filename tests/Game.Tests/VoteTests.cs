@@ -149,7 +149,7 @@ namespace Game.Tests
             Assert.Equal("Votes: 60", Label(overall + "4/Votes"));
 
             const string group = "UIRoot/MainCamera/ScrollPanel/GroupPanel/ContentsTable/";
-            Do("tap Controller/conditionPanel/Tab/Multi/ChangeGroupButton OnGroupTab");
+            Do("tap Controller/conditionPanel/Tab/Multi/ChangeGroupButton");
             Assert.True(Until(() => Label(group + "CharaScroll/Grid/1/Name") == "Mina Calder"));
             Do("tap " + group + "GroupSort/Grid/2");
             Assert.True(Until(() => Label(group + "CharaScroll/Grid/1/Name") == "Juniper Holt"));
