@@ -80,7 +80,7 @@ public static class Message
     public static string CampaignNearofEndSelectLabel = "Ending soon";
     public static string CampaignNewArrivalSelectLabel = "Newest";
     public static string CampaignNoDataLabel = "No campaigns are running now.";
-    public static string CanNotPurchaseMessage = "This cannot be bought now.";
+    public static string CanNotPurchaseMessage = "The stories you already own are taken off the price.";
     public static string Cancel = "Cancel";
     public static string ChallengeClear = "Mission cleared: {0}";
     public static string ChallengeClearDate = "Cleared on {0}";
@@ -512,7 +512,7 @@ public static class Message
     public static string ProfileLabel = "Profile";
     public static string PrologueLabel = "Prologue";
     public static string PurchaseChapter = "Unlocked";
-    public static string PurchaseStory = "Buy for {0} pt";
+    public static string PurchaseStory = "{0} pt";
     public static string PurchaseStoryButton = "Purchased";
     public static string PurchaseTabLabel = "Purchased";
     public static string PurchasedSelectLabel = "Purchase date";
@@ -725,7 +725,7 @@ public static class Message
     public static string StoryBundle = "Buy as a bundle";
     public static string StoryClearPopupMessage2 = "{0}\nThe story goes on in the next chapter.";
     public static string StoryContinue = "Continue";
-    public static string StoryDownload = "Downloading the story";
+    public static string StoryDownload = "Download the story";
     public static string StoryList = "Stories";
     public static string StoryRelease = "{0}Next chapter is open";
     public static string StoryRemaining = "{0}Next chapter: {1} left";

@@ -51,7 +51,7 @@ namespace Game.Tests
 
             // Next: a paid story with a free first chapter; previous goes back.
             NextStory("The Lighthouse Keeper");
-            Assert.Equal("Buy for 30 pt", Label(Info + "Button2/Label"));
+            Assert.Equal("30 pt", Label(Info + "Button2/Label"));
             Assert.Equal("Chapter 2: The visitor\n(30 pt)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
             Assert.Equal("Add to cart", Label(Info + "Button3/Label"));
             Do("tap " + Detail + "PreviousPanel/PreviousStoryButton OnTapPreviousStory");
