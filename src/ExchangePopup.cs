@@ -298,6 +298,7 @@ public class ExchangePopup : MonoBehaviour
                 mExchangeContainer.Find("OwnPointLabel").GetComponent<UILabel>().text = Message.ExchangeLabelOwn;
                 mExchangeContainer.Find("ItemPoint").GetComponent<UILabel>().text = string.Format(Message.ExchangePointText, mExchangePoint);
                 mExchangeContainer.Find("OwnPoint").GetComponent<UILabel>().text = string.Format(Message.ExchangePointText, mTotalPoint);
+                mExchangeContainer.Find("DiffPoint").GetComponent<UILabel>().text = string.Format(Message.ExchangePointText, Math.Max(0, mTotalPoint - mExchangePoint));
                 SetTweenVisible(mExchangeContainer.gameObject);
                 mExchangeContainer.gameObject.SetActive(true);
                 break;
