@@ -146,9 +146,9 @@ namespace Game.Tests
             const string Confirm = "DaiiyFreeExchangeComfirmPopup(Clone)/mExchangeContainer/";
             Home();
             Do("tap " + Free + "0000_0004/BannerGrid/0");
-            Assert.True(Until(() => Label(Info + "CharaLabel") == "Mina Calder"));
-            Assert.Equal("Harbor Lights", Label(Info + "StoryLabel"));
-            Assert.Equal("Chapter 2: The key", Label("DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/02/Label"));
+            Assert.True(Until(() => Label(Info + "CharaLabel") == "Theo Varga"));
+            Assert.Equal("The Lighthouse Keeper", Label(Info + "StoryLabel"));
+            Assert.Equal("Chapter 1: One hundred and twelve steps", Label("DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/01/Label"));
             Do("tap WebViewPopup(Clone) OnCloseButton");   // the first visit's help page
 
             // Two hearts are too few for the skip (3): the server says so and the button is greyed out.
@@ -163,7 +163,7 @@ namespace Game.Tests
 
             // With ten hearts the skip goes through, and the next character's story is the day's free one.
             CurrentUser().FreeHeart = 10;
-            Assert.True(Until(() => Label(Info + "CharaLabel") == "Mina Calder" && Shows("WebViewPopup(Clone)")));
+            Assert.True(Until(() => Label(Info + "CharaLabel") == "Theo Varga" && Shows("WebViewPopup(Clone)")));
             Do("tap WebViewPopup(Clone) OnCloseButton");
             Do("tap " + Info + "Button0");
             Assert.True(Until(() => Shows(Confirm + "ExchangeButton")));
@@ -172,11 +172,11 @@ namespace Game.Tests
             Assert.Equal(7, CurrentUser().FreeHeart);
             Do("tap DaiiyFreeExchangeComfirmPopup(Clone) OnCloseButton");
             Assert.True(Until(() => Label(Info + "CharaLabel") == "Juniper Holt" && Shows("WebViewPopup(Clone)")));
-            Assert.Equal("Gears in Bloom", Label(Info + "StoryLabel"));
+            Assert.Equal("Wind-Up Night", Label(Info + "StoryLabel"));
             Do("tap WebViewPopup(Clone) OnCloseButton");
             Do("tap DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
-            Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Requests("/api/get_script_api.php") > 0));
-            Assert.Equal("20101", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+            Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel" && Requests("/api/get_script_api.php") > 0));
+            Assert.Equal("20301", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
         }
 
         [Fact]
