@@ -22,6 +22,7 @@ public class UserState
     public int ProfileImageId;
     public int ProfilePrivateFlag;
     public HashSet<int> PlayedGstories = new HashSet<int>();       // stories with a chapter played to its end
+    public HashSet<int> ReadChapters = new HashSet<int>();         // chapters played to their end
     // the missions this user cleared, as the clear tab lists them (get_clear_challenge_list_api's rows), newest first;
     // challenge_status 1 (new) until the clear tab has listed it, then 2
     public List<JsonObject> ChallengeClears = new List<JsonObject>();

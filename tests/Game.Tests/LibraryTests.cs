@@ -102,6 +102,7 @@ namespace Game.Tests
         static void ToAlbum(string title)
         {
             ToHome();
+            CurrentUser().ReadChapters.UnionWith(new[] { 1011, 1012, 1021 });   // their pictures are released
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             Do("tap Controller OnAlbumButton");
@@ -122,6 +123,7 @@ namespace Game.Tests
         public void AlbumListsATitlesPicturesAndPreviewsThem()
         {
             ToAlbum("1");
+            Assert.Null(Label("Controller/scrollPanel/TitleGrid/2/TitleText"));   // nothing of title 2 read
             Assert.Equal("Lanterns over Harbor Street", Label("AlbumListPopup(Clone)/TitleLabel"));
             Assert.Equal(new[] { "1101", "1102", "1103", "1201", "1202" }, Albums());
             Assert.Equal("1", Server.ReceivedOn("/api/get_album_list_by_title_api.php").Last().Param("title_id"));
