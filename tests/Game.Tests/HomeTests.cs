@@ -83,7 +83,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Ranking + "BannerPanel/BannerGridPanel/BannerGrid/4/Story") != null));
             Assert.Equal(rankings + 1, Requests("/api/home_ranking_api.php"));
             Assert.Equal("Harbor Lights", Label(Ranking + "BannerPanel/BannerGridPanel/BannerGrid/1/Story"));
-            Assert.Equal("Most read this week", Label(Ranking + "BannerPanel/BannerGridPanel/BannerGrid/1/CaptionLabel"));
+            Assert.Equal("A reader favourite", Label(Ranking + "BannerPanel/BannerGridPanel/BannerGrid/1/CaptionLabel"));
             Assert.Equal("Orchard at Dusk", Label(Ranking + "BannerPanel/BannerGridPanel/BannerGrid/4/Story"));
 
             // A second tap on the tab shown is dropped: the ranking is not asked for again.
