@@ -12,9 +12,10 @@ namespace Game.Tests
         const string Info = Detail + "InformationPanel/";
 
         // Home's first announce banner opens the detail of "Harbor Lights"; its tutorial is tapped away.
-        static void OpenHarborLights()
+        static void OpenHarborLights(params int[] readChapters)
         {
             ToHome();
+            CurrentUser().ReadChapters.UnionWith(readChapters);
             Do("tap Announce/BannerGrid/0");
             Assert.True(Until(() => Label(Info + "StoryLabel") == "Harbor Lights"));
             Do("tap StoryDetailPopup(Clone)/TutorialPanel/Background");
@@ -346,7 +347,7 @@ namespace Game.Tests
         [Fact]
         public void TheDetailsAlbumSavesAPicturePlaysAMovieAndKeepsALockedOneShut()
         {
-            OpenHarborLights();
+            OpenHarborLights(1011, 1012);   // chapters 1 and 2 read: their pictures are released, the 3rd's is not
             Assert.Contains("cannot be tapped", Do("tap " + Detail + "AlbumTab/ThumbnailGrid/03"));
             Do("tap " + Detail + "AlbumTab/ThumbnailGrid/01");
             Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton");
