@@ -51,6 +51,7 @@ public class UserState
     public int DailyFreeExchanges;
     public HashSet<int> TimeSalePopups = new HashSet<int>();     // stories whose sale has popped up for this user (user_time_sale_popup_flag_change_api)
     public Dictionary<int, int> GachaPlays = new Dictionary<int, int>();
+    public Dictionary<int, List<int>> GachaPrizes = new Dictionary<int, List<int>>();   // series -> the prizes drawn (indexes into its list)
     public HashSet<int> ReleasedGachas = new HashSet<int>();      // back-number gacha series opened with points
     // coupons (m_get_item_id -> count) received from the gift box and used; a coupon list's count in the data is what a
     // new user holds

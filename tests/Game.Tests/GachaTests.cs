@@ -73,7 +73,7 @@ namespace Game.Tests
             Assert.Equal("Hearts: 10 → 10", Label(Exchange + "UseHeartLabel"));
             Draw();
             Assert.Equal("Story: The Night Market", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
-            Assert.StartsWith("A story just for us?", Label("Controller/effectController/charaView/charaCommentLabel"));
+            Assert.Equal("A story just for    \nus? Read it with me \ntonight.", Label("Controller/effectController/charaView/charaCommentLabel"));
             Do("tap Controller/effectController/charaView/buttonItemThumbnail");
             Assert.Equal("A short story with Mina at the night market.", Label(Detail + "ItemDetail"));
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
@@ -84,14 +84,15 @@ namespace Game.Tests
             Do("tap " + Top + "MultiGachaTexture");
             Assert.Equal("Hearts: 10 → 0", Label(Exchange + "UseHeartLabel"));
             Draw();
-            Assert.Equal("Festival coat", Label("GachaEventResultPopup(Clone)/ItemList/RareItemBase/ItemName"));
-            Assert.Equal("Festival lines", Label("GachaEventResultPopup(Clone)/Grid/0001/ItemName"));
+            // One rare item guaranteed: the illustration (the rare one left) comes first, then the coat.
+            Assert.Equal("Illustration: Harbor at dawn", Label("GachaEventResultPopup(Clone)/ItemList/RareItemBase/ItemName"));
+            Assert.Equal("Festival coat", Label("GachaEventResultPopup(Clone)/Grid/0001/ItemName"));
             Do("tap GachaEventResultPopup(Clone) OnCloseButton");
             Assert.Equal("3", Label("Controller/meterObject/MeterNumber/GetLabel"));
             Assert.Equal("2", Server.ReceivedOn("/api/gacha_play_api.php").Last().Param("play_number"));
 
             // Juniper's coat: her room is not open yet, so the closet button tells so.
-            Do("tap Controller/effectController/itemGrid/00");
+            Do("tap Controller/effectController/itemGrid/01");
             Do("tap " + Detail + "GoButton");
             Assert.Equal("Juniper Holt is locked", Label("GachaItemDetailNoticePopup(Clone)/Header"));
             Do("tap GachaItemDetailNoticePopup(Clone) OnCloseButton");

@@ -62,8 +62,9 @@ namespace Game.Tests
             Assert.Equal("Taps left before a break: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
 
             TapChara();
-            Assert.Equal("New lines from Mina", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
-            Assert.Equal("The harbor sweater in the closet", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/01/Label"));
+            // Mina's closet items of level 2.
+            Assert.Equal("Harbor sweater", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
+            Assert.Equal("Lantern night talk", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/01/Label"));
             Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
             Assert.Equal("2", Label(Room + "/Info/Level/LevelLabel"));
             Assert.Equal("0/120", Label(Room + "/Info/Score/Label"));

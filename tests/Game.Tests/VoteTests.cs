@@ -135,6 +135,13 @@ namespace Game.Tests
             Assert.Equal("Juniper Holt", Label("Controller/voteInfoGrid/voteInfoBase(Clone)/NameLabel"));
             Assert.Equal(new[] { "Juniper Holt", "Mina Calder" },
                 PlayerCommands.Resolve("Controller/voteInfoGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "NameLabel").Select(l => l.text).ToArray());
+
+            // The votes count in the ranking: Mina's 90 and Juniper's 70 of the data, 3 more each.
+            Do("tap Controller/RankingButton OnTapVoteRanking");
+            const string overall = "UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/";
+            Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
+            Assert.Equal("Votes: 93", Label(overall + "1/Votes"));
+            Assert.Equal("Votes: 73", Label(overall + "3/Votes"));
         }
 
         [Fact]
@@ -144,7 +151,7 @@ namespace Game.Tests
             Do("tap Controller/RankingButton OnTapVoteRanking");
             const string overall = "UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/";
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
-            Assert.Equal("Updated 12/12  12:00 (updated hourly)", Label("Controller/conditionPanel/UpdateDateLabel"));
+            Assert.Equal("Updated " + System.DateTime.Now.ToString("MM/dd  HH") + ":00 (updated hourly)", Label("Controller/conditionPanel/UpdateDateLabel"));
             Assert.Equal("Mina Calder", Label(overall + "1/Name"));
             Assert.Equal("Votes: 60", Label(overall + "4/Votes"));
 
