@@ -11,7 +11,10 @@ public class CountUpLabel : MonoBehaviour
     /// </summary>
     private const float COUNT_UP_TIME = 0.5f;
 
-    private UILabel label;
+    /// <summary>
+    /// Looked up when used: a value may be set while the object is still switched off and not yet awake.
+    /// </summary>
+    private UILabel label => GetComponent<UILabel>();
 
     /// <summary>
     /// The value the label shows once counting ends.
@@ -24,11 +27,6 @@ public class CountUpLabel : MonoBehaviour
     private int displayParam;
 
     private Coroutine countUp;
-
-    void Awake()
-    {
-        label = GetComponent<UILabel>();
-    }
 
     /// <summary>
     /// 値をセット
