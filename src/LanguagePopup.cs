@@ -34,8 +34,8 @@ public class LanguagePopup : MonoBehaviour
             GameObject button = NGUITools.AddChild(languageGrid.gameObject, languageBase);
             button.SetActive(true);
             button.name = code.ToString();
-            button.transform.Find("Label").GetComponent<UILabel>().text = code.ToString();
-            // The current language is marked (none is the game's own language, ja).
+            button.transform.Find("Label").GetComponent<UILabel>().text = code == LanguageManager.LanguageCode.ja ? Message.LanguageJa : Message.LanguageEn;
+            // The language in use is marked.
             button.transform.Find("Check").gameObject.SetActive(IsCurrent(code));
             EventDelegate eventDelegate = new EventDelegate(this, "OnTapLanguage");
             eventDelegate.parameters[0].value = code;
@@ -57,9 +57,18 @@ public class LanguagePopup : MonoBehaviour
         CommonPopupManager.ClosePopup();
     }
 
+    /// <summary>
+    /// Until one is picked, the language in use is the device's (the language_code the app sends at its start) where it
+    /// is offered, else the game's own (ja).
+    /// </summary>
     private static bool IsCurrent(LanguageManager.LanguageCode code)
     {
-        return code == LanguageManager.currentLanguage || (code == LanguageManager.LanguageCode.ja && LanguageManager.isDefault());
+        LanguageManager.LanguageCode inUse = LanguageManager.currentLanguage;
+        if (inUse == LanguageManager.LanguageCode.none && !Enum.TryParse(DeviceInfo.Language, out inUse))
+        {
+            inUse = LanguageManager.LanguageCode.ja;
+        }
+        return code == inUse;
     }
 
     public void OnCloseButton()

@@ -193,7 +193,7 @@ public static class Message
     public static string FileLoadError = "The story file could not be loaded. Please try again.";
     public static string Finish = "Finish";
     public static string FirstName = "Family name";
-    public static string FirstNameInputError = "Please enter a family name.";
+    public static string FirstNameInputError = "Please enter a family name within the character limit, without spaces or symbols.";
     public static string FirstRemind = "Read this story from the beginning?";
     public static string FreeAnnounceLabel = "All episodes free for a limited time";
     public static string FreeChapter = "Free chapter";
@@ -220,7 +220,7 @@ public static class Message
     public static string GachaEventMultiGachaRare = "Rare items guaranteed: {0}";
     public static string GachaEventNoMultiGacha = "Not enough items left for a multi-draw";
     public static string GachaEventPlayCouponLabel = "Use {0} to draw?";
-    public static string GachaEventPlayLabel = "Use hearts to draw?";
+    public static string GachaEventPlayLabel = "Draw now?";
     public static string GachaEventReleaseCaption = "Unlock this past gacha with points?";
     public static string GachaEventReleaseGachaPoint = "{0} pt to unlock";
     public static string GachaEventReleaseLackPoint = "You need {0} pt but have {1} pt.";
@@ -288,6 +288,8 @@ public static class Message
     public static string LackSpace = "There is not enough free space.";
     public static string LandindPage = "Official page";
     public static string Language = "Language";
+    public static string LanguageEn = "English";
+    public static string LanguageJa = "日本語";
     public static string LastName = "Name";
     public static string LaterLabel = "Later";
     public static string Like = "Like";
@@ -437,7 +439,7 @@ public static class Message
     public static string MyRoomTutorialMessageStory = "Leveling up unlocks more stories!";
     public static string MyRoomTutorialMessageStorySmall = "Tap to see your memories.";
     public static string MyRoomTutorialMessageTouch = "Tap to talk! Taps left before a break: {0}";
-    public static string NameInputError = "Please enter a name.";
+    public static string NameInputError = "Please enter a name within the character limit, without spaces or symbols.";
     public static string NameNotice = "Your name is used in the stories you read.";
     public static string NamePostComp = "Your name was saved.";
     public static string NameTitle = "Your name";
@@ -459,7 +461,7 @@ public static class Message
     public static string NextStoryPurchaseMessage = "The story continues in the next chapter.";
     public static string NextpPopupMessage = "Continue to the next story?";
     public static string NickName = "Nickname";
-    public static string NickNameInputError = "Please enter a nickname.";
+    public static string NickNameInputError = "Please enter a nickname within the character limit, without spaces or symbols.";
     public static string No = "No";
     public static string NoHistory = "No history yet";
     public static string NoLimitedChallenge = "No limited-time missions right now.";
@@ -831,8 +833,8 @@ public static class Message
     public static string TitleGuide = "About this title";
     public static string TitleIntroduction = "About the story";
     public static string TitlePolicy = "Terms of use";
-    public static string TitlePolicyAgree = "Agree to the terms";
-    public static string TitlePrivacyPolicyAgree = "Agree to the privacy policy";
+    public static string TitlePolicyAgree = "Terms of use";
+    public static string TitlePrivacyPolicyAgree = "Privacy policy";
     public static string TitleSupportId = "Support ID";
     public static string TopBuyDataTransferLable = "Move purchase data";
     public static string TopLabelConfirm = "Confirm";

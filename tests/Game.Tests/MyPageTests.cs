@@ -122,6 +122,7 @@ namespace Game.Tests
             int translations = Requests("/api/get_translation_api.php");
             Do("tap SideGrid/Language OnLanguageButton");
             Assert.True(Shows("LanguagePopup(Clone)/languageGrid/ja/Check"));
+            Assert.Equal("English", Label("LanguagePopup(Clone)/languageGrid/en/Label"));
             Assert.False(Shows("LanguagePopup(Clone)/languageGrid/en/Check"));
             Do("tap LanguagePopup(Clone)/languageGrid/ja");
             EngineHost.RunSeconds(1f);
@@ -164,12 +165,13 @@ namespace Game.Tests
 
             int checks = Requests("/api/review_check_api.php");
             Do("tap " + Edit + "profilePopup/buttonOk OnPressOkButton");
-            Assert.Equal("[0e1438]Please enter a nickname.", Label(Popup + "/Label"));
+            Assert.Equal("[0e1438]" + Message.NickNameInputError, Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.Equal(checks, Requests("/api/review_check_api.php"));
 
             Do("type NickNameInput/LabelNickName Robin");
             Do("type IntroductionInput/LabelIntroduction I read at night.");
+            Assert.False(Shows(Edit + "profilePopup/NickNameInput/NoLabel"));
             Do("type FirstNameInput/LabelFirstName Hale");
             Do("type LastNameInput/LabelLastName Ada");
             Do("type YearInput/LabelYear 1995");
@@ -213,7 +215,7 @@ namespace Game.Tests
             Do("type MonthInput/LabelMonth 2");
             Do("type DayInput/LabelDay 14");
             Do("tap ProfilePopup(Clone)/buttonOk OnPressOkButton");
-            Assert.Equal("[0e1438]Please enter a nickname.", Label(Popup + "/Label"));
+            Assert.Equal("[0e1438]" + Message.NickNameInputError, Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.Equal(posts, Requests("/api/post_profile_api.php"));
 
@@ -337,16 +339,13 @@ namespace Game.Tests
             const string block = "StoryReviewEditPopup(Clone)/ReviewBlock/";
             Do("tap StoryReviewEditPopup(Clone)/RatingNumberBlock/ReviewPanel/Review4 OnTapReviewButton4");
             Do("type " + block + "ReviewTitle/Label Stayed up late");
-            Do("tap " + block + "ReviewTitle/Label OnChangeTitle");
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What a stupid ending");
-            Do("tap " + block + "ReviewComment/ScrollPanel/Comment OnChangeComment");
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton OnTapEdit");
             Assert.True(Until(() => Label(Check + "ReviewCheck/NoteLabel") == "Your review contains words that cannot be used."));
             Assert.Contains("collider is off", Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton"));
             Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
 
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What an ending");
-            Do("tap " + block + "ReviewComment/ScrollPanel/Comment OnChangeComment");
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton OnTapEdit");
             Assert.True(Until(() => Label(Check + "ReviewCheck/ScrollPanel/ReviewText") == "What an ending" && Label(Check + "ReviewCheck/NoteLabel") == ""));
             Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton");

@@ -202,7 +202,7 @@ namespace Game.Tests
             Do("wait 1");
             int profiles = Requests("/api/post_profile_api.php");
             Do("tap " + Name + "ButtonOk OnPressOkButton");
-            Assert.Equal("[0e1438]Please enter a name.", Label("MessageSmallPopup(Clone)/Label"));
+            Assert.Equal("[0e1438]" + Message.NameInputError, Label("MessageSmallPopup(Clone)/Label"));
             Assert.Equal(profiles, Requests("/api/post_profile_api.php"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Do("type " + Name + "firstNameInput Aoi");
