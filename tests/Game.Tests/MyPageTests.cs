@@ -340,13 +340,13 @@ namespace Game.Tests
             Do("tap StoryReviewEditPopup(Clone)/RatingNumberBlock/ReviewPanel/Review4 OnTapReviewButton4");
             Do("type " + block + "ReviewTitle/Label Stayed up late");
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What a stupid ending");
-            Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton OnTapEdit");
+            Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton");
             Assert.True(Until(() => Label(Check + "ReviewCheck/NoteLabel") == "Your review contains words that cannot be used."));
             Assert.Contains("collider is off", Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton"));
             Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
 
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What an ending");
-            Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton OnTapEdit");
+            Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton");
             Assert.True(Until(() => Label(Check + "ReviewCheck/ScrollPanel/ReviewText") == "What an ending" && Label(Check + "ReviewCheck/NoteLabel") == ""));
             Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
