@@ -31,9 +31,9 @@ public class UserState
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
     public List<int[]> Tutorials = new List<int[]>();           // display_flag, title_id, tutorial_id
     public List<int[]> VoteTutorials = new List<int[]>();       // m_vote_id, tutorial_type
-    // push type, title id, ignore flag; a new user gets all notices, general news, membership and the free daily
-    // story on, and Harbor Street's title news (the My Room notices are asked for in My Room)
-    public List<int[]> PushNotices = new List<int[]> { new[] { 1, 0, 0 }, new[] { 2, 0, 0 }, new[] { 3, 1, 0 }, new[] { 4, 0, 0 }, new[] { 5, 0, 0 } };
+    // push type, title id, ignore flag; a new user gets all notices, general news, membership, the free daily story
+    // and new choices on, and Harbor Street's title news; the end of a break off (My Room asks for it)
+    public List<int[]> PushNotices = new List<int[]> { new[] { 1, 0, 0 }, new[] { 2, 0, 0 }, new[] { 3, 1, 0 }, new[] { 4, 0, 0 }, new[] { 5, 0, 0 }, new[] { 6, 0, 1 }, new[] { 7, 0, 0 } };
     public List<int> NewsPopups = new List<int>();       // news notices (npid) not yet opened; post_notification_api clears them
     public string PrivateCode;
     public string Password;

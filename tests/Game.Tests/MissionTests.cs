@@ -110,6 +110,8 @@ namespace Game.Tests
             Tap(Normal + "00003");
             Tap("MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
+            // The daily free story and the title page opened clear their missions.
+            Assert.True(Until(() => string.Join(",", CurrentUser().ChallengeClears.Select(x => (int)x["m_challenge_id"]).OrderBy(i => i)) == "4,6"));
         }
 
         [Fact]

@@ -297,7 +297,9 @@ namespace Game.Tests
             Do("tap Controller/_TapArea");
             Assert.True(Until(() => Label("ChallengeClearPopup(Clone)/message/GetItemLabel") == "You got 5 pt!"));
             Assert.Equal("Read on", Label("ChallengeClearPopup(Clone)/header/Label"));
-            Assert.Equal(points + 5, CurrentUser().Points);
+            Assert.Equal(points + 10, CurrentUser().Points);   // and "Read one chapter"'s 5 pt, told next
+            Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
+            Assert.Equal("Read one chapter", Label("ChallengeClearPopup(Clone)/header/Label"));
             Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
 
             // The story's last chapter asks for a rating; four stars are sent, and the reader is back at Home.
@@ -385,7 +387,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
             Assert.Equal(ends + 1, Requests("/api/story_end_api.php"));
             Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
-            Assert.True(Shows(Detail + "StoryTab/StoryGrid/02/ContinueTexture"));   // its next chapter is Gears' own second
+            Assert.False(Shows(Detail + "StoryTab/StoryGrid/02/ContinueTexture"));   // its next chapter, Gears' own second, is locked
         }
 
         // Issue 39: the second chapter's pages (4-6) come from the DLC as the first's do, so its last page is reached and
@@ -536,7 +538,7 @@ namespace Game.Tests
                 Do("tap Controller/_TapArea");
                 Do("tap Controller/_TapArea");
                 Do("tap Controller/_TapArea");
-                if (clear == 1)
+                if (clear <= 2)   // "Read on", then "Read one chapter" (the user's first chapter finished counts as the prologue)
                 {
                     Assert.True(Until(() => Shows("ChallengeClearPopup(Clone)/closeZone")));
                     Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
