@@ -26,6 +26,7 @@ public class UserState
     // challenge_status 1 (new) until the clear tab has listed it, then 2
     public List<JsonObject> ChallengeClears = new List<JsonObject>();
     public Dictionary<int, int> ChallengeCounts = new Dictionary<int, int>();   // missions counted by an event (the data's _count): id -> count
+    public bool PrologueTitlePage;   // the prologue just finished: the next screen is the title page the first run shows
     public List<int> PurchasedGstories = new List<int>();
     public Dictionary<string, int> TitleFavorites = new Dictionary<string, int>();
     public Dictionary<string, int> GstoryFavorites = new Dictionary<string, int>();
