@@ -387,7 +387,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Detail + "InformationPanel/StoryLabel") == "Gears in Bloom"));
             Assert.Equal(ends + 1, Requests("/api/story_end_api.php"));
             Assert.Equal("20101", LastParam("/api/story_end_api.php", "scenario_id"));
-            Assert.False(Shows(Detail + "StoryTab/StoryGrid/02/ContinueTexture"));   // its next chapter, Gears' own second, is locked
+            Assert.True(Shows(Detail + "StoryTab/StoryGrid/02/ContinueTexture"));   // its next chapter is Gears' own second
         }
 
         // Issue 39: the second chapter's pages (4-6) come from the DLC as the first's do, so its last page is reached and
