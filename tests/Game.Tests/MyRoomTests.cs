@@ -132,6 +132,14 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
             Assert.Equal("21", Server.ReceivedOn("/api/myroom_setting_api.php").Last().Param("chara_id"));
+            // Named and read to its end, the clear scene offers the story's locked pages.
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonSample")));
+            Do("wait 1");
+            Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
+            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
+            for (int i = 0; i < 4; i++) Do("tap Controller/_TapArea");
+            Assert.True(Until(() => Label("StoryClearPopup(Clone)/GStoryPopup/followExchange/StoryObject/MessageLabel") == "Pages 4-6\nThe story goes on in the next chapter."));
         }
 
         [Fact]
