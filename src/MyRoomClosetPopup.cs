@@ -527,7 +527,7 @@ public class MyRoomClosetPopup : MonoBehaviour {
 		var popup = Resources.Load<GameObject>("Prefabs/Popup/MyRoom/MyRoomExchangePopup");
 		var instant = CommonPopupManager.ShowPopup(popup, null);
 		var script = instant.GetComponent<MyRoomExchangePopup>();
-		script.ShowMyRoomClosetExchangePopup(point, exchangeGetItemId, itemName, thumbnail, this.nowSelectTab, bundle);
+		script.ShowMyRoomClosetExchangePopup(point, exchangeGetItemId, itemName, thumbnail, tab, bundle);
 	}
 
 	public void OnDressTab() {
