@@ -246,7 +246,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label("LoginBonusPopup(Clone)/headerPointLabel") == "90", 5f));
             Assert.True(Until(() => Shows("LoginBonusPopup(Clone)/cellGrid/StampCell2/stampSprite")));
             Assert.False(Shows("LoginBonusPopup(Clone)/cellGrid/StampCell3/stampSprite"));
-            Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
+            Do("tap LoginBonusPopup(Clone)/closeButton");
             Assert.True(Until(() => Label("LoginBonusSetPopup(Clone)/TermLabel") == "2026-12-01 to 2027-01-31"));
             // The set gives what the 2nd login has (2 hearts), with its history row.
             Assert.Equal("2 days in total: 2 hearts\n\nYou received your login bonus!", Label("LoginBonusSetPopup(Clone)/Label"));
@@ -297,7 +297,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("ComeBackBonusPopup(Clone)/okButton")));
             Do("tap ComeBackBonusPopup(Clone)/okButton");
             Assert.True(Until(() => Shows("LoginBonusPopup(Clone)")));
-            Do("tap LoginBonusPopup(Clone)/closeButton OnCloseButton");
+            Do("tap LoginBonusPopup(Clone)/closeButton");
 
             // The day's two notices open in the web view one after the other, then the favourite titles' list under the
             // my room trial's notice; under them, the ticket that ran out (its "Finish" leads to the shop's word).

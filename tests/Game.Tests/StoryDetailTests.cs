@@ -291,7 +291,7 @@ namespace Game.Tests
 
             OpenHarborLights();
             NextStory("The Lighthouse Keeper");
-            Do("tap " + Detail + "SNSPanel/GiftButton OnTapGiftButton");
+            Do("tap " + Detail + "SNSPanel/GiftButton");
             Assert.Equal("[0e1438]Send \"The Lighthouse Keeper\" as a gift?", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             const string gift = "GiftPopup(Clone)/";
@@ -315,7 +315,7 @@ namespace Game.Tests
             Do("tap GiftCompletePopup(Clone) OnCloseButton");
             Do("tap StoryDetailPopup(Clone) OnCloseButton");
             OpenFromHome("04", "Orchard at Dusk");
-            Do("tap " + Detail + "SNSPanel/GiftButton OnTapGiftButton");
+            Do("tap " + Detail + "SNSPanel/GiftButton");
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
             Do("tap " + gift + "Gift/Button OnTapConfirm");
