@@ -714,6 +714,10 @@ namespace UnityEngine
             if (!additive)
             {
                 sceneLacks.Clear();
+                // Unity unloads the unused assets as a scene replaces another, which collects the garbage: what the
+                // old scene left is finalized here, not at a random moment during the new one.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
             }
             Debug.Log("[engine] scene " + name + (additive ? " (over " + activeScene + ")" : ""));
             Type[] types;
