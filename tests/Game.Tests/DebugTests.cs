@@ -243,7 +243,7 @@ namespace Game.Tests
             Assert.True(Until(() => Do("tree Controller/message").Contains("\"DOWNLOAD  100 2/2\"") && Sent("/lead/app/get_so_lead_link.php", "uid", uid) == 1));
             Assert.Equal(1, Sent("/download_api.php", "download_group_list", "[0]"));
             Assert.True(Until(() => Requests("/link_banner_lantern.png") > 0));
-            Do("tap Controller/image OnClickBanner");
+            Do("tap Controller/image");
             Assert.Equal("open store link " + Server.BaseUrl + "lead/store/lantern", Sdk.DeviceService.Requests.Last());
             Assert.True(Until(() => EngineHost.ActiveScene == "VCSampleSceneMain" && Do("tree Controller/title").Contains("\"VCSampleSceneMain\"")));
         }
@@ -258,24 +258,24 @@ namespace Game.Tests
                 Start(keepData: true, scene: "VCSampleSceneMain");
                 EngineHost.RunSeconds(1f);
                 // Unpaid, the store cancels and nothing reaches the server.
-                Do("tap Controller OnButton1");
+                Do("tap Controller/Button1");
                 EngineHost.RunSeconds(1f);
                 Assert.Equal(0, Sent("/purchase_aos_api.php", "dlap_uid", uid));
 
                 int charged = user.ChargePoint;
                 Sdk.StoreService.SetPurchase("consumable_1");
-                Do("tap Controller OnButton1");
+                Do("tap Controller/Button1");
                 Assert.True(Until(() => user.ChargePoint == charged + 10 && !Sdk.StoreService.IsUnfinished("consumable_1")));
                 Sdk.StoreService.SetPurchase("non_consumable_1");
-                Do("tap Controller OnButton2");
+                Do("tap Controller/Button2");
                 Assert.True(Until(() => !Sdk.StoreService.IsUnfinished("non_consumable_1")));
                 Assert.Equal(2, Sent("/purchase_aos_api.php", "dlap_uid", uid));
                 // The restore sends the unlock the store still holds; the server has granted it already.
-                Do("tap Controller OnButton3");
+                Do("tap Controller/Button3");
                 Assert.True(Until(() => Sent("/purchase_aos_api.php", "dlap_uid", uid) == 3));
                 Assert.Equal(charged + 10, user.ChargePoint);
 
-                Do("tap Controller OnButton4");
+                Do("tap Controller/Button4");
                 WebViewObject web = Object.FindObjectOfType<WebViewObject>();
                 Assert.Equal("http://www.sample-studio.example", web.Url);
                 Assert.True(web.Visible);

@@ -17,7 +17,7 @@ namespace Game.Tests
         static void ToEventList(System.Action atHome = null)
         {
             MyRoomTests.ToMyRoom(atHome);
-            Do("tap " + Room + "/EventsBotton OnTapEventButton");
+            Do("tap " + Room + "/EventsBotton");
             Assert.True(Until(() => Label("Controller/eventGrid/1/TitleLabel") != null));
         }
 
@@ -40,7 +40,7 @@ namespace Game.Tests
             OpenEvent(1);
             Do("tap Controller/gachaTexture");
             Draw();
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
         }
 
@@ -79,7 +79,7 @@ namespace Game.Tests
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
 
             // Two draws for 10 hearts: the list of both prizes, the meter at 3 of 4.
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Assert.True(Until(() => Label(Top + "MultiGachaTexture/GachaCaption/GachaBackGround/Label") == "Uses 10 hearts"));
             Do("tap " + Top + "MultiGachaTexture");
             Assert.Equal("Hearts: 10 → 0", Label(Exchange + "UseHeartLabel"));
@@ -141,7 +141,7 @@ namespace Game.Tests
             Assert.Equal("Festival coat", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
             Assert.Equal("902", Server.ReceivedOn("/api/gacha_play_api.php").Last().Param("coupon_m_get_item_id"));
             Assert.Equal("10", Label("HeaderFooterPanel/header/HeartLabel"));
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
             Assert.False(Shows(Top + "SubGachaTexture/CouponBalloon"));
         }
@@ -220,15 +220,15 @@ namespace Game.Tests
             Do("tap WebViewPopup(Clone) OnCloseButton");
 
             // The second (and last) prize completes the illustration, which is then saved.
-            Do("tap Controller OnEventTopButton");
+            Do("tap Controller/EventTopButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/GachaCaption")));
             Do("tap Controller/gachaTexture");
             Draw();
             Do("tap Controller/itemListButton");
             Assert.True(Until(() => Label("Controller/conditionPanel/Meter/MeterNumber/GetLabel") == "2"));
-            Do("tap Controller/conditionPanel/CompIllustButton OnCompIllustButton");
+            Do("tap Controller/conditionPanel/CompIllustButton");
             Assert.True(Until(() => Shows("Controller/completePanel/Container/SaveButton")));
-            Do("tap Controller/completePanel/Container/SaveButton OnSaveCompleteIllust");
+            Do("tap Controller/completePanel/Container/SaveButton");
             Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton OnSaveButton");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Saved."));
         }
@@ -244,7 +244,7 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.Equal("Hearts: 10 → 5", Label(Exchange + "UseHeartLabel"));
             Draw();
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Do("wait 1");
             Assert.Equal("Become a member now to get free draws: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
             Assert.Equal("5 hearts", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));

@@ -34,7 +34,7 @@ namespace Game.Tests
             Tap("HeaderFooterPanel/footer/ChallengeButton");
             SayHello();
             Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
-            Tap(Menu + "GiftPanel OnOpenGiftButton");
+            Tap(Menu + "GiftPanel");
             foreach (string gift in gifts)
             {
                 Tap("HeaderFooterPanel/CampaignPanel/GiftTab/Grid/" + gift + "/ReceiveButton");
@@ -120,7 +120,7 @@ namespace Game.Tests
             OpenMissions();
             SayHello();
             Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
-            Tap(Menu + "GiftPanel OnOpenGiftButton");
+            Tap(Menu + "GiftPanel");
             const string Gifts = "HeaderFooterPanel/CampaignPanel/GiftTab/Grid/";
             Assert.True(Until(() => Label(Gifts + "5/NameLabel") == "Autumn reading coupon"));
             Assert.Equal("From the Harbor Lights team", Label(Gifts + "1/SendLabel"));
@@ -145,15 +145,15 @@ namespace Game.Tests
         {
             OpenMissions();
             Assert.Equal(string.Format(Message.ChallengeRewardRemaining, 3), Label(Menu + "ControllePanel/RewardButton/Label"));
-            Tap(Menu + "ControllePanel/RewardButton OnRewardButton");
+            Tap(Menu + "ControllePanel/RewardButton");
             const string Roulette = "RoulettePopup(Clone)/";
             Assert.True(Until(() => Label(Roulette + "RouletteContainer/CountIcon/Label") != null));
             Assert.Contains("30 points", Do("tree " + Roulette + "RouletteContainer/RouletteBoardWrap"));
 
             int plays = Requests("/api/reward_play_api.php");
-            Tap(Roulette + "RouletteContainer/Button/ButtonViewing OnClickStart");
+            Tap(Roulette + "RouletteContainer/Button/ButtonViewing");
             Assert.Equal(plays + 1, Requests("/api/reward_play_api.php"));
-            Tap(Roulette + "RouletteContainer/Button/ButtonStop OnClickStop");
+            Tap(Roulette + "RouletteContainer/Button/ButtonStop");
             Assert.True(Until(() => Label(Roulette + "ResultContainer/PrizeLabel") == "10 points", 120f));
         }
 
@@ -168,13 +168,13 @@ namespace Game.Tests
             EngineHost.RunSeconds(5f);
             Tap("HeaderFooterPanel/footer/ChallengeButton");
             Assert.True(Until(() => Label(Menu + "ControllePanel/RewardButton/Label") == Message.ChallengeRewardEnd));
-            Tap(Menu + "ControllePanel/RewardButton OnRewardButton");
+            Tap(Menu + "ControllePanel/RewardButton");
             Assert.True(Until(() => Shows("RoulettePopup(Clone)/RouletteContainer/Button/ButtonNoViewing")));
             Assert.False(Shows("RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing"));
             Assert.False(Shows("RoulettePopup(Clone)/RouletteContainer/CountIcon"));
             // The hidden video button takes no tap: no spin is asked for.
             int plays = Requests("/api/reward_play_api.php");
-            Assert.StartsWith("no active object", Do("tap RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing OnClickStart"));
+            Assert.StartsWith("no active object", Do("tap RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing"));
             Assert.Equal(plays, Requests("/api/reward_play_api.php"));
         }
 

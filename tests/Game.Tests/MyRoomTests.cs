@@ -99,7 +99,7 @@ namespace Game.Tests
         public void UnlockingWithTheKeyAndChangingTheCharacterStartsItsWelcomeStory()
         {
             ToMyRoom();
-            Do("tap " + Room + "/CharaChangeBotton OnTapCharaChangeButton");
+            Do("tap " + Room + "/CharaChangeBotton");
             Do("wait 1");
             const string list = "MyRoomCharaListPopup(Clone)/mItemGrid/";
             Assert.Equal("Juniper Holt", Label(list + "001/CharaLabel"));
@@ -253,7 +253,7 @@ namespace Game.Tests
             Assert.Equal("Winter trial: trial until 12/20", Label(Room + "/NoticeMessage/Label"));
             Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
 
-            Do("tap " + Room + "/ClosetBotton OnTapClosetButton");
+            Do("tap " + Room + "/ClosetBotton");
             Do("wait 1");
             const string closet = "MyRoomClosetPopup(Clone)/";
             Assert.Equal("Lantern festival coat", Label(closet + "ScrollPanel/DressContainer/Table/Grid/00001/ItemName"));
@@ -285,7 +285,7 @@ namespace Game.Tests
             Assert.Equal("40", Label("HeaderFooterPanel/header/PointLabel"));
 
             // The end-of-break push notice is switched on.
-            Do("tap " + Room + "/Info/LimitTime/NoticeButton OnTapEntranceNoticeButton");
+            Do("tap " + Room + "/Info/LimitTime/NoticeButton");
             Do("tap WebViewPopup(Clone) OnCloseButton");
             Do("wait 1");
             Assert.True(Shows("MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup/ButtonOff"));

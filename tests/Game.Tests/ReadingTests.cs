@@ -163,15 +163,15 @@ namespace Game.Tests
             TapChat();
             TapChat();
             int ends = Requests("/api/story_end_api.php");
-            Do("tap Controller/_collider Toggle");
+            Do("tap Controller/_collider");
             Do("wait 1");
-            Do("tap Controller/_panel Button_Finish");
+            Do("tap Controller/_panel/FinishButton");
             Do("tap Controller/_panel/_NoButton");
             Do("wait 1");
             Assert.Equal("PlaySceneChatMode", EngineHost.ActiveScene);
-            Do("tap Controller/_collider Toggle");
+            Do("tap Controller/_collider");
             Do("wait 1");
-            Do("tap Controller/_panel Button_Finish");
+            Do("tap Controller/_panel/FinishButton");
             Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
@@ -241,7 +241,7 @@ namespace Game.Tests
             StartChapter(Popular + "02", "The Lighthouse Keeper");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The third winter at the lighthouse began like the other two: with wind."));
             int ends = Requests("/api/story_end_api.php");
-            Do("tap Controller/_panel FinishDialogShow");
+            Do("tap Controller/_panel/FinishButton");
             Assert.True(Shows("Controller/_panel#2"));
             // The open dialog covers the story: the tap under it reads nothing on.
             Do("tap Controller/_TapArea");
@@ -250,7 +250,7 @@ namespace Game.Tests
             Do("tap Controller/_TapArea");
             Assert.Equal("Theo counted the steps up to the lamp room, as he did every evening.", Label("Controller/_TextLabel"));
 
-            Do("tap Controller/_panel FinishDialogShow");
+            Do("tap Controller/_panel/FinishButton");
             Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
             Assert.Equal(ends, Requests("/api/story_end_api.php"));
@@ -552,7 +552,7 @@ namespace Game.Tests
             Do("tap " + Clear + "ReccomendPopup/ReccomendPanel/Table/202");
             Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/MessageLabel") == "The orchard's secret continues"));
             Do("tap ReccomendDetailPopup(Clone) OnCloseButton");
-            Do("tap " + Clear + "ClosePanel OnTapCloseutton");
+            Do("tap " + Clear + "ClosePanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
         }
     }

@@ -27,7 +27,7 @@ namespace Game.Tests
         // The vote page from the vote home; its tutorial page is closed on the way.
         static void ToOffice()
         {
-            Do("tap Controller/OfficeButton OnTapVoteOffice");
+            Do("tap Controller/OfficeButton");
             Do("tap " + Tutorial + " OnCloseButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteOfficeScene" && Shows(Office + "1/Button")));
         }
@@ -69,7 +69,7 @@ namespace Game.Tests
             Assert.Equal("Voting is open until the end of January", Label("Controller/newsGrid/newsBase(Clone)/TitleLabel"));
             Assert.Equal("Your tickets: 0", Label("Controller/ticketLabel"));
 
-            Do("tap Controller/CommentButton OnTapCharaComment");
+            Do("tap Controller/CommentButton");
             const string cast = "PopupPanel/VoteCharaCommentPopup(Clone)/ScrollPanel/VoteCharaTable/VoteCharaGrid/";
             Assert.True(Until(() => Shows(cast + "003")));
             Assert.Equal("Mina Calder", Label(cast + "000/RankSprite/CharaNameLabel"));
@@ -79,7 +79,7 @@ namespace Game.Tests
 
             // A zero is refused before anything is asked of the server; more hearts than owned shows the shortage.
             int exchanges = Requests("/api/use_vote_ticket_exchange_api.php");
-            Do("tap Controller/TicketButton OnTapTicket");
+            Do("tap Controller/TicketButton");
             Assert.True(Until(() => Label(Exchange + "Point/BeforeLabel") == "10"));
             Do("type " + Exchange + "HeartNum/Label 0");
             Do("tap " + Exchange + "ExchangeButton");
@@ -92,7 +92,7 @@ namespace Game.Tests
             Do("tap PopupPanel/VoteTicketExchangePopup(Clone)/ShortagePanel/CloseButton");
 
             // 3 hearts at 2 tickets a heart, once the confirmation's No has closed it without exchanging.
-            Do("tap Controller/TicketButton OnTapTicket");
+            Do("tap Controller/TicketButton");
             Do("type " + Exchange + "HeartNum/Label 3");
             Do("tap " + Exchange + "ExchangeButton");
             Assert.StartsWith("tapped", Do("tap " + Confirm + "ExchangeContainer/CloseButton"));
@@ -130,14 +130,14 @@ namespace Game.Tests
             var sent = Server.ReceivedOn("/api/post_vote_ticket_api.php").Skip(votes).ToList();
             Assert.Equal(new[] { "1:3", "3:3" }, sent.Select(r => r.Param("vote_chara_id") + ":" + r.Param("use_ticket")).ToArray());
 
-            Do("tap UIRoot/MainCamera/BackLinkButton/BackLinkButtonBase OnBackLinkButton");
+            Do("tap UIRoot/MainCamera/BackLinkButton/BackLinkButtonBase");
             Assert.True(Until(() => Label("Controller/ticketLabel") == "Your tickets: 0"));
             Assert.Equal("Juniper Holt", Label("Controller/voteInfoGrid/voteInfoBase(Clone)/NameLabel"));
             Assert.Equal(new[] { "Juniper Holt", "Mina Calder" },
                 PlayerCommands.Resolve("Controller/voteInfoGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "NameLabel").Select(l => l.text).ToArray());
 
             // The votes count in the ranking: Mina's 90 and Juniper's 70 of the data, 3 more each.
-            Do("tap Controller/RankingButton OnTapVoteRanking");
+            Do("tap Controller/RankingButton");
             const string overall = "UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/";
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
             Assert.Equal("Votes: 93", Label(overall + "1/Votes"));
@@ -148,7 +148,7 @@ namespace Game.Tests
         public void TheRankingListsOverallAndGroupRanksAndOpensTheVotePopupForARankedCharacter()
         {
             ToVoteHome();
-            Do("tap Controller/RankingButton OnTapVoteRanking");
+            Do("tap Controller/RankingButton");
             const string overall = "UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/";
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
             Assert.Equal("Updated " + System.DateTime.Now.ToString("MM/dd  HH") + ":00 (updated hourly)", Label("Controller/conditionPanel/UpdateDateLabel"));
@@ -179,7 +179,7 @@ namespace Game.Tests
             Do("tap " + Tutorial + " OnCloseButton");
 
             // The vote page's own page comes before the first vote page, then the page is reached.
-            Do("tap Controller/OfficeButton OnTapVoteOffice");
+            Do("tap Controller/OfficeButton");
             Assert.True(Shows(Tutorial));
             Assert.True(Until(() => Requests("/api/tutorial_vote_regist_api.php") == regist + 2));
             Assert.Equal("2", Server.ReceivedOn("/api/tutorial_vote_regist_api.php").Last().Param("tutorial_type"));
@@ -187,11 +187,11 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteOfficeScene"));
 
             // Seen pages are not shown again.
-            Do("tap UIRoot/MainCamera/BackLinkButton/BackLinkButtonBase OnBackLinkButton");
+            Do("tap UIRoot/MainCamera/BackLinkButton/BackLinkButtonBase");
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteHomeScene" && Label("Controller/ticketLabel") != null));
             Do("wait 1");
             Assert.False(Shows(Tutorial));
-            Do("tap Controller/OfficeButton OnTapVoteOffice");
+            Do("tap Controller/OfficeButton");
             Assert.False(Shows(Tutorial));
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteOfficeScene"));
             Assert.Equal(regist + 2, Requests("/api/tutorial_vote_regist_api.php"));
@@ -203,8 +203,8 @@ namespace Game.Tests
             ToVoteHome();
             ToOffice();
             Assert.False(Shows("UIRoot/MainCamera/ScrollPanel/GroupPanel"));
-            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown OnTapSortMenuButton");
-            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort OnTapTitleSortButton");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort");
             const string sort = "PopupPanel/VoteTitleSortPopup(Clone)/";
             Assert.Equal("The Clockwork Orchard", Label(sort + "ScrollPanel/Grid/2/Label"));
             Do("tap " + sort + "ScrollPanel/Grid/2");
@@ -213,8 +213,8 @@ namespace Game.Tests
             Assert.True(Shows(Office + "3") && Shows(Office + "4"));
             Assert.False(Shows(Office + "1") || Shows(Office + "2"));
 
-            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown OnTapSortMenuButton");
-            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort OnTapTitleSortButton");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown");
+            Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort");
             Do("tap " + sort + "ResetButton OnResetButton");
             Do("tap " + sort + "DecideButton OnDecideButton");
             Do("wait 1");
