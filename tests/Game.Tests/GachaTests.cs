@@ -30,7 +30,7 @@ namespace Game.Tests
         // The confirmation's OK, then the draw effect (waited out) to the result.
         static void Draw()
         {
-            Do("tap " + Exchange + "ExchangeButton OnGachaPlayExecute");
+            Do("tap " + Exchange + "ExchangeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventResultScene"));
             Do("wait 2");
         }
@@ -134,8 +134,8 @@ namespace Game.Tests
             Do("tap " + coupons + "SelectButton");
             Assert.Equal("Coupons: 1 → 0", Label(Exchange + "UseHeartLabel"));
             // The effect skipped: straight to the result.
-            Do("tap " + Exchange + "SkipEffectCheck OnSkipEffectCheck");
-            Do("tap " + Exchange + "ExchangeButton OnGachaPlayExecute");
+            Do("tap " + Exchange + "SkipEffectCheck");
+            Do("tap " + Exchange + "ExchangeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventResultScene"));
             Do("wait 2");
             Assert.Equal("Festival coat", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
@@ -172,7 +172,7 @@ namespace Game.Tests
             OpenEvent(3);
             Do("tap Controller/gachaTexture");
             Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
-            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
+            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton");
             Do("wait 1");
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/FreeGachaObject")));
@@ -188,7 +188,7 @@ namespace Game.Tests
             Do("tap Controller/gachaTexture");
             Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
             Assert.Equal("Points: 55 pt → 15 pt", Label("GachaReleaseExchangePopup(Clone)/UseHeartLabel"));
-            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
+            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton");
             Do("wait 1");
             Assert.Equal("[0e1438]\"Winter Tales\" is now unlocked.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");

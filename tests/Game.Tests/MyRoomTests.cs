@@ -289,7 +289,7 @@ namespace Game.Tests
             Do("tap WebViewPopup(Clone) OnCloseButton");
             Do("wait 1");
             Assert.True(Shows("MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup/ButtonOff"));
-            Do("tap MyRoomNoticePopup(Clone)/EndofBreakNotice/Button OnTapEndofBreakNoticeChangeButton");
+            Do("tap MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup");
             Do("wait 1");
             Assert.True(Shows("MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup/ButtonOn"));
             ReceivedRequest push = Server.ReceivedOn("/api/push_regist_api.php").Last();

@@ -356,10 +356,10 @@ namespace Game.Tests
 
             // The first comic shows its guide; a tap on a page hides it and the header, a second brings the header back.
             Assert.True(Shows("Controller/_Guide"));
-            Do("tap Controller/_ChildRoot/ComicPage(Clone) onTap");
+            Do("tap Controller/_ChildRoot/ComicPage(Clone)/_Page");
             Assert.False(Shows("Controller/_Guide"));
             Assert.False(Shows("Controller/_Header"));
-            Do("tap Controller/_ChildRoot/ComicPage(Clone) onTap");
+            Do("tap Controller/_ChildRoot/ComicPage(Clone)/_Page");
             Assert.True(Shows("Controller/_Header"));
         }
 
