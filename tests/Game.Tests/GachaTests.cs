@@ -17,7 +17,7 @@ namespace Game.Tests
         static void ToEventList(System.Action atHome = null)
         {
             MyRoomTests.ToMyRoom(atHome);
-            Do("tap " + Room + "/EventsBotton OnTapEventButton");
+            Do("tap " + Room + "/EventsBotton");
             Assert.True(Until(() => Label("Controller/eventGrid/1/TitleLabel") != null));
         }
 
@@ -30,7 +30,7 @@ namespace Game.Tests
         // The confirmation's OK, then the draw effect (waited out) to the result.
         static void Draw()
         {
-            Do("tap " + Exchange + "ExchangeButton OnGachaPlayExecute");
+            Do("tap " + Exchange + "ExchangeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventResultScene"));
             Do("wait 2");
         }
@@ -40,7 +40,7 @@ namespace Game.Tests
             OpenEvent(1);
             Do("tap Controller/gachaTexture");
             Draw();
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
         }
 
@@ -79,7 +79,7 @@ namespace Game.Tests
             Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
 
             // Two draws for 10 hearts: the list of both prizes, the meter at 3 of 4.
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Assert.True(Until(() => Label(Top + "MultiGachaTexture/GachaCaption/GachaBackGround/Label") == "Uses 10 hearts"));
             Do("tap " + Top + "MultiGachaTexture");
             Assert.Equal("Hearts: 10 → 0", Label(Exchange + "UseHeartLabel"));
@@ -134,14 +134,14 @@ namespace Game.Tests
             Do("tap " + coupons + "SelectButton");
             Assert.Equal("Coupons: 1 → 0", Label(Exchange + "UseHeartLabel"));
             // The effect skipped: straight to the result.
-            Do("tap " + Exchange + "SkipEffectCheck OnSkipEffectCheck");
-            Do("tap " + Exchange + "ExchangeButton OnGachaPlayExecute");
+            Do("tap " + Exchange + "SkipEffectCheck");
+            Do("tap " + Exchange + "ExchangeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventResultScene"));
             Do("wait 2");
             Assert.Equal("Festival coat", Label("Controller/effectController/charaView/itemDisplayObject/ItemName"));
             Assert.Equal("902", Server.ReceivedOn("/api/gacha_play_api.php").Last().Param("coupon_m_get_item_id"));
             Assert.Equal("10", Label("HeaderFooterPanel/header/HeartLabel"));
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
             Assert.False(Shows(Top + "SubGachaTexture/CouponBalloon"));
         }
@@ -172,7 +172,7 @@ namespace Game.Tests
             OpenEvent(3);
             Do("tap Controller/gachaTexture");
             Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
-            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
+            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton");
             Do("wait 1");
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/FreeGachaObject")));
@@ -188,7 +188,7 @@ namespace Game.Tests
             Do("tap Controller/gachaTexture");
             Do("tap GachaEventReleasePopup(Clone)/Panel/ExchangeReleaseButton");
             Assert.Equal("Points: 55 pt → 15 pt", Label("GachaReleaseExchangePopup(Clone)/UseHeartLabel"));
-            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton OnGachaPlayExecute");
+            Do("tap GachaReleaseExchangePopup(Clone)/ExchangeButton");
             Do("wait 1");
             Assert.Equal("[0e1438]\"Winter Tales\" is now unlocked.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
@@ -220,15 +220,15 @@ namespace Game.Tests
             Do("tap WebViewPopup(Clone) OnCloseButton");
 
             // The second (and last) prize completes the illustration, which is then saved.
-            Do("tap Controller OnEventTopButton");
+            Do("tap Controller/EventTopButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/gachaTexture/GachaCaption")));
             Do("tap Controller/gachaTexture");
             Draw();
             Do("tap Controller/itemListButton");
             Assert.True(Until(() => Label("Controller/conditionPanel/Meter/MeterNumber/GetLabel") == "2"));
-            Do("tap Controller/conditionPanel/CompIllustButton OnCompIllustButton");
+            Do("tap Controller/conditionPanel/CompIllustButton");
             Assert.True(Until(() => Shows("Controller/completePanel/Container/SaveButton")));
-            Do("tap Controller/completePanel/Container/SaveButton OnSaveCompleteIllust");
+            Do("tap Controller/completePanel/Container/SaveButton");
             Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton OnSaveButton");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Saved."));
         }
@@ -244,7 +244,7 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.Equal("Hearts: 10 → 5", Label(Exchange + "UseHeartLabel"));
             Draw();
-            Do("tap Controller/eventTopButtonObject OnEventTopButton");
+            Do("tap Controller/eventTopButtonObject");
             Do("wait 1");
             Assert.Equal("Become a member now to get free draws: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
             Assert.Equal("5 hearts", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));
