@@ -65,7 +65,7 @@ namespace Game.Tests
             Do("tap " + Re + "SWITCH/000");
             Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && (Label("Controller/BackgroundPanel/UinfoLabel") ?? "").StartsWith("ID")));
             EngineHost.RunSeconds(3f);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") == (points + 500).ToString());
             Assert.Equal("HomeScene " + (points + 500), EngineHost.ActiveScene + " " + Label("HeaderFooterPanel/header/PointLabel"));
             Assert.Equal((hearts + 1000).ToString(), Label("HeaderFooterPanel/header/HeartLabel"));

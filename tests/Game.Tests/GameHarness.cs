@@ -76,7 +76,7 @@ namespace Game.Tests
             Do("tap ButtonPolicyCheck OnPolicyCheckButton");
             Do("tap ButtonPrivacyPolicyCheck OnPrivacyPolicyCheckButton");
             Do("tap ButtonAgree OnAgreeButton");
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
             if (!firstRun)
             {
@@ -101,7 +101,7 @@ namespace Game.Tests
             Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
             Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene")));
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
             CloseHomePopups();
         }

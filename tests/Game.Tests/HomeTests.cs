@@ -39,7 +39,7 @@ namespace Game.Tests
             user.SetTutorial(0, 1, 1);
             user.LastLoginBonusDay = null;
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
         }
 
         [Fact]
@@ -271,7 +271,7 @@ namespace Game.Tests
             // Starting again the same day gives nothing more, and the sale, which popped up once, stays in its icon.
             int sales = Requests("/api/user_time_sale_api.php");
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Requests("/api/user_time_sale_api.php") > sales));
             Do("wait 2");
             Assert.False(Shows("StoryTimeSalePopup(Clone)"));
@@ -328,7 +328,7 @@ namespace Game.Tests
             // Starting again the same day brings no notices, nor the ticket that ran out again.
             int sales = Requests("/api/user_time_sale_api.php");
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Requests("/api/user_time_sale_api.php") > sales));
             Do("wait 2");
             Assert.False(Shows("WebViewPopup(Clone)") || Shows("FavoriteTitleListPopup(Clone)") || Shows("MyRoomStatusMessagePopup(Clone)"));
@@ -347,7 +347,7 @@ namespace Game.Tests
             NextDay(user);
             Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/okButton")));
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Day Pass (24:00:00) has run out."));
         }
 
@@ -379,7 +379,7 @@ namespace Game.Tests
             // The app is closed there. On its next start Home first offers the chapter to go on with; closed, the
             // next visit to Home offers the free one.
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The visitor"));
             CloseHomePopups();
             Do("tap ContinueStoryPanel OnCloseButton");
@@ -431,7 +431,7 @@ namespace Game.Tests
 
             // At the next start the favourite is still one.
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Label(rows + "1/FavoriteButton/Label") != null));
             Assert.Equal(Message.RemoveFromCart, Label(rows + "1/FavoriteButton/Label"));
         }

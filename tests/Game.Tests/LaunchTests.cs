@@ -22,7 +22,7 @@ namespace Game.Tests
             Do("tap ButtonAgree OnAgreeButton");
             Assert.False(Shows("PolicyAgreePopup(Clone)"));
 
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
             Assert.Equal("Home", Label("HeaderFooterPanel/header/SceneNameLabel"));
 
@@ -68,7 +68,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             EngineHost.RunSeconds(2f);
             int policyRequests = Requests("/api/get_privacy_policy_api.php");
-            Do("tap HeightGrid/PrivacyPolicy OnPrivacyPolicyButton");
+            Do("tap HeightGrid/PrivacyPolicy");
             Assert.True(Until(() => Shows("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)")));
             Assert.StartsWith("Privacy policy", Label("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)"));
             Assert.Equal(policyRequests + 1, Requests("/api/get_privacy_policy_api.php"));

@@ -40,13 +40,13 @@ namespace Game.Tests
 
             // Reading is the first tab: the stories being read, each with "read more".
             Assert.Equal(new[] { "The Lighthouse Keeper", "Orchard at Dusk" }, StoryNames());
-            Do("tap Controller/conditionPanel/MenuHeader OnTapMenuButton");
-            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Favorite OnTapFavoriteTab");
+            Do("tap Controller/conditionPanel/MenuHeader");
+            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Favorite");
             Assert.Equal(new[] { "Harbor Lights", "Orchard at Dusk" }, StoryNames());
 
             // Purchased: one button a title; a title opens its purchased stories, a story its detail.
-            Do("tap Controller/conditionPanel/MenuHeader OnTapMenuButton");
-            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Purchase OnTapPurchasedTab");
+            Do("tap Controller/conditionPanel/MenuHeader");
+            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Purchase");
             Assert.Equal("Lanterns over Harbor Street", Label("Controller/scrollPanel/TitleGrid/1/TitleText"));
             Assert.Equal("The Clockwork Orchard", Label("Controller/scrollPanel/TitleGrid/2/TitleText"));
             Do("tap Controller/scrollPanel/TitleGrid/2/Button");
@@ -74,8 +74,8 @@ namespace Game.Tests
         {
             ToHome();
             ToBookshelf();
-            Do("tap Controller/conditionPanel/MenuHeader OnTapMenuButton");
-            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Bookmark OnTapBookmarkTitleTab");
+            Do("tap Controller/conditionPanel/MenuHeader");
+            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Bookmark");
             Assert.True(Shows("Controller/scrollPanel/TextureFavoriteNoImage"));
             Assert.False(PlayerCommands.Resolve("Controller/conditionPanel/NewStoryTab").GetComponent<UIButton>().isEnabled);
         }
@@ -87,14 +87,14 @@ namespace Game.Tests
             CurrentUser().TitleFavorites["1"] = 1;
             CurrentUser().TitleFavorites["2"] = 1;
             ToBookshelf();
-            Do("tap Controller/conditionPanel/MenuHeader OnTapMenuButton");
-            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Bookmark OnTapBookmarkTitleTab");
+            Do("tap Controller/conditionPanel/MenuHeader");
+            Do("tap Controller/conditionPanel/MenuPanel/MenuListPopup/Bookmark");
             Assert.Equal("Lanterns over Harbor Street", Label("Controller/scrollPanel/TitleGrid/1/TitleText"));
             Assert.False(Shows("Controller/scrollPanel/TextureFavoriteNoImage"));
-            Do("tap Controller/conditionPanel/NewStoryTab OnTapNewStoryTab");
+            Do("tap Controller/conditionPanel/NewStoryTab");
             Assert.Equal(new[] { "Harbor Lights", "Gears in Bloom" }, StoryNames());
 
-            Do("tap Controller/conditionPanel/TitleListTab OnTapBookmarkTitleTab");
+            Do("tap Controller/conditionPanel/TitleListTab");
             Do("tap Controller/scrollPanel/TitleGrid/2/Button");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "The Clockwork Orchard"));
         }
@@ -105,7 +105,7 @@ namespace Game.Tests
             CurrentUser().ReadChapters.UnionWith(new[] { 1011, 1012, 1021 });   // their pictures are released
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
-            Do("tap Controller OnAlbumButton");
+            Do("tap SideGrid/Album");
             Assert.True(Until(() => Label("Controller/scrollPanel/TitleGrid/" + title + "/TitleText") != null));
             Do("tap Controller/scrollPanel/TitleGrid/" + title + "/Button");
             Assert.True(Until(() => Albums().Length > 0));

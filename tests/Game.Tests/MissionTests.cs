@@ -185,7 +185,7 @@ namespace Game.Tests
             Tap("HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             EngineHost.RunSeconds(2f);
-            Tap("ScrollPanel/BlockButton/SideGrid/Campaign OnCampaignButton");
+            Tap("ScrollPanel/BlockButton/SideGrid/Campaign");
             const string Titles = "CampaignListPopup(Clone)/campaignPanel/TitleGrid";
             Assert.True(Shows(Titles + "/1/Button"));
             // Newest campaign first (title 2's started later); ending soonest first puts title 1 (ends earlier) on top.
@@ -210,7 +210,7 @@ namespace Game.Tests
             ToHomePastThePrologue();
             ReceiveGifts("3", "4", "5", "6");
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
 
             // The story coupon: its stories, narrowed to a title, open their detail. (The sale popped up once already.)
             const string Reward = "RewardGetPopup(Clone)/";

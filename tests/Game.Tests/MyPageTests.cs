@@ -67,14 +67,14 @@ namespace Game.Tests
             ToMyPage();
             // No news is waiting: the page opens and the server is told nothing.
             int news = Requests("/api/post_notification_api.php");
-            Assert.Equal("/webview/news_topics.php", PageOf("SideGrid/NewsTopics OnNewsTopicsButton"));
+            Assert.Equal("/webview/news_topics.php", PageOf("SideGrid/NewsTopics"));
             Assert.Equal(news, Requests("/api/post_notification_api.php"));
             // The stand-in's master data has the skin feature off: its button is hidden.
             Assert.False(Shows("SideGrid/Skin"));
-            Assert.Equal("/webview/enquete.php", PageOf("SideGrid/Enquete OnEnqueteButton"));
-            Assert.Equal("/webview/schedule_list.php", PageOf("SideGrid/Schedule OnScheduleButton"));
-            Assert.Equal("/webview/question_topics.php", PageOf("MiddleButton/Help OnQuestionButton"));
-            Assert.Equal("/webview/howtoplay.php", PageOf("HeightGrid/HowToPlay OnHowToPlayButton"));
+            Assert.Equal("/webview/enquete.php", PageOf("SideGrid/Enquete"));
+            Assert.Equal("/webview/schedule_list.php", PageOf("SideGrid/Schedule"));
+            Assert.Equal("/webview/question_topics.php", PageOf("MiddleButton/Help"));
+            Assert.Equal("/webview/howtoplay.php", PageOf("HeightGrid/HowToPlay"));
 
             // A news notice arrives: Home notes it, and My Page opens the news by itself and tells the server.
             Me().NewsPopups.Add(5);
@@ -89,7 +89,7 @@ namespace Game.Tests
             Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
             EngineHost.RunSeconds(1f);
 
-            Do("tap HeightGrid/SupportId/Button OnSupportIdCopyButton");
+            Do("tap HeightGrid/SupportId/Button");
             Assert.Equal("[0e1438]Your support ID was copied.", Label(Popup + "/Label"));
             Assert.Equal(Label("HeightGrid/SupportId/Id"), UniClipboard.Text);
             Do("tap " + Popup + "/Buttons/CenterButton");
@@ -98,10 +98,10 @@ namespace Game.Tests
             string cached = Path.Combine(Application.temporaryCachePath, "Weekly", "story_101.png");
             Directory.CreateDirectory(Path.GetDirectoryName(cached));
             File.WriteAllText(cached, "");
-            Do("tap MiddleButton/CacheClear OnCacheClearButton");
+            Do("tap MiddleButton/CacheClear");
             Do("tap " + Popup + "/Buttons/RightButton");
             Assert.True(File.Exists(cached));
-            Do("tap MiddleButton/CacheClear OnCacheClearButton");
+            Do("tap MiddleButton/CacheClear");
             Do("tap " + Popup + "/Buttons/LeftButton");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]The cache was cleared."));
             Assert.False(File.Exists(cached));
@@ -111,7 +111,7 @@ namespace Game.Tests
         public void WithTheSkinFeatureOnItsButtonLeadsToTheSkinScene()
         {
             ToMyPageWithFeature(2, 1);
-            Do("tap SideGrid/Skin OnSkinButton");
+            Do("tap SideGrid/Skin");
             Assert.True(Until(() => EngineHost.ActiveScene == "SkinScene"));
         }
 
@@ -120,7 +120,7 @@ namespace Game.Tests
         {
             ToMyPage();
             int translations = Requests("/api/get_translation_api.php");
-            Do("tap SideGrid/Language OnLanguageButton");
+            Do("tap SideGrid/Language");
             Assert.True(Shows("LanguagePopup(Clone)/languageGrid/ja/Check"));
             Assert.Equal("English", Label("LanguagePopup(Clone)/languageGrid/en/Label"));
             Assert.False(Shows("LanguagePopup(Clone)/languageGrid/en/Check"));
@@ -129,7 +129,7 @@ namespace Game.Tests
             Assert.False(Shows("LanguagePopup(Clone)"));
             Assert.Equal(translations, Requests("/api/get_translation_api.php"));
 
-            Do("tap SideGrid/Language OnLanguageButton");
+            Do("tap SideGrid/Language");
             Do("tap LanguagePopup(Clone)/languageGrid/en");
             Assert.True(Until(() => Requests("/api/get_translation_api.php") == translations + 1));
             Assert.Equal("2", LastParam("/api/get_translation_api.php", "language_code"));
@@ -148,7 +148,7 @@ namespace Game.Tests
         public void TheProfileIsEditedWithAnIconFromTheListAndAnEmptyNicknameIsRefused()
         {
             ToMyPage();
-            Do("tap SideGrid/Profile OnProfileButton");
+            Do("tap SideGrid/Profile");
             Assert.True(Until(() => Label("StoryReviewUserPagePopup(Clone)/reviewCountLabel") == "Ratings: 0"));
             Do("tap StoryReviewUserPagePopup(Clone) OnEditButton");
             // The first edit shows the profile rules first.
@@ -204,7 +204,7 @@ namespace Game.Tests
         public void WithReviewsOffTheProfileButtonOpensTheNameFormWhichRefusesASpace()
         {
             ToMyPageWithFeature(4, 0);
-            Do("tap SideGrid/Profile OnProfileButton");
+            Do("tap SideGrid/Profile");
             Assert.True(Until(() => Shows("ProfilePopup(Clone)/buttonOk")));
             Assert.False(Shows("StoryReviewUserPagePopup(Clone)"));
             int posts = Requests("/api/post_profile_api.php");
@@ -232,7 +232,7 @@ namespace Game.Tests
         public void PushSettingsShowTheUsersNoticesAndSwitchThemAndAllOffIsAskedFirst()
         {
             ToMyPage();
-            Do("tap SideGrid/NotificationSetting OnNotificationPopup");
+            Do("tap SideGrid/NotificationSetting");
             Assert.True(Until(() => Shows(Push + "titlePanel/TitleGrid/2/TitleMask")));
             Assert.False(Shows(Push + "titlePanel/TitleGrid/1/TitleMask"));
             Assert.True(Shows(Push + "wholeNotification/ButtonGroup/ButtonOn"));

@@ -14,7 +14,7 @@ namespace Game.Tests
         static void ToSearchTab()
         {
             ToHome();
-            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab OnSearchTab");
+            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab");
             Assert.True(Until(() => Label("Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/_label") == "#Seaside"));
         }
 
@@ -24,7 +24,7 @@ namespace Game.Tests
         public void TheListButtonOpensTheSearchScreensTitleListWhoseTagFindsItsTitle()
         {
             ToHome();
-            Do("tap HeaderFooterPanel/footer/ListButton OnListButton");
+            Do("tap HeaderFooterPanel/footer/ListButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "SearchTop" && Label("Controller/_titleGrid/_titleBase(Clone)/NameLabel") == "Lanterns over Harbor Street"));
             Assert.Equal("#Seaside", Label("Controller/_titleGrid/_titleBase(Clone)/_root/#Seaside/_label"));
             Assert.Equal("The Clockwork Orchard", Label("Controller/_titleGrid/_titleBase(Clone)#2/NameLabel"));
@@ -94,7 +94,7 @@ namespace Game.Tests
             const string Feature = "ScrollPanel/ContentsPanel/SlideContainer/FeatureContainer/Feature";
             Assert.True(Until(() =>
             {
-                Do("tap ScrollPanel/Tabs/FeatureTab OnFeatureTab");
+                Do("tap ScrollPanel/Tabs/FeatureTab");
                 EngineHost.RunSeconds(1f);
                 return Shows(Feature + "/ContentsTable/0002/BannerGrid/2");
             }));
@@ -189,7 +189,7 @@ namespace Game.Tests
             lock (Server.Received) user = Server.FindUser(Server.Received.Last(r => r.Param("dlap_uid") != null).Param("dlap_uid"));
             user.TitleContinue["1"] = 10102;   // Harbor Lights was read up to chapter 2
             user.GstoryContinue["101"] = 10102;
-            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab OnSearchTab");
+            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab");
             Assert.True(Until(() => Shows("Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/Btn")));
             Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/Btn");
             Assert.True(Until(() => Shows("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background")));
@@ -199,7 +199,7 @@ namespace Game.Tests
 
             // The main story: the title's two characters, each with their stories.
             const string Main = "MainContainer/";
-            Do("tap ControllPanel/Tabs/MainTab OnMainTab");
+            Do("tap ControllPanel/Tabs/MainTab");
             Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "Harbor Lights"));
             Assert.Equal("Mina Calder", Label(Main + "CharaContainer/CharaButton/Name"));
             Assert.Equal("/2", Label(Main + "CharaContainer/CountMax"));
@@ -224,7 +224,7 @@ namespace Game.Tests
             Do("tap GstoryExchangePopup(Clone) OnCloseButton");
 
             // Back on the top, "continue" starts the chapter the reading stopped at.
-            Do("tap ControllPanel/Tabs/TopTab OnTopTab");
+            Do("tap ControllPanel/Tabs/TopTab");
             Do("tap TopContainer/PrologueButtonGrid/0");
             Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene") && Requests("/api/get_script_api.php") > 0));
             Assert.Equal("10102", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));

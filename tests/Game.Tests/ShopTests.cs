@@ -25,7 +25,7 @@ namespace Game.Tests
         static void OpenShopFromHeader()
         {
             Home();
-            Tap("HeaderFooterPanel/header/PointLabel OnPointClick");
+            Tap("HeaderFooterPanel/header/PointLabel");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
             Tap("ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Assert.True(Until(() => Label(Scroll + "PointContainer/001/BuyButton/Label") != null));
@@ -61,7 +61,7 @@ namespace Game.Tests
         public void TheMonthlyLimitOfAnUnder16RefusesABigPack()
         {
             Home();
-            Tap("HeaderFooterPanel/header/HeartLabel OnHeartClick");
+            Tap("HeaderFooterPanel/header/HeartLabel");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
             Tap("ShopPopup(Clone)/AgeVerify/AgeType1Button");
             Assert.True(Until(() => Shows("MessageSmallPopup(Clone)")));
@@ -88,7 +88,7 @@ namespace Game.Tests
             Home();
             Tap("HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
-            Tap("ScrollPanel/TopButton/ShopButton OnShopButton");
+            Tap("ScrollPanel/TopButton/ShopButton");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
             Tap("ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Assert.True(Until(() => Label(Scroll + "SubscribeContainer/30_BuyNewPlan/BuyButton/Label") == "Join Story Pass Plus: ¥980 a month"));
@@ -213,7 +213,7 @@ namespace Game.Tests
             Home();
             Tap("HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
-            Tap("ScrollPanel/TopButton/HistoryButton OnHistoryButton");
+            Tap("ScrollPanel/TopButton/HistoryButton");
             const string History = Shop + "HistoryScroll/";
             // The day's login bonus over the welcome gift: the rows add up to the balance (55 pt).
             Assert.True(Until(() => Label(History + "PointHistoryContainer/Grid/00000/ReasonLabel") == "Login bonus: 5 points"));
@@ -231,7 +231,7 @@ namespace Game.Tests
 
             // The balance detail from MyPage.
             Tap("ShopPopup(Clone)/CloseButton");
-            Tap("ScrollPanel/TopButton/ShopDetailButton OnShopDetailButton");
+            Tap("ScrollPanel/TopButton/ShopDetailButton");
             Assert.Equal("55 pt", Label("ShopDetailPopup(Clone)/Point/RemainLabel/Point"));
         }
     }

@@ -185,7 +185,7 @@ namespace Game.Tests
         public void WatchingAnAdStartsARewardChapter()
         {
             ToHome();
-            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab OnSearchTab");
+            Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab");
             Do("tap Search/_Tab_Search/TabInActive Tab_SwithToSearch");
             Do("type Search/_InputField harvest");
             Do("tap Search/_InputField Button_Search");
@@ -235,7 +235,7 @@ namespace Game.Tests
             // A day pass bought in the shop (the store stand-in told this purchase is paid).
             ToHome();
             Do("wait 5");
-            Do("tap HeaderFooterPanel/header/PointLabel OnPointClick");
+            Do("tap HeaderFooterPanel/header/PointLabel");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
             Do("tap ShopPopup(Clone)/AgeVerify/AgeType3Button");
             Do("wait 2");
@@ -249,7 +249,7 @@ namespace Game.Tests
             Do("tap ShopPopup(Clone) OnCloseButton");
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => Label("HeaderFooterPanel/header/UnlimitedTicketLabel")?.EndsWith("left") == true));
-            Do("tap HeaderFooterPanel/header/UnlimitedTicketLabel OnUnlimitedTicketClick");
+            Do("tap HeaderFooterPanel/header/UnlimitedTicketLabel/UnlimitedTicketBack");
             const string titles = "UnlimitedTicketTitlePopup(Clone)/scrollPanel/TitleGrid/";
             Assert.True(Until(() => Label(titles + "001/Label") == "The Clockwork Orchard"));
             Assert.Equal("Lanterns over Harbor Street", Label(titles + "000/Label"));
@@ -445,7 +445,7 @@ namespace Game.Tests
             // Past its time the ticket has run out, and the next start at Home says so.
             CurrentUser().UsedBeginnerTicket["limit_time"] = "2026-01-01 00:00:00";
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Beginner reading ticket (03:00:00) has run out."));
         }
 

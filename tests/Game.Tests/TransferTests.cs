@@ -32,7 +32,7 @@ namespace Game.Tests
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             EngineHost.RunSeconds(2f);
-            Do("tap HeightGrid/TransferButton OnTransferButton");
+            Do("tap HeightGrid/TransferButton");
             Assert.True(Until(() => Shows("TransferPopup(Clone)")));
             Assert.False(Shows("TransferPopup(Clone)/register"));
             Register(id, password);
@@ -50,7 +50,7 @@ namespace Game.Tests
         // From TopScene: the transfer button, the transfer tab's id and password, submit and confirm.
         static void TransferFromTop(string id, string password)
         {
-            Do("tap Controller/BackgroundPanel/ButtonTransfer OnTransferButton");
+            Do("tap Controller/BackgroundPanel/ButtonTransfer");
             Assert.True(Until(() => Shows("TransferPopup(Clone)")));
             Do("type transfer_input_id/Label " + id);
             Do("type transfer_input_password/Label " + password);
@@ -107,7 +107,7 @@ namespace Game.Tests
 
             Start();
             AgreeToTerms();
-            Do("tap Controller/BackgroundPanel/ButtonTransfer OnTransferButton");
+            Do("tap Controller/BackgroundPanel/ButtonTransfer");
             Assert.True(Until(() => Shows("TransferPopup(Clone)")));
             int registers = Requests("/api/user_transfer_info_register_api.php");
             Register("abc", "secret1");

@@ -64,7 +64,7 @@ namespace Game.Tests
         static void Restart()
         {
             Start(keepData: true);
-            Do("tap Controller/BackgroundPanel OnTapBackground");
+            Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
             EngineHost.RunSeconds(2f);
             if (Shows("PopupPanel/StoryTimeSalePopup(Clone)"))
@@ -108,7 +108,7 @@ namespace Game.Tests
             Assert.False(Shows(CoachMarks + "MessageLabel4"));
             // The background's button is off for these marks (only the highlighted mask takes the tap).
             Assert.Contains("greyed out", Do("tap " + CoachMarks + "Background OntapTutorialBackground"));
-            Do("tap HeaderFooterPanel/maskBeginnerItem OntapTutorialBackground");
+            Do("tap HeaderFooterPanel/maskBeginnerItem");
             Assert.True(Until(() => Label(CoachMarks + "MessageLabel5/Label") == Message.TutorialMessage25));
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "3");
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "23");
