@@ -411,7 +411,7 @@ public static class Message
     public static string MyRoomLevelUpNoItemLabel = "Nothing new this time";
     public static string MyRoomMaxLevelLabel = "MAX";
     public static string MyRoomNoticeEndBreak = "End of break";
-    public static string MyRoomNoticeEndBreakExplanation = "Get a notification when his break is over.";
+    public static string MyRoomNoticeEndBreakExplanation = "Get a notification when the break is over.";
     public static string MyRoomNoticeLabel = "Notices";
     public static string MyRoomNoticeScoreClear = "Story unlocked";
     public static string MyRoomNoticeScoreClearExplanation = "Show a notice on the home screen when your score unlocks a story.";
@@ -478,7 +478,7 @@ public static class Message
     public static string NotificationDailryFree = "Free daily story";
     public static string NotificationDailryFreeExplanation = "Get a notice when the free daily story is ready.";
     public static string NotificationEndofBreak = "End of break";
-    public static string NotificationEndofBreakExplanation = "Get a notice when his break in your room is over.";
+    public static string NotificationEndofBreakExplanation = "Get a notice when the break in your room is over.";
     public static string NotificationGuideMessage = "Notifications for this app are turned off on your device.";
     public static string NotificationLoveChoice = "New choices";
     public static string NotificationLoveChoiceExplanation = "Get a notice when the next choice in a story is ready.";
@@ -571,7 +571,7 @@ public static class Message
     public static string RoomMemoryPopupRewardStoryTab = "Rewards";
     public static string RouletteCountLabel = "{0} left";
     public static string RouletteFinishLabel = "The roulette is closed for now.";
-    public static string RouletteResultMessage = "You won {0}!";
+    public static string RouletteResultMessage = "{0} won!";
     public static string RouletteSkipLabel = "Tap to skip";
     public static string RouletteTapStopLabel = "Tap to stop the roulette";
     public static string RouletteTwiceLabel = "Double prizes now!";
