@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -28,6 +29,11 @@ public class TitleSceneController : MonoBehaviour
     private const string PAGE_PATH = "UIRoot/MainCamera/ScrollView/Grid/";
 
     private TitleTopContainer topContainer;
+
+    /// <summary>
+    /// The top page's parts hidden while another tab shows.
+    /// </summary>
+    private List<Transform> hiddenTopParts = new List<Transform>();
 
     private TitleMainContainer mainContainer;
 
@@ -117,7 +123,27 @@ public class TitleSceneController : MonoBehaviour
     private void ChangeTab(TAB tab)
     {
         currentTab = tab;
-        topContainer.gameObject.SetActive(tab == TAB.TOP);
+        // The top page stays active, as the scroll view's pages do: the favourite button of every tab runs its work
+        // there. Off its tab, its parts are hidden, and they come back as they were.
+        if (tab == TAB.TOP)
+        {
+            foreach (Transform part in hiddenTopParts)
+            {
+                part.gameObject.SetActive(true);
+            }
+            hiddenTopParts.Clear();
+        }
+        else
+        {
+            foreach (Transform part in topContainer.transform)
+            {
+                if (part.gameObject.activeSelf)
+                {
+                    part.gameObject.SetActive(false);
+                    hiddenTopParts.Add(part);
+                }
+            }
+        }
         mainContainer.gameObject.SetActive(tab == TAB.MAIN);
         subContainer.gameObject.SetActive(tab == TAB.SUB);
     }
