@@ -34,12 +34,10 @@ public partial class GameServer
         switch (c.Int("debug_type"))
         {
             case 1:
-                u.FreePoint += DebugGrant;
-                u.PointHistory.Insert(0, new JsonObject { ["type"] = 0, ["data"] = 0, ["free_point"] = DebugGrant, ["charge_point"] = 0, ["date"] = Now(), ["name"] = "Debug grant" });
+                u.AddFree(DebugGrant, 0, "Debug grant");
                 break;
             case 2:
-                u.FreeHeart += DebugGrant;
-                u.HeartHistory.Insert(0, new JsonObject { ["type"] = 0, ["data"] = 0, ["heart_number"] = DebugGrant, ["charge_heart"] = 0, ["date"] = Now(), ["name"] = "Debug grant" });
+                u.AddFree(0, DebugGrant, "Debug grant");
                 break;
             case 3:
                 u.SubscriptionMonths = u.SubscriptionMonths > 0 ? u.SubscriptionMonths : 1;
