@@ -153,7 +153,7 @@ namespace Game.Tests
             Do("tap StoryReviewUserPagePopup(Clone) OnEditButton");
             // The first edit shows the profile rules first.
             Assert.True(Until(() => Shows(Check + "Policy/ScrollPanel/TextLabel")));
-            Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
+            Do("tap " + Check + "Policy/ButtonClose");
             Assert.False(Shows(Edit + "selectImagePopup"));   // the icon list opens from the image
 
             Do("tap " + Edit + "profilePopup/Image OnTapImage");
@@ -187,7 +187,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/NickNameLabel") == "Robin"));
             Assert.Equal("Hale Ada", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/NameLabel"));
             Assert.Equal("1995/07/23", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/BirthdayLabel"));
-            Do("tap " + Check + "ProfileCheck/ButtonRegist OnRegistButton");
+            Do("tap " + Check + "ProfileCheck/ButtonRegist");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
             Assert.Equal("2", LastParam("/api/profile_edit_api.php", "profile_image_id"));
             Do("tap " + Popup + "/Buttons/CenterButton");
@@ -305,15 +305,15 @@ namespace Game.Tests
             Do("tap " + Row("Night owl") + "/Buttons/Report");
             Assert.True(Until(() => Label("StoryReviewReportPopup(Clone)/ReviewBlock/ReviewUserName/Label") == "Night owl"));
             // No reason chosen: the check refuses the report.
-            Do("tap StoryReviewReportPopup(Clone)/ButtonRegist OnPressOkButton");
+            Do("tap StoryReviewReportPopup(Clone)/ButtonRegist");
             Assert.True(Until(() => Label(Check + "ReportCheck/NoteLabel") == Message.StoryReviewCheckReportEmptyMessage));
-            Assert.Contains("collider is off", Do("tap " + Check + "ReportCheck/ButtonRegist OnRegistButton"));
-            Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
+            Assert.Contains("collider is off", Do("tap " + Check + "ReportCheck/ButtonRegist"));
+            Do("tap " + Check + "ReportCheck/ButtonCancel");
             Do("tap StoryReviewReportPopup(Clone)/ReportBlock/ReportType/Type3/CheckBox");
             Do("type StoryReviewReportPopup(Clone)/ReportBlock/DetailInput/LabelDetail Names a real person.");
-            Do("tap StoryReviewReportPopup(Clone)/ButtonRegist OnPressOkButton");
+            Do("tap StoryReviewReportPopup(Clone)/ButtonRegist");
             Assert.True(Until(() => Label(Check + "ReportCheck/ScrollPanel/ReportComment") == "Names a real person."));
-            Do("tap " + Check + "ReportCheck/ButtonRegist OnRegistButton");
+            Do("tap " + Check + "ReportCheck/ButtonRegist");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.True(Until(() => !Shows("StoryReviewReportPopup(Clone)") && Row("Night owl") != null));
@@ -342,13 +342,13 @@ namespace Game.Tests
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What a stupid ending");
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton");
             Assert.True(Until(() => Label(Check + "ReviewCheck/NoteLabel") == "Your review contains words that cannot be used."));
-            Assert.Contains("collider is off", Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton"));
-            Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
+            Assert.Contains("collider is off", Do("tap " + Check + "ReviewCheck/ButtonRegist"));
+            Do("tap " + Check + "ReviewCheck/ButtonCancel");
 
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What an ending");
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton");
             Assert.True(Until(() => Label(Check + "ReviewCheck/ScrollPanel/ReviewText") == "What an ending" && Label(Check + "ReviewCheck/NoteLabel") == ""));
-            Do("tap " + Check + "ReviewCheck/ButtonRegist OnRegistButton");
+            Do("tap " + Check + "ReviewCheck/ButtonRegist");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.True(Until(() => !Shows("StoryReviewEditPopup(Clone)") && Label(Reviews + "000/Info/ReviewTitle") == "Stayed up late"));

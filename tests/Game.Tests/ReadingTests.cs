@@ -298,9 +298,9 @@ namespace Game.Tests
             Assert.True(Until(() => Label("ChallengeClearPopup(Clone)/message/GetItemLabel") == "You got 5 pt!"));
             Assert.Equal("Read on", Label("ChallengeClearPopup(Clone)/header/Label"));
             Assert.Equal(points + 10, CurrentUser().Points);   // and "Read one chapter"'s 5 pt, told next
-            Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
+            Do("tap ChallengeClearPopup(Clone)/closeZone");
             Assert.Equal("Read one chapter", Label("ChallengeClearPopup(Clone)/header/Label"));
-            Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
+            Do("tap ChallengeClearPopup(Clone)/closeZone");
 
             // The story's last chapter asks for a rating; four stars are sent, and the reader is back at Home.
             Assert.True(Until(() => Label("ReviewPopup/ReviewPanel/TitleLabel") == "The Lighthouse Keeper"));
@@ -541,7 +541,7 @@ namespace Game.Tests
                 if (clear <= 2)   // "Read on", then "Read one chapter" (the user's first chapter finished counts as the prologue)
                 {
                     Assert.True(Until(() => Shows("ChallengeClearPopup(Clone)/closeZone")));
-                    Do("tap ChallengeClearPopup(Clone)/closeZone ClosePopup");
+                    Do("tap ChallengeClearPopup(Clone)/closeZone");
                 }
                 Assert.True(Until(() => Shows("ReviewPopup/ReviewPanel/Star4")));
                 Do("tap ReviewPopup/ReviewPanel/Star4");

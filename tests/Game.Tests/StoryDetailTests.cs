@@ -43,7 +43,8 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Info + "Button3/Label") == "Remove from cart"));
             Assert.Equal(1, CurrentUser().GstoryFavorites["101"]);
 
-            Do("tap " + Info + "BestStoryPanel/BestListPopup SelectBest2");
+            Do("tap " + Info + "ButtonBestStory");
+            Do("tap " + Info + "BestStoryPanel/BestListPopup/Best2");
             Assert.True(Until(() => Requests("/api/best_story_regist_api.php") > 0 && LastParam("/api/best_story_regist_api.php", "gstory_id") == "101"));
             Assert.Equal("2", LastParam("/api/best_story_regist_api.php", "rank"));
             Do("tap " + Info + "Button0 OnTapTitleGuide");
@@ -55,10 +56,13 @@ namespace Game.Tests
             Assert.Equal("30 pt", Label(Info + "Button2/Label"));
             Assert.Equal("Chapter 2: The visitor\n(30 pt)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
             Assert.Equal("Add to cart", Label(Info + "Button3/Label"));
-            Do("tap " + Detail + "PreviousPanel/PreviousStoryButton OnTapPreviousStory");
+            Do("tap " + Detail + "PreviousPanel/PreviousStoryButton");
             Assert.True(Until(() => Label(Info + "StoryLabel") == "Harbor Lights"));
             Assert.Equal("Remove from cart", Label(Info + "Button3/Label"));
-            Assert.True(Shows(Info + "ButtonBestStory/MarkSprite"));   // the rank chosen is kept
+            Assert.True(Shows(Info + "ButtonBestStory/MarkSprite"));   // the rank chosen is kept, until "Not set" is chosen
+            Do("tap " + Info + "ButtonBestStory");
+            Do("tap " + Info + "BestStoryPanel/BestListPopup/Unselected");
+            Assert.True(Until(() => LastParam("/api/best_story_regist_api.php", "rank") == "0" && Shows(Info + "ButtonBestStory/DefaultSprite")));
 
             // The title guide, a page of the code's own web host, comes from the server stand-in: the guide of the story's
             // title, whose links act.
@@ -194,7 +198,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/01/Label") == "Chapter 1: The lantern walk\n(Watch an ad)"));
             Do("tap " + Detail + "StoryTab/StoryGrid/01");
             Assert.True(Until(() => Label("RewardPopup(Clone)/mPlayRewardContainer/MessageLabel") == "Watch a short ad to read Harvest Evening?"));
-            Do("tap RewardPopup(Clone)/mPlayRewardButton OnPlayRewardButton");
+            Do("tap RewardPopup(Clone)/mPlayRewardContainer/mPlayRewardButton");
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Do("wait 1");
             Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
@@ -296,16 +300,16 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             const string gift = "GiftPopup(Clone)/";
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId 39393939");
-            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Do("tap " + gift + "Gift/Button");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + Message.SupportIdErrorMessage));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
 
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
-            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Do("tap " + gift + "Gift/Button");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
             Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // not on sale: no sale note
-            Do("tap " + gift + "Confirm/Button OnTapSendButton");
+            Do("tap " + gift + "Confirm/Button");
             Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
             Assert.Contains(102, friend.PurchasedGstories);
             Assert.Equal(25, CurrentUser().Points);
@@ -318,10 +322,10 @@ namespace Game.Tests
             Do("tap " + Detail + "SNSPanel/GiftButton");
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
-            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Do("tap " + gift + "Gift/Button");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 60 pt: 60"));
             Assert.True(Shows(gift + "Confirm/UseCoins/Exception"));
-            Do("tap " + gift + "Confirm/Button OnTapSendButton");
+            Do("tap " + gift + "Confirm/Button");
             Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
             Assert.Equal(0, CurrentUser().Points);
         }
