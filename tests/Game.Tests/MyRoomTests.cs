@@ -132,14 +132,28 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene"));
             Assert.Equal("21", Server.ReceivedOn("/api/myroom_setting_api.php").Last().Param("chara_id"));
-            // Named and read to its end, the clear scene offers the story's locked pages.
+            // Named and read to its end.
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonSample")));
             Do("wait 1");
             Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
             Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
+            // A novel: its lines name their speakers.
+            Do("tap Controller/_TapArea");
+            Assert.Equal("Juniper", Label("Controller/_NameLabel"));
             for (int i = 0; i < 4; i++) Do("tap Controller/_TapArea");
-            Assert.True(Until(() => Label("StoryClearPopup(Clone)/GStoryPopup/followExchange/StoryObject/MessageLabel") == "Pages 4-6\nThe story goes on in the next chapter."));
+            Assert.True(Until(() => Shows("StoryClearPopup(Clone)/ClosePanel")));
+            Do("tap StoryClearPopup(Clone)/ClosePanel");
+
+            // Juniper's room has her memories: the picture of the story just read is released.
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Juniper Holt"));
+            Do("tap " + Room + "/HistoryBotton");
+            Assert.True(Until(() => Label("MyRoomMemoryPopup(Clone)/CharaInfo/CharaName") == "Juniper Holt"));
+            Do("wait 1");
+            Do("tap MyRoomMemoryPopup(Clone)/TabPanel/AlbumTab");
+            Assert.True(Until(() => Shows("MyRoomMemoryPopup(Clone)/ScrollPanel/AlbumContainer")));
+            Assert.Equal("1/2", Label("MyRoomMemoryPopup(Clone)/PossessionNumber"));
         }
 
         [Fact]
@@ -219,11 +233,11 @@ namespace Game.Tests
             Do("wait 1");
             const string memory = "MyRoomMemoryPopup(Clone)/";
             Assert.Equal("Harbor Lights", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00001/Story"));
-            Assert.Equal("Not unlocked yet", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00002/NoLabel"));
-            Assert.Equal("1/2", Label(memory + "PossessionNumber"));
+            Assert.Equal("Not unlocked yet", Label(memory + "ScrollPanel/RewardStoryContainer/Grid/00001/NoLabel"));
+            Assert.Equal("0/1", Label(memory + "PossessionNumber"));
             Do("tap " + memory + "TabPanel/MessageTab");
             Do("wait 1");
-            Assert.Equal("A message from Mina", Label(memory + "ScrollPanel/MessageContainer/Grid/00001/TitleLabel"));
+            Assert.Equal("Mina left you a note", Label(memory + "ScrollPanel/MessageContainer/Grid/00001/TitleLabel"));
             Do("tap MyRoomMemoryPopup(Clone) OnCloseButton");
             SkipIntro();
 

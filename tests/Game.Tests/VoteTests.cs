@@ -118,17 +118,17 @@ namespace Game.Tests
             Do("tap " + Vote + "buttonSprite");
             Assert.Equal("[0e1438]Not enough vote tickets. Exchange hearts for tickets?", Label(Small + "Label"));
             Do("tap " + Small + "Buttons/LeftButton");
-            Assert.Equal("Exchanged. Hearts used: 3, tickets received: 6.", ExchangeHearts("3"));
-            Assert.Equal("Your tickets: 6", Label(Vote + "ticketItemLabel"));
+            Assert.Equal("Exchanged. Hearts used: 8, tickets received: 16.", ExchangeHearts("8"));
+            Assert.Equal("Your tickets: 16", Label(Vote + "ticketItemLabel"));
             Assert.Equal(votes, Requests("/api/post_vote_ticket_api.php"));
 
             Assert.Equal("Overall ranking", CastVote("3"));
             Do("tap " + Office + "3/Button");
             Assert.True(Until(() => Label(Vote + "charaObject/Name") == "Juniper Holt"));
-            Assert.Equal("Your tickets: 3", Label(Vote + "ticketItemLabel"));
+            Assert.Equal("Your tickets: 13", Label(Vote + "ticketItemLabel"));
             Assert.Equal("Overall ranking", CastVote("0"));
             var sent = Server.ReceivedOn("/api/post_vote_ticket_api.php").Skip(votes).ToList();
-            Assert.Equal(new[] { "1:3", "3:3" }, sent.Select(r => r.Param("vote_chara_id") + ":" + r.Param("use_ticket")).ToArray());
+            Assert.Equal(new[] { "1:3", "3:13" }, sent.Select(r => r.Param("vote_chara_id") + ":" + r.Param("use_ticket")).ToArray());
 
             Do("tap UIRoot/MainCamera/BackLinkButton/BackLinkButtonBase");
             Assert.True(Until(() => Label("Controller/ticketLabel") == "Your tickets: 0"));
@@ -136,12 +136,19 @@ namespace Game.Tests
             Assert.Equal(new[] { "Juniper Holt", "Mina Calder" },
                 PlayerCommands.Resolve("Controller/voteInfoGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "NameLabel").Select(l => l.text).ToArray());
 
-            // The votes count in the ranking: Mina's 90 and Juniper's 70 of the data, 3 more each.
+            // The votes count in the ranking and the cast's ranks: Mina's 90 and Juniper's 70 of the data, 3 and 13 more,
+            // take Juniper past Theo's 80.
+            Do("tap Controller/CommentButton");
+            const string cast = "PopupPanel/VoteCharaCommentPopup(Clone)/ScrollPanel/VoteCharaTable/VoteCharaGrid/";
+            Assert.True(Until(() => Shows(cast + "003")));
+            Assert.Equal(new[] { "No. 1", "No. 3", "No. 2" }, new[] { "000", "001", "002" }.Select(n => Label(cast + n + "/RankSprite/RankLabel")).ToArray());
+            Do("tap PopupPanel/VoteCharaCommentPopup(Clone) OnCloseButton");
             Do("tap Controller/RankingButton");
             const string overall = "UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/";
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
             Assert.Equal("Votes: 93", Label(overall + "1/Votes"));
-            Assert.Equal("Votes: 73", Label(overall + "3/Votes"));
+            Assert.Equal("Juniper Holt", Label(overall + "2/Name"));
+            Assert.Equal("Votes: 83", Label(overall + "2/Votes"));
         }
 
         [Fact]
