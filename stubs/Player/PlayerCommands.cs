@@ -301,9 +301,10 @@ public static class PlayerCommands
         return go.TryGetComponent(out collider) && !collider.enabled;
     }
 
-    // NGUI gives a touch to what is drawn on top: a popup open on a panel (the last one shown on the panel of the
-    // highest depth that holds one) covers every object outside it that no panel of a higher depth draws (an object is
-    // drawn at the highest depth of the panels it is in). A web view's page is the device's own view, over all of it,
+    // NGUI gives a touch to what is drawn on top: a popup open on the game's popup panel (PopupPanel, where
+    // CommonPopupManager shows every popup; the last one shown) covers every object outside it that no panel of a higher
+    // depth draws (an object is drawn at the highest depth of the panels it is in). A clone on another panel, such as a
+    // story's page or chat line in its scroll view, is no popup. A web view's page is the device's own view, over all of it,
     // and a developer's panel is opened over the game. With no popup open, a dialog of the scene that is open (SceneTable)
     // covers what is outside it. The popup covering GO, or null.
     static GameObject CoveredBy(GameObject go)
@@ -318,6 +319,11 @@ public static class PlayerCommands
         {
             foreach (UIPanel panel in root.GetComponentsInChildren<UIPanel>())
             {
+                PopupPanel popups;
+                if (!panel.TryGetComponent(out popups))
+                {
+                    continue;
+                }
                 for (int i = 0; i < panel.transform.childCount && (popup == null || panel.depth > depth || popup.transform.parent == panel.transform); i++)
                 {
                     GameObject child = panel.transform.GetChild(i).gameObject;
@@ -481,14 +487,7 @@ public static class PlayerCommands
     public static string Tap(string path, string method)
     {
         GameObject go = Resolve(path);
-        int cut = path.TrimEnd('/').LastIndexOf('/');
-        if (go == null && cut > 0 && !Numbered(path) && Resolve(path.Substring(0, cut)) != null)
-        {
-            // A button the code names only when it is tapped: the scene has it under its active parent
-            // (one that is there but switched off takes no tap).
-            go = Resolve(path.Substring(0, cut)).transform.Find(path.TrimEnd('/').Substring(cut + 1))?.gameObject;
-        }
-        if (go == null || !go.activeInHierarchy)
+        if (go == null)
         {
             return "no active object " + path;
         }

@@ -37,7 +37,7 @@ namespace Game.Tests
                 TapChara();
             }
             Assert.True(Shows("MyRoomLevelUpPopup(Clone)"));
-            Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            Do("tap MyRoomLevelUpPopup(Clone)/CloseButton");
         }
 
         // Once the touch tutorial is done, the room opens its intro as it starts again: it is skipped.
@@ -65,7 +65,7 @@ namespace Game.Tests
             // Mina's closet items of level 2.
             Assert.Equal("Harbor sweater", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
             Assert.Equal("Lantern night talk", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/01/Label"));
-            Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            Do("tap MyRoomLevelUpPopup(Clone)/CloseButton");
             Assert.Equal("2", Label(Room + "/Info/Level/LevelLabel"));
             Assert.Equal("0/120", Label(Room + "/Info/Score/Label"));
 
@@ -202,7 +202,7 @@ namespace Game.Tests
             for (int i = 0; i < 5; i++)
             {
                 TapChara();
-                Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+                Do("tap MyRoomLevelUpPopup(Clone)/CloseButton");
             }
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");

@@ -361,6 +361,9 @@ namespace Game.Tests
             Assert.False(Shows("Controller/_Header"));
             Do("tap Controller/_ChildRoot/ComicPage(Clone)/_Page");
             Assert.True(Shows("Controller/_Header"));
+            // The pages still take taps after a drag (they are no popup over the scene).
+            Do("scroll Controller/_ChildRoot/ComicPage(Clone) 0 300");
+            Tap("Controller/_ChildRoot/ComicPage(Clone)/_Page");
         }
 
         // Comic mode's end: a drag past the last page (not one short of it) asks to finish; No stays and asks again

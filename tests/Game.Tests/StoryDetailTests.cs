@@ -148,7 +148,7 @@ namespace Game.Tests
 
             // Used up: the next story's unlock offers no coupon.
             Tap("ExchangePopup(Clone)/MessageContainer/CloseButton");
-            Tap(Info + "CloseButton OnCloseButton");
+            Tap("StoryDetailPopup(Clone)/CloseButton");
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
             Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
@@ -164,7 +164,7 @@ namespace Game.Tests
             Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
             Assert.Contains("collider is off", Do("tap GstoryExchangePopup(Clone)/TicketButton"));
             Do("tap GstoryExchangePopup(Clone)/CloseButton OnCloseButton");
-            Do("tap " + Info + "CloseButton OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
 
             // A member (one month of the plan) with one story ticket.
             CurrentUser().SubscriptionMonths = 1;

@@ -208,7 +208,7 @@ namespace Game.Tests
             const string sort = "PopupPanel/VoteTitleSortPopup(Clone)/";
             Assert.Equal("The Clockwork Orchard", Label(sort + "ScrollPanel/Grid/2/Label"));
             Do("tap " + sort + "ScrollPanel/Grid/2");
-            Do("tap " + sort + "DecideButton OnDecideButton");
+            Do("tap PopupPanel/VoteTitleSortPopup(Clone) OnDecideButton");
             Do("wait 1");
             Assert.True(Shows(Office + "3") && Shows(Office + "4"));
             Assert.False(Shows(Office + "1") || Shows(Office + "2"));
@@ -216,7 +216,7 @@ namespace Game.Tests
             Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown");
             Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort");
             Do("tap " + sort + "ResetButton OnResetButton");
-            Do("tap " + sort + "DecideButton OnDecideButton");
+            Do("tap PopupPanel/VoteTitleSortPopup(Clone) OnDecideButton");
             Do("wait 1");
             Assert.True(Shows(Office + "1") && Shows(Office + "4"));
         }
