@@ -76,7 +76,7 @@ namespace Game.Tests
             Assert.Equal("A story just for    \nus? Read it with me \ntonight.", Label("Controller/effectController/charaView/charaCommentLabel"));
             Do("tap Controller/effectController/charaView/buttonItemThumbnail");
             Assert.Equal("A short story with Mina at the night market.", Label(Detail + "ItemDetail"));
-            Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
+            Do("tap GachaItemDetailPopup(Clone)/CloseButton");
 
             // Two draws for 10 hearts: the list of both prizes, the meter at 3 of 4.
             Do("tap Controller/eventTopButtonObject");
@@ -87,7 +87,7 @@ namespace Game.Tests
             // One rare item guaranteed: the illustration (the rare one left) comes first, then the coat.
             Assert.Equal("Illustration: Harbor at dawn", Label("GachaEventResultPopup(Clone)/ItemList/RareItemBase/ItemName"));
             Assert.Equal("Festival coat", Label("GachaEventResultPopup(Clone)/Grid/0001/ItemName"));
-            Do("tap GachaEventResultPopup(Clone) OnCloseButton");
+            Do("tap GachaEventResultPopup(Clone)/CloseButton");
             Assert.Equal("3", Label("Controller/meterObject/MeterNumber/GetLabel"));
             Assert.Equal("2", Server.ReceivedOn("/api/gacha_play_api.php").Last().Param("play_number"));
 
@@ -95,13 +95,13 @@ namespace Game.Tests
             Do("tap Controller/effectController/itemGrid/01");
             Do("tap " + Detail + "GoButton");
             Assert.Equal("Juniper Holt is locked", Label("GachaItemDetailNoticePopup(Clone)/Header"));
-            Do("tap GachaItemDetailNoticePopup(Clone) OnCloseButton");
-            Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
+            Do("tap GachaItemDetailNoticePopup(Clone)/CloseButton");
+            Do("tap GachaItemDetailPopup(Clone)/CloseButton");
 
             // No hearts left (and no coupon received): one more draw asks for the shop instead. (The paid draw's bonus
             // chance is turned down first, and the event's top follows.)
             Assert.True(Until(() => Shows("MyRoomBonusChancePopup(Clone)")));
-            Do("tap MyRoomBonusChancePopup(Clone) OnCancelButton");
+            Do("tap MyRoomBonusChancePopup(Clone)/CancelButton");
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
             int plays = Requests("/api/gacha_play_api.php");
@@ -157,7 +157,7 @@ namespace Game.Tests
             Assert.Equal("[0e1438]You need 60 pt but have 55 pt.", Label("MessageSmallPopup(Clone)/Label"));
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
             Assert.False(Shows("GachaReleaseExchangePopup(Clone)"));
-            Do("tap GachaEventReleasePopup(Clone) OnCloseButton");
+            Do("tap GachaEventReleasePopup(Clone)/CloseButton");
 
             Do("tap Controller/backSceneButton");
             Assert.True(Until(() => Label("Controller/eventGrid/2/TitleLabel") != null));
@@ -212,12 +212,12 @@ namespace Game.Tests
             Do("tap " + grid + "002");
             Assert.Equal("Illustration: Frozen harbor", Label(Detail + "ItemName"));
             Assert.Contains("collider is off", Do("tap " + Detail + "GoButton"));
-            Do("tap GachaItemDetailPopup(Clone) OnCloseButton");
+            Do("tap GachaItemDetailPopup(Clone)/CloseButton");
             Do("tap Controller/scrollPanel/Odds/Button");
             Assert.True(Shows("WebViewPopup(Clone)"));
             // The odds page shows the figures its address carries, each encoded by the caller and again by the web view.
             Assert.Contains("Text#2 \"Normal: 70%\"", Do("tree " + Object.FindObjectOfType<WebViewObject>().name));
-            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("tap WebViewPopup(Clone)/CloseButton");
 
             // The second (and last) prize completes the illustration, which is then saved.
             Do("tap Controller/EventTopButton");
@@ -229,7 +229,7 @@ namespace Game.Tests
             Do("tap Controller/conditionPanel/CompIllustButton");
             Assert.True(Until(() => Shows("Controller/completePanel/Container/SaveButton")));
             Do("tap Controller/completePanel/Container/SaveButton");
-            Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton OnSaveButton");
+            Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Saved."));
         }
 
@@ -249,7 +249,7 @@ namespace Game.Tests
             Assert.Equal("Become a member now to get free draws: 1", Label("MyRoomBonusChancePopup(Clone)/Message2"));
             Assert.Equal("5 hearts", Label("MyRoomBonusChancePopup(Clone)/Box/Label"));
             Assert.Equal("GachaEventResultScene", EngineHost.ActiveScene);
-            Do("tap MyRoomBonusChancePopup(Clone) OnCancelButton");
+            Do("tap MyRoomBonusChancePopup(Clone)/CancelButton");
             Assert.Equal("[0e1438]If you close this, the bonus chance will be lost. Close anyway?", Label("MessageSmallPopup(Clone)/Label"));
             int rejects = Requests("/api/post_bonus_chance_reject_api.php");
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");

@@ -94,7 +94,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/2/ButtonTitle")));
             EngineHost.RunSeconds(2f);
             Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
-            Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
+            Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip");
             Assert.True(Until(() => Shows(List + "grid/1/Grid/1/Button")));
             Do("tap " + List + "grid/1/Grid/1/Button");
             Assert.True(Until(() => Shows(List + "confirmPopupTemp/ConfirmPopup")));
@@ -121,10 +121,10 @@ namespace Game.Tests
             {
                 Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
             }
-            if (Shows(Intro + "0/LabelSkip") && Do("tap " + Intro + "0/LabelSkip OnSkipButton").StartsWith("tapped"))
+            if (Shows(Intro + "0/LabelSkip") && Do("tap " + Intro + "0/LabelSkip").StartsWith("tapped"))
             {
                 Assert.True(Until(() => Shows("PopupPanel/SelectStoryTutorialPanel(Clone)/buttonTitleChoice")));
-                Do("tap PopupPanel/SelectStoryTutorialPanel(Clone)/buttonTitleChoice OnTapTitleChoice");
+                Do("tap PopupPanel/SelectStoryTutorialPanel(Clone)/buttonTitleChoice");
                 Assert.True(Until(() => !Shows("PopupPanel/SelectStoryTutorialPanel(Clone)")));
             }
         }

@@ -23,7 +23,7 @@ namespace Game.Tests
         {
             Tap(Menu + "ScrollPanel/NormalChallengeContainer/Grid/00002");
             Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Tap("ChallengeThanksPopup(Clone)/Button OnClose");
+            Tap("ChallengeThanksPopup(Clone)/Button");
             Tap("ChallengePopup(Clone)/CloseButton");
             Tap("HeaderFooterPanel/footer/ChallengeButton");
         }
@@ -33,13 +33,13 @@ namespace Game.Tests
         {
             Tap("HeaderFooterPanel/footer/ChallengeButton");
             SayHello();
-            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
+            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab");
             Tap(Menu + "GiftPanel");
             foreach (string gift in gifts)
             {
                 Tap("HeaderFooterPanel/CampaignPanel/GiftTab/Grid/" + gift + "/ReceiveButton");
             }
-            Tap("HeaderFooterPanel/CampaignPanel OnCloseButton");
+            Tap("HeaderFooterPanel/CampaignPanel/CloseButton");
             Tap("ChallengePopup(Clone)/CloseButton");
         }
 
@@ -59,7 +59,7 @@ namespace Game.Tests
             Assert.Equal("3", LastParam("/api/check_challenge_api.php", "m_challenge_id"));
             Assert.Equal("58", Label("HeaderFooterPanel/header/PointLabel"));
             Assert.Equal("Say hello", (string)CurrentUser().PointHistory[0]["name"]);
-            Tap("ChallengeThanksPopup(Clone)/Button OnClose");
+            Tap("ChallengeThanksPopup(Clone)/Button");
 
             // Cleared: counted, and shown done: a tap asks nothing more.
             Assert.True(Until(() => Label(Normal + "00002/Bar/Label") == "1/1"));
@@ -67,13 +67,13 @@ namespace Game.Tests
             Assert.False(Shows("MessageSmallPopup(Clone)"));
 
             Assert.True(Until(() => Shows(Menu + "ControllePanel/Tab/LimitedChallengeTab")));
-            Tap(Menu + "ControllePanel/Tab/LimitedChallengeTab OnLimitedChallengeButton");
+            Tap(Menu + "ControllePanel/Tab/LimitedChallengeTab");
             Assert.True(Until(() => Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00001/Name/Label") == "Holiday greeting"));
             Assert.Equal("0/3", Label(Menu + "ScrollPanel/LimitedChallengeContainer/Grid/00000/Bar/Label"));
             // Opened again, the clears' tab lists this user's one clear.
             Tap("ChallengePopup(Clone)/CloseButton");
             Tap("HeaderFooterPanel/footer/ChallengeButton");
-            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
+            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab");
             Assert.True(Until(() => Label(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00000/Name/Label") == "Say hello"));
             Assert.True(Shows(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00000/NewClear"));
             Assert.False(Shows(Menu + "ScrollPanel/ClearChallengeContainer/Grid/00001"));
@@ -86,16 +86,16 @@ namespace Game.Tests
             const string Normal = Menu + "ScrollPanel/NormalChallengeContainer/Grid/";
             Tap(Normal + "00000");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
-            Tap("StoryDetailPopup(Clone) OnCloseButton");
+            Tap("StoryDetailPopup(Clone)/CloseButton");
 
             Tap(Normal + "00005");
             Assert.Equal("Free today: chapter 1", Label("DailyFreePopup(Clone)/scrollPanel/InformationPanel/CaptionLabel"));
-            Tap("WebViewPopup(Clone) OnCloseButton");   // the first visit's help page
-            Tap("DailyFreePopup(Clone) OnCloseButton");
+            Tap("WebViewPopup(Clone)/CloseButton");   // the first visit's help page
+            Tap("DailyFreePopup(Clone)/CloseButton");
 
             Tap(Normal + "00006");
             Assert.True(Shows("NotificationSettingPopup(Clone)/settingPanel"));
-            Tap("NotificationSettingPopup(Clone) OnCloseButton");
+            Tap("NotificationSettingPopup(Clone)/CloseButton");
 
             Tap(Normal + "00001");
             Assert.True(Until(() => Shows("ShopPopup(Clone)/AgeVerify")));
@@ -119,7 +119,7 @@ namespace Game.Tests
         {
             OpenMissions();
             SayHello();
-            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab OnClearChallengeButton");
+            Tap(Menu + "ControllePanel/Tab/ClearChallengeTab");
             Tap(Menu + "GiftPanel");
             const string Gifts = "HeaderFooterPanel/CampaignPanel/GiftTab/Grid/";
             Assert.True(Until(() => Label(Gifts + "5/NameLabel") == "Autumn reading coupon"));
@@ -130,13 +130,13 @@ namespace Game.Tests
             Assert.Equal("1", LastParam("/api/stock_receive_api.php", "u_stock_id"));
             Assert.False(Shows(Gifts + "1"));
             Assert.Equal("88", Label("HeaderFooterPanel/header/PointLabel"));
-            Tap("GiftGetPopup(Clone) OnCloseButton");
+            Tap("GiftGetPopup(Clone)/CloseButton");
             Tap(Gifts + "2/ReceiveButton");
             Assert.Equal("Received 5 hearts", Label("GiftGetPopup(Clone)/PointLabel"));
 
             // Closing the panel goes back to the missions.
-            Tap("GiftGetPopup(Clone) OnCloseButton");
-            Tap("HeaderFooterPanel/CampaignPanel OnCloseButton");
+            Tap("GiftGetPopup(Clone)/CloseButton");
+            Tap("HeaderFooterPanel/CampaignPanel/CloseButton");
             Assert.True(Shows(Menu + "ControllePanel/RewardButton"));
         }
 
@@ -225,9 +225,9 @@ namespace Game.Tests
             Assert.False(Shows(Coupon + "storyContainer/StoryGrid/001"));
             Tap(Coupon + "storyContainer/StoryGrid/000");
             Assert.True(Until(() => Shows("StoryDetailPopup(Clone)")));
-            Tap("StoryDetailPopup(Clone) OnCloseButton");
-            Tap(Coupon + "closeButton OnCloseButton");
-            Tap(Reward + "CancelButton OnCloseButton");
+            Tap("StoryDetailPopup(Clone)/CloseButton");
+            Tap(Coupon + "CloseButton");
+            Tap(Reward + "CloseButton");
 
             // The gacha coupon leads to its gacha.
             Assert.Contains("Free gacha draw", Label(Reward + "DetailLabel"));
@@ -235,8 +235,8 @@ namespace Game.Tests
             Assert.Equal("Gachas this coupon is good for", Label(Coupon + "targetLabel"));
             Assert.True(Shows(Coupon + "gachaContainer/GachaGrid/0001"));
             Assert.Equal("902", LastParam("/api/get_coupon_detail_api.php", "m_get_item_id"));
-            Tap(Coupon + "closeButton OnCloseButton");
-            Tap(Reward + "CancelButton OnCloseButton");
+            Tap(Coupon + "CloseButton");
+            Tap(Reward + "CloseButton");
 
             // A coupon the server no longer lists: its detail closes at once, and the notice with it.
             Assert.Contains("Autumn reading coupon", Label(Reward + "DetailLabel"));

@@ -56,7 +56,7 @@ namespace Game.Tests
         {
             Do("tap " + tap);
             string url = SessionData.Get<string>(SessionDataKey.WEBVIEW_URL);
-            Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
+            Do("tap PopupPanel/WebViewPopup(Clone)/CloseButton");
             EngineHost.RunSeconds(0.5f);
             return new System.Uri(url).AbsolutePath;
         }
@@ -86,7 +86,7 @@ namespace Game.Tests
             Assert.Equal("[5]", LastParam("/api/post_notification_api.php", "m_notification_popup_id"));
             Assert.EndsWith("/webview/news_topics.php", new System.Uri(SessionData.Get<string>(SessionDataKey.WEBVIEW_URL)).AbsolutePath);
             Assert.Empty(Me().NewsPopups);
-            Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
+            Do("tap PopupPanel/WebViewPopup(Clone)/CloseButton");
             EngineHost.RunSeconds(1f);
 
             Do("tap HeightGrid/SupportId/Button");
@@ -150,21 +150,21 @@ namespace Game.Tests
             ToMyPage();
             Do("tap SideGrid/Profile");
             Assert.True(Until(() => Label("StoryReviewUserPagePopup(Clone)/reviewCountLabel") == "Ratings: 0"));
-            Do("tap StoryReviewUserPagePopup(Clone) OnEditButton");
+            Do("tap StoryReviewUserPagePopup(Clone)/editButton");
             // The first edit shows the profile rules first.
             Assert.True(Until(() => Shows(Check + "Policy/ScrollPanel/TextLabel")));
             Do("tap StoryReviewCheckPopup(Clone) OnCloseButton");
             Assert.False(Shows(Edit + "selectImagePopup"));   // the icon list opens from the image
 
-            Do("tap " + Edit + "profilePopup/Image OnTapImage");
+            Do("tap " + Edit + "profilePopup/Image");
             Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003402")));
             Assert.True(Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003401"));
             Do("tap " + Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003402/ImageTexture");
-            Do("tap " + Edit + "selectImagePopup/ButtonSelect OnTapSetImage");
+            Do("tap " + Edit + "selectImagePopup/ButtonSelect");
             EngineHost.RunSeconds(1f);
 
             int checks = Requests("/api/review_check_api.php");
-            Do("tap " + Edit + "profilePopup/buttonOk OnPressOkButton");
+            Do("tap " + Edit + "profilePopup/buttonOk");
             Assert.Equal("[0e1438]" + Message.NickNameInputError, Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.Equal(checks, Requests("/api/review_check_api.php"));
@@ -178,12 +178,12 @@ namespace Game.Tests
             Do("type MonthInput/LabelMonth 4");
             Do("type DayInput/LabelDay 31");
             // A date that does not exist is refused while no birthday is set.
-            Do("tap " + Edit + "profilePopup/buttonOk OnPressOkButton");
+            Do("tap " + Edit + "profilePopup/buttonOk");
             Assert.Equal("[0e1438]" + Message.BirthDayInputError, Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Do("type MonthInput/LabelMonth 7");
             Do("type DayInput/LabelDay 23");
-            Do("tap " + Edit + "profilePopup/buttonOk OnPressOkButton");
+            Do("tap " + Edit + "profilePopup/buttonOk");
             Assert.True(Until(() => Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/NickNameLabel") == "Robin"));
             Assert.Equal("Hale Ada", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/NameLabel"));
             Assert.Equal("1995/07/23", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/BirthdayLabel"));
@@ -214,13 +214,13 @@ namespace Game.Tests
             Do("type YearInput/LabelYear 2001");
             Do("type MonthInput/LabelMonth 2");
             Do("type DayInput/LabelDay 14");
-            Do("tap ProfilePopup(Clone)/buttonOk OnPressOkButton");
+            Do("tap ProfilePopup(Clone)/buttonOk");
             Assert.Equal("[0e1438]" + Message.NickNameInputError, Label(Popup + "/Label"));
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.Equal(posts, Requests("/api/post_profile_api.php"));
 
             Do("type ProfilePopup(Clone)/NickNameInput/LabelNickName Robin");
-            Do("tap ProfilePopup(Clone)/buttonOk OnPressOkButton");
+            Do("tap ProfilePopup(Clone)/buttonOk");
             Assert.Equal("[0e1438]Your name was saved.", Label(Popup + "/Label"));
             Assert.True(Until(() => Requests("/api/post_profile_api.php") == posts + 1));
             Assert.Equal("Robin", Me().Nickname);
@@ -238,7 +238,7 @@ namespace Game.Tests
             Assert.True(Shows(Push + "wholeNotification/ButtonGroup/ButtonOn"));
             Assert.False(Shows(Push + "settingPanel/ScrollPanel/SettingTable/Mask"));
 
-            Do("tap " + Push + "wholeNotification OnTapWholeNotifecationButton");
+            Do("tap " + Push + "wholeNotification/ButtonGroup");
             Assert.True(Until(() => Shows(Push + "wholeNotification/ButtonGroup/ButtonOff")));
             Assert.Equal("1", LastParam("/api/push_regist_api.php", "ignore_push_flag"));
             Do("tap " + Push + "titlePanel/TitleGrid/2/Button");
@@ -249,13 +249,13 @@ namespace Game.Tests
 
             // Turning every notice off is asked first; No changes nothing.
             int regs = Requests("/api/push_regist_api.php");
-            Do("tap " + Push + "allNotification OnTapAllNotificationButton");
+            Do("tap " + Push + "allNotification/ButtonGroup");
             Assert.Equal("Turn off all notifications? You may miss news and free stories.", Label(Push + "guidePanel/AttentionMessage"));
-            Do("tap " + Push + "guidePanel/AttentionMessage/Buttons/RightButton OnCloseGuidePanel");
+            Do("tap " + Push + "guidePanel/AttentionMessage/Buttons/RightButton");
             EngineHost.RunSeconds(1f);
             Assert.Equal(regs, Requests("/api/push_regist_api.php"));
-            Do("tap " + Push + "allNotification OnTapAllNotificationButton");
-            Do("tap " + Push + "guidePanel/AttentionMessage/Buttons/LeftButton OnTapAllOffButton");
+            Do("tap " + Push + "allNotification/ButtonGroup");
+            Do("tap " + Push + "guidePanel/AttentionMessage/Buttons/LeftButton");
             Assert.True(Until(() => Shows(Push + "settingPanel/ScrollPanel/SettingTable/Mask")));
             Assert.Equal("1", LastParam("/api/push_regist_api.php", "push_type"));
         }
@@ -337,7 +337,7 @@ namespace Game.Tests
             Do("tap " + Reviews + "Z_ReviewEdit/ReviewButton");
             Assert.True(Until(() => Shows("StoryReviewEditPopup(Clone)")));
             const string block = "StoryReviewEditPopup(Clone)/ReviewBlock/";
-            Do("tap StoryReviewEditPopup(Clone)/RatingNumberBlock/ReviewPanel/Review4 OnTapReviewButton4");
+            Do("tap StoryReviewEditPopup(Clone)/RatingNumberBlock/ReviewPanel/Review4");
             Do("type " + block + "ReviewTitle/Label Stayed up late");
             Do("type " + block + "ReviewComment/ScrollPanel/Comment What a stupid ending");
             Do("tap StoryReviewEditPopup(Clone)/ContentHeader/EditButton");

@@ -18,7 +18,7 @@ namespace Game.Tests
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
             Do("wait 1");
-            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            Do("tap MyRoomStatusMessagePopup(Clone)/CloseButton");
             Do("tap ScrollPanel/TouchTutorialPanel/Background");
         }
 
@@ -37,14 +37,14 @@ namespace Game.Tests
                 TapChara();
             }
             Assert.True(Shows("MyRoomLevelUpPopup(Clone)"));
-            Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            Do("tap MyRoomLevelUpPopup(Clone)/CloseButton");
         }
 
         // Once the touch tutorial is done, the room opens its intro as it starts again: it is skipped.
         static void SkipIntro()
         {
             Assert.True(Until(() => Shows("TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip")));
-            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
+            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip");
         }
 
         [Fact]
@@ -65,7 +65,7 @@ namespace Game.Tests
             // Mina's closet items of level 2.
             Assert.Equal("Harbor sweater", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/00/Label"));
             Assert.Equal("Lantern night talk", Label("MyRoomLevelUpPopup(Clone)/mItemGrid/01/Label"));
-            Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+            Do("tap MyRoomLevelUpPopup(Clone)/CloseButton");
             Assert.Equal("2", Label(Room + "/Info/Level/LevelLabel"));
             Assert.Equal("0/120", Label(Room + "/Info/Score/Label"));
 
@@ -92,7 +92,7 @@ namespace Game.Tests
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Mina Calder"));
             Do("wait 1");
-            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");   // the intro opens on the first start after the touch tutorial
+            Do("tap TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip");   // the intro opens on the first start after the touch tutorial
         }
 
         [Fact]
@@ -107,7 +107,7 @@ namespace Game.Tests
 
             Do("tap " + list + "001");
             Assert.Equal("0", Label("MyRoomCharaReleasePopup(Clone)/MyRoomKeyNumber/AfterLabel"));
-            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton OnTapUseButton");
+            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton");
             Do("wait 1");
             Assert.True(Shows("MyRoomCharaReleaseSuccessPopup(Clone)"));
             Do("tap MyRoomCharaReleaseSuccessPopup(Clone)/CloseButton");
@@ -118,7 +118,7 @@ namespace Game.Tests
             // No key left and 55 pt for a 60 pt room: the exchange says the points fall short.
             Do("tap " + list + "002");
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton OnTapUseButton");
+            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton");
             Assert.Equal("Not enough points.", Label("MyRoomCharaExchangePopup(Clone)/ShortageInfoLabel"));
             Do("tap MyRoomCharaExchangePopup(Clone)/ExchangeButton");
             Do("wait 1");
@@ -135,8 +135,8 @@ namespace Game.Tests
             // Named and read to its end, the clear scene offers the story's locked pages.
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonSample")));
             Do("wait 1");
-            Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
-            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Do("tap NameInputPopup(Clone)/ButtonSample");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
             for (int i = 0; i < 4; i++) Do("tap Controller/_TapArea");
             Assert.True(Until(() => Label("StoryClearPopup(Clone)/GStoryPopup/followExchange/StoryObject/MessageLabel") == "Pages 4-6\nThe story goes on in the next chapter."));
@@ -168,7 +168,7 @@ namespace Game.Tests
             Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
             Do("wait 1");
             Assert.Equal("5", Label(coffee + "ItemCount/BeforeLabel"));
-            Do("tap MyRoomCoffeePopup(Clone) OnCloseButton");
+            Do("tap MyRoomCoffeePopup(Clone)/CloseButton");
 
             TapToLevelTwo();
             TapChara();
@@ -202,7 +202,7 @@ namespace Game.Tests
             for (int i = 0; i < 5; i++)
             {
                 TapChara();
-                Do("tap MyRoomLevelUpPopup(Clone)/Panel/CloseButton OnCloseButton");
+                Do("tap MyRoomLevelUpPopup(Clone)/CloseButton");
             }
             Do("tap " + Room + "/Info/LimitTime");
             Do("wait 1");
@@ -224,7 +224,7 @@ namespace Game.Tests
             Do("tap " + memory + "TabPanel/MessageTab");
             Do("wait 1");
             Assert.Equal("A message from Mina", Label(memory + "ScrollPanel/MessageContainer/Grid/00001/TitleLabel"));
-            Do("tap MyRoomMemoryPopup(Clone) OnCloseButton");
+            Do("tap MyRoomMemoryPopup(Clone)/CloseButton");
             SkipIntro();
 
             // Out of the first-visit tutorial, the room's messages open one after the other.
@@ -251,7 +251,7 @@ namespace Game.Tests
             Do("tap HeaderFooterPanel/footer/VipButton");
             Assert.True(Until(() => Label("MyRoomStatusMessagePopup(Clone)/Panel/DateLabel") == "Trial until 12/20"));
             Assert.Equal("Winter trial: trial until 12/20", Label(Room + "/NoticeMessage/Label"));
-            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+            Do("tap MyRoomStatusMessagePopup(Clone)/CloseButton");
 
             Do("tap " + Room + "/ClosetBotton");
             Do("wait 1");
@@ -286,7 +286,7 @@ namespace Game.Tests
 
             // The end-of-break push notice is switched on.
             Do("tap " + Room + "/Info/LimitTime/NoticeButton");
-            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("tap WebViewPopup(Clone)/CloseButton");
             Do("wait 1");
             Assert.True(Shows("MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup/ButtonOff"));
             Do("tap MyRoomNoticePopup(Clone)/EndofBreakNotice/ButtonGroup");

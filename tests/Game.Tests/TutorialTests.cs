@@ -43,11 +43,11 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             if (Shows("PopupPanel/StoryTimeSalePopup(Clone)"))
             {
-                Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+                Do("tap StoryTimeSalePopup(Clone)/CloseButton");
             }
             if (Shows("PopupPanel/MyRoomStatusMessagePopup(Clone)"))
             {
-                Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+                Do("tap MyRoomStatusMessagePopup(Clone)/CloseButton");
             }
         }
 
@@ -69,11 +69,11 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             if (Shows("PopupPanel/StoryTimeSalePopup(Clone)"))
             {
-                Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+                Do("tap StoryTimeSalePopup(Clone)/CloseButton");
             }
             if (Shows("PopupPanel/MyRoomStatusMessagePopup(Clone)"))
             {
-                Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+                Do("tap MyRoomStatusMessagePopup(Clone)/CloseButton");
             }
         }
 
@@ -83,9 +83,9 @@ namespace Game.Tests
             FirstHome();
             // Home under the intro takes no tap (issue 37).
             Assert.Contains("TutorialIntroPanel(Clone) is open over it", Do("tap HeaderFooterPanel/footer/MypageButton"));
-            Do("tap " + Intro + "0/LabelNext OnNextButton");
-            Do("tap " + Intro + "1/LabelNext OnNextButton");
-            Do("tap " + Intro + "2/ButtonTitle OnStartTitleButton");
+            Do("tap " + Intro + "0/LabelNext");
+            Do("tap " + Intro + "1/LabelNext");
+            Do("tap " + Intro + "2/ButtonTitle");
 
             // The title choice lists the server's tutorial titles, each with its caption.
             Assert.True(Until(() => Label(Select + "scrollPanel/Grid/002/CaptionLabel") != null));
@@ -107,7 +107,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(CoachMarks + "BeginnerItemMessageLabel/Label") == Message.TutorialMessage26));
             Assert.False(Shows(CoachMarks + "MessageLabel4"));
             // The background's button is off for these marks (only the highlighted mask takes the tap).
-            Assert.Contains("greyed out", Do("tap " + CoachMarks + "Background OntapTutorialBackground"));
+            Assert.Contains("greyed out", Do("tap " + CoachMarks + "Background"));
             Do("tap HeaderFooterPanel/maskBeginnerItem");
             Assert.True(Until(() => Label(CoachMarks + "MessageLabel5/Label") == Message.TutorialMessage25));
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "3");
@@ -118,16 +118,16 @@ namespace Game.Tests
         public void TheQuizFollowsItsQuestionsToATitleWhosePrologueStarts()
         {
             FirstHome();
-            Do("tap " + Intro + "0/LabelSkip OnSkipButton");
+            Do("tap " + Intro + "0/LabelSkip");
             Assert.True(Until(() => Shows(Select + "scrollPanel/Grid/002")));
             Do("tap SelectStoryTutorialPanel(Clone) OnTitleRecommendButton");
             Assert.True(Until(() => Label(Quiz + "DispryLabel") == "What kind of evening are you in the mood for?" && Shows(Quiz + "ContentGrid/1")));
 
             // An answer with a next question asks it; an answer with a title shows that title's result.
-            Do("tap " + Quiz + "ContentGrid/1 OnTitleRecommendQuestionButton");
+            Do("tap " + Quiz + "ContentGrid/1");
             Assert.True(Until(() => Label(Quiz + "DispryLabel") == "Do you like to read in words or in pictures?" && Shows(Quiz + "ContentGrid/1")));
             Assert.Equal("2", Sent("/api/get_title_recommend_api.php").Last().Param("m_title_recommend_question_id"));
-            Do("tap " + Quiz + "ContentGrid/1 OnTitleRecommendQuestionButton");
+            Do("tap " + Quiz + "ContentGrid/1");
             Assert.True(Until(() => Shows(Quiz + "ResultDisplay")));
             Assert.Equal("[fefae0]A mystery among ticking trees", Label(Quiz + "tutorialPanelBase/CaptionLabel"));
 
@@ -140,9 +140,9 @@ namespace Game.Tests
         public void ClosingTheTitleChoiceWithoutAStoryBringsTheTutorialBackNextStart()
         {
             FirstHome();
-            Do("tap " + Intro + "0/LabelSkip OnSkipButton");
+            Do("tap " + Intro + "0/LabelSkip");
             Assert.True(Until(() => Shows(Select + "buttonTitleChoice")));
-            Do("tap " + Select + "buttonTitleChoice OnTapTitleChoice");
+            Do("tap " + Select + "buttonTitleChoice");
             Assert.True(Until(() => !Shows("PopupPanel/SelectStoryTutorialPanel(Clone)")));
             Assert.Equal("HomeScene", EngineHost.ActiveScene);
             Assert.DoesNotContain(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "1");
@@ -157,7 +157,7 @@ namespace Game.Tests
         {
             const string List = "PopupPanel/SelectPrologueTutorialPanel(Clone)/";
             FirstHome(renewal: true);
-            Do("tap " + Intro + "0/LabelSkip OnSkipButton");
+            Do("tap " + Intro + "0/LabelSkip");
             Assert.True(Until(() => Label(List + "grid/1/Grid/2/Caption") != null));
             Assert.Equal("Start with a winter night at the lighthouse with Theo.", Label(List + "grid/1/Grid/1/Caption"));
             Assert.Equal("Or wind every tree in one night with Juniper and Silas.", Label(List + "grid/1/Grid/2/Caption"));

@@ -21,14 +21,14 @@ namespace Game.Tests
             ToHome();
             Do("tap VoteButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteHomeScene" && Shows(Tutorial)));
-            Do("tap " + Tutorial + " OnCloseButton");
+            Do("tap " + Tutorial + "/CloseButton");
         }
 
         // The vote page from the vote home; its tutorial page is closed on the way.
         static void ToOffice()
         {
             Do("tap Controller/OfficeButton");
-            Do("tap " + Tutorial + " OnCloseButton");
+            Do("tap " + Tutorial + "/CloseButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteOfficeScene" && Shows(Office + "1/Button")));
         }
 
@@ -75,7 +75,7 @@ namespace Game.Tests
             Assert.Equal("Mina Calder", Label(cast + "000/RankSprite/CharaNameLabel"));
             Assert.Equal("No. 4", Label(cast + "003/RankSprite/RankLabel"));
             Assert.Equal("...I suppose a vote wouldn't hurt.", Label(cast + "003/CommentBlloon/CommentLabel"));
-            Do("tap PopupPanel/VoteCharaCommentPopup(Clone) OnCloseButton");
+            Do("tap PopupPanel/VoteCharaCommentPopup(Clone)/CloseButton");
 
             // A zero is refused before anything is asked of the server; more hearts than owned shows the shortage.
             int exchanges = Requests("/api/use_vote_ticket_exchange_api.php");
@@ -176,14 +176,14 @@ namespace Game.Tests
             Do("tap VoteButton");
             Assert.True(Until(() => Shows(Tutorial) && Requests("/api/tutorial_vote_regist_api.php") == regist + 1));
             Assert.Equal("1", Server.ReceivedOn("/api/tutorial_vote_regist_api.php").Last().Param("tutorial_type"));
-            Do("tap " + Tutorial + " OnCloseButton");
+            Do("tap " + Tutorial + "/CloseButton");
 
             // The vote page's own page comes before the first vote page, then the page is reached.
             Do("tap Controller/OfficeButton");
             Assert.True(Shows(Tutorial));
             Assert.True(Until(() => Requests("/api/tutorial_vote_regist_api.php") == regist + 2));
             Assert.Equal("2", Server.ReceivedOn("/api/tutorial_vote_regist_api.php").Last().Param("tutorial_type"));
-            Do("tap " + Tutorial + " OnCloseButton");
+            Do("tap " + Tutorial + "/CloseButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteOfficeScene"));
 
             // Seen pages are not shown again.
@@ -215,7 +215,7 @@ namespace Game.Tests
 
             Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortPullDown");
             Do("tap UIRoot/MainCamera/ScrollPanel/MultiPanel/SortPullDownBase/SortMenuList/TitleSort");
-            Do("tap " + sort + "ResetButton OnResetButton");
+            Do("tap " + sort + "ResetButton");
             Do("tap " + sort + "DecideButton OnDecideButton");
             Do("wait 1");
             Assert.True(Shows(Office + "1") && Shows(Office + "4"));
