@@ -11,7 +11,7 @@ namespace Game.Tests
     {
         const string Detail = "StoryDetailPopup(Clone)/scrollPanel/";
         const string Name = "NameInputPopup(Clone)/";
-        const string Chat = "Controller/_ChildRoot";
+        const string Chat = "Controller/_ScrollView/Lines";
 
         const string Popular = "0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/";
 
