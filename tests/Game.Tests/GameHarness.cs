@@ -42,7 +42,7 @@ namespace Game.Tests
             // From the second launch on, TopScene opens a note about the birthday once: it is closed as a user closes it.
             if (keepData && Shows("PopupPanel/WebViewPopup(Clone)"))
             {
-                Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
+                Do("tap PopupPanel/WebViewPopup(Clone)/CloseButton");
             }
         }
 
@@ -73,9 +73,9 @@ namespace Game.Tests
                     }
                 }
             }
-            Do("tap ButtonPolicyCheck OnPolicyCheckButton");
-            Do("tap ButtonPrivacyPolicyCheck OnPrivacyPolicyCheckButton");
-            Do("tap ButtonAgree OnAgreeButton");
+            Do("tap ButtonPolicyCheck");
+            Do("tap ButtonPrivacyPolicyCheck");
+            Do("tap ButtonAgree");
             Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
             if (!firstRun)
@@ -93,7 +93,7 @@ namespace Game.Tests
             ToHome(firstRun: true);
             Assert.True(Until(() => Shows("PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/2/ButtonTitle")));
             EngineHost.RunSeconds(2f);
-            Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+            Do("tap StoryTimeSalePopup(Clone)/CloseButton");
             Do("tap PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/0/LabelSkip OnSkipButton");
             Assert.True(Until(() => Shows(List + "grid/1/Grid/1/Button")));
             Do("tap " + List + "grid/1/Grid/1/Button");
@@ -115,11 +115,11 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
             if (Shows("PopupPanel/StoryTimeSalePopup(Clone)"))
             {
-                Do("tap StoryTimeSalePopup(Clone) OnCloseButton");
+                Do("tap StoryTimeSalePopup(Clone)/CloseButton");
             }
             if (Shows("PopupPanel/MyRoomStatusMessagePopup(Clone)"))
             {
-                Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
+                Do("tap MyRoomStatusMessagePopup(Clone)/CloseButton");
             }
             if (Shows(Intro + "0/LabelSkip") && Do("tap " + Intro + "0/LabelSkip OnSkipButton").StartsWith("tapped"))
             {

@@ -99,14 +99,14 @@ namespace Game.Tests
             Do("tap ScrollPanel/Announce/BannerGrid/0");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
             Assert.Equal("101", Server.ReceivedOn("/api/story_detail_api.php").Last().Param("gstory_id"));
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
 
             // "See more" of a story layout lists its stories, with the sale price where one runs.
             Do("tap " + Free + "0000_0003/MoreStory/Label");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") != null));
             Assert.Equal("Harbor Lights", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/0/Story"));
             Assert.Equal("50 pt", Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/ExchangeButton/SaleObject/AfterPointLabel"));
-            Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
+            Do("tap SeeMorePopup(Clone)/CloseButton");
             Assert.True(Until(() => !Shows("SeeMorePopup(Clone)")));
 
             Tab("Feature");
@@ -121,7 +121,7 @@ namespace Game.Tests
             // Type 7: the see-more popup of the layout named in the data (the titles).
             Do("tap " + banners + "3");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ContentHeader/Label") == "Our titles"));
-            Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
+            Do("tap SeeMorePopup(Clone)/CloseButton");
             // Type 1: a jump to the scene named in the data.
             string tapped = Do("tap " + banners + "0");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"), tapped + " / " + EngineHost.ActiveScene);
@@ -149,7 +149,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Info + "CharaLabel") == "Theo Varga"));
             Assert.Equal("The Lighthouse Keeper", Label(Info + "StoryLabel"));
             Assert.Equal("Chapter 1: One hundred and twelve steps", Label("DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/01/Label"));
-            Do("tap WebViewPopup(Clone) OnCloseButton");   // the first visit's help page
+            Do("tap WebViewPopup(Clone)/CloseButton");   // the first visit's help page
 
             // Two hearts are too few for the skip (3): the server says so and the button is greyed out.
             CurrentUser().FreeHeart = 2;
@@ -157,23 +157,23 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Confirm + "ExchangeButton/Label") == "Skip for 3 hearts"));
             Assert.False(PlayerCommands.Resolve(Confirm + "ExchangeButton").GetComponent<UIButton>().isEnabled);
             int skips = Requests("/api/use_daily_free_heart_exchange_api.php");
-            Assert.Contains("greyed out", Do("tap " + Confirm + "ExchangeButton OnExchangeButton"));
+            Assert.Contains("greyed out", Do("tap " + Confirm + "ExchangeButton"));
             Assert.Equal(skips, Requests("/api/use_daily_free_heart_exchange_api.php"));
-            Do("tap " + Confirm + "CloseButton OnCloseButton");
+            Do("tap " + Confirm + "CloseButton");
 
             // With ten hearts the skip goes through, and the next character's story is the day's free one.
             CurrentUser().FreeHeart = 10;
             Assert.True(Until(() => Label(Info + "CharaLabel") == "Theo Varga" && Shows("WebViewPopup(Clone)")));
-            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("tap WebViewPopup(Clone)/CloseButton");
             Do("tap " + Info + "Button0");
             Assert.True(Until(() => Shows(Confirm + "ExchangeButton")));
-            Do("tap " + Confirm + "ExchangeButton OnExchangeButton");
+            Do("tap " + Confirm + "ExchangeButton");
             Assert.True(Until(() => Label("DaiiyFreeExchangeComfirmPopup(Clone)/succesMessageContainer/MessageLabel") == "Exchange for 3 hearts"));
             Assert.Equal(7, CurrentUser().FreeHeart);
-            Do("tap DaiiyFreeExchangeComfirmPopup(Clone) OnCloseButton");
+            Do("tap DaiiyFreeExchangeComfirmPopup(Clone)/CloseButton");
             Assert.True(Until(() => Label(Info + "CharaLabel") == "Juniper Holt" && Shows("WebViewPopup(Clone)")));
             Assert.Equal("Wind-Up Night", Label(Info + "StoryLabel"));
-            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("tap WebViewPopup(Clone)/CloseButton");
             Do("tap DailyFreePopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
             Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel" && Requests("/api/get_script_api.php") > 0));
             Assert.Equal("20301", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
@@ -184,7 +184,7 @@ namespace Game.Tests
         {
             const string Sale = "StoryTimeSalePopup(Clone)/";
             Home();
-            Do("tap " + Sale + " OnCloseButton");   // the sale popped up at the start
+            Do("tap " + Sale + "CloseButton");   // the sale popped up at the start
             Do("tap IconButtonGroup/Grid/SaleButton");
             Assert.True(Until(() => Label(Sale + "SalePopup/TitleLabel") == "Orchard at Dusk"));
             System.TimeSpan left = System.TimeSpan.Parse(Label(Sale + "TimeText"));
@@ -195,10 +195,10 @@ namespace Game.Tests
             Do("tap " + Sale + "SalePopup/StoryPurchaseButton");
             Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
             Assert.Equal("202", Server.ReceivedOn("/api/get_exchange_item_id_api.php").Last().Param("m_gstory_id"));
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "50 pt"));
             // Closing without exchanging leaves the story unbought and the sale on offer.
-            Do("tap ExchangePopup(Clone)/ExchangeContainer/CloseButton OnCloseButton");
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/CloseButton");
             Do("wait 1");
             Assert.DoesNotContain(202, CurrentUser().PurchasedGstories);
             Assert.True(Shows("IconButtonGroup/Grid/SaleButton"));
@@ -207,13 +207,13 @@ namespace Game.Tests
             Assert.True(Until(() => Shows(Sale + "SalePopup/StoryPurchaseButton")));
             Do("tap " + Sale + "SalePopup/StoryPurchaseButton");
             Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
-            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton OnExchangeButton");
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
             Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == "Exchanged. You now have 5 pt."));
             Assert.Contains(202, CurrentUser().PurchasedGstories);
             // Once bought, the sale closes on the story's detail.
-            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton OnCloseButton");
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
             Assert.True(Until(() => !Shows(Sale) && Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Orchard at Dusk"));
         }
 
@@ -258,14 +258,14 @@ namespace Game.Tests
             Transform popups = PlayerCommands.Resolve("UIRoot/MainCamera/PopupPanel").transform;
             while (Until(() => popups.childCount > 0 && popups.GetChild(popups.childCount - 1).name.StartsWith("WebViewPopup"), 3f))
             {
-                Do("tap WebViewPopup(Clone) OnCloseButton");
+                Do("tap WebViewPopup(Clone)/CloseButton");
             }
-            Do("tap MyRoomStatusMessagePopup(Clone) OnCloseButton");
-            Do("tap LoginBonusSetPopup(Clone) OnCloseButton");
+            Do("tap MyRoomStatusMessagePopup(Clone)/CloseButton");
+            Do("tap LoginBonusSetPopup(Clone)/CloseButton");
             Assert.True(Until(() => Label("ScoreClearStoryPanel/ScoreClearStory/Caption") == "The Lighthouse Keeper opens at score 300"));
             Assert.Equal("Theo Varga reached score 300", Label("ScoreClearStoryPanel/ScoreClearStory/Label"));
             CloseHomePopups();
-            Do("tap ScoreClearStoryPanel/ScoreClearStory PlayHeartGetEffect");
+            Do("tap ScoreClearStoryPanel/ScoreClearStory");
             Assert.True(Until(() => !Shows("ScoreClearStoryPanel"), 3f));
 
             // Starting again the same day gives nothing more, and the sale, which popped up once, stays in its icon.
@@ -311,8 +311,8 @@ namespace Game.Tests
                 GameObject newest = EngineHost.Roots().LastOrDefault(r => r.TryGetComponent(out WebViewObject _));
                 if (top.name == "WebViewPopup(Clone)" && newest != null) newest.TryGetComponent(out web);
                 seen.Add(web != null ? web.Url.Substring(0, web.Url.IndexOf('?')) : Label(top.name + "/Label") ?? Label(top.name + "/Panel/DateLabel") ?? top.name);
-                Do("tap " + top.name + (top.name == "FavoriteTitleListPopup(Clone)" ? " OnTapCloseButton" : top.name == "MessageSmallPopup(Clone)"
-                    ? (Shows(top.name + "/Buttons/RightButton") ? "/Buttons/RightButton" : "/Buttons/CenterButton") : " OnCloseButton"));
+                Do("tap " + top.name + (top.name == "FavoriteTitleListPopup(Clone)" ? "/CloseButton" : top.name == "MessageSmallPopup(Clone)"
+                    ? (Shows(top.name + "/Buttons/RightButton") ? "/Buttons/RightButton" : "/Buttons/CenterButton") : "/CloseButton"));
                 Do("wait 1");
             }
             Assert.Equal(new[] { "https://webview-host.example/webview/news.php", "https://webview-host.example/webview/event_info.php", "Trial until 12/20",
@@ -368,7 +368,7 @@ namespace Game.Tests
             Do("wait 1");
             Do("type NameInputPopup(Clone)/firstNameInput Aoi");
             Do("type NameInputPopup(Clone)/lastNameInput Mori");
-            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && !string.IsNullOrEmpty(Label("Controller/_TextLabel"))));
             for (int i = 0; i < 5; i++)
             {
@@ -382,14 +382,14 @@ namespace Game.Tests
             Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Label("ContinueStoryPanel/ContinueStory/Name") == "Chapter 2: The visitor"));
             CloseHomePopups();
-            Do("tap ContinueStoryPanel OnCloseButton");
+            Do("tap ContinueStoryPanel/CloseButton");
             Assert.False(Shows("NextFreeStoryPanel"));
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "MyPageScene"));
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => Label("NextFreeStoryPanel/NextFreeStory/Name") == "The Lighthouse Keeper"));
             CloseHomePopups();
-            Do("tap NextFreeStoryPanel OnCloseButton");
+            Do("tap NextFreeStoryPanel/CloseButton");
 
             // Once a start is enough: back at Home, it is not offered again.
             Do("tap HeaderFooterPanel/footer/MypageButton");
@@ -422,10 +422,10 @@ namespace Game.Tests
             Do("tap " + rows + "1/Read");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
             Assert.Equal("8003", Server.ReceivedOn("/api/add_review_search_history_api.php").Last().Param("u_story_review_id"));
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
 
             // View all: the popup of every recommended review.
-            Do("tap " + Free + "0002/Banner ShowHomeRecommendPopup");
+            Do("tap " + Free + "0002/Banner");
             Assert.True(Until(() => Label("HomeRecommendPopup(Clone)/titleLabel") == "Readers recommend"));
             Assert.Equal(1, PlayerCommands.Resolve("HomeRecommendPopup(Clone)/reviewGrid").transform.childCount);
 

@@ -16,10 +16,10 @@ namespace Game.Tests
             Assert.Matches("^ID: [0-9a-f]+ ", Label("Controller/BackgroundPanel/UinfoLabel"));
 
             // Agree stays shut until both boxes are checked.
-            Assert.Contains("collider is off", Do("tap ButtonAgree OnAgreeButton"));
-            Do("tap ButtonPolicyCheck OnPolicyCheckButton");
-            Do("tap ButtonPrivacyPolicyCheck OnPrivacyPolicyCheckButton");
-            Do("tap ButtonAgree OnAgreeButton");
+            Assert.Contains("collider is off", Do("tap ButtonAgree"));
+            Do("tap ButtonPolicyCheck");
+            Do("tap ButtonPrivacyPolicyCheck");
+            Do("tap ButtonAgree");
             Assert.False(Shows("PolicyAgreePopup(Clone)"));
 
             Do("tap Controller/BackgroundPanel");
@@ -54,14 +54,14 @@ namespace Game.Tests
         public void TermsAndPrivacyTextsComeFromTheServerAndMyPageShowsThemReadOnly()
         {
             Start();
-            Do("tap ButtonPolicy OnPolicyButton");
+            Do("tap ButtonPolicy");
             Assert.True(Until(() => Shows("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)")));
             Assert.StartsWith("Terms of use", Label("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)"));
-            Do("tap PolicyPopup(Clone)/Button OnCloseButton");
-            Do("tap ButtonPrivacyPolicy OnPrivacyPolicyButton");
+            Do("tap PolicyPopup(Clone)/Button");
+            Do("tap ButtonPrivacyPolicy");
             Assert.True(Until(() => Shows("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)")));
             Assert.StartsWith("Privacy policy", Label("PolicyPopup(Clone)/Panel/LabelPolicyText(Clone)"));
-            Do("tap PolicyPopup(Clone)/Button OnCloseButton");
+            Do("tap PolicyPopup(Clone)/Button");
 
             ToHome();
             Do("tap HeaderFooterPanel/footer/MypageButton");
@@ -83,7 +83,7 @@ namespace Game.Tests
         public void RefusingTheTermsKeepsThePopupAndStoresNoAgreement()
         {
             Start();
-            Do("tap PolicyAgreePopup(Clone) OnNotAgreeButton");
+            Do("tap PolicyAgreePopup(Clone)/ButtonNotAgree");
             Assert.Equal("[0e1438]You need to agree to the terms to play.", Label(ErrorPopup + "/Label"));
             Do("tap " + ErrorPopup + "/Buttons/CenterButton");
             Assert.True(Shows("PolicyAgreePopup(Clone)"));
@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("PopupPanel/UpdateMessagePopup(Clone)")));
             Assert.False(Shows(ErrorPopup));
 
-            Do("tap PopupPanel/UpdateMessagePopup(Clone) OnOkButton");
+            Do("tap PopupPanel/UpdateMessagePopup(Clone)/OkButton");
             EngineHost.RunSeconds(2f);
             Assert.True(Shows("PopupPanel/UpdateMessagePopup(Clone)"));
             Assert.Equal("MyPageScene", EngineHost.ActiveScene);

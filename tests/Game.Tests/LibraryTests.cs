@@ -15,7 +15,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "BookshelfScene" && Label("HeaderFooterPanel/header/SceneNameLabel") == "Bookshelf"));
             // The first visit opens the help page over the tutorial's overlay: both are closed.
             Assert.True(Until(() => Shows("PopupPanel/WebViewPopup(Clone)")));
-            Do("tap PopupPanel/WebViewPopup(Clone) OnCloseButton");
+            Do("tap PopupPanel/WebViewPopup(Clone)/CloseButton");
             Do("tap BookshelfTutorial/BackGround");
         }
 
@@ -127,9 +127,9 @@ namespace Game.Tests
             Assert.Equal("Lanterns over Harbor Street", Label("AlbumListPopup(Clone)/TitleLabel"));
             Assert.Equal(new[] { "1101", "1102", "1103", "1201", "1202" }, Albums());
             Assert.Equal("1", Server.ReceivedOn("/api/get_album_list_by_title_api.php").Last().Param("title_id"));
-            Do("tap AlbumListPopup(Clone)/conditionPanel/SpecialButton OnTapSpecialTitleTab");
+            Do("tap AlbumListPopup(Clone)/conditionPanel/SpecialButton");
             Assert.Equal(new[] { "1901" }, Albums());
-            Do("tap AlbumListPopup(Clone)/conditionPanel/MainButton OnTapMainTitleTab");
+            Do("tap AlbumListPopup(Clone)/conditionPanel/MainButton");
 
             // A picture with touch voices: a touch plays the voice with its line.
             Do("tap AlbumListPopup(Clone)/scrollPanel/AlbumGrid/1101/Button");
@@ -138,7 +138,7 @@ namespace Game.Tests
             PlayerCommands.Tap("AlbumPreviewPopup(Clone)/PopupBackGround/TouchVoiceGrid/TouchVoiceButton2");
             Assert.True(Until(() => Label("AlbumPreviewPopup(Clone)/PopupBackGround/TouchVoiceCommentBg/Label") == "Over here, by the stall!"));
             // The next picture has no voices: the plain view with its save button.
-            Do("tap AlbumPreviewPopup(Clone) OnTapNextAlbum");
+            Do("tap AlbumPreviewPopup(Clone)/PopupBackGround/NextButton");
             Assert.True(Shows("AlbumPreviewPopup(Clone)/PopupBackGround/SaveButton"));
             Assert.False(Shows("AlbumPreviewPopup(Clone)/PopupBackGround/TouchVoiceGrid"));
         }
@@ -149,7 +149,7 @@ namespace Game.Tests
             ToAlbum("1");
             Do("tap AlbumListPopup(Clone)/scrollPanel/AlbumGrid/1103/Button");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
             Assert.True(Until(() => Shows("AlbumListPopup(Clone)/scrollPanel/AlbumGrid/1102/Button")));
 
             bool sawMovie = false;

@@ -37,7 +37,7 @@ namespace Game.Tests
             Do("wait 1");
             Do("type " + Name + "firstNameInput Aoi");
             Do("type " + Name + "lastNameInput Mori");
-            Do("tap " + Name + "ButtonOk OnPressOkButton");
+            Do("tap " + Name + "ButtonOk");
         }
 
         // The texts of the chat's items, top to bottom (lines and choices).
@@ -65,7 +65,7 @@ namespace Game.Tests
         static void TapChat()
         {
             int before = ChatItems().Count;
-            Do("tap " + Chat + "/ChatSerifu(Clone) OnTap");
+            Do("tap " + Chat + "/ChatSerifu(Clone)");
             Until(() => ChatItems().Count > before, 3f);
         }
 
@@ -101,7 +101,7 @@ namespace Game.Tests
             Assert.Equal(7, ChatItems().Count);
 
             int ends = Requests("/api/story_end_api.php");
-            Do("tap " + Chat + "/ChatSelectItem(Clone) Button_Selected");
+            Do("tap " + Chat + "/ChatSelectItem(Clone)");
             Assert.True(Until(() => ChatItems().Count == 6));
             Assert.Equal("Really? Bring the blue umbrella, it's starting to drizzle.", ChatItems()[5]);
             TapChat();
@@ -115,7 +115,7 @@ namespace Game.Tests
             Assert.Equal("{\"1\":1}", LastParam("/api/story_end_api.php", "choice_answer"));
             Assert.Equal("10101", LastParam("/api/story_end_api.php", "scenario_id"));
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows(Detail + "TitlePanel/TitleButton")));
-            Do("tap " + Detail + "TitlePanel/TitleButton OnTapTitleButton");
+            Do("tap " + Detail + "TitlePanel/TitleButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene"));
 
             // The title page opens on its top; its tab bar goes to the main stories.
@@ -142,7 +142,7 @@ namespace Game.Tests
                 TapChat();
             }
             int ends = Requests("/api/story_end_api.php");
-            Do("tap " + Chat + "/ChatSelectItem(Clone)#2 Button_Selected");
+            Do("tap " + Chat + "/ChatSelectItem(Clone)#2");
             Assert.True(Until(() => ChatItems().Count == 6));
             Assert.Equal("Okay. Tell me if you see anyone near the fish stalls.", ChatItems()[5]);
             TapChat();
@@ -201,13 +201,13 @@ namespace Game.Tests
             Assert.True(Until(() => Shows(Name + "ButtonOk")));
             Do("wait 1");
             int profiles = Requests("/api/post_profile_api.php");
-            Do("tap " + Name + "ButtonOk OnPressOkButton");
+            Do("tap " + Name + "ButtonOk");
             Assert.Equal("[0e1438]" + Message.NameInputError, Label("MessageSmallPopup(Clone)/Label"));
             Assert.Equal(profiles, Requests("/api/post_profile_api.php"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
             Do("type " + Name + "firstNameInput Aoi");
             Do("type " + Name + "lastNameInput Mori");
-            Do("tap " + Name + "ButtonOk OnPressOkButton");
+            Do("tap " + Name + "ButtonOk");
             Assert.Equal(profiles + 1, Requests("/api/post_profile_api.php"));
 
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") != null && Label("Controller/_TextLabel") != ""));
@@ -267,7 +267,7 @@ namespace Game.Tests
             Do("tap " + Popular + "02");
             Assert.True(Until(() => Label(Detail + "InformationPanel/StoryLabel") == "The Lighthouse Keeper"));
             Do("tap " + Detail + "InformationPanel/Button2");
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Do("tap GstoryExchangePopup(Clone)/PointButton");
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
             Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
@@ -286,8 +286,8 @@ namespace Game.Tests
             Assert.Equal("Orchard at Dusk", Label(Offer + "ReccomendPanel/Table/202/StoryLabel"));
             Do("tap " + Offer + "ReccomendPanel/Table/202");
             Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/MessageLabel") == "The orchard's secret continues"));
-            Do("tap ReccomendDetailPopup(Clone) OnCloseButton");
-            Do("tap " + Offer + "NextGstoryPanel/ReadButton OnStoryButton");
+            Do("tap ReccomendDetailPopup(Clone)/CloseButton");
+            Do("tap " + Offer + "NextGstoryPanel/ReadButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Label("Controller/_TextLabel") == "The visitor was soaked through and holding a key with a lighthouse engraved on it."));
             Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
 
@@ -478,11 +478,11 @@ namespace Game.Tests
                 Do("tap Controller/_TapArea");
             }
             Assert.True(Until(() => Shows(Clear + "NextStoryFreePopup/CloseButton")));
-            Do("tap " + Clear + "NextStoryFreePopup/CloseButton OnTapCloseutton");
+            Do("tap " + Clear + "NextStoryFreePopup/CloseButton");
             Assert.True(Until(() => Label(Free + "/StoryLabel") == "Gears in Bloom"));
             Do("tap " + Free);
             Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/TitleLabel") == "Gears in Bloom"));
-            Do("tap ReccomendDetailPopup(Clone) OnStoryButton");
+            Do("tap ReccomendDetailPopup(Clone)/ReccomendDetailPanel/ReadButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneComicMode" && Shows("Controller/_ChildRoot/ComicPage(Clone)#3")));   // a comic, as its detail starts it
             Assert.Equal("0 201", LastParam("/api/get_script_api.php", "scenario_id") + " " + LastParam("/api/get_script_api.php", "gstory_id"));
         }
@@ -496,7 +496,7 @@ namespace Game.Tests
             EndTheFreePart(Popular + "04", "Orchard at Dusk", "Controller/_TapArea", "Controller/_TapArea", "Controller/_ChoiceRoot/Choice0", "Controller/_TapArea", "Controller/_TapArea");
             Assert.True(Until(() => Label(Sale + "StoryObject/TitleLabel") == "Orchard at Dusk"));
             Do("tap " + Sale + "ButtonObject/StoryPurchaseButton");
-            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton OnTapExchangeButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton");
             Assert.Equal("Half-price story coupon", Label(List + "couponPanel/Grid/0000/Name"));
             Assert.Equal("Beginner reading ticket", Label(List + "couponPanel/Grid/0001/Name"));
 
@@ -551,7 +551,7 @@ namespace Game.Tests
             Assert.Equal("1", LastParam("/api/get_recommend_api.php", "title_id"));
             Do("tap " + Clear + "ReccomendPopup/ReccomendPanel/Table/202");
             Assert.True(Until(() => Label("ReccomendDetailPopup(Clone)/ReccomendDetailPanel/MessageLabel") == "The orchard's secret continues"));
-            Do("tap ReccomendDetailPopup(Clone) OnCloseButton");
+            Do("tap ReccomendDetailPopup(Clone)/CloseButton");
             Do("tap " + Clear + "ClosePanel");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
         }

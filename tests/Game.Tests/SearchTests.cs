@@ -59,17 +59,17 @@ namespace Game.Tests
         public void WordSearchListsTheMatchingStoriesAndAnEmptyWordSendsNothing()
         {
             ToSearchTab();
-            Do("tap Search/_Tab_Search/TabInActive Tab_SwithToSearch");
+            Do("tap Search/_Tab_Search/TabInActive");
 
             // An empty word is not searched: no request, the recommendations stay.
             int before = Requests(SearchApi);
-            Do("tap Search/_InputField Button_Search");
+            Do("tap Search/_InputField/ButtonSearch");
             Do("wait 1");
             Assert.Equal(before, Requests(SearchApi));
             Assert.Equal("Harbor Lights", Label("Search/_tab_story/container/Recommend/BannerGrid/101/Text"));
 
             Do("type Search/_InputField the");
-            Do("tap Search/_InputField Button_Search");
+            Do("tap Search/_InputField/ButtonSearch");
             Assert.True(Until(() => Shows("Search/_tab_story/container/_Grid/_ItemPrefab(Clone)")));
             Assert.Equal(before + 1, Requests(SearchApi));
             Assert.Equal("[\"the\"]", Server.ReceivedOn(SearchApi).Last().Param("free_words"));
@@ -108,10 +108,10 @@ namespace Game.Tests
             OpenFeaturePage();
             Do("tap OrchardAtDusk");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Orchard at Dusk"));
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
             Do("tap PopularStories");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") == "Orchard at Dusk"));
-            Do("tap SeeMorePopup(Clone)/CloseButton OnCloseButton");
+            Do("tap SeeMorePopup(Clone)/CloseButton");
             Do("tap PointShop");
             Assert.True(Until(() => Shows("ShopPopup(Clone)")));
             Do("tap ShopPopup(Clone) OnCloseButton");
@@ -144,7 +144,7 @@ namespace Game.Tests
             Do("tap DuskAndLighthouseSet");
             Assert.True(Until(() => Label("BundleDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/00001/Label") == "Orchard at Dusk"));
             Assert.Equal("The Lighthouse Keeper", Label("BundleDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/00000/Label"));
-            Do("tap BundleDetailPopup(Clone) OnCloseButton");
+            Do("tap BundleDetailPopup(Clone)/CloseButton");
             Assert.True(Until(() => !Shows("BundleDetailPopup(Clone)")));
 
             // A coupon link without its type and a set link without its id open nothing.
@@ -206,12 +206,12 @@ namespace Game.Tests
             Assert.False(Shows(Main + "StoryGrid/000/ExchangeButton"));   // a free story is only read
             // The second character's picture is wired to OnTapChara(1): it looks up that character, not a story of the first.
             Assert.Null(Record.Exception(() => PlayerCommands.Resolve("MainContainer").GetComponent<TitleMainContainer>().OnTapChara(1)));
-            Do("tap " + Main + "CharaContainer/RightButton OnRightCharaButton");
+            Do("tap " + Main + "CharaContainer/RightButton");
             Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "The Lighthouse Keeper"));
             Assert.Equal("Theo Varga", Label(Main + "CharaContainer/CharaButton/Name"));
-            Do("tap " + Main + "CharaContainer/CharaButton OnIntroductionButton");
+            Do("tap " + Main + "CharaContainer/CharaButton");
             Assert.True(Until(() => Shows("CharaIntroductionPopup(Clone)")));
-            Do("tap CharaIntroductionPopup(Clone) OnCloseButton");
+            Do("tap CharaIntroductionPopup(Clone)/CloseButton");
 
             // Unlocking asks the server for the story's coupons: with one, the coupon is offered first.
             Assert.Equal("30 pt", Label(Main + "StoryGrid/000/ExchangeButton/Label"));
@@ -219,9 +219,9 @@ namespace Game.Tests
             Do("tap " + Main + "StoryGrid/000/ExchangeButton");
             Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
             Assert.Equal("102", Server.ReceivedOn("/api/get_coupon_list_api.php").Last().Param("m_gstory_id"));
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
-            Do("tap GstoryExchangePopup(Clone) OnCloseButton");
+            Do("tap GstoryExchangePopup(Clone)/CloseButton");
 
             // Back on the top, "continue" starts the chapter the reading stopped at.
             Do("tap ControllPanel/Tabs/TopTab");
@@ -242,12 +242,12 @@ namespace Game.Tests
 
             const string FavouriteApi = "/api/title_favorite_api.php";
             int before = Requests(FavouriteApi);
-            Do("tap TopContainer OnTapFavoriteButton");
+            Do("tap ControllPanel/Tabs/FavoriteButton");
             Assert.True(Until(() => Requests(FavouriteApi) == before + 1));
             Assert.True(Shows("WebViewPopup(Clone)"));
             Do("wait 1");
-            Do("tap WebViewPopup(Clone) OnCloseButton");
-            Do("tap TopContainer OnTapFavoriteButton");
+            Do("tap WebViewPopup(Clone)/CloseButton");
+            Do("tap ControllPanel/Tabs/FavoriteButton");
             Assert.True(Until(() => Requests(FavouriteApi) == before + 2));
             // The flag sent is the state before the tap: off, then on.
             var sent = Server.ReceivedOn(FavouriteApi).Skip(before).Select(r => r.Param("favorite_flag") + "/" + r.Param("title_id")).ToArray();

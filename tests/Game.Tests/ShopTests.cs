@@ -120,7 +120,7 @@ namespace Game.Tests
             Assert.Equal("1", LastParam("/api/post_subscription_select_api.php", "m_subscription_select_id"));
 
             // A member following the link again gets the shop on its pass tab.
-            Tap("ShopPopup(Clone) OnCloseButton");
+            Tap("ShopPopup(Clone)/CloseButton");
             Assert.True(Until(() => !Shows("ShopPopup(Clone)")));
             // Joining closed the popups under the shop, the web page with them: its banner opens it again.
             Assert.False(Shows("WebViewPopup(Clone)"));
@@ -196,7 +196,7 @@ namespace Game.Tests
             Tap(restore);
             Tap("MessageSmallPopup(Clone)/Buttons/LeftButton");
             Assert.True(Until(() => (Label("MessageSmallPopup(Clone)/Label") ?? "").EndsWith(Message.ShopSubscribeRestoreNone)));
-            Tap("MessageSmallPopup(Clone)/Buttons/CenterButton OnCenterButton");
+            Tap("MessageSmallPopup(Clone)/Buttons/CenterButton");
 
             StoreService.SetPurchase("story_pass_monthly");
             int purchases = Requests("/purchase_aos_api.php");

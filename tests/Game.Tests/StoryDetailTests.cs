@@ -24,7 +24,7 @@ namespace Game.Tests
 
         static void NextStory(string name)
         {
-            Do("tap " + Detail + "NextPanel/NextStoryButton OnTapNextStory");
+            Do("tap " + Detail + "NextPanel/NextStoryButton");
             Assert.True(Until(() => Label(Info + "StoryLabel") == name));
         }
 
@@ -46,9 +46,9 @@ namespace Game.Tests
             Do("tap " + Info + "BestStoryPanel/BestListPopup SelectBest2");
             Assert.True(Until(() => Requests("/api/best_story_regist_api.php") > 0 && LastParam("/api/best_story_regist_api.php", "gstory_id") == "101"));
             Assert.Equal("2", LastParam("/api/best_story_regist_api.php", "rank"));
-            Do("tap " + Info + "Button0 OnTapTitleGuide");
+            Do("tap " + Info + "Button0");
             Assert.Contains("/webview/common_title.php?", Object.FindObjectOfType<WebViewObject>().Url);
-            Do("tap WebViewPopup(Clone) OnCloseButton");
+            Do("tap WebViewPopup(Clone)/CloseButton");
 
             // Next: a paid story with a free first chapter; previous goes back.
             NextStory("The Lighthouse Keeper");
@@ -62,7 +62,7 @@ namespace Game.Tests
 
             // The title guide, a page of the code's own web host, comes from the server stand-in: the guide of the story's
             // title, whose links act.
-            Do("tap " + Info + "Button0 OnTapTitleGuide");
+            Do("tap " + Info + "Button0");
             WebViewObject guide = EngineHost.Roots().Last(r => r.TryGetComponent(out WebViewObject _)).GetComponent<WebViewObject>();
             Assert.StartsWith("https://webview-host.example/webview/common_title.php?", guide.Url);
             Assert.Contains("Heading \"Guide: Lanterns over Harbor Street\"", Do("tree " + guide.name));
@@ -76,7 +76,7 @@ namespace Game.Tests
             OpenHarborLights();
             NextStory("The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Do("tap GstoryExchangePopup(Clone)/PointButton");
             Assert.True(Until(() => Label("ExchangePopup(Clone)/ExchangeContainer/ItemPoint") == "30 pt"));
             Assert.Equal("55 pt", Label("ExchangePopup(Clone)/ExchangeContainer/OwnPoint"));
@@ -128,7 +128,7 @@ namespace Game.Tests
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Info + "Button2");
             Assert.Equal("Coupons apply to the price before the sale (60 pt).", Label("GstoryExchangeCouponPopup(Clone)/AttentionLabel"));
-            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton OnTapExchangeButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton");
             Assert.True(Until(() => Label("CouponStoryListPopup(Clone)/couponPanel/Grid/0000/Name") == "Half-price story coupon"));
 
             // Deciding before choosing a coupon only asks for one.
@@ -148,7 +148,7 @@ namespace Game.Tests
 
             // Used up: the next story's unlock offers no coupon.
             Tap("ExchangePopup(Clone)/MessageContainer/CloseButton");
-            Tap(Info + "CloseButton OnCloseButton");
+            Tap("StoryDetailPopup(Clone)/CloseButton");
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
             Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
@@ -161,19 +161,19 @@ namespace Game.Tests
             ToHome();
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Assert.Contains("collider is off", Do("tap GstoryExchangePopup(Clone)/TicketButton"));
-            Do("tap GstoryExchangePopup(Clone)/CloseButton OnCloseButton");
-            Do("tap " + Info + "CloseButton OnCloseButton");
+            Do("tap GstoryExchangePopup(Clone)/CloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
 
             // A member (one month of the plan) with one story ticket.
             CurrentUser().SubscriptionMonths = 1;
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button2");
-            Do("tap GstoryExchangeCouponPopup(Clone) OnTapCloseButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
             Do("tap GstoryExchangePopup(Clone)/TicketButton");
             Assert.True(Until(() => Shows("GstoryExchangeTicketPopup(Clone)")));
-            Do("tap GstoryExchangeTicketPopup(Clone)/ExchangeButton OnExchangeButton");
+            Do("tap GstoryExchangeTicketPopup(Clone)/ExchangeButton");
             Assert.True(Until(() => Shows("MessageSmallPopup(Clone)")));
             Assert.Equal(0, CurrentUser().MemberStoryTickets);
             Assert.Contains(102, CurrentUser().PurchasedGstories);
@@ -186,9 +186,9 @@ namespace Game.Tests
         {
             ToHome();
             Do("tap UIRoot/MainCamera/ScrollPanel/Tabs/SearchTab");
-            Do("tap Search/_Tab_Search/TabInActive Tab_SwithToSearch");
+            Do("tap Search/_Tab_Search/TabInActive");
             Do("type Search/_InputField harvest");
-            Do("tap Search/_InputField Button_Search");
+            Do("tap Search/_InputField/ButtonSearch");
             Assert.True(Until(() => Shows("Search/_tab_story/container/_Grid/_ItemPrefab(Clone)")));
             Do("tap Search/_tab_story/container/_Grid/_ItemPrefab(Clone)/Background");
             Assert.True(Until(() => Label(Detail + "StoryTab/StoryGrid/01/Label") == "Chapter 1: The lantern walk\n(Watch an ad)"));
@@ -197,8 +197,8 @@ namespace Game.Tests
             Do("tap RewardPopup(Clone)/mPlayRewardButton OnPlayRewardButton");
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Do("wait 1");
-            Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
-            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Do("tap NameInputPopup(Clone)/ButtonSample");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode"
                 && Label("Controller/_TextLabel") == "On the last evening of harvest week, the valley carries its lanterns into the orchard."));
             Assert.Equal("505", LastParam("/api/reward_play_api.php", "m_exchange_item_id"));
@@ -246,7 +246,7 @@ namespace Game.Tests
             Do("tap " + pass + "BuyButton");
             Assert.True(Until(() => CurrentUser().UnlimitedTicket != null && !Sdk.StoreService.IsUnfinished("ticket_24h")));
             Sdk.StoreService.Reset();
-            Do("tap ShopPopup(Clone) OnCloseButton");
+            Do("tap ShopPopup(Clone)/CloseButton");
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => Label("HeaderFooterPanel/header/UnlimitedTicketLabel")?.EndsWith("left") == true));
             Do("tap HeaderFooterPanel/header/UnlimitedTicketLabel/UnlimitedTicketBack");
@@ -273,7 +273,7 @@ namespace Game.Tests
             CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
             // The app learns of the ticket from the server's next reply: the detail, opened again, asks for its stories.
             OpenFromHome("04", "Orchard at Dusk");
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Assert.Equal("1", LastParam("/api/get_unlimited_ticket_story_list_api.php", "m_unlimited_ticket_id"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
@@ -296,12 +296,12 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             const string gift = "GiftPopup(Clone)/";
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId 39393939");
-            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Do("tap " + gift + "Gift/Button");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + Message.SupportIdErrorMessage));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
 
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
-            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Do("tap " + gift + "Gift/Button");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
             Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // not on sale: no sale note
@@ -312,13 +312,13 @@ namespace Game.Tests
 
             // A story on sale (50 pt, 60 before) is gifted at its price before the sale, as the note says.
             CurrentUser().FreePoint += 35;
-            Do("tap GiftCompletePopup(Clone) OnCloseButton");
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap GiftCompletePopup(Clone)/CloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Detail + "SNSPanel/GiftButton");
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
-            Do("tap " + gift + "Gift/Button OnTapConfirm");
+            Do("tap " + gift + "Gift/Button");
             Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 60 pt: 60"));
             Assert.True(Shows(gift + "Confirm/UseCoins/Exception"));
             Do("tap " + gift + "Confirm/Button OnTapSendButton");
@@ -354,7 +354,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]" + Message.SavedMessage));
             Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/Still/album_101_1.png"));
             Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
-            Do("tap AlbumDownloadPopup(Clone) OnCloseButton");
+            Do("tap AlbumDownloadPopup(Clone)/CloseButton");
 
             // The movie plays in the movie scene, then Home comes back with the detail open again.
             bool sawMovie = false;
@@ -396,10 +396,10 @@ namespace Game.Tests
             // Issue 42: the next visit lists the chapter paid for as unlocked, not priced again.
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Do("wait 1");
-            Do("tap NameInputPopup(Clone)/ButtonSample OnPressSampleButton");
-            Do("tap NameInputPopup(Clone)/ButtonOk OnPressOkButton");
+            Do("tap NameInputPopup(Clone)/ButtonSample");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
             Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneNovelMode" && Shows("Controller/_panel")));
-            Do("tap Controller/_panel FinishDialogShow");
+            Do("tap Controller/_panel/FinishButton");
             Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Info + "StoryLabel") == "The Lighthouse Keeper"));
             Assert.Equal("Chapter 2: The visitor\n(Unlocked)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
@@ -423,7 +423,7 @@ namespace Game.Tests
         {
             OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Info + "Button2");
-            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton OnTapExchangeButton");
+            Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton");
             Assert.True(Until(() => Label("CouponStoryListPopup(Clone)/couponPanel/Grid/0001/Name") == "Beginner reading ticket"));
             Do("tap CouponStoryListPopup(Clone)/couponPanel/Grid/0001/TapField");
             Do("tap CouponStoryListPopup(Clone)/SelectButton");
@@ -435,7 +435,7 @@ namespace Game.Tests
         {
             ToHome();
             ChooseTheBeginnerTicket();
-            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
+            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton");
             Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The door\n(Free chapter)"));
             Assert.Equal("904", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
@@ -457,13 +457,13 @@ namespace Game.Tests
             const string Said = "MessageSmallPopup(Clone)/Label";
             ToHome();
             ChooseTheBeginnerTicket();
-            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
+            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton");
             Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && CurrentUser().UsedBeginnerTicket != null));
             CurrentUser().UsedBeginnerTicket["limit_time"] = "2026-01-01 00:00:00";
             int told = 0;
             for (int i = 0; i < 3; i++)
             {
-                Do("tap StoryDetailPopup(Clone) OnCloseButton");
+                Do("tap StoryDetailPopup(Clone)/CloseButton");
                 Do("tap FreeContainer/Free/contentsTable/0000_0003/StoryBannerTable/BannerPanel/BannerGridPanel/BannerGrid/04");
                 Assert.True(Until(() => Label(Info + "StoryLabel") == "Orchard at Dusk" || Label(Said) != null));
                 if (Label(Said) == "[0e1438]Beginner reading ticket (03:00:00) has run out.")
@@ -478,7 +478,7 @@ namespace Game.Tests
 
             CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
             CurrentUser().UnlimitedTicket["limit_time"] = "2026-01-01 00:00:00";
-            Do("tap StoryDetailPopup(Clone) OnCloseButton");
+            Do("tap StoryDetailPopup(Clone)/CloseButton");
             Do("tap HeaderFooterPanel/footer/MypageButton");
             Assert.True(Until(() => Label(Said) == "[0e1438]Day Pass (24:00:00) has run out."));
             Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
@@ -497,7 +497,7 @@ namespace Game.Tests
             CurrentUser().GiveUnlimitedTicket(1, "Day Pass", 24);
             ChooseTheBeginnerTicket();
             int exchanges = Requests("/api/post_exchange_item_api.php");
-            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton OnUseButton");
+            Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton");
             Assert.Contains("\"" + Message.BeginnerTicketUsingNotice + "\"", Do("tree MessagePopup(Clone)"));
             Assert.Equal(exchanges, Requests("/api/post_exchange_item_api.php"));
             Assert.Null(CurrentUser().UsedBeginnerTicket);

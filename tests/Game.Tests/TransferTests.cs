@@ -21,9 +21,9 @@ namespace Game.Tests
 
         static void AgreeToTerms()
         {
-            Do("tap ButtonPolicyCheck OnPolicyCheckButton");
-            Do("tap ButtonPrivacyPolicyCheck OnPrivacyPolicyCheckButton");
-            Do("tap ButtonAgree OnAgreeButton");
+            Do("tap ButtonPolicyCheck");
+            Do("tap ButtonPrivacyPolicyCheck");
+            Do("tap ButtonAgree");
         }
 
         // From HomeScene: My Page's transfer button, the register tab, an id and a password typed twice.
@@ -242,7 +242,7 @@ namespace Game.Tests
             Do("tap " + Popup + "/Buttons/LeftButton");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Transfer ID gone55 registered: secret1"));
             Do("tap " + Popup + "/Buttons/CenterButton");
-            Do("tap TransferPopup(Clone) OnCloseButton");
+            Do("tap TransferPopup(Clone)/CloseButton");
             // My Page's own footer button is greyed out there: My Page is opened again from Home.
             Do("tap HeaderFooterPanel/footer/HomeButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
