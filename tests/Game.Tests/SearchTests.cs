@@ -134,11 +134,11 @@ namespace Game.Tests
             const string Coupon = "CouponDetailPopup(Clone)/";
             Do("tap HalfPriceCoupon");
             Assert.True(Until(() => Label(Coupon + "commonObj/Name") == "Half-price story coupon"));
-            Do("tap " + Coupon + "closeButton OnCloseButton");
+            Do("tap " + Coupon + "closeButton");
             Do("tap ReadingTicket");
             Assert.True(Until(() => Label(Coupon + "ticketContainer/NextStoryContainer/StoryLabel") == "The Lighthouse Keeper"));
             Assert.Equal("Beginner reading ticket", Label(Coupon + "commonObj/Name"));
-            Do("tap " + Coupon + "closeButton OnCloseButton");
+            Do("tap " + Coupon + "closeButton");
             Assert.True(Until(() => !Shows("CouponDetailPopup(Clone)")));
 
             Do("tap DuskAndLighthouseSet");

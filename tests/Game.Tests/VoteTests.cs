@@ -142,7 +142,7 @@ namespace Game.Tests
             const string cast = "PopupPanel/VoteCharaCommentPopup(Clone)/ScrollPanel/VoteCharaTable/VoteCharaGrid/";
             Assert.True(Until(() => Shows(cast + "003")));
             Assert.Equal(new[] { "No. 1", "No. 3", "No. 2" }, new[] { "000", "001", "002" }.Select(n => Label(cast + n + "/RankSprite/RankLabel")).ToArray());
-            Do("tap PopupPanel/VoteCharaCommentPopup(Clone) OnCloseButton");
+            Do("tap PopupPanel/VoteCharaCommentPopup(Clone)/CloseButton");
             Do("tap Controller/RankingButton");
             const string overall = "UIRoot/MainCamera/ScrollPanel/MultiPanel/Grid/";
             Assert.True(Until(() => EngineHost.ActiveScene == "VoteRankingScene" && Shows(overall + "4")));
