@@ -43,6 +43,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Info + "Button3/Label") == "Remove from cart"));
             Assert.Equal(1, CurrentUser().GstoryFavorites["101"]);
 
+            Assert.False(Shows(Info + "BestStoryPanel"));   // the list opens on its button
             Do("tap " + Info + "ButtonBestStory");
             Do("tap " + Info + "BestStoryPanel/BestListPopup/Best2");
             Assert.True(Until(() => Requests("/api/best_story_regist_api.php") > 0 && LastParam("/api/best_story_regist_api.php", "gstory_id") == "101"));
