@@ -226,7 +226,7 @@ namespace Game.Tests
             Tap(Coupon + "storyContainer/StoryGrid/000");
             Assert.True(Until(() => Shows("StoryDetailPopup(Clone)")));
             Tap("StoryDetailPopup(Clone)/CloseButton");
-            Tap(Coupon + "CloseButton");
+            Tap(Coupon + "closeButton");
             Tap(Reward + "CloseButton");
 
             // The gacha coupon leads to its gacha.
@@ -235,7 +235,7 @@ namespace Game.Tests
             Assert.Equal("Gachas this coupon is good for", Label(Coupon + "targetLabel"));
             Assert.True(Shows(Coupon + "gachaContainer/GachaGrid/0001"));
             Assert.Equal("902", LastParam("/api/get_coupon_detail_api.php", "m_get_item_id"));
-            Tap(Coupon + "CloseButton");
+            Tap(Coupon + "closeButton");
             Tap(Reward + "CloseButton");
 
             // A coupon the server no longer lists: its detail closes at once, and the notice with it.
