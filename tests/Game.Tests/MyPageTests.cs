@@ -159,7 +159,18 @@ namespace Game.Tests
             Do("tap " + Edit + "profilePopup/Image");
             Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003402")));
             Assert.True(Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003401"));
-            Do("tap " + Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003402/ImageTexture");
+            // An icon not owned is bought with points, and is owned then.
+            Do("tap " + Edit + "selectImagePopup/SelectTab/UnAcquiredButton");
+            Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/UnAcquired/Grid/003403/Price")));
+            Do("tap " + Edit + "selectImagePopup/ScrollPanel/UnAcquired/Grid/003403/Price");
+            Do("tap IconItemExchangePopup(Clone)/exchangeButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
+            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
+            Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
+            Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
+            Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003403")));
+            Do("tap " + Edit + "selectImagePopup/SelectTab/AcquiredButton");
+            Do("tap " + Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003403/ImageTexture");
             Do("tap " + Edit + "selectImagePopup/ButtonSelect");
             EngineHost.RunSeconds(1f);
 
@@ -189,13 +200,13 @@ namespace Game.Tests
             Assert.Equal("1995/07/23", Label(Check + "ProfileCheck/ScrollPanel/ProfileBlock/BirthdayLabel"));
             Do("tap " + Check + "ProfileCheck/ButtonRegist");
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your submission is complete."));
-            Assert.Equal("2", LastParam("/api/profile_edit_api.php", "profile_image_id"));
+            Assert.Equal("3", LastParam("/api/profile_edit_api.php", "profile_image_id"));
             Do("tap " + Popup + "/Buttons/CenterButton");
 
             Assert.True(Until(() => Label("StoryReviewUserPagePopup(Clone)/nicknameLabel") == "Robin"));
             Assert.Equal("I read at night.", Label("StoryReviewUserPagePopup(Clone)/introductionLabel"));
             Assert.False(Shows(Edit));
-            Assert.Equal(2, Me().ProfileImageId);
+            Assert.Equal(3, Me().ProfileImageId);
             Assert.Equal("19950723", LastParam("/api/profile_edit_api.php", "birthday"));
             Assert.Equal(19950723, Me().Birthday);
         }
