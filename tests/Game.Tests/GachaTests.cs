@@ -77,6 +77,10 @@ namespace Game.Tests
             Do("tap Controller/effectController/charaView/buttonItemThumbnail");
             Assert.Equal("A short story with Mina at the night market.", Label(Detail + "ItemDetail"));
             Do("tap GachaItemDetailPopup(Clone)/CloseButton");
+            // The result's Draw again asks for the next draw's hearts.
+            Do("tap Controller/gachaPlayButtonObject");
+            Assert.Equal("Hearts: 10 → 5", Label(Exchange + "UseHeartLabel"));
+            Do("tap " + Exchange + "CloseButton");
 
             // Two draws for 10 hearts: the list of both prizes, the meter at 3 of 4.
             Do("tap Controller/eventTopButtonObject");
