@@ -31,7 +31,7 @@ namespace Game.Tests
 
             int before = Requests(SearchApi);
             Do("tap Controller/_titleGrid/_titleBase(Clone)/_root/#Romance/Btn");
-            Assert.True(Until(() => Label("Controller/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title") == "Lanterns over Harbor Street"));
+            Assert.True(Until(() => Label("Controller/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Root/Title") == "Lanterns over Harbor Street"));
             Assert.True(Shows("Controller/_Tab_Search/TabActive"));
             Assert.Equal(before + 1, Requests(SearchApi));
             Assert.Equal("[\"#Romance\"]", LastParam(SearchApi, "tags"));
@@ -47,8 +47,8 @@ namespace Game.Tests
             Assert.Equal("#Mystery", Label("Search/_titleGrid/_titleBase(Clone)/_root/#Mystery/_label"));
 
             Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Seaside/Btn");
-            Assert.True(Until(() => Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title") != null));
-            Assert.Equal("Lanterns over Harbor Street", Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title"));
+            Assert.True(Until(() => Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Root/Title") != null));
+            Assert.Equal("Lanterns over Harbor Street", Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Root/Title"));
             Assert.Equal("[\"#Seaside\"]", Server.ReceivedOn(SearchApi).Last().Param("tags"));
 
             Do("tap Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
@@ -74,7 +74,7 @@ namespace Game.Tests
             Assert.Equal(before + 1, Requests(SearchApi));
             Assert.Equal("[\"the\"]", Server.ReceivedOn(SearchApi).Last().Param("free_words"));
             GameObject grid = PlayerCommands.Resolve("Search/_tab_story/container/_Grid");
-            string[] titles = grid.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.name == "Title" && l.transform.parent.name == "_text_StoryOrChara").Select(l => l.text).ToArray();
+            string[] titles = grid.GetComponentsInChildren<UILabel>().Where(l => l.gameObject.name == "Title" && l.transform.parent.parent.name == "_text_StoryOrChara").Select(l => l.text).ToArray();
             Assert.Equal(new[] { "Harbor Lights", "The Lighthouse Keeper", "Gears in Bloom", "Orchard at Dusk" }, titles);
 
             // A story found opens its detail popup.
@@ -235,7 +235,7 @@ namespace Game.Tests
         {
             ToSearchTab();
             Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Fantasy/Btn");
-            Assert.True(Until(() => Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Title") == "The Clockwork Orchard"));
+            Assert.True(Until(() => Label("Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/_text_Title/Root/Title") == "The Clockwork Orchard"));
             Do("tap Search/_tab_title/container/_Grid/_ItemPrefab(Clone)/Background");
             Assert.True(Until(() => EngineHost.ActiveScene == "TitleScene" && Shows("TopContainer")));
             Assert.Equal("The Clockwork Orchard", Label("HeaderFooterPanel/header/SceneNameLabel"));
