@@ -35,6 +35,12 @@ namespace Game.Tests
         public void PointsShowStorePricesAndOnlyAPaidPurchaseRaisesTheBalance()
         {
             OpenShopFromHeader();
+            // The first visit's coach mark: a tap turns its picture into its note (marked seen), the next closes it.
+            Tap(Shop + "TutorialPanel/Background");
+            Assert.Equal(Message.TutorialMessage8, Label(Shop + "TutorialPanel/MessageLabel/Label"));
+            Assert.True(Until(() => LastParam("/api/tutorial_regist_api.php", "tutorial_id") == "9"));
+            Tap(Shop + "TutorialPanel/Background");
+            Assert.False(Shows(Shop + "TutorialPanel"));
             Assert.Equal("100 pt", Label(Scroll + "PointContainer/000/Name"));
             Assert.Equal("¥120", Label(Scroll + "PointContainer/000/BuyButton/Label"));
             Assert.Equal("¥600", Label(Scroll + "PointContainer/001/BuyButton/Label"));
