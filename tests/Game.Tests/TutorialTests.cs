@@ -12,7 +12,7 @@ namespace Game.Tests
         const string Intro = "PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/";
         const string Select = "PopupPanel/SelectStoryTutorialPanel(Clone)/";
         const string Quiz = "PopupPanel/TitleRecommendPopup(Clone)/";
-        const string CoachMarks = "HeaderFooterPanel/tutorialPanel/";
+        const string CoachMarks = "HeaderFooterPanel/TutorialPanel/";
 
         static string uid;
 
@@ -110,6 +110,8 @@ namespace Game.Tests
             Assert.Contains("greyed out", Do("tap " + CoachMarks + "Background"));
             Do("tap HeaderFooterPanel/maskBeginnerItem");
             Assert.True(Until(() => Label(CoachMarks + "MessageLabel5/Label") == Message.TutorialMessage25));
+            Do("tap HeaderFooterPanel/mask");
+            Assert.True(Until(() => !Shows("HeaderFooterPanel/TutorialPanel")));
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "3");
             Assert.Contains(Sent("/api/tutorial_regist_api.php"), r => r.Param("tutorial_id") == "23");
         }
