@@ -220,6 +220,7 @@ namespace Game.Tests
             Assert.Equal("Stories this coupon is good for", Label(Coupon + "targetLabel"));
             Assert.Equal("The Lighthouse Keeper", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
             Assert.Equal("Orchard at Dusk", Label(Coupon + "storyContainer/StoryGrid/001/Name"));
+            Assert.False(Shows(Coupon + "gachaContainer") || Shows(Coupon + "bgGacha"));   // only the story coupon's parts
             Tap(Coupon + "grid/2/Button");
             Assert.Equal("Orchard at Dusk", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
             Assert.False(Shows(Coupon + "storyContainer/StoryGrid/001"));
