@@ -92,7 +92,8 @@ public class UserState
     public JsonObject UnlimitedTicket;
     public JsonObject UsedBeginnerTicket;    // used_beginner_ticket_data while a beginner ticket runs (same fields, m_get_item_id for the ticket id)
     public Dictionary<int, int> BestStories = new Dictionary<int, int>();   // gstory id -> the rank (1-3) this user gave it as a best story
-    public HashSet<int> PlayLimited = new HashSet<int>();        // stories whose wait runs for this user (story_detail's _play_limit_info: from the end of its first chapter)
+    public Dictionary<int, DateTime> PlayLimited = new Dictionary<int, DateTime>();   // story -> when its wait started for this user (story_detail's _play_limit_info: the end of its first chapter)
+    public List<JsonObject> MyRoomScoreHistory = new List<JsonObject>();   // the room score gained (chara_id, what for, score, date), newest first
     public HashSet<int> ReleasedScenarios = new HashSet<int>();  // chapters opened early by paying the play limit or by an ad watched for them
 
     readonly JsonObject defaults;

@@ -2,6 +2,7 @@
 // paragraphs ("text") and its in-app links written as unity-webview's "unity:" links, which the app's web view hands to
 // the game. "{p}" in them stands for the request's parameter p (the title, campaign or figures the page is opened for).
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -17,7 +18,7 @@ public partial class GameServer
         JsonObject page = Lookup("webview/" + name, new Call(this, asked)) as JsonObject ?? new JsonObject();
         string title = WebUtility.HtmlEncode(Fill(page["title"]?.ToString() ?? name, asked));
         StringBuilder sb = new StringBuilder("<html><head><title>" + title + "</title></head><body><h1>" + title + "</h1>\n");
-        foreach (JsonNode text in page["text"] as JsonArray ?? new JsonArray())
+        foreach (JsonNode text in page["_score_row"] != null ? ScoreHistory(page, asked) : page["text"] as JsonArray ?? new JsonArray())
         {
             sb.Append("<p>" + WebUtility.HtmlEncode(Fill((string)text, asked)) + "</p>\n");
         }
@@ -27,6 +28,15 @@ public partial class GameServer
                 + WebUtility.HtmlEncode(Fill((string)link["text"], asked)) + "</a></p>\n");
         }
         return sb.Append("</body></html>\n").ToString().Replace("{BASE}/", BaseUrl).Replace("{BASE}", BaseUrl.TrimEnd('/'));
+    }
+
+    // The room score this user gained with the room character asked for (charaid), newest first, each line as the
+    // page's _score_row writes it; the page's _none when there is none yet.
+    JsonArray ScoreHistory(JsonObject page, ReceivedRequest asked)
+    {
+        JsonNode[] rows = new Call(this, asked).User.MyRoomScoreHistory.Where(h => h["chara_id"].ToString() == asked.Param("charaid"))
+            .Select(h => (JsonNode)Regex.Replace((string)page["_score_row"], @"\{(\w+)\}", m => h[m.Groups[1].Value]?.ToString() ?? m.Value)).ToArray();
+        return new JsonArray(rows.Length > 0 ? rows : new[] { page["_none"].DeepClone() });
     }
 
     // The page request as the page reads it. The app opens the pages of its own web host with its session keys added

@@ -61,12 +61,15 @@ namespace Game.Tests
         {
             ToHome();
             CurrentUser().GstoryContinue["102"] = 10202;
+            CurrentUser().GstoryContinue["202"] = 20201;
             ToBookshelf();
-            Assert.Equal("Continue reading", Label("Controller/scrollPanel/StoryGrid/0000/ReadButton/Label"));
+            // The play-limited story (The Lighthouse Keeper) has no read button: its detail leads.
+            Assert.False(Shows("Controller/scrollPanel/StoryGrid/0000/ReadButton"));
+            Assert.Equal("Continue reading", Label("Controller/scrollPanel/StoryGrid/0001/ReadButton/Label"));
             int scripts = Requests("/api/get_script_api.php");
-            Do("tap Controller/scrollPanel/StoryGrid/0000/ReadButton");
+            Do("tap Controller/scrollPanel/StoryGrid/0001/ReadButton");
             Assert.True(Until(() => Requests("/api/get_script_api.php") > scripts));
-            Assert.Equal("10202", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
+            Assert.Equal("20201", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
         }
 
         [Fact]

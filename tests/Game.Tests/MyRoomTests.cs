@@ -60,6 +60,10 @@ namespace Game.Tests
             Do("wait 4");
             Assert.Equal("60/100", Label(Room + "/Info/Score/Label"));
             Assert.Equal("Taps left before a break: 2", Label(Room + "/Info/LimitTime/Touch/Label"));
+            // The score history lists the gain: what it was for and its points.
+            Do("tap " + Room + "/Info/Score/History");
+            Assert.True(Until(() => Object.FindObjectOfType<WebViewObject>() != null && Do("tree " + Object.FindObjectOfType<WebViewObject>().name).Contains("A touch in Mina's attic room: +40")));
+            Do("tap WebViewPopup(Clone)/CloseButton");
 
             TapChara();
             // Mina's closet items of level 2.

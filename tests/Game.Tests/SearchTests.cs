@@ -182,7 +182,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TitlePageListsEachCharactersStoriesOffersACouponAndGoesOnReading()
+        public void TitlePageListsEachCharactersStoriesAndGoesOnReading()
         {
             ToHome();
             UserState user;
@@ -213,15 +213,8 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("CharaIntroductionPopup(Clone)")));
             Do("tap CharaIntroductionPopup(Clone)/CloseButton");
 
-            // Unlocking asks the server for the story's coupons: with one, the coupon is offered first.
-            Assert.Equal("30 pt", Label(Main + "StoryGrid/000/ExchangeButton/Label"));
-            Assert.False(Shows(Main + "StoryGrid/000/ExchangeButton/SaleObject"));   // its price is not on sale
-            Do("tap " + Main + "StoryGrid/000/ExchangeButton");
-            Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
-            Assert.Equal("102", Server.ReceivedOn("/api/get_coupon_list_api.php").Last().Param("m_gstory_id"));
-            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
-            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
-            Do("tap GstoryExchangePopup(Clone)/CloseButton");
+            // A play-limited story offers no read or unlock button: its detail leads.
+            Assert.False(Shows(Main + "StoryGrid/000/ReadButton") || Shows(Main + "StoryGrid/000/ExchangeButton"));
 
             // Back on the top, "continue" starts the chapter the reading stopped at.
             Do("tap ControllPanel/Tabs/TopTab");
@@ -231,7 +224,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TitlePageFavouriteTurnsOnThenOffAndTheFirstTapShowsItsHelpPage()
+        public void TitlePageFavouriteTurnsOnThenOffAndUnlockingOffersACoupon()
         {
             ToSearchTab();
             Do("tap Search/_titleGrid/_titleBase(Clone)/_root/#Fantasy/Btn");
@@ -252,6 +245,18 @@ namespace Game.Tests
             // The flag sent is the state before the tap: off, then on.
             var sent = Server.ReceivedOn(FavouriteApi).Skip(before).Select(r => r.Param("favorite_flag") + "/" + r.Param("title_id")).ToArray();
             Assert.Equal(new[] { "0/2", "1/2" }, sent);
+
+            // Unlocking asks the server for the story's coupons: with one, the coupon is offered first.
+            const string Main = "MainContainer/";
+            Do("tap ControllPanel/Tabs/MainTab");
+            Do("tap " + Main + "CharaContainer/RightButton");
+            Assert.True(Until(() => Label(Main + "StoryGrid/000/Name") == "Orchard at Dusk"));
+            Assert.True(Shows(Main + "StoryGrid/000/ExchangeButton/SaleObject"));
+            Do("tap " + Main + "StoryGrid/000/ExchangeButton");
+            Assert.True(Until(() => Shows("GstoryExchangeCouponPopup(Clone)")));
+            Assert.Equal("202", Server.ReceivedOn("/api/get_coupon_list_api.php").Last().Param("m_gstory_id"));
+            Do("tap GstoryExchangeCouponPopup(Clone)/CloseButton");
+            Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"Orchard at Dusk\""));
         }
     }
 }

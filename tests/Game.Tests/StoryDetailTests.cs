@@ -371,7 +371,7 @@ namespace Game.Tests
         public void APlayLimitedChapterOpensEarlyForPointsAndTooFewOffersTheShop()
         {
             ToHome();
-            CurrentUser().PlayLimited.Add(102);
+            CurrentUser().PlayLimited[102] = System.DateTime.Now;
             CurrentUser().FreePoint = 5;
             OpenFromHome("02", "The Lighthouse Keeper");
             Assert.Equal("Read Chapter 2: The visitor", Label(Info + "Button2/Label"));
@@ -410,11 +410,25 @@ namespace Game.Tests
             Assert.Equal("Chapter 2: The visitor\n(Unlocked)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
         }
 
+        // A day after chapter 1 was read its wait is over: the next chapter plays from the detail without points.
+        [Fact]
+        public void APlayLimitedChapterOpensFreeOnceItsWaitIsOver()
+        {
+            ToHome();
+            CurrentUser().PlayLimited[102] = System.DateTime.Now.AddDays(-1);
+            OpenFromHome("02", "The Lighthouse Keeper");
+            Assert.EndsWith("Next chapter is open", Label(Info + "Button2/Remaining"));
+            Do("tap " + Detail + "StoryTab/StoryGrid/02");
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
+            Assert.Equal(55, CurrentUser().Points);
+        }
+
         [Fact]
         public void ReadingAPlayLimitedStoryFromTheStartResetsItsWait()
         {
             ToHome();
-            CurrentUser().PlayLimited.Add(102);
+            CurrentUser().PlayLimited[102] = System.DateTime.Now;
             OpenFromHome("02", "The Lighthouse Keeper");
             Do("tap " + Info + "Button1");
             Assert.Equal("[0e1438]" + Message.FirstRemind, Label("MessageSmallPopup(Clone)/Label"));
