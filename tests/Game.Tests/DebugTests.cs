@@ -48,9 +48,9 @@ namespace Game.Tests
             int hearts = int.Parse(Label("HeaderFooterPanel/header/HeartLabel"));
 
             Start(keepData: true, scene: "DebugPanelRe");
-            Do("tap Controller TapDebugButton");
-            Assert.True(Until(() => Label("Controller/baseInfo/BaseInfoLabelMonth") == "「月額非会員」"));
-            Assert.StartsWith("(デバッグ)", Label("Controller/baseInfo/BaseInfoLabelDebugUser"));
+            Do("tap Controller#2");
+            Assert.True(Until(() => Label(Re + "baseInfo/BaseInfoLabelMonth") == "「月額非会員」"));
+            Assert.StartsWith("(デバッグ)", Label(Re + "baseInfo/BaseInfoLabelDebugUser"));
             Do("tap " + Re + "MENULIST/001");
             Assert.Equal("500ポイント付与", Label(Re + "ADDITEM/000/Label"));
             Do("tap " + Re + "ADDITEM/000");
@@ -59,7 +59,7 @@ namespace Game.Tests
             Assert.True(Until(() => Sent("/api/debug_button_api.php", "debug_type", "2") == 2));
 
             // Becoming a member goes back to the top; Home then shows the new balances and the panel the membership.
-            Do("tap Controller/menuButton OnTapMenuButton");
+            Do("tap " + Re + "menuButton");
             Do("tap " + Re + "MENULIST/002");
             Assert.Equal("月額会員になる", Label(Re + "SWITCH/000/Label"));
             Do("tap " + Re + "SWITCH/000");
@@ -69,8 +69,8 @@ namespace Game.Tests
             Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") == (points + 500).ToString());
             Assert.Equal("HomeScene " + (points + 500), EngineHost.ActiveScene + " " + Label("HeaderFooterPanel/header/PointLabel"));
             Assert.Equal((hearts + 1000).ToString(), Label("HeaderFooterPanel/header/HeartLabel"));
-            Do("tap Controller TapDebugButton");
-            Assert.True(Until(() => Label("Controller/baseInfo/BaseInfoLabelMonth") == "「月額会員」"));
+            Do("tap Controller");   // Home has no root of that name: the panel's is the only one
+            Assert.True(Until(() => Label(Re + "baseInfo/BaseInfoLabelMonth") == "「月額会員」"));
             Do("tap " + Re + "MENULIST/002");
             Assert.Equal("月額非会員になる", Label(Re + "SWITCH/000/Label"));
         }
@@ -81,7 +81,7 @@ namespace Game.Tests
             UserState user = Installed();
             user.DebugUser = true;
             Start(keepData: true, scene: "DebugPanelRe");
-            Do("tap Controller TapDebugButton");
+            Do("tap Controller#2");
             Assert.True(Until(() => Shows(Re + "MENULIST/003")));
             Do("tap " + Re + "MENULIST/003");
             Assert.True(Until(() => Label(Re + "GACHAFULLOPEN/002/Label") != null));
@@ -90,7 +90,7 @@ namespace Game.Tests
             Do("tap " + Re + "GACHAFULLOPEN/001");
             Assert.True(Until(() => user.GachaPlays.ContainsKey(1) && user.GachaPlays[1] == 4));
 
-            Do("tap Controller/menuButton OnTapMenuButton");
+            Do("tap " + Re + "menuButton");
             Do("tap " + Re + "MENULIST/004");
             Assert.True(Until(() => Shows(Re + "GACHAFULLOPEN/002")));
             Do("tap " + Re + "GACHAFULLOPEN/002");
@@ -106,9 +106,9 @@ namespace Game.Tests
             UserState user = Installed();
             int points = user.Points;
             Start(keepData: true, scene: "DebugPanelRe");
-            Do("tap Controller TapDebugButton");
+            Do("tap Controller#2");
             Assert.True(Until(() => Shows(Re + "MENULIST/001")));
-            Assert.DoesNotContain("デバッグ", Label("Controller/baseInfo/BaseInfoLabelDebugUser"));
+            Assert.DoesNotContain("デバッグ", Label(Re + "baseInfo/BaseInfoLabelDebugUser"));
             Do("tap " + Re + "MENULIST/001");
             Assert.Equal("[0e1438]本番はデバッグユーザー\nでないと使えません。", Label("MessageSmallPopup(Clone)/Label"));
             Assert.False(Shows(Re + "ADDITEM"));
@@ -120,7 +120,7 @@ namespace Game.Tests
         {
             Installed();
             Start(keepData: true, scene: "DebugPanelRe");
-            Do("tap Controller TapDebugButton");
+            Do("tap Controller#2");
             Assert.True(Until(() => Shows(Re + "MENULIST/000")));
             Do("tap " + Re + "MENULIST/000");
             Assert.Equal("UIDリセット", Label(Re + "RESET/002/Label"));
@@ -140,20 +140,20 @@ namespace Game.Tests
         {
             Installed();
             Start(keepData: true, scene: "DebugPanel");
-            Do("tap Controller TapDebugButton");
-            Assert.True(Until(() => (Label("Controller/deviceInfo") ?? "").Contains("UID : " + GameServer.Decode(uid))));
-            Do("tap Controller OnTapPrefs");
-            Assert.True(Until(() => Label("Controller/deviceInfo").Contains("POLICY_VERSION : 1")));
+            Do("tap Controller#2");
+            Assert.True(Until(() => (Label("Controller/LabelPanel/ScrollView/deviceInfo") ?? "").Contains("UID : " + GameServer.Decode(uid))));
+            Do("tap Controller/background/Prefs");
+            Assert.True(Until(() => Label("Controller/LabelPanel/ScrollView/deviceInfo").Contains("POLICY_VERSION : 1")));
             // Adding items works only during play: the panel greys it out.
-            Assert.Contains("collider is off", Do("tap Controller/background/AddItem OnTapAddItem"));
+            Assert.Contains("collider is off", Do("tap Controller/background/AddItem"));
 
-            Do("tap Controller OnTapLocalPush");
-            Do("tap Controller OnTapLocalPushFive");
+            Do("tap Controller/background/LocalPush");
+            Do("tap Controller/LocalPanel/LocalPushFive");
             Assert.Equal(new[] { 95, 98, 99 }, Sdk.PushService.Reservations.Select(r => r.Id).Where(id => id >= 95 && id <= 99).OrderBy(id => id));
-            Do("tap Controller OnTapCancelLocalPush");
+            Do("tap Controller/LocalPanel/CancelLocalPush");
             Assert.DoesNotContain(Sdk.PushService.Reservations, r => r.Id >= 95 && r.Id <= 99);
 
-            Do("tap Controller OnTapSceneChange");
+            Do("tap Controller/background/SceneChange");
             Assert.Equal("MyPageScene", Label("Controller/ScenePanel/SceneButton_MyPageScene/SceneLabel"));
             Do("tap Controller/ScenePanel/SceneButton_HomeScene");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));

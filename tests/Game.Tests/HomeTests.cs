@@ -227,6 +227,7 @@ namespace Game.Tests
             // The beginner series opens with its effect, then its stamp card: day 1 stamped, 10 pt.
             Assert.True(Until(() => Shows("BeginnerLoginBonusEffectPopup(Clone)")));
             Assert.True(Until(() => Label("BeginnerLoginBonusPopup(Clone)/getPointHeartLabel") == "10pt"));
+            Assert.True(Shows("BeginnerLoginBonusPopup(Clone)/pointIcon"));
             Assert.Equal("Story ticket ×1", Label("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell3/itemLabel"));
             // Today's cell is stamped by its clip, whose end counts the header up from the balance before the bonus.
             Assert.True(Until(() => Shows("BeginnerLoginBonusPopup(Clone)/cellGrid/StampCell1/stampSprite")
@@ -277,6 +278,22 @@ namespace Game.Tests
             Assert.False(Shows("StoryTimeSalePopup(Clone)"));
             Assert.False(Shows("BeginnerLoginBonusPopup(Clone)") || Shows("LoginBonusPopup(Clone)") || Shows("BeginnerLoginBonusEffectPopup(Clone)"));
             Assert.Equal(90, user.FreePoint);
+        }
+
+        // A day of hearts shows the heart beside its gain, not the point icon: only points switch that on.
+        [Fact]
+        public void ABonusDayOfHeartsShowsTheHeartNotThePointIcon()
+        {
+            ToHome();
+            UserState user = CurrentUser();
+            user.SeriesLogins = 1;
+            NextDay(user);
+            Assert.True(Until(() => Label("BeginnerLoginBonusPopup(Clone)/getPointHeartLabel") == "×3"));
+            Assert.True(Shows("BeginnerLoginBonusPopup(Clone)/heartIcon"));
+            Assert.False(Shows("BeginnerLoginBonusPopup(Clone)/pointIcon"));
+            Do("tap BeginnerLoginBonusPopup(Clone)/okButton");
+            Assert.True(Until(() => Label("ComeBackBonusPopup(Clone)/getPointHeartLabel") == "×5"));
+            Assert.False(Shows("ComeBackBonusPopup(Clone)/pointIcon"));
         }
 
         [Fact]

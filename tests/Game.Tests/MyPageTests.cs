@@ -93,6 +93,10 @@ namespace Game.Tests
             Assert.Equal("[0e1438]Your support ID was copied.", Label(Popup + "/Label"));
             Assert.Equal(Label("HeightGrid/SupportId/Id"), UniClipboard.Text);
             Do("tap " + Popup + "/Buttons/CenterButton");
+            // The inquiry asks first, as it leaves for the browser.
+            Do("tap MiddleButton/Inquiry");
+            Assert.Equal("[0e1438]This opens your web browser. Continue?", Label(Popup + "/Label"));
+            Do("tap " + Popup + "/Buttons/RightButton");
 
             // A downloaded file stays when the clearing is declined, and goes when it is confirmed.
             string cached = Path.Combine(Application.temporaryCachePath, "Weekly", "story_101.png");
