@@ -5,7 +5,8 @@ using System.Collections.Generic;
 namespace Sdk
 {
     /// <summary>
-    /// Hands out one device token and records local notification reservations; nothing is shown.
+    /// Hands out one device token and records local notification reservations, printing each reservation and cancel
+    /// (there is no device to show them).
     /// </summary>
     public static class PushService
     {
@@ -39,13 +40,15 @@ namespace Sdk
         /// <summary>A reservation with the same id is replaced.</summary>
         public static void Reserve(int id, string message, int seconds, string subtitle, string title)
         {
-            Cancel(id);
+            reservations.RemoveAll(r => r.Id == id);
             reservations.Add(new Reservation { Id = id, Message = message, Seconds = seconds, Subtitle = subtitle, Title = title });
+            Console.WriteLine("[local push] reserved " + id + " in " + seconds + " s: " + message);
         }
 
         public static void Cancel(int id)
         {
             reservations.RemoveAll(r => r.Id == id);
+            Console.WriteLine("[local push] cancelled " + id);
         }
     }
 }

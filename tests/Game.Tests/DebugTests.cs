@@ -141,22 +141,25 @@ namespace Game.Tests
             Installed();
             Start(keepData: true, scene: "DebugPanel");
             Do("tap Controller#2");
-            Assert.True(Until(() => (Label("Controller/LabelPanel/ScrollView/deviceInfo") ?? "").Contains("UID : " + GameServer.Decode(uid))));
+            Assert.True(Until(() => (Label("Controller/background/LabelPanel/ScrollView/deviceInfo") ?? "").Contains("UID : " + GameServer.Decode(uid))));
             Do("tap Controller/background/Prefs");
-            Assert.True(Until(() => Label("Controller/LabelPanel/ScrollView/deviceInfo").Contains("POLICY_VERSION : 1")));
+            Assert.True(Until(() => Label("Controller/background/LabelPanel/ScrollView/deviceInfo").Contains("POLICY_VERSION : 1")));
             // Adding items works only during play: the panel greys it out.
             Assert.Contains("collider is off", Do("tap Controller/background/AddItem"));
 
             Do("tap Controller/background/LocalPush");
-            Do("tap Controller/LocalPanel/LocalPushFive");
+            Do("tap Controller/background/LocalPanel/LocalPushFive");
             Assert.Equal(new[] { 95, 98, 99 }, Sdk.PushService.Reservations.Select(r => r.Id).Where(id => id >= 95 && id <= 99).OrderBy(id => id));
-            Do("tap Controller/LocalPanel/CancelLocalPush");
+            Do("tap Controller/background/LocalPanel/CancelLocalPush");
             Assert.DoesNotContain(Sdk.PushService.Reservations, r => r.Id >= 95 && r.Id <= 99);
 
             Do("tap Controller/background/SceneChange");
-            Assert.Equal("MyPageScene", Label("Controller/ScenePanel/SceneButton_MyPageScene/SceneLabel"));
-            Do("tap Controller/ScenePanel/SceneButton_HomeScene");
+            Assert.Equal("MyPageScene", Label("Controller/background/ScenePanel/SceneButton_MyPageScene/SceneLabel"));
+            Do("tap Controller/background/ScenePanel/SceneButton_HomeScene");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+            // The panel, kept across scenes, is listed first now; closed, none of its pages is left.
+            Do("tap Controller");
+            Assert.DoesNotContain("SceneButton", Do("tree Controller"));
         }
 
         [Fact]
