@@ -876,7 +876,7 @@ public static class Message
     public static string UnlimitedTicketCountDown = "{0}:{1:00}:{2:00} left";
     public static string UnlimitedTicketFinishMessage = "New tickets are on sale in the shop.";
     public static string UnlimitedTicketTimeOverNotScriptMessage = "{1} ({0}) has run out.";
-    public static string UseCoinsDetailLabel = "Used {0} pt: {1}";
+    public static string UseCoinsDetailLabel = "{0} pt (you have {1} pt)";
     public static string UseCoinsSaleDetailLabel = "Sale prices do not apply to gifts.";
     public static string UseCoinsSubjectLabel = "Points to use";
     public static string UseTicketAndReadButton = "Use the ticket and read";

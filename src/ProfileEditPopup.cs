@@ -739,13 +739,13 @@ public class ProfileEditPopup : MonoBehaviour
         //  OnClickされたオブジェクトを引数に渡すため、parametersに自身のGameObject追加
         onClickAcquiredButton.parameters[0].value = mAcquiredButton;
         onClickAcquiredButton.parameters[1].value = mUnacquiredButton;
-        mAcquiredButton.GetComponent<UIEventTrigger>().onClick.Add(onClickAcquiredButton);
+        EventDelegate.Set(mAcquiredButton.GetComponent<UIEventTrigger>().onClick, onClickAcquiredButton);
         // 未獲得タブボタンイベント
         var onClickUnAcquiredButton = new EventDelegate(this, "OnUnAcquiredButton");
         //  OnClickされたオブジェクトを引数に渡すため、parametersに自身のGameObject追加
         onClickUnAcquiredButton.parameters[0].value = mAcquiredButton;
         onClickUnAcquiredButton.parameters[1].value = mUnacquiredButton;
-        mUnacquiredButton.GetComponent<UIEventTrigger>().onClick.Add(onClickUnAcquiredButton);
+        EventDelegate.Set(mUnacquiredButton.GetComponent<UIEventTrigger>().onClick, onClickUnAcquiredButton);
 
         // プルダウンメニューボタン
         IconPullDown = selectImagePopup.transform.Find("SortPullDown").gameObject;
@@ -753,7 +753,7 @@ public class ProfileEditPopup : MonoBehaviour
         IconPullDownLabel.text = Message.IconTitleSort;
         // プルダウンメニューボタンイベント
         var onClickIconPullDown = new EventDelegate(this, "OnTapPullDown");
-        IconPullDown.GetComponent<UIEventTrigger>().onClick.Add(onClickIconPullDown);
+        EventDelegate.Set(IconPullDown.GetComponent<UIEventTrigger>().onClick, onClickIconPullDown);
 
         // アイコン売場の新規バッジ表示
         if (HomeDao.ProfileImageBallonFlag == 1)

@@ -1881,8 +1881,9 @@ public class StoryDetailPopup : MonoBehaviour
             storyEvent.parameters[1].value = chapterInfo.ChapterStoryType;
             createEpisodeButton.GetComponent<UIEventTrigger>().onClick.Add(storyEvent);
             // The first displayed chapter's scenario also becomes button1's action. In this branch
-            // every chapter starts directly, so that is the first chapter shown.
-            if (!hasSetFreeChapter)
+            // every chapter starts directly, so that is the first chapter shown. A bundle leaves
+            // button1 with the bundle handler from SetInformationPanel.
+            if (!hasSetFreeChapter && (StoryDetailDao.StoryBundleInfoDto == null || StoryDetailDao.StoryBundleInfoDto.BundleId == 0))
             {
                 hasSetFreeChapter = true;
                 Transform button1 = informationPanel.Find("Button1");

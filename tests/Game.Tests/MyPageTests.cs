@@ -173,7 +173,10 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
             Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
             Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003403")));
+            // The list opened again by the purchase builds one grid on a tab's tap, each icon once.
             Do("tap " + Edit + "selectImagePopup/SelectTab/AcquiredButton");
+            EngineHost.RunSeconds(1f);
+            Assert.False(Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid#2"));
             Do("tap " + Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003403/ImageTexture");
             Do("tap " + Edit + "selectImagePopup/ButtonSelect");
             EngineHost.RunSeconds(1f);

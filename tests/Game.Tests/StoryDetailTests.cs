@@ -307,7 +307,7 @@ namespace Game.Tests
 
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
             Do("tap " + gift + "Gift/Button");
-            Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 30 pt: 55"));
+            Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "30 pt (you have 55 pt)"));
             Assert.Equal("Lanterns over Harbor Street: The Lighthouse Keeper", Label(gift + "Confirm/GiftStory/Detail"));
             Assert.False(Shows(gift + "Confirm/UseCoins/Exception"));   // not on sale: no sale note
             Do("tap " + gift + "Confirm/Button");
@@ -324,7 +324,7 @@ namespace Game.Tests
             Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
             Do("type " + gift + "Gift/SupportIdInput/LabelSupportId " + friendId);
             Do("tap " + gift + "Gift/Button");
-            Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "Used 60 pt: 60"));
+            Assert.True(Until(() => Label(gift + "Confirm/UseCoins/Detail") == "60 pt (you have 60 pt)"));
             Assert.True(Shows(gift + "Confirm/UseCoins/Exception"));
             Do("tap " + gift + "Confirm/Button");
             Assert.True(Until(() => Label("GiftCompletePopup(Clone)/Label") == "Your gift has been sent."));
@@ -457,6 +457,15 @@ namespace Game.Tests
             Do("tap BeginnerTicketUsePopup(Clone)/verticalPanel/UseButton");
             Assert.True(Until(() => !Shows("CouponStoryListPopup(Clone)") && Label(Detail + "StoryTab/StoryGrid/02/Label") == "Chapter 2: The door\n(Free chapter)"));
             Assert.Equal("904", LastParam("/api/post_exchange_item_api.php", "ticket_m_get_item_id"));
+            // Button 1 still offers the bundle, and opens it alone.
+            int scripts = Requests("/api/get_script_api.php");
+            Assert.Equal(Message.StoryBundle, Label(Info + "Button1/Label"));
+            Do("tap " + Info + "Button1");
+            Assert.True(Until(() => Shows("BundleDetailPopup(Clone)/CloseButton")));
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(("HomeScene", scripts), (EngineHost.ActiveScene, Requests("/api/get_script_api.php")));
+            Do("tap BundleDetailPopup(Clone)/CloseButton");
+            OpenFromHome("04", "Orchard at Dusk");
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             Assert.True(Until(() => Requests("/api/get_script_api.php") > 0 && LastParam("/api/get_script_api.php", "scenario_id") == "20202"));
             Assert.Equal(55, CurrentUser().Points);
