@@ -310,8 +310,8 @@ namespace Game.Tests
             Assert.Equal("102", LastParam("/api/story_rating_regist_api.php", "m_gstory_id"));
         }
 
-        // Normal mode: a choice first goes to story_choice_answer_api, which takes its hearts; without
-        // enough hearts the selector stays, with them the choice goes through to its sheet.
+        // Normal mode: a choice first goes to story_choice_answer_api, which takes the hearts its script prices it at;
+        // without enough hearts the selector stays, and a free choice goes through to its sheet for nothing.
         [Fact]
         public void NormalStoryChoicePaysThroughTheChoiceApi()
         {
@@ -323,18 +323,16 @@ namespace Game.Tests
             Assert.Equal("\"There are no doors in an orchard.\"", Label("Controller/_ChoiceRoot/Choice1"));
 
             UserState user = CurrentUser();
-            int hearts = user.Hearts;
             user.FreeHeart = 2;
             user.ChargeHeart = 0;
-            Do("tap Controller/_ChoiceRoot/Choice1");
-            Assert.True(Until(() => Requests("/api/story_choice_answer_api.php") > 0 && Shows("Controller/_ChoiceRoot/Choice1")));
-            Assert.Equal("2", LastParam("/api/story_choice_answer_api.php", "choice_answer"));
+            Do("tap Controller/_ChoiceRoot/Choice0");
+            Assert.True(Until(() => Requests("/api/story_choice_answer_api.php") > 0 && Shows("Controller/_ChoiceRoot/Choice0")));
+            Assert.Equal("1", LastParam("/api/story_choice_answer_api.php", "choice_answer"));
             Assert.Equal(2, user.Hearts);
 
-            user.FreeHeart = hearts;
             Do("tap Controller/_ChoiceRoot/Choice1");
             Assert.True(Until(() => Label("Controller/_TextLabel") == "\"Then I'll look until I find one.\""));
-            Assert.Equal(hearts - 3, user.Hearts);
+            Assert.Equal(2, user.Hearts);
             Assert.Equal("1", LastParam("/api/story_choice_answer_api.php", "sheet_id"));
 
             Do("tap Controller/_TapArea");

@@ -122,8 +122,13 @@ namespace Game.Tests
             Do("wait 1");
             Assert.False(Shows("StoryDetailPopup(Clone)"));
 
+            // The chat story plays in the chat reader, once the reader's name is given.
             Do("tap ReadTheFirstNight");
-            Assert.True(Until(() => EngineHost.ActiveScene.StartsWith("StoryScene") && Requests("/api/get_script_api.php") > 0));
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Do("wait 1");
+            Do("tap NameInputPopup(Clone)/ButtonSample");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode"));
             Assert.Equal("10101", Server.ReceivedOn("/api/get_script_api.php").Last().Param("scenario_id"));
         }
 
@@ -138,6 +143,7 @@ namespace Game.Tests
             Do("tap ReadingTicket");
             Assert.True(Until(() => Label(Coupon + "ticketContainer/NextStoryContainer/StoryLabel") == "The Lighthouse Keeper"));
             Assert.Equal("Beginner reading ticket", Label(Coupon + "commonObj/Name"));
+            Assert.Equal("Valid for 3 h 0 min once used", Label(Coupon + "commonObj/Caption/LimitTime"));
             Do("tap " + Coupon + "closeButton");
             Assert.True(Until(() => !Shows("CouponDetailPopup(Clone)")));
 

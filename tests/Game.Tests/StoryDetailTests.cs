@@ -398,7 +398,8 @@ namespace Game.Tests
             Assert.Equal("1022", LastParam("/api/post_play_limit_release_api.php", "chapter_id"));
             Assert.Equal(45, CurrentUser().Points);
 
-            // Issue 42: the next visit lists the chapter paid for as unlocked, not priced again.
+            // Issue 42: the next visit lists the chapter paid for as unlocked, not priced again; with every chapter open
+            // nothing is offered for sale.
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Do("wait 1");
             Do("tap NameInputPopup(Clone)/ButtonSample");
@@ -408,6 +409,7 @@ namespace Game.Tests
             Do("tap Controller/_panel/_YesButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label(Info + "StoryLabel") == "The Lighthouse Keeper"));
             Assert.Equal("Chapter 2: The visitor\n(Unlocked)", Label(Detail + "StoryTab/StoryGrid/02/Label"));
+            Assert.Equal("Continue reading", Label(Info + "Button2/Label"));
         }
 
         // A day after chapter 1 was read its wait is over: the next chapter plays from the detail without points.
@@ -418,6 +420,7 @@ namespace Game.Tests
             CurrentUser().PlayLimited[102] = System.DateTime.Now.AddDays(-1);
             OpenFromHome("02", "The Lighthouse Keeper");
             Assert.EndsWith("Next chapter is open", Label(Info + "Button2/Remaining"));
+            Assert.Equal("Download the story", Label(Info + "Button3/Label"));   // every chapter open: nothing to buy
             Do("tap " + Detail + "StoryTab/StoryGrid/02");
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Assert.Equal("10202", LastParam("/api/get_script_api.php", "scenario_id"));
