@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
+using System.Xml.Linq;
 
 /// <summary>One request as the server received it (for tests).</summary>
 public class ReceivedRequest
@@ -67,6 +68,7 @@ public partial class GameServer : IDisposable
 
     readonly Dictionary<string, JsonNode> files = new Dictionary<string, JsonNode>();
     readonly Dictionary<string, byte[]> scripts = new Dictionary<string, byte[]>();
+    readonly Dictionary<string, XDocument> storyXml = new Dictionary<string, XDocument>();   // the scripts' XML, read for the choices' prices
     readonly Dictionary<string, Func<Call, JsonNode>> handlers = new Dictionary<string, Func<Call, JsonNode>>();
     readonly object sync = new object();
     HttpListener listener;
@@ -143,6 +145,7 @@ public partial class GameServer : IDisposable
     {
         files.Clear();
         scripts.Clear();
+        storyXml.Clear();
         if (!Directory.Exists(DataDir))
         {
             throw new DirectoryNotFoundException("server data folder not found: " + DataDir);
@@ -166,7 +169,9 @@ public partial class GameServer : IDisposable
             foreach (string file in Directory.GetFiles(storyDir, "*.xml"))
             {
                 string id = Path.GetFileNameWithoutExtension(file);
-                scripts[id] = ScriptPackage.Build(id, File.ReadAllText(file));
+                string xml = File.ReadAllText(file);
+                scripts[id] = ScriptPackage.Build(id, xml);
+                storyXml[id] = XDocument.Parse(xml);
             }
         }
         BuildDlcList();
