@@ -7,6 +7,7 @@ using UnityEngine;
 /// Show puts a new popup on top, Close removes the top one and then runs its close callback.
 /// Once a close callback has shown a popup, that popup is the one to see: the other closes of the
 /// same callback chain (e.g. the caller closing its own popup again) leave the stack as it is.
+/// A popup that another covers fades out, and comes back once it is on top again.
 /// </summary>
 public class PopupPanel : MonoBehaviour
 {
@@ -16,7 +17,8 @@ public class PopupPanel : MonoBehaviour
     private const int PANEL_DEPTH = 1000;
 
     /// <summary>
-    /// How long a closed popup stays before it is destroyed (its close animation), in seconds.
+    /// How long a closed popup stays before it is destroyed (its close animation), and how long a
+    /// covered popup takes to fade out or back, in seconds.
     /// </summary>
     private const float CLOSE_SECONDS = 0.25f;
 
@@ -27,6 +29,8 @@ public class PopupPanel : MonoBehaviour
     {
         public GameObject popup;
         public Action close;
+        public TweenAlpha fade;
+        public bool covered;
     }
 
     private List<PopupData> popupList = new List<PopupData>();
@@ -61,6 +65,7 @@ public class PopupPanel : MonoBehaviour
         data.close = close;
         popupList.Add(data);
         shownByClose |= closeDepth > 0;
+        Cover();
         return popup;
     }
 
@@ -80,11 +85,7 @@ public class PopupPanel : MonoBehaviour
         PopupData data = popupList[popupList.Count - 1];
         popupList.RemoveAt(popupList.Count - 1);
         // It fades out over that time, so what follows its alpha (the web view drawn over the UI) hides with it.
-        TweenAlpha fade = data.popup.AddComponent<TweenAlpha>();
-        fade.from = 1f;
-        fade.to = 0f;
-        fade.duration = CLOSE_SECONDS;
-        fade.PlayForward();
+        Fade(data, true);
         Destroy(data.popup, CLOSE_SECONDS);
         if (data.close != null)
         {
@@ -99,5 +100,37 @@ public class PopupPanel : MonoBehaviour
                 shownByClose &= closeDepth > 0;
             }
         }
+        Cover();
+    }
+
+    /// <summary>
+    /// Fades out each popup that another covers, and brings back the one on top.
+    /// </summary>
+    private void Cover()
+    {
+        for (int i = 0; i < popupList.Count; i++)
+        {
+            bool covered = i < popupList.Count - 1;
+            if (popupList[i].covered != covered)
+            {
+                Fade(popupList[i], covered);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Fades the popup out, or back from where its fade has got to.
+    /// </summary>
+    private void Fade(PopupData data, bool outward)
+    {
+        if (data.fade == null)
+        {
+            data.fade = data.popup.AddComponent<TweenAlpha>();
+            data.fade.from = 1f;
+            data.fade.to = 0f;
+            data.fade.duration = CLOSE_SECONDS;
+        }
+        data.covered = outward;
+        data.fade.Play(outward);
     }
 }

@@ -108,7 +108,10 @@ namespace Game.Tests
             OpenFeaturePage();
             Do("tap OrchardAtDusk");
             Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Orchard at Dusk"));
+            // The page, drawn over the whole UI, hides under the popup its link opened, and comes back when that closes.
+            Assert.False(Shows("PopularStories"));
             Do("tap StoryDetailPopup(Clone)/CloseButton");
+            Assert.True(Until(() => Shows("PopularStories")));
             Do("tap PopularStories");
             Assert.True(Until(() => Label("SeeMorePopup(Clone)/ScrollPanel/Table/Story/StoryGrid/3/Story") == "Orchard at Dusk"));
             Do("tap SeeMorePopup(Clone)/CloseButton");
