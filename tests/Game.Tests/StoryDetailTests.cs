@@ -158,6 +158,21 @@ namespace Game.Tests
             Do("tap " + Info + "Button2");
             Assert.True(Until(() => Label("GstoryExchangePopup(Clone)/StoryTitleLabel") == "\"The Lighthouse Keeper\""));
             Assert.False(Shows("GstoryExchangeCouponPopup(Clone)"));
+
+            // Nor does the campaign page's coupon link at the next start (which loads the campaigns): its popup closes.
+            CurrentUser().SetTutorial(0, 1, 1);   // past the first-run tutorial
+            Start(keepData: true);
+            Do("tap TransferPopup(Clone)/CloseButton");   // a buyer is reminded of the transfer, then of the birthday
+            Do("tap PopupPanel/WebViewPopup(Clone)/CloseButton");
+            Do("tap Controller/BackgroundPanel");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
+            CloseHomePopups();
+            Tap("HeaderFooterPanel/footer/MypageButton");
+            Tap("ScrollPanel/BlockButton/SideGrid/Campaign");
+            Tap("CampaignListPopup(Clone)/campaignPanel/TitleGrid/1/Button");
+            Tap("CampaignPopup(Clone)/scrollPanel/CampaignGrid/1");
+            Tap("HalfPriceCoupon");
+            Assert.False(Shows("CouponDetailPopup(Clone)"));
         }
 
         [Fact]
