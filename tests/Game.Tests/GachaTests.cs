@@ -113,6 +113,17 @@ namespace Game.Tests
             Assert.Equal("[0e1438]You need 5 hearts but have 0.", Label("MessageSmallPopup(Clone)/Label"));
             Assert.False(Shows("GachaPlayExchangePopup(Clone)"));
             Assert.Equal(plays, Requests("/api/gacha_play_api.php"));
+
+            // The coat drawn is owned in Juniper's closet (her room chosen and visited, as the server keeps it).
+            CurrentUser().MyRoomCharaId = 21;
+            CurrentUser().MyRoomVisited.Add(21);
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Tap("HeaderFooterPanel/footer/HomeButton");
+            CloseHomePopups();
+            Do("tap HeaderFooterPanel/footer/VipButton");
+            Assert.True(Until(() => Label(Room + "/Info/Name/Label") == "Juniper Holt"));
+            Do("tap " + Room + "/ClosetBotton");
+            Assert.True(Until(() => Label("MyRoomClosetPopup(Clone)/PossessionNumber") == "2 / 3"));
         }
 
         [Fact]
