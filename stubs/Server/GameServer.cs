@@ -496,7 +496,7 @@ public partial class GameServer : IDisposable
         return f;
     }
 
-    /// <summary>Throws the error forced on this call's path, or 1004 for a deleted account's game API calls.</summary>
+    /// <summary>Throws the error forced on this call's path, 1004 for a deleted account's game API calls, or 1003 for another device's token.</summary>
     void CheckForcedError(Call call)
     {
         Forced f = TakeForced(forcedErrors, call.Path);
@@ -519,6 +519,14 @@ public partial class GameServer : IDisposable
         if (u != null && u.Deleted && call.Path.StartsWith("/api/") && call.Path != "/api/get_user_restore_info_api.php" && call.Path != "/api/user_restore_api.php")
         {
             throw new ApiErrorException(1004, "");
+        }
+        // An install token that is not the user's current one comes from a device the account has moved away from
+        // (user_transfer_api renews it): 1003. An uid this server did not issue takes the token it first comes with.
+        string token = call.Param("install_token");
+        if (u == null && !string.IsNullOrEmpty(token) && !string.IsNullOrEmpty(call.Param("dlap_uid"))) call.User.InstallToken = token;
+        if (u != null && !string.IsNullOrEmpty(token) && token != u.InstallToken)
+        {
+            throw new ApiErrorException(1003, "");
         }
     }
 

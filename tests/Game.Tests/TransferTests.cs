@@ -71,6 +71,7 @@ namespace Game.Tests
             Assert.Equal("story42", Server.FindUser(first).PrivateCode);
 
             // A new install on another device takes the account over with that id and password.
+            string oldDevice = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             Start();
             AgreeToTerms();
             string second = TopUid();
@@ -80,6 +81,14 @@ namespace Game.Tests
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && TopUid() == first));
             Assert.Equal("story42", Server.ReceivedOn("/user_transfer_api.php")[^1].Param("private_code"));
+            // The new device goes on to Home; the old one's next start is told the account has moved.
+            Assert.True(Until(() => Shows("PolicyAgreePopup(Clone)")));
+            AgreeToTerms();
+            Do("tap Controller/BackgroundPanel");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Label("HeaderFooterPanel/header/PointLabel") != null));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDevice);
+            Start(keepData: true);
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]" + Message.ApiErrorTransferred));
         }
 
         [Fact]
