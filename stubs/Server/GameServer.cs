@@ -521,9 +521,8 @@ public partial class GameServer : IDisposable
             throw new ApiErrorException(1004, "");
         }
         // An install token that is not the user's current one comes from a device the account has moved away from
-        // (user_transfer_api renews it): 1003. An uid this server did not issue takes the token it first comes with.
+        // (user_transfer_api renews it): 1003.
         string token = call.Param("install_token");
-        if (u == null && !string.IsNullOrEmpty(token) && !string.IsNullOrEmpty(call.Param("dlap_uid"))) call.User.InstallToken = token;
         if (u != null && !string.IsNullOrEmpty(token) && token != u.InstallToken)
         {
             throw new ApiErrorException(1003, "");
@@ -602,7 +601,7 @@ public partial class GameServer : IDisposable
 
     // ---------------------------------------------------------------- users
 
-    internal UserState UserFor(string uid)
+    internal UserState UserFor(string uid, string installToken)
     {
         if (string.IsNullOrEmpty(uid))
         {
@@ -611,8 +610,13 @@ public partial class GameServer : IDisposable
         UserState u;
         if (!Users.TryGetValue(uid, out u))
         {
-            // An uid this server did not issue (e.g. after a restart) gets a fresh account under that uid.
+            // An uid this server did not issue (e.g. after a restart) gets a fresh account under that uid, with the
+            // install token its device sends.
             u = NewUser(uid);
+            if (!string.IsNullOrEmpty(installToken))
+            {
+                u.InstallToken = installToken;
+            }
         }
         return u;
     }
@@ -687,7 +691,7 @@ public partial class GameServer : IDisposable
             {
                 if (user == null)
                 {
-                    user = Server.UserFor(Param("dlap_uid") ?? Param("uid"));
+                    user = Server.UserFor(Param("dlap_uid") ?? Param("uid"), Param("install_token"));
                 }
                 return user;
             }
