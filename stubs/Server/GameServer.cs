@@ -623,19 +623,20 @@ public partial class GameServer : IDisposable
 
     internal UserState NewUser(string uid = null)
     {
-        int id = ++nextUserId;
+        int id;
         if (uid == null)
         {
+            id = ++nextUserId;
             uid = Encode(id.ToString());
+        }
+        else if (int.TryParse(Decode(uid), out id))
+        {
+            // keep the id the client's uid encodes when it decodes to a number; new ids go on past it
+            nextUserId = Math.Max(nextUserId, id);
         }
         else
         {
-            // keep the id the client's uid encodes when it decodes to a number
-            int decoded;
-            if (int.TryParse(Decode(uid), out decoded))
-            {
-                id = decoded;
-            }
+            id = ++nextUserId;
         }
         UserState u = new UserState(id, uid, DataFile("common/common_user_data") as JsonObject ?? new JsonObject());
         Users[uid] = u;

@@ -47,7 +47,9 @@ public class UserState
     public int VoteTickets;
     public List<int> VotedCharas = new List<int>();     // vote chara ids, the latest vote first
     public int MemberStoryTickets;
-    public int RouletteRemaining = 3;
+    public const int RouletteSpinsADay = 3;
+    public int RouletteRemaining = RouletteSpinsADay;
+    public string RouletteDay;           // the day of RouletteRemaining: on the next, the day's spins come back
     public List<JsonObject> Gifts;       // the gift box (stock_receive_api), from the data file on first use
     public List<JsonObject> PendingRewards = new List<JsonObject>();   // coupons got, sent as get_reward_data at the next launch (user_api)
     public int DailyFreeExchanges;
@@ -163,6 +165,18 @@ public class UserState
         FreeHeart += heart;
         if (point > 0) PointHistory.Insert(0, new JsonObject { ["type"] = 0, ["data"] = 0, ["free_point"] = point, ["charge_point"] = 0, ["date"] = GameServer.Now(), ["name"] = what });
         if (heart > 0) HeartHistory.Insert(0, new JsonObject { ["type"] = 0, ["data"] = 0, ["heart_number"] = heart, ["charge_heart"] = 0, ["date"] = GameServer.Now(), ["name"] = what });
+    }
+
+    /// <summary>The roulette spins left today: a new day gives the day's spins again.</summary>
+    public int RouletteLeft()
+    {
+        string today = DateTime.Now.ToString("yyyy-MM-dd");
+        if (RouletteDay != today)
+        {
+            RouletteDay = today;
+            RouletteRemaining = RouletteSpinsADay;
+        }
+        return RouletteRemaining;
     }
 
     /// <summary>A reading ticket of HOURS from now (status 1, in use), as the shop's unlimited tickets give.</summary>
@@ -304,7 +318,7 @@ public class UserState
         d["enable_subscription"] = subs;
         d["subscription_continued_months"] = SubscriptionMonths;
         d["new_subscription_continued_months"] = NewSubscriptionMonths;
-        d["roulette_remaining_count"] = RouletteRemaining;
+        d["roulette_remaining_count"] = RouletteLeft();
         d["member_story_ticket"] = MemberStoryTickets;
         // A reading ticket (or beginner ticket) past its limit_time has run out (status 2): the client tells the user
         // at Home's start. It is reported until the user has been told (ForgetToldTickets); then null, as for no ticket.

@@ -248,6 +248,70 @@ namespace Game.Tests
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Saved."));
         }
 
+        // A prize's "Open the closet" opens its character's closet once her room is unlocked, and tells her locked
+        // before; a comment set drawn is owned in its character's closet.
+        [Fact]
+        public void APrizeOpensItsCharactersClosetOnceHerRoomIsUnlocked()
+        {
+            ToEventList();
+            FreeDrawThenTop();
+            Do("tap " + Top + "SubGachaTexture");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Draw();
+            Assert.Equal("Festival coat", Label("Controller/effectController/itemGrid/00/Label"));
+            BackToTopPastTheBonusChance();
+            Do("tap " + Top + "SubGachaTexture");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Draw();
+            Assert.True(Until(() => Label("Controller/effectController/itemGrid/00/Label") == "Festival lines"));
+            Do("tap Controller/effectController/itemGrid/00");
+            Do("tap " + Detail + "GoButton");
+            const string Lines = "MyRoomClosetPopup(Clone)/ScrollPanel/CommentPackContainer/Table/Grid/00002/";
+            Assert.True(Until(() => Label(Lines + "ItemName") == "Festival lines"));
+            Assert.False(Shows(Lines + "NoLabel"));
+            Do("tap MyRoomClosetPopup(Clone)/CloseButton");
+            Do("tap " + Detail + "CloseButton");
+
+            // Juniper's coat in the prize list: locked, then unlocked with the room key from the notice.
+            BackToTopPastTheBonusChance();
+            OpenCoat();
+            Assert.Equal("Juniper Holt is locked", Label("GachaItemDetailNoticePopup(Clone)/Header"));
+            Do("tap GachaItemDetailNoticePopup(Clone)/OpenButton");
+            Assert.True(Until(() => Shows("MyRoomCharaListPopup(Clone)/mItemGrid/001")));
+            Do("tap MyRoomCharaListPopup(Clone)/mItemGrid/001");
+            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton");
+            Assert.True(Until(() => Shows("MyRoomCharaReleaseSuccessPopup(Clone)/CloseButton")));
+            Do("tap MyRoomCharaReleaseSuccessPopup(Clone)/CloseButton");
+            Do("tap MyRoomCharaListPopup(Clone)/CloseButton");
+            Do("tap GachaItemDetailNoticePopup(Clone)/CloseButton");
+            Do("tap " + Detail + "CloseButton");
+            Do("tap Controller/EventTopButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows("Controller/infoItemComplete/GetItemList")));
+            OpenCoat();
+            Assert.True(Until(() => Label("MyRoomClosetPopup(Clone)/ScrollPanel/DressContainer/Table/Grid/00002/ItemName") == "Festival coat"));
+            Assert.False(Shows("GachaItemDetailNoticePopup(Clone)"));
+        }
+
+        // The result's way back to the event's top, the paid draw's bonus chance turned down.
+        static void BackToTopPastTheBonusChance()
+        {
+            Do("tap Controller/eventTopButtonObject");
+            Assert.True(Until(() => Shows("MyRoomBonusChancePopup(Clone)")));
+            Do("tap MyRoomBonusChancePopup(Clone)/CancelButton");
+            Do("tap MessageSmallPopup(Clone)/Buttons/RightButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventTopScene" && Shows(Top + "SubGachaTexture/GachaCaption")));
+        }
+
+        // From the event's top: the prize list, the coat's detail, its "Open the closet".
+        static void OpenCoat()
+        {
+            Do("tap Controller/infoItemComplete/GetItemList");
+            Assert.True(Until(() => EngineHost.ActiveScene == "GachaEventItemListScene" && Label("Controller/scrollPanel/Grid/002/ItemName") == "Festival coat"));
+            Do("tap Controller/scrollPanel/Grid/002");
+            Do("tap " + Detail + "GoButton");
+            EngineHost.RunSeconds(2f);
+        }
+
         // Issue 21: after a draw paid with hearts, a non-member is offered My Room's bonus chance; turning it down
         // is asked once more, then sent, and the event's top follows.
         [Fact]

@@ -158,7 +158,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithNoSpinsLeftTheRouletteOffersNoVideo()
+        public void WithNoSpinsLeftTheRouletteOffersNoVideoUntilTheNextDay()
         {
             ToHome();
             lock (Server.Received)
@@ -176,6 +176,13 @@ namespace Game.Tests
             int plays = Requests("/api/reward_play_api.php");
             Assert.StartsWith("no active object", Do("tap RoulettePopup(Clone)/RouletteContainer/Button/ButtonViewing"));
             Assert.Equal(plays, Requests("/api/reward_play_api.php"));
+
+            // A day later, the day's spins are back.
+            Do("tap RoulettePopup(Clone)/RouletteContainer/CloseButton");
+            Do("tap ChallengePopup(Clone)/CloseButton");
+            CurrentUser().RouletteDay = System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
+            Tap("HeaderFooterPanel/footer/ChallengeButton");
+            Assert.True(Until(() => Label(Menu + "ControllePanel/RewardButton/Label") == string.Format(Message.ChallengeRewardRemaining, 3)));
         }
 
         [Fact]

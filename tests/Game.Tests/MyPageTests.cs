@@ -173,12 +173,11 @@ namespace Game.Tests
             Assert.True(Until(() => Shows("ExchangePopup(Clone)/MessageContainer/CloseButton")));
             Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
             Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003403")));
-            // The "Not owned" row left up (the first commit keeps it) does not sell the icon again.
+            // The "Not owned" row left up (the first commit keeps it) does not sell the icon again: it is already exchanged.
             Do("tap " + Edit + "selectImagePopup/ScrollPanel/UnAcquired/Grid/003403/Price");
             Do("tap IconItemExchangePopup(Clone)/exchangeButton");
-            Assert.True(Until(() => Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton")));
-            Do("tap ExchangePopup(Clone)/ExchangeContainer/ExchangeButton");
-            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == Message.ExchangeFailed));
+            Assert.True(Until(() => Label("ExchangePopup(Clone)/MessageContainer/MessageLabel") == Message.ExchangeExchanged));
+            Assert.False(Shows("ExchangePopup(Clone)/ExchangeContainer/ExchangeButton"));
             Assert.Equal(35, Me().Points);
             Do("tap ExchangePopup(Clone)/MessageContainer/CloseButton");
             // The list opened again by the purchase builds one grid on a tab's tap, each icon once.

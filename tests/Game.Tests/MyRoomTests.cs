@@ -262,6 +262,29 @@ namespace Game.Tests
             Assert.True(Shows(Room + "/HistoryBotton/PlayIcon"));
         }
 
+        // Theo, unlocked with the key and made the room character, has a closet of his own.
+        [Fact]
+        public void EachRoomCharacterHasHisOwnCloset()
+        {
+            ToMyRoom();
+            Do("tap " + Room + "/CharaChangeBotton");
+            Do("wait 1");
+            const string list = "MyRoomCharaListPopup(Clone)/mItemGrid/";
+            Do("tap " + list + "002");
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Do("tap MyRoomCharaReleasePopup(Clone)/UseButton");
+            Assert.True(Until(() => Shows("MyRoomCharaReleaseSuccessPopup(Clone)/CloseButton")));
+            Do("tap MyRoomCharaReleaseSuccessPopup(Clone)/CloseButton");
+            Do("wait 1");
+            Do("tap " + list + "002");
+            Do("tap MyRoomCharaListPopup(Clone)/CharaChangeButton/Button");
+            Do("tap MessageSmallPopup(Clone)/Buttons/LeftButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "MyRoomScene" && Label(Room + "/Info/Name/Label") == "Theo Varga"));
+            Do("tap " + Room + "/ClosetBotton");
+            Assert.True(Until(() => Label("MyRoomClosetPopup(Clone)/ScrollPanel/DressContainer/Table/Grid/00000/ItemName") == "Keeper's oilskin"));
+            Assert.True(Until(() => Label("MyRoomClosetPopup(Clone)/PossessionNumber") == "1 / 1"));
+        }
+
         [Fact]
         public void TheClosetChangesTheBackgroundAndTheNoticesAreSet()
         {

@@ -91,6 +91,28 @@ namespace Game.Tests
             Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]" + Message.ApiErrorTransferred));
         }
 
+        // After a server restart, a device that an earlier run registered keeps its ID, and a new install gets one of its own.
+        [Fact]
+        public void AnInstallFromBeforeARestartKeepsItsIdBesideANewInstall()
+        {
+            Start();
+            AgreeToTerms();
+            // This device's ID as an earlier run of the server issued it, past the next one this run would give.
+            string earlier = GameServer.Encode((Server.FindUser(TopUid()).Id + 2).ToString());
+            SolteDor.VCPermanentData.SetData("UID", earlier);
+            string oldDevice = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            Start(keepData: true);
+            Assert.Equal(earlier, TopUid());
+
+            Start();
+            AgreeToTerms();
+            Assert.NotEqual(earlier, TopUid());
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", oldDevice);
+            Start(keepData: true);
+            Do("tap Controller/BackgroundPanel");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene"));
+        }
+
         [Fact]
         public void AWrongIdOrPasswordLeavesTheAccountAsItWas()
         {
