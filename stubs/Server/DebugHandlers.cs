@@ -40,7 +40,7 @@ public partial class GameServer
                 u.AddFree(0, DebugGrant, "Debug grant");
                 break;
             case 3:
-                u.SubscriptionMonths = u.SubscriptionMonths > 0 ? u.SubscriptionMonths : 1;
+                u.Join(false);
                 break;
             case 4:
                 u.SubscriptionMonths = 0;

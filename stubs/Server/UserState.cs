@@ -44,6 +44,7 @@ public class UserState
     public List<string> Subscriptions = new List<string>();
     public int SubscriptionMonths;       // old plan (subscribe_item type 1)
     public int NewSubscriptionMonths;    // new plan (type 2)
+    public DateTime SubscriptionSince, NewSubscriptionSince;   // the day each plan's membership began
     public int VoteTickets;
     public List<int> VotedCharas = new List<int>();     // vote chara ids, the latest vote first
     public int MemberStoryTickets;
@@ -156,6 +157,14 @@ public class UserState
         ChargeHeart -= n - free;
         HeartHistory.Insert(0, new JsonObject { ["type"] = 1, ["data"] = 0, ["heart_number"] = free, ["charge_heart"] = n - free, ["date"] = GameServer.Now(), ["name"] = what });
         return true;
+    }
+
+    /// <summary>A membership of the old plan or the new (NEWPLAN) from today, unless this user is already a member of it.</summary>
+    public void Join(bool newPlan)
+    {
+        if ((newPlan ? NewSubscriptionMonths : SubscriptionMonths) > 0) return;
+        if (newPlan) { NewSubscriptionMonths = 1; NewSubscriptionSince = DateTime.Now; }
+        else { SubscriptionMonths = 1; SubscriptionSince = DateTime.Now; }
     }
 
     /// <summary>Adds free points and hearts, each with its history row (type 0 added, data 0 free) named for what gave it.</summary>

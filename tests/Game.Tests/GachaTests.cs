@@ -269,6 +269,11 @@ namespace Game.Tests
             const string Lines = "MyRoomClosetPopup(Clone)/ScrollPanel/CommentPackContainer/Table/Grid/00002/";
             Assert.True(Until(() => Label(Lines + "ItemName") == "Festival lines"));
             Assert.False(Shows(Lines + "NoLabel"));
+            // One tap picks it, as Apply then says.
+            Do("tap " + Lines.TrimEnd('/'));
+            Do("tap MyRoomClosetPopup(Clone)/SettingButton/Button");
+            Assert.Equal("[0e1438]Change to the following?\nFestival lines\n", Label("MessageSmallPopup(Clone)/Label"));
+            Do("tap MessageSmallPopup(Clone)/CloseButton");
             Do("tap MyRoomClosetPopup(Clone)/CloseButton");
             Do("tap " + Detail + "CloseButton");
 

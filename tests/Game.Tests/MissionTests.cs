@@ -243,8 +243,9 @@ namespace Game.Tests
             Assert.Equal("Gachas this coupon is good for", Label(Coupon + "targetLabel"));
             Assert.True(Shows(Coupon + "gachaContainer/GachaGrid/0001"));
             Assert.Equal("902", LastParam("/api/get_coupon_detail_api.php", "m_get_item_id"));
+            Assert.Equal("1", Label(Coupon + "commonObj/Count/Number"));   // the one received, as the gacha counts it
             Tap(Coupon + "closeButton");
-            Tap(Reward + "CloseButton");
+            Tap(Reward + "CancelButton");
 
             // A coupon the server no longer lists: its detail closes at once, and the notice with it.
             Assert.Contains("Autumn reading coupon", Label(Reward + "DetailLabel"));

@@ -184,6 +184,7 @@ namespace Game.Tests
             const string Buttons = Scroll + "SubscribeContainer/40_MemberInfo/Frame/NewPlan/Buttons/";
             Assert.True(Until(() => Shows(Buttons + "HalfSelectButton") && !Shows("ShopSubscriptionConfirmPopup(Clone)")));
             Assert.Equal("Member", Label(Shop + "NewSubscriptionStatus/Label"));
+            Assert.Equal("Valid until " + System.DateTime.Now.AddMonths(1).ToString("yyyy/MM/dd"), Label(Scroll + "SubscribeContainer/40_MemberInfo/Frame/NewPlan/Continue/EndDate"));
             Tap(Buttons + "HalfSelectButton");
             Assert.True(Shows("ShopSubscriptionChangeConfirmPopup(Clone)"));
             int selects = Requests("/api/post_subscription_select_api.php");
