@@ -737,7 +737,7 @@ public class AlbumListPopup : MonoBehaviour
 	/// <summary>
 	/// 破棄時にアルバムデータをリセットする.
 	/// </summary>
-	~AlbumListPopup()
+	private void OnDestroy()
 	{
 		AlbumDao.Reset();
 	}
