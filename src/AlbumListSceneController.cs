@@ -326,7 +326,7 @@ public class AlbumListSceneController : MonoBehaviour
         OpenAlbumListPopup(titleId);
     }
 
-    ~AlbumListSceneController()
+    void OnDestroy()
     {
         AlbumTitleDao.Reset();
     }
