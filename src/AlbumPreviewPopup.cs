@@ -211,7 +211,7 @@ public class AlbumPreviewPopup : MonoBehaviour
 		isRoll = true;
 		currentId--;
 		// Wraps from the first image to the last; with 3 images, index 0 goes to 2.
-		if (currentId == -1)
+		if (currentId < 0)
         {
             currentId = textureUrlList.Count - 1;
 		}	
@@ -324,6 +324,10 @@ public class AlbumPreviewPopup : MonoBehaviour
 
 	public void SetTouchVoiceInfoDto(IList<TouchVoiceInfoDto> touchVoiceInfoList)
 	{
+		foreach (var trigger in voiceGrid.GetComponentsInChildren<UIEventTrigger>(true))
+		{
+			trigger.onClick.RemoveAll(d => d.target == this && d.methodName == "OnTouchVoiceButton");
+		}
 		foreach(var touchVoice in touchVoiceInfoList)
 		{
 			var eventDelegate = new EventDelegate(this, "OnTouchVoiceButton");
