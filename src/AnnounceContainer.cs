@@ -566,10 +566,11 @@ public class AnnounceContainer : IHomeBanner
                 }
             }
             
+            var dotNum = arynum;
             arynum = 0;
             // With two banners, copies are added as cells 2 and 3 with no dots, so the wrap loop
             // has cells to fill both sides of the view.
-            if( mBannerDotNum == 2 )
+            if( mBannerList.Count == 2 )
             {
                 for( int i = 0; i < mBannerDotNum; i++ )
                 {
@@ -592,7 +593,7 @@ public class AnnounceContainer : IHomeBanner
             widget.ResetAnchors();
             widget.UpdateAnchors();
 
-            mBannerDotNum = mBannerList.Count;
+            mBannerDotNum = dotNum;
 
             // The templates leave the grids and are hidden, so they are not counted or shown as
             // cells or dots.
