@@ -163,7 +163,7 @@ public class BookshelfSceneController : MonoBehaviour {
 		// ストーリー詳細ポップアップ表示制御コードflg==1ならポップを表示する
 		var detailPopupFlg = SessionData.Get<int>(SessionDataKey.STORY_DETAIL_POPUP_FLAG, 0);
 		if (detailPopupFlg == FLAG_ON) {
-			currentTabId = SessionData.Get<int>(SessionDataKey.BOOKSHELF_SELECT_TAB);
+			if (SessionData.Get<int>(SessionDataKey.BOOKSHELF_SELECT_TAB) > 0) currentTabId = SessionData.Get<int>(SessionDataKey.BOOKSHELF_SELECT_TAB);
 			SessionData.Set<int>(SessionDataKey.STORY_DETAIL_POPUP_FLAG, 0);
 			// OpenStoryDetailPopup reads BOOKSHELF_SELECT_STORY_ID, so the story id must be copied
 			// there before the call.
@@ -510,10 +510,8 @@ public class BookshelfSceneController : MonoBehaviour {
 			//リストの取得
 			storyDto = MasterDao.MGstoryDao.GetDto(storyId);
 			if(storyDto == null){
-				// The first id missing from master ends the build. Later stories and the "see
-				// more" button are not created, and isRoll and isSceneLoadingFlag keep their
-				// values.
-				return;
+				// An id missing from master is skipped, and the build goes on with the next one.
+				continue;
 			}
 			
 			if(this.currentTabId == READING_TAB && storyDto != null && storyDto.StoryType == 1){
