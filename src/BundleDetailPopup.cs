@@ -497,7 +497,7 @@ public class BundleDetailPopup : MonoBehaviour {
             closetObject.transform.Find("PurchasedBand").GetComponent<UISprite>().spriteName = PURCHASED_BAND_NAME;
             closetObject.transform.Find("PurchasedBand").gameObject.SetActive(true);
         } else {//解放されていない場合
-            closetObject.transform.Find("NoLabel").gameObject.SetActive(false);
+            closetObject.transform.Find("NoLabel").gameObject.SetActive(true);
 
             //交換可能の場合
             if (createItemData.ExchangeFlag == FLAG_ON) {
