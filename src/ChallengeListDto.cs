@@ -39,8 +39,9 @@ public class ChallengeListDto {
 
         // A null transition_info leaves transitionInfo null, so readers must check it. A
         // non-object value becomes null through as.
-        if (data["transition_info"] != null) {
-            transitionInfo = new TransitionInfoDto(data["transition_info"] as Dictionary<string, object>);
+        var transitionData = data["transition_info"] as Dictionary<string, object>;
+        if (transitionData != null) {
+            transitionInfo = new TransitionInfoDto(transitionData);
         }
     }    
 }
