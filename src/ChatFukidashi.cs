@@ -70,7 +70,7 @@ public class ChatFukidashi : MonoBehaviour
     void Awake()
     {
         _default_shippo_trans = _Shippo.transform;
-        _default_fukidashi_root_trans = _fukidashiSprite.transform;
+        _default_fukidashi_root_trans = _fukidashiRoot.transform;
         _default_icon_trans = _Icon.transform;
         _default_stamp_trans = _StampBase.transform;
     }
