@@ -191,7 +191,8 @@ public class BeginnerLoginBonusPopup : MonoBehaviour
 
 	private IEnumerator GetItemProcess()
 	{
-		// Checked only once, before the first wait.
+		// Also checked after the wait and after the stamp animation: a skip stops the animation,
+		// and the header still takes the gain.
 		if(resultSkipped)
 		{
 			yield break;
@@ -200,15 +201,23 @@ public class BeginnerLoginBonusPopup : MonoBehaviour
 		if(todayStampCell != null)
 		{
 			yield return new WaitForSeconds(1.0f);
+			if(resultSkipped)
+			{
+				SetHeader();
+				yield break;
+			}
 
 			bool isStamped = false;
 			
 			todayStampCell.PlayStampAnimation(() => { isStamped = true; });
 
 			// Get_Start waits until the cell's stamp animation reports its end.
-			yield return new WaitWhile(() => !isStamped);
+			yield return new WaitWhile(() => !isStamped && !resultSkipped);
 			
-			PlayAnimationByIndex(AnimationIndex.GET_START);
+			if(!resultSkipped)
+			{
+				PlayAnimationByIndex(AnimationIndex.GET_START);
+			}
 
 			SetHeader();
 		}

@@ -203,13 +203,18 @@ public class ComeBackBonusPopup : MonoBehaviour
     // 結果スキップ済みの場合は演出しない
     if (resultSkipped)
     {
-      // This is read once when the coroutine starts. A skip during the wait or the stamp animation
-      // does not stop the sequence.
+      // This is also checked after the wait and after the stamp animation: a skip stops the
+      // animation, and the header still takes the gain.
       yield break;
     }
     if (todayStampCell != null)
     {
       yield return new WaitForSeconds(1f);
+      if (resultSkipped)
+      {
+        SetHeader();
+        yield break;
+      }
 
       // 本日の位置のスタンプ演出
       var isStamped = false;
@@ -217,10 +222,13 @@ public class ComeBackBonusPopup : MonoBehaviour
 
       // Resumes only when the cell's Anim_End runs the callback. If that never happens, neither
       // the reward animation nor the header update runs.
-      yield return new WaitWhile(() => { return !isStamped; });
+      yield return new WaitWhile(() => { return !isStamped && !resultSkipped; });
 
       // 獲得演出
-      PlayAnimationByIndex(AnimationIndex.GET_START);
+      if (!resultSkipped)
+      {
+        PlayAnimationByIndex(AnimationIndex.GET_START);
+      }
       SetHeader();
     }
   }
