@@ -233,7 +233,7 @@ public class CommonWebRequest {
                         isDone = true;
                         isRetry = false;
                         if (callback != null) {
-                            callback(true);
+                            callback(false);
                             return;
                         }
                     } else {
