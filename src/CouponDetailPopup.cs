@@ -46,6 +46,7 @@ public class CouponDetailPopup : MonoBehaviour
 
     // 共通部分
     [SerializeField] private Transform commonObj;
+    private Vector3 commonObjBasePos;
 
     // ラベル
     [SerializeField] private UnityEngine.GameObject targetLabel;
@@ -139,6 +140,7 @@ public class CouponDetailPopup : MonoBehaviour
 	{
         scrollView = scrollPanel.GetComponent<UIScrollView>();
         scrollBar = transform.Find("ScrollBar").gameObject.GetComponent<UIScrollBar>();
+        commonObjBasePos = commonObj.localPosition;
         commonObj.gameObject.SetActive(false);
     }
     // Use this for initialization
@@ -232,7 +234,7 @@ public class CouponDetailPopup : MonoBehaviour
             yield break;
         }
 
-        Vector3 posPos = commonObj.localPosition;
+        Vector3 posPos = commonObjBasePos;
 
         DateTime startDate;
         DateTime endDate;
@@ -721,6 +723,7 @@ public class CouponDetailPopup : MonoBehaviour
     private void SetGachaContainer()
     {
         IList<ApplicableGachaSeriesDto> list = CouponDetailDao.getMGachaDtoList;
+        NGUITools.DestroyChildren(gachaContainer.Find("GachaGrid"));
         
         int index = 0;
         foreach (ApplicableGachaSeriesDto dto in list)
@@ -868,7 +871,7 @@ public class CouponDetailPopup : MonoBehaviour
         }
 
         // classでリポジション
-        Transform grid = gachaContainer.Find("GachaGrid");
+        Transform grid = recommendContainer.transform.Find("Grid");
         grid.GetComponent<UIGrid>().Reposition();
 
         recommendContainer.SetActive(true);
