@@ -500,6 +500,8 @@ namespace Game.Tests
             Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton");
             Assert.Equal("Half-price story coupon", Label(List + "couponPanel/Grid/0000/Name"));
             Assert.Equal("Beginner reading ticket", Label(List + "couponPanel/Grid/0001/Name"));
+            // Each row gets its own coupon's image.
+            Assert.True(Until(() => new[] { "0000", "0001" }.All(row => PlayerCommands.Resolve(List + "couponPanel/Grid/" + row + "/Texture").GetComponent<UITexture>().mainTexture != null)));
 
             Do("tap " + List + "SelectButton");
             Assert.Equal("[0e1438]Choose a coupon first.", Label("MessageSmallPopup(Clone)/Label"));
