@@ -360,7 +360,7 @@ public class CouponStoryContainer : MonoBehaviour
 			isSortAscending = true;
 		}
 
-		StartCoroutine(ShowGstoryTask(selectTab, selectTitle));
+		ShowGstory(selectTab, selectTitle);
 	}
 
 	/// <summary>

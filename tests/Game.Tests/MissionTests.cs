@@ -227,6 +227,11 @@ namespace Game.Tests
             Assert.Equal("Stories this coupon is good for", Label(Coupon + "targetLabel"));
             Assert.Equal("The Lighthouse Keeper", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
             Assert.Equal("Orchard at Dusk", Label(Coupon + "storyContainer/StoryGrid/001/Name"));
+            // The sort tapped twice in quick succession lists the stories once, in their first order again.
+            Do("tap " + Coupon + "storyContainer/StoryHeader/SelectBox");
+            Tap(Coupon + "storyContainer/StoryHeader/SelectBox");
+            Assert.Equal("The Lighthouse Keeper", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
+            Assert.False(Shows(Coupon + "storyContainer/StoryGrid/002"));
             Assert.False(Shows(Coupon + "gachaContainer") || Shows(Coupon + "bgGacha"));   // only the story coupon's parts
             Tap(Coupon + "grid/2/Button");
             Assert.Equal("Orchard at Dusk", Label(Coupon + "storyContainer/StoryGrid/000/Name"));
