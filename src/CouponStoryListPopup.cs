@@ -114,9 +114,9 @@ public class CouponStoryListPopup: MonoBehaviour
 			LazyLoadTexture lazy = img.AddComponent<LazyLoadTexture>();
 			lazy.SetUrl(dto.ImageUrl, (t) =>
 			{
-				createObject.transform.Find("Texture/Loading").gameObject.SetActive(false);
-				createObject.transform.Find("Texture").GetComponent<UITexture>().mainTexture = t;
-				createObject.transform.Find("Texture").GetComponent<TweenAlpha>().enabled = true;
+				img.transform.Find("Loading").gameObject.SetActive(false);
+				img.GetComponent<UITexture>().mainTexture = t;
+				img.GetComponent<TweenAlpha>().enabled = true;
 			});
 			//詳細ボタン設定
 			EventDelegate onTapFunc = new EventDelegate(this, "OnTapIcon");

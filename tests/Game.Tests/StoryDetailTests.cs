@@ -135,6 +135,8 @@ namespace Game.Tests
             Assert.Equal("Coupons apply to the price before the sale (60 pt).", Label("GstoryExchangeCouponPopup(Clone)/AttentionLabel"));
             Do("tap GstoryExchangeCouponPopup(Clone)/ExchangeButton");
             Assert.True(Until(() => Label("CouponStoryListPopup(Clone)/couponPanel/Grid/0000/Name") == "Half-price story coupon"));
+            // Each row gets its own coupon's image.
+            Assert.True(Until(() => new[] { "0000", "0001" }.All(row => PlayerCommands.Resolve("CouponStoryListPopup(Clone)/couponPanel/Grid/" + row + "/Texture").GetComponent<UITexture>().mainTexture != null)));
 
             // Deciding before choosing a coupon only asks for one.
             Do("tap CouponStoryListPopup(Clone)/SelectButton");
