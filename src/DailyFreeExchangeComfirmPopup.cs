@@ -88,6 +88,10 @@ public class DailyFreeExchangeComfirmPopup : MonoBehaviour {
         // All four keys are read without checks, so each must be in the response. MiniJSON returns
         // numbers as long or double, which is why Convert is used instead of a cast.
         var root = MiniJson.Deserialize(responseData) as Dictionary<string, object>;
+        if (root == null) {
+            checkResultStatus = -1;
+            yield break;
+        }
 
         needHeart = Convert.ToInt32(root["check_heart_count"]);
 
@@ -112,6 +116,10 @@ public class DailyFreeExchangeComfirmPopup : MonoBehaviour {
         }
 
         var root = MiniJson.Deserialize(responseData) as Dictionary<string, object>;
+        if (root == null) {
+            exchangeResultStatus = -1;
+            yield break;
+        }
 
         exchangeHeart = Convert.ToInt32(root["exchange_heart_count"]);
         exchangeResultStatus = Convert.ToInt32(root["exchange_result"]);
