@@ -373,6 +373,7 @@ public class DailyFreePopup : MonoBehaviour
         // The handler is bound by method name through reflection, so renaming the method silently
         // breaks the button. The same applies to every string-named handler here.
         EventDelegate button0Callback = new EventDelegate(this, "OnTapNextCharaGacha");
+        button0Transform.GetComponent<UIEventTrigger>().onClick.Clear();
         button0Transform.GetComponent<UIEventTrigger>().onClick.Add(button0Callback);
 
         // ボタン1
