@@ -76,6 +76,7 @@ public class DownloadMoviePanel : MonoBehaviour
     public IEnumerator DownloadMovie(string movieUrl, string fullPath)
     {
         // 動画をダウンロード
+        isDlError = false;
         var downloadProcess = CommonWebRequest.Download(movieUrl, fullPath, (result) =>
         {
             if (!result)
