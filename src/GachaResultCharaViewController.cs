@@ -86,12 +86,14 @@ public class GachaResultCharaViewController : MonoBehaviour
         // レアリティで表示分け
         if (getItemInfo.Rate == 2)
         {
-            // Rates 2 and 3 only switch on their own frame. Both frames are switched off only for
-            // other rates.
+            // Rates 2 and 3 switch on their own frame and switch off the other one. Both frames are
+            // switched off for other rates.
             itemDisplayObject.Find("Thumbnail/RareFrame").gameObject.SetActive(true);
+            itemDisplayObject.Find("Thumbnail/SuperRareFrame").gameObject.SetActive(false);
         }
         else if (getItemInfo.Rate == 3)
         {
+            itemDisplayObject.Find("Thumbnail/RareFrame").gameObject.SetActive(false);
             itemDisplayObject.Find("Thumbnail/SuperRareFrame").gameObject.SetActive(true);
         }
         else
