@@ -201,7 +201,7 @@ public class HeaderFooterPanel : MonoBehaviour
             || (UserDao.UsedBeginnerTicketData != null && UserDao.UsedBeginnerTicketData.TicketUseStatus == 1))
         {
 
-            if (UserDao.UsedBeginnerTicketData != null)
+            if (UserDao.UsedBeginnerTicketData != null && UserDao.UsedBeginnerTicketData.TicketUseStatus == 1)
             {
                 // Disabling the collider keeps taps on the beginner ticket from reaching
                 // OnUnlimitedTicketClick.
@@ -264,9 +264,9 @@ public class HeaderFooterPanel : MonoBehaviour
                 nowTime = DateTime.Parse(UserDao.UnlimitedTicketInfo.NowTime, CultureInfo.InvariantCulture);
             }
 
-            // When both tickets are present, the beginner ticket is parsed second, so its times
+            // When both tickets are in use, the beginner ticket is parsed second, so its times
             // win. DateTime.Parse throws on a null or unparsable string.
-            if (UserDao.UsedBeginnerTicketData != null)
+            if (UserDao.UsedBeginnerTicketData != null && UserDao.UsedBeginnerTicketData.TicketUseStatus == 1)
             {
                 limitTime = DateTime.Parse(UserDao.UsedBeginnerTicketData.LimitTime, CultureInfo.InvariantCulture);
                 nowTime = DateTime.Parse(UserDao.UsedBeginnerTicketData.NowTime, CultureInfo.InvariantCulture);
@@ -926,8 +926,10 @@ public class HeaderFooterPanel : MonoBehaviour
     /// </summary>
     public void OntapTutorialBackground()
     {
+        tutorialPanel.transform.Find("Background").gameObject.GetComponent<UIButton>().enabled = true;
         tutorialPanel.gameObject.SetActive(false);
         mask.gameObject.SetActive(false);
+        mask2.gameObject.SetActive(false);
         maskBeginnerItem.gameObject.SetActive(false);
         mask5.gameObject.SetActive(false);
         mask6.gameObject.SetActive(false);

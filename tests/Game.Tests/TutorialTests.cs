@@ -106,8 +106,9 @@ namespace Game.Tests
             Do("tap HeaderFooterPanel/mask2");
             Assert.True(Until(() => Label(CoachMarks + "BeginnerItemMessageLabel/Label") == Message.TutorialMessage26));
             Assert.False(Shows(CoachMarks + "MessageLabel4"));
-            // The background's button is off for these marks (only the highlighted mask takes the tap).
-            Assert.Contains("greyed out", Do("tap " + CoachMarks + "Background"));
+            // The first mark's tap hides its mask and turns the background's button back on for the next marks.
+            Assert.False(Shows("HeaderFooterPanel/mask2"));
+            Assert.DoesNotContain("greyed out", Do("tap " + CoachMarks + "Background"));
             Do("tap HeaderFooterPanel/maskBeginnerItem");
             Assert.True(Until(() => Label(CoachMarks + "MessageLabel5/Label") == Message.TutorialMessage25));
             Do("tap HeaderFooterPanel/mask");
