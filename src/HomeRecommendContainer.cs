@@ -141,7 +141,7 @@ public class HomeRecommendContainer : IHomeBanner {
 					createObject.transform.Find( "FavoriteButton" ).GetComponent<UIEventTrigger>().onClick.Add( eventDelegate );
 
 					// Add for showing favorite botton upon back is pushed
-					homeFavoriteObjectDic.Add( dto.GstoryId, createObject.transform.Find( "FavoriteButton" ).gameObject);
+					homeFavoriteObjectDic[dto.GstoryId] = createObject.transform.Find( "FavoriteButton" ).gameObject;
 
 					createObject.SetActive( true );
 					index++;
