@@ -350,7 +350,10 @@ public class HomeSceneController : MonoBehaviour {
 				SessionData.Set<int>(SessionDataKey.HOME_RECOMMEND_POPUP_LAYOUT_ID, 0);
 
 				if (FeatureTabDao.MHomeLayoutBannerDao != null && FeatureTabDao.MHomeLayoutDao != null) {
-					seemoreTitle = FeatureTabDao.MHomeLayoutDao.GetDtoListLayout (lay_id).DisplayLabel;
+					MHomeLayoutDto recommendLayoutDto = FeatureTabDao.MHomeLayoutDao.GetDtoListLayout (lay_id);
+					if (recommendLayoutDto != null) {
+						seemoreTitle = recommendLayoutDto.DisplayLabel;
+					}
 				}
 
 			}
@@ -1238,9 +1241,9 @@ public class HomeSceneController : MonoBehaviour {
 		}
 
 		// The small scroll bar is attached only on the ranking tab, and only when the announce
-		// panel has been pushed past its limit. Other tabs run without a vertical scroll bar.
+		// panel has been pushed to its limit. Other tabs run without a vertical scroll bar.
 		if (nextTab == TAB.RANKING) {
-			if (this.announcePanel.localPosition.y > announcePosittionMoveLimit) {
+			if (this.announcePanel.localPosition.y >= announcePosittionMoveLimit) {
 				contentsPanel.GetComponent<UIScrollView> ().verticalScrollBar = scrollBarSmall.GetComponent <UIScrollBar>();;
 			} else {
 				contentsPanel.GetComponent<UIScrollView> ().verticalScrollBar = null;
@@ -1460,7 +1463,7 @@ public class HomeSceneController : MonoBehaviour {
 		// GetParam1 adds "idKey" and "idValue" only for the layout types it lists, and only when
 		// the matching item is present.
 		if( homeLayoutDto != null &&
-			itemData._layoutType != HomeSceneController.E_HomeLayoutType.rankingLayoutType &&
+			(itemData == null || itemData._layoutType != HomeSceneController.E_HomeLayoutType.rankingLayoutType) &&
 			mpl != null
 		){
 			int selectTabId = SessionData.Get <int> (SessionDataKey.TAPLOG_HOME_TAB_ID, 0);
@@ -1478,8 +1481,8 @@ public class HomeSceneController : MonoBehaviour {
 					homeLayoutDto.HomeLayoutType,
 					homeLayoutDto.HomeLayoutId,
 					homeLayoutDto.Name,
-					mpl["idKey"],
-					mpl["idValue"],
+					mpl.ContainsKey("idKey") ? mpl["idKey"] : "",
+					mpl.ContainsKey("idValue") ? mpl["idValue"] : "",
 					SolteDor.VCPlugin.GetPlatformID().ToString()
 				),LogCallDao.LOG_TYPE.TAPLOG
 			));

@@ -452,5 +452,32 @@ namespace Game.Tests
             Assert.True(Until(() => Label(rows + "1/FavoriteButton/Label") != null));
             Assert.Equal(Message.RemoveFromCart, Label(rows + "1/FavoriteButton/Label"));
         }
+
+        // A story started from "View all" brings that popup back on the return to Home, and Home's start goes on
+        // to reopen the story's detail over it.
+        [Fact]
+        public void AStoryReadFromTheRecommendPopupReturnsToIt()
+        {
+            ToHome();
+            Assert.True(Until(() => Shows(Free + "0002/Banner")));
+            Do("tap " + Free + "0002/Banner");
+            Assert.True(Until(() => Shows("HomeRecommendPopup(Clone)/reviewGrid/reviewBase(Clone)/Read")));
+            Do("tap HomeRecommendPopup(Clone)/reviewGrid/reviewBase(Clone)/Read");
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
+            Do("tap StoryDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Do("wait 1");
+            Do("type NameInputPopup(Clone)/firstNameInput Aoi");
+            Do("type NameInputPopup(Clone)/lastNameInput Mori");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode"));
+            Do("wait 1");
+            Do("tap Controller/_collider");
+            Do("wait 1");
+            Do("tap Controller/_panel/FinishButton");
+            Do("tap Controller/_panel/_YesButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("HomeRecommendPopup(Clone)/reviewGrid/reviewBase(Clone)/Read")));
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
+        }
     }
 }
