@@ -68,7 +68,7 @@ public class IronSourceManager : MonoBehaviour
     /// </summary>
     public void TapShowReward(int rewardType, int itemId)
     {
-        StartCoroutine(ShowReward("reward_" + rewardType + "_" + itemId));
+        StartCoroutine(ShowReward("reward_" + rewardType));
     }
 
     private IEnumerator ShowReward(string placement)
