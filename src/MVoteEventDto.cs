@@ -50,7 +50,7 @@ public class MVoteEventDto
 			homeButtonFlag = (data.ContainsKey("home_button_flag") ? Convert.ToInt32(data["home_button_flag"]) : homeButtonFlag);
 			// Fever data is optional. Without a fever_info dictionary, feverOdds stays 0 and
 			// feverImgUrl stays null, unlike the empty string set for a null map.
-			Dictionary<string, object> dictionary = data["fever_info"] as Dictionary<string, object>;
+			Dictionary<string, object> dictionary = (data.ContainsKey("fever_info") ? data["fever_info"] : null) as Dictionary<string, object>;
 			if (dictionary != null)
 			{
 				feverOdds = Convert.ToInt32(dictionary["fever_odds"]);
