@@ -217,7 +217,7 @@ public class MiniScrollBannerContainer : IHomeBanner
 	
 	private TweenColor GetDotGridTween(int index)
 	{
-	    int dotIndex = UnsignedMod(index, mBannerDotNum);
+	    int dotIndex = UnsignedMod(index, mDotGrid.childCount);
 	    return mDotGrid.Find(dotIndex.ToString()).GetComponent<TweenColor>();
 	}
 	
