@@ -49,6 +49,7 @@ public class MyRoomCharaReleaseDao
 
 		if (string.IsNullOrEmpty(responseData))
 		{
+			useResult = 0;
 			yield break;
 		}
 

@@ -41,8 +41,8 @@ public class MyRoomSettingDao
 
         var path = url;
         yield return CommonWebRequest.Api(path, sendDic, (string response) => { responseData = response; });
-        // An empty response ends here without setting isDone. The previous result is kept.
-        if (string.IsNullOrEmpty(responseData)) { yield break; }
+        // An empty response ends here without setting isDone. The result is cleared to 0.
+        if (string.IsNullOrEmpty(responseData)) { settingResult = 0; yield break; }
 
         var rootJSON = SolteDor.MiniJson.Deserialize(responseData) as Dictionary<string, System.Object>;
         // The body must be a JSON object holding "setting_result". Nothing here catches a missing
