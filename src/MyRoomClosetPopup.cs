@@ -763,11 +763,13 @@ public class MyRoomClosetPopup : MonoBehaviour {
 		// Clearing the built flags makes every tab rebuild under the new filter when it is next
 		// shown. isShowPopupFirst lets the current tab rebuild in place without the fade-out path.
 		this.isShowPopupFirst = true;
-		// Resets the names listed in the confirmation message.
+		// Resets the names listed in the confirmation message and the picked comment packs, which
+		// the rebuild adds back from ActiveFlag.
 		nowSelectItemDressName = "";
 		nowSelectItemCommentPackName = new List<string>();
 		nowSelectItemBgImageName = "";
 		nowSelectItemBgmName = "";
+		nowSelectItemCommentPack = new List<int>();
 
 		StartCoroutine(ChangeTab(nowSelectTab));
 	}
