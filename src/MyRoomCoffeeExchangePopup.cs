@@ -139,6 +139,11 @@ public class MyRoomCoffeeExchangePopup : MonoBehaviour {
 			Debug.Log("不正です : " + text);
 			return false;
 		}
+		// Rejects anything other than half-width digits, such as letters or full-width digits.
+		if (!Regex.IsMatch(text, @"^[0-9]+\z")) {
+			Debug.Log("不正です : " + text);
+			return false;
+		}
 		// Rejects zero, including "00" and "000".
 		if (Convert.ToInt32(text) <= 0) {
 			Debug.Log("0個以下です : " + text);

@@ -271,6 +271,12 @@ public class VoteTicketPopup : MonoBehaviour
             Debug.Log("不正です : " + text);
             return false;
         }
+        // Rejects anything other than half-width digits, such as letters or full-width digits.
+        if (!Regex.IsMatch(text, @"^[0-9]+\z"))
+        {
+            Debug.Log("不正です : " + text);
+            return false;
+        }
 
         // 数字の0の場合はダメ
         // 数値化して入力してるものだけが入る筈だが、念為にチェック
