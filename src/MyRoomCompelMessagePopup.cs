@@ -38,12 +38,11 @@ public class MyRoomCompelMessagePopup : MonoBehaviour {
     }
     
 	public void SetLayout() {
-        // string.Format with no arguments still parses braces, so a { or } in these texts throws
-        // FormatException.
-        titleLabel.text = string.Format(MyRoomDao.CompelMessagePopupTitle);
-        messageLabel.text = string.Format(MyRoomDao.CompelMessagePopupSentence);
-        playButtonLabel.text = string.Format(Message.MyRoomCompelMessagePlay);
-        skipButtonLabel.text = string.Format(Message.MyRoomCompelMessageSkip);
+        // These texts are assigned as they are, so a { or } in them is shown literally.
+        titleLabel.text = MyRoomDao.CompelMessagePopupTitle;
+        messageLabel.text = MyRoomDao.CompelMessagePopupSentence;
+        playButtonLabel.text = Message.MyRoomCompelMessagePlay;
+        skipButtonLabel.text = Message.MyRoomCompelMessageSkip;
 	}
     
     private void OnPlayButton() {
