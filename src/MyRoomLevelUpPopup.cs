@@ -98,11 +98,12 @@ public class MyRoomLevelUpPopup : MonoBehaviour
             mItemGrid.GetComponent<UIGrid>().Reposition();
 
             // 日記ボタンは入手されたときのみ有効化
-            GameObject.Find("UIRoot/MainCamera/ScrollPanel/HistoryPopIcon").gameObject.SetActive(false);
+            GameObject historyPopIcon = GameObject.Find("UIRoot/MainCamera/ScrollPanel").transform.Find("HistoryPopIcon").gameObject;
+            historyPopIcon.SetActive(false);
             // The history icon is hidden first and shown again only for a non-zero story id.
             if (MyRoomDao.ReleaseGstoryId != 0)
             {
-                GameObject.Find("UIRoot/MainCamera/ScrollPanel/HistoryPopIcon").gameObject.SetActive(true);
+                historyPopIcon.SetActive(true);
             }
 
             // 入手メッセージ
