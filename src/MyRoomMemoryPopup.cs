@@ -643,7 +643,7 @@ public class MyRoomMemoryPopup : MonoBehaviour
             // Genre exclusion is counted before the owned filter, so excluded stories lower both
             // counts under either filter.
             var gstoryDto = MasterDao.MGstoryDao.GetDto(storyDto.GstoryId);
-            if(gstoryDto.GenreId != EVENT_STORY_GENRE_ID)
+            if(gstoryDto != null && gstoryDto.GenreId != EVENT_STORY_GENRE_ID)
             {
                 excludedAllCount += 1;
                 if(storyDto.ReleaseFlag == FLAG_ON)
