@@ -1604,7 +1604,7 @@ public class MyRoomSceneController : MonoBehaviour
 			//セリフを聞かせられるだけの時間をコメントの表示時間に加算
 			CommentDisplayTime(audioClip.length);
 
-		} else { return; }
+		} else { isLoad = false; return; }
 
 		// 再生終了処理
 		StartCoroutine(Checking(delegate () {
