@@ -83,7 +83,7 @@ public class NameInputPopup : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Set on the first OK tap. It is cleared only when the error popup closes.
+    /// Set on the first OK tap. It is cleared when the error popup closes or the response is empty.
     /// </summary>
     bool isRoll = false;    // 連打対策フラグ
     int timeRoll = 0;       // ロール制御
@@ -166,6 +166,7 @@ public class NameInputPopup : MonoBehaviour {
         }
         // An empty response leaves the popup open with no scene change.
         if (string.IsNullOrEmpty(responseData)) {
+            isRoll = false;
             yield break;
         }
         // The popup is closed before moving to the play scene.
