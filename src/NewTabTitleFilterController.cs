@@ -252,6 +252,7 @@ public class NewTabTitleFilterController : MonoBehaviour
     newTabController.SetLayoutWithTitleFilter(selectedTitleIdList,isCheckNotExchange);
     // The content has just been rebuilt, so scrolling restarts from the top.
     HomeContentsPanel.GetComponent<UIScrollView>().ResetPosition();
+    HomeSceneController.Singleton().ShowButtonGroupAndHideTopLink();
     arrowTween.PlayForward();
     FilterPanel.SetActive(false);
     isOpen = false;

@@ -73,6 +73,18 @@ namespace Game.Tests
             Assert.Equal("Gears in Bloom", Label(New + "0001/HighlyPanel/Story"));
             Assert.Equal("Free to read: a night of messages", Label(New + "0001/StoryList/StoryBannerTable/StoryPanel/StoryGrid/0001/CaptionLabel"));
             Assert.False(Shows(New + "0001/StoryList/StoryBannerTable/StoryPanel/StoryGrid/0002"));
+            // The title filter hides the icon buttons while open (here opened again, the list already moved up for it);
+            // deciding the titles picked closes it and brings them back.
+            const string Filter = "ScrollPanel/TitleFilter/";
+            Do("tap " + Filter + "FilterButton");
+            Do("tap " + Filter + "FilterButton");
+            Do("tap " + Filter + "FilterButton");
+            Assert.False(Shows("IconButtonGroup"));
+            Do("tap " + Filter + "FilterPanel/ScrollPanel/Grid/2");
+            Do("tap " + Filter + "FilterPanel/DecideButton");
+            EngineHost.RunSeconds(5f);
+            Assert.False(Shows(Filter + "FilterPanel"));
+            Assert.True(Shows("IconButtonGroup"));
 
             Tab("Feature");
             Assert.True(Until(() => Label(Feature + "0001/ContentHeader/Label") == "Autumn in the orchard"));
