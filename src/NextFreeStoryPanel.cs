@@ -113,8 +113,8 @@ public class NextFreeStoryPanel : MonoBehaviour
 
                 // スワイプ入力を読む
                 var direction = _tapEndPosition - _tapStartPosition;
-                // フリック距離内かつフリック最低時間内かつ下方向
-                if (direction.magnitude <= _flickMagnitude && _tapTimer <= _flickTime && (direction.y <= 0.0f) && Mathf.Abs(direction.x) < Mathf.Abs(direction.y))
+                // フリック最低距離以上かつフリック最低時間内かつ下方向
+                if (direction.magnitude >= _flickMagnitude && _tapTimer <= _flickTime && (direction.y <= 0.0f) && Mathf.Abs(direction.x) < Mathf.Abs(direction.y))
                 {
                     // カードスワイプが呼ばれる
                     PlaySwipe();
