@@ -145,6 +145,7 @@ public class NovelController : MonoBehaviour
 		if (_Status != E_STATUS.finish) {
 			return;
 		}
+		_Status = E_STATUS.loading_api;
 		StartCoroutine(HierarchyBuilder.MainController.GoingToOtherScene(_currentConfig));
 	}
 }
