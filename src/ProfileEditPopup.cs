@@ -104,6 +104,8 @@ public class ProfileEditPopup : MonoBehaviour
     private int privateFlag;
     // 選択した獲得アイコンID
     private int selectImageFileId;
+    // プロフィール画面に表示中のアイコンID
+    private int shownImageFileId;
     // 選択した未獲得アイコンID
     private int selectUnImageFileId;
     // 誕生日
@@ -397,6 +399,7 @@ public class ProfileEditPopup : MonoBehaviour
     {
         // An id of 0, or one missing from the dictionary, shows the default image. The default is
         // hidden at once, so the previous texture stays until the download finishes.
+        shownImageFileId = selectImageFileId;
         if (imageFileDic != null && imageFileDic.ContainsKey(selectImageFileId))
         {
             imageFileName = imageFileDic[selectImageFileId];
@@ -1212,6 +1215,8 @@ public class ProfileEditPopup : MonoBehaviour
     {
         selectImagePopup.transform.Find("TitleFilter").gameObject.SetActive(false);
         selectImagePopup.transform.Find("Mask").gameObject.SetActive(false);
+        selectImagePopup.transform.Find("ExitButton").gameObject.SetActive(true);
+        selectImagePopup.transform.Find("CloseZoneButton").gameObject.SetActive(true);
         mScrollPanelView.DisableSpring();
         mScrollPanel.localPosition = new Vector3(mScrollPanel.localPosition.x, 60, mScrollPanel.localPosition.z);
         mScrollPanel_.clipOffset = Vector2.zero;
@@ -1235,6 +1240,8 @@ public class ProfileEditPopup : MonoBehaviour
     {
         selectImagePopup.transform.Find("TitleFilter").gameObject.SetActive(false);
         selectImagePopup.transform.Find("Mask").gameObject.SetActive(false);
+        selectImagePopup.transform.Find("ExitButton").gameObject.SetActive(true);
+        selectImagePopup.transform.Find("CloseZoneButton").gameObject.SetActive(true);
         mScrollPanel.GetComponent<UIPanel>().alpha = 1;
     }
 
@@ -1290,7 +1297,8 @@ public class ProfileEditPopup : MonoBehaviour
     /// </summary>
     public void OnCloseIconList()
     {
-        // Closes at once without the fade. selectImageFileId keeps any pick made in the picker.
+        // Closes at once without the fade. selectImageFileId returns to the image shown on the profile.
+        selectImageFileId = shownImageFileId;
         selectImagePopup.gameObject.SetActive(false);
         profilePopup.gameObject.SetActive(true);
     }

@@ -187,6 +187,11 @@ namespace Game.Tests
             Do("tap " + Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003403/ImageTexture");
             Do("tap " + Edit + "selectImagePopup/ButtonSelect");
             EngineHost.RunSeconds(1f);
+            // An icon tapped in the list closed without deciding is not the one saved.
+            Do("tap " + Edit + "profilePopup/Image");
+            Assert.True(Until(() => Shows(Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003401")));
+            Do("tap " + Edit + "selectImagePopup/ScrollPanel/Acquired/Grid/003401/ImageTexture");
+            Do("tap " + Edit + "selectImagePopup/ExitButton");
 
             int checks = Requests("/api/review_check_api.php");
             Do("tap " + Edit + "profilePopup/buttonOk");
