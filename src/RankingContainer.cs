@@ -189,6 +189,10 @@ public class RankingContainer : IHomeBanner
     /// initial selection could rebuild the grids that SetHomeBanner has just built.
     /// </summary>
     bool isOnChangeFirst = true;
+    /// <summary>
+    /// True from a rebuild's ClearGrid until its SetRanking has run. Another rebuild waits for it.
+    /// </summary>
+    bool isRebuilding = false;
 
     private SORT selectSort = SORT.COUNT;
 
@@ -230,6 +234,14 @@ public class RankingContainer : IHomeBanner
         scrollBarValue = scrollBar.value;
 
         announceBannerMoveLimit = HomeSceneController.Singleton().AnnouncePosittionMoveLimit;
+    }
+
+    /// <summary>
+    /// Deactivation stops a rebuild's coroutine, so its flag is released here.
+    /// </summary>
+    void OnDisable()
+    {
+        isRebuilding = false;
     }
 
     /// <summary>
@@ -795,12 +807,18 @@ public class RankingContainer : IHomeBanner
         if (selectRangeTab != 1)
         {
             selectRangeTab = 1;
+            while (isRebuilding)
+            {
+                yield return null;
+            }
+            isRebuilding = true;
             // Order: reset indices, clear grids, wait for the deferred destroys, then rebuild.
             resetMoreDisplayCount(selectRangeTab);
             // タブの表示を切り替える
             ClearGrid();
             yield return new WaitForSeconds(0.3f);
             SetRanking();
+            isRebuilding = false;
             // selectColor is updated so later summary tab taps use this range's colour for the
             // selected tab.
             selectColor = "#CE5296FF";
@@ -843,11 +861,17 @@ public class RankingContainer : IHomeBanner
         if (selectRangeTab != 2)
         {
             selectRangeTab = 2;
+            while (isRebuilding)
+            {
+                yield return null;
+            }
+            isRebuilding = true;
             resetMoreDisplayCount(selectRangeTab);
             // タブの表示を切り替える
             ClearGrid();
             yield return new WaitForSeconds(0.3f);
             SetRanking();
+            isRebuilding = false;
             selectColor = "#8D6DBFFF";
             weekTab.transform.GetComponent<UISprite>().spriteName = "tab_rank_off1";
             weekTab.transform.GetComponent<UISprite>().color = GetColor("#8D6DBFFF");
@@ -1307,9 +1331,15 @@ public class RankingContainer : IHomeBanner
             }
             // Same rebuild order as the range tabs: reset indices, clear, wait for destroys,
             // rebuild.
+            while (isRebuilding)
+            {
+                yield return null;
+            }
+            isRebuilding = true;
             ClearGrid();
             yield return new WaitForSeconds(0.3f);
             SetRanking();
+            isRebuilding = false;
 
         }
     }
