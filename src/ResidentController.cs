@@ -349,8 +349,8 @@ public class ResidentController : MonoBehaviour
                 foreach (string productId in purchasedList)
                 {
                     getPlayPointsItem(productId);
-                    //購入処理中なら1フレーム待つ
-                    if (isBuyProcess)
+                    //購入処理中は完了まで待つ
+                    while (isBuyProcess)
                     {
                         yield return null;
                     }

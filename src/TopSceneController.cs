@@ -877,9 +877,8 @@ public class TopSceneController : MonoBehaviour {
                 //未消化アイテムは一つしかないかもしれないので、ループ処理で回す
                 foreach (string productId in purchasedList) {
                     getPlayPointsItem(productId);
-                    // When the purchase is still running, this waits one frame before the next
-                    // product. It does not wait for the purchase to finish.
-                    if (isBuyProcess) {
+                    // Waits until the purchase in progress has finished before the next product.
+                    while (isBuyProcess) {
                         yield return null;
                     }
                 }
