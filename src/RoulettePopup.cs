@@ -28,6 +28,9 @@ public class RoulettePopup : MonoBehaviour {
 	// 停止後 減速フラグ
 	private bool decelerate = false;
 
+	// 抽選結果取得済みフラグ
+	private bool isLotteryDone = false;
+
 	// 減速処理で使用する時間を格納
 	private float compareTime;
 
@@ -425,6 +428,7 @@ public class RoulettePopup : MonoBehaviour {
 	/// once deceleration reaches speed 64.
 	/// </summary>
 	public void RewardCallBack(){
+		isLotteryDone = false;
 		StartCoroutine(LoginBonusLotteryTask());
 		isStarted = true; 
 		buttonViewing.SetActive(false);
@@ -458,6 +462,9 @@ public class RoulettePopup : MonoBehaviour {
 	/* スキップ処理 */
 	// タップ
 	public void OnTapSkip() {
+		if(!isLotteryDone) {
+			return;
+		}
 		// Setting popupWait to 0 and clearing both flags stops Update from rotating the board or
 		// showing the result a second time.
 		popupWait = 0;
@@ -480,6 +487,7 @@ public class RoulettePopup : MonoBehaviour {
 		// The play date is saved and the popup flag turned off only after the draw returns. Awake
 		// sets the same flag on.
 		yield return StartCoroutine(RouletterResultDao.Using(args));
+		isLotteryDone = true;
 		// 抽選後日付処理
 		VCPermanentData.SetData("REWARD_ROULETTE_DATE", RouletterResultDao.PlayDate);
 		// ルーレットポップアップのフラグを0に
