@@ -37,7 +37,7 @@ namespace ScriptEngine.Legacy
             // Width 200 at font size 20 gives 10 characters per row; 25 characters estimate 25/10
             // + 1 = 3 lines. Explicit newlines are not counted.
             int maxCount = (int)(startRect.width / fontWeight);
-            int maxLines = str.Length / maxCount + 1;
+            int maxLines = str.Length / Mathf.Max(maxCount, 1) + 1;
             int line = 0;
             float x_point = 0.0f;
 
@@ -54,11 +54,11 @@ namespace ScriptEngine.Legacy
             {
                 if (style.alignment == TextAnchor.MiddleLeft)
                 {
-                    y -= (startRect.height - (fontHeight * maxLines)) / 2.0f;
+                    y += (startRect.height - (fontHeight * maxLines)) / 2.0f;
                 }
                 else if (style.alignment == TextAnchor.LowerLeft)
                 {
-                    y -= (startRect.height - (fontHeight * maxLines));
+                    y += (startRect.height - (fontHeight * maxLines));
                 }
             }
 
