@@ -97,6 +97,7 @@ namespace ScriptEngine.Legacy
 		{
 			var reader = new ByteReader(bytes);
 			VStory result = null;
+			Resources = new Dictionary<string, VStory.Resource>();
 			try
 			{
 				// The leading byte is skipped without being checked; Save writes 1 there.
@@ -134,7 +135,10 @@ namespace ScriptEngine.Legacy
 		{
 			// Uses Xml to create nodes, so a version must be set first. The returned value is
 			// always false.
-			var game = this.AppendChildElement(Xml, "game", null);
+			Resources = story.Resources != null
+				? new Dictionary<string, VStory.Resource>(story.Resources)
+				: new Dictionary<string, VStory.Resource>();
+			var game = Xml.DocumentElement ?? this.AppendChildElement(Xml, "game", null);
 
 			this.AppendChildElement(game, "game_id", story.GameId.ToString());
 			this.AppendChildElement(game, "app_name", story.AppName.ToString());
