@@ -124,6 +124,7 @@ public class ArticleChoice : Article
         d.Add(PARTICLE_KEY, Particle);
         d.Add(POINT_KEY, Point);
         d.Add(SHEET_KEY, ToSheet);
+        d.Add(NEXT_SHEET_KEY, ToNextSheet);
         d.Add(LABEL_KEY, ToLabel);
         return d;
     }
