@@ -310,14 +310,14 @@ namespace SearchTop
 		{
 			get
 			{
-				// Offset of the last full page held: 25 items give (2-1)*10 = 10, 30 give 20, and
-				// 10 or fewer give 0.
+				// Offset of the last page held, full or partial: 25 items give (24/10)*10 = 20, 30
+				// give 20, and 10 or fewer give 0.
 				if( this.list_count <= 0 || this.list_count <= 10 )
 				{
 					return 0;
 				}
 
-				return ( this.list_count / 10 - 1 ) * 10;
+				return ( ( this.list_count - 1 ) / 10 ) * 10;
 			}
 		}
 		public	int		limit_max_current
