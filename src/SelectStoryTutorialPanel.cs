@@ -174,7 +174,7 @@ public class SelectStoryTutorialPanel : MonoBehaviour {
         // プッシュフラグ
         bool push = false;
 
-        Dictionary<string, object> dic = SolteDor.MiniJson.Deserialize(responseData) as Dictionary<string, object>;
+        Dictionary<string, object> dic = (SolteDor.MiniJson.Deserialize(responseData) as Dictionary<string, object>) ?? new Dictionary<string, object>();
         foreach (KeyValuePair<string, object> item in dic)
         {
             if (item.Key == "tutorial_title_list" && item.Value != null)
