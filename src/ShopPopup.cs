@@ -814,12 +814,16 @@ public partial class ShopPopup : MonoBehaviour
 	IEnumerator UpdateSubscribe()
 	{
 		yield return StartCoroutine(GetShopInfo());
-		mShopScrollView.DisableSpring();
-		// The scroll is reset before the rebuild so new rows are not laid out against an old drag
-		// offset. The same reset runs again after Reposition, because the rebuilt table can change
-		// the content height.
-		mShopScroll.localPosition = new Vector3(mShopScroll.localPosition.x, 0f, mShopScroll.localPosition.z);	// ドラッグ位置初期化
-		mShopScrollPanel.clipOffset = Vector2.zero;				// クリップ位置初期化
+		bool isSubscribeTab = mNowShopTab == ShopPopup.TAB.SUBSCRIBE;
+		if (isSubscribeTab)
+		{
+			mShopScrollView.DisableSpring();
+			// The scroll is reset before the rebuild so new rows are not laid out against an old drag
+			// offset. The same reset runs again after Reposition, because the rebuilt table can change
+			// the content height.
+			mShopScroll.localPosition = new Vector3(mShopScroll.localPosition.x, 0f, mShopScroll.localPosition.z);	// ドラッグ位置初期化
+			mShopScrollPanel.clipOffset = Vector2.zero;				// クリップ位置初期化
+		}
 		if (MasterDao.FunctionDao.isEnableNewSubscription())
 		{
 			CreateNewSubscribeLayout();
@@ -827,6 +831,10 @@ public partial class ShopPopup : MonoBehaviour
 		else 
 		{
 			CreateOldSubscribeLayout();
+		}
+		if (!isSubscribeTab)
+		{
+			yield break;
 		}
 		mSubscribeContainer.SetActive(true);
 		// Reposition runs after SetActive(true) so the table lays out the rows just rebuilt while
