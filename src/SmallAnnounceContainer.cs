@@ -514,10 +514,11 @@ public class SmallAnnounceContainer : IHomeBanner
             }
         }
 
+        int dotNum = num;
         num = 0;
-        // When the incoming list holds exactly two entries, matching banners are created again
+        // When exactly two banners match, they are created again
         // without dots, so the strip has extra cells to wrap through.
-        if (this.mBannerDotNum == 2)
+        if (dotNum == 2)
         {
             for (int i = 0; i < this.mBannerDotNum; i++)
             {
@@ -529,9 +530,9 @@ public class SmallAnnounceContainer : IHomeBanner
             }
         }
 
-        // From here mBannerDotNum is the number of created banner objects, not the incoming list
+        // From here mBannerDotNum is the number of created dots, not the incoming list
         // length.
-        this.mBannerDotNum = mBannerList.Count;
+        this.mBannerDotNum = dotNum;
 
         // Templates are moved out of the grids and hidden, so they take no part in the strip or
         // the dot row.
