@@ -885,22 +885,9 @@ namespace SolteDor
                     RequestItem req = reqList[req_cnt];
                     if (!string.IsNullOrEmpty(req.savePath))
                     {
-                        while (true)
+                        //既にダウンロード済みまたはダウンロード中の場合処理を見送る（開放待ち）
+                        while (IsSavePathInUse(req.savePath))
                         {
-                            VCDownloadData find = VCDownloadRequest.RequestList.Find((find_item) =>
-                            {
-                                if (find_item.SavePath == req.savePath)
-                                {
-                                    //既にダウンロード済みまたはダウンロード中の場合処理を見送る
-                                    return true;
-                                }
-                                return false;
-                            });
-                            //開放待ち
-                            if (find == null)
-                            {
-                                break;
-                            }
                             yield return null;
                         }
                     }
@@ -915,7 +902,10 @@ namespace SolteDor
                     DownloaderHttpWebRequest request = new DownloaderHttpWebRequest(req.url, req.savePath, timeout, req.urlParam);
                     request_list.Add(request);
                     //ダウンロード中として登録
-                    VCDownloadRequest.RequestList.Add(request);
+                    lock (VCDownloadRequest.RequestList)
+                    {
+                        VCDownloadRequest.RequestList.Add(request);
+                    }
                 }
 
                 // With nothing pending, it returns before IsConnect is set, and onOneRequestEnd is
@@ -965,9 +955,12 @@ namespace SolteDor
                     req_cnt++;
                 }
                 // Runs after both success and failure, releasing the paths for other requesters.
-                for (int i = 0; i < request_list.Count; i++)
-                {//処理中として登録していたゴミのリストを掃除
-                    VCDownloadRequest.RequestList.Remove(request_list[i]);
+                lock (VCDownloadRequest.RequestList)
+                {
+                    for (int i = 0; i < request_list.Count; i++)
+                    {//処理中として登録していたゴミのリストを掃除
+                        VCDownloadRequest.RequestList.Remove(request_list[i]);
+                    }
                 }
                 request_list.Clear();
 

@@ -361,9 +361,12 @@ namespace SolteDor.Core
             if( downloaderList != null &&
                 downloaderList.Count > 0)
             {
-                for(int i = 0; i < downloaderList.Count; i++)
+                lock (RequestList)
                 {
-                    RequestList.Remove(downloaderList[i]);
+                    for(int i = 0; i < downloaderList.Count; i++)
+                    {
+                        RequestList.Remove(downloaderList[i]);
+                    }
                 }
                 downloaderList.Clear();
             }
@@ -396,7 +399,7 @@ namespace SolteDor.Core
 
                 // Waits one frame at a time while any in-flight download, from any instance, uses
                 // the same save path. Items with no save path never wait.
-                while (RequestList.Find(find => find.SavePath == req.savePath) != null)
+                while (IsSavePathInUse(req.savePath))
                 {
                     yield return null;
                 }
@@ -410,7 +413,10 @@ namespace SolteDor.Core
                 RequestItem req = reqList[req_cnt];
                 var dlWWW = new VCDownloaderWWW(req.url, req.savePath, timeout, req.urlParam);
                 downloaderList.Add(dlWWW);
-                RequestList.Add(dlWWW);  
+                lock (RequestList)
+                {
+                    RequestList.Add(dlWWW);
+                }
             }
             // This is reached when the list is empty or every item has already succeeded. It
             // returns without any callback.
@@ -451,16 +457,27 @@ namespace SolteDor.Core
                 DownloadedCount = i + 1;
             }
             // 通信キャンセル
-            for (int i = 0; i < downloaderList.Count; i++)
+            lock (RequestList)
             {
-                // All entries are released whether they finished or not, which lets waiters on the
-                // same save paths proceed.
-                RequestList.Remove(downloaderList[i]);
+                for (int i = 0; i < downloaderList.Count; i++)
+                {
+                    // All entries are released whether they finished or not, which lets waiters on the
+                    // same save paths proceed.
+                    RequestList.Remove(downloaderList[i]);
+                }
             }
 
             downloaderList.Clear();
 
             IsConnect = false;
+        }
+
+        protected static bool IsSavePathInUse(string savePath)
+        {
+            lock (RequestList)
+            {
+                return RequestList.Find(find => find.SavePath == savePath) != null;
+            }
         }
 
         #endregion   // == 非公開関数 ==
