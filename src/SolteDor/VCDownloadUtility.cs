@@ -637,6 +637,15 @@ namespace SolteDor
                     }
                     yield return connect_proc.Current;
                 }
+                if (
+                    res != Result.None &&
+                    res != Result.Downloading &&
+                    res != Result.Success)
+                {
+                    //失敗
+                    result(res);
+                    yield break;
+                }
 
                 // Stale files are removed before any download starts. Their entries leave
                 // dlcVersionList, which only ProcessDownload saves.
