@@ -101,11 +101,11 @@ namespace SolteDor
             SetData(key, MiniJson.Serialize(values));
         }
 
-        // Read again when the data folder has changed since the last load.
+        // Read again when the data folder has changed since the last load, or when the prefs entry is gone.
         private static Dictionary<string, object> Load()
         {
             string path = Application.persistentDataPath;
-            if (data == null || loadedPath != path)
+            if (data == null || loadedPath != path || !PlayerPrefs.HasKey(PREFS_KEY))
             {
                 data = MiniJson.Deserialize(PlayerPrefs.GetString(PREFS_KEY, "")) as Dictionary<string, object>;
                 if (data == null)
