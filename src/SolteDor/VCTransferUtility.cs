@@ -69,9 +69,9 @@ public class VCTransferUtility
 			Debug.Log("Result:"+response.result.ToString()+" 【url】->"+response.url);
 			Dictionary<string, object>	responseData	= MiniJson.Deserialize( response.data ) as Dictionary<string, object>;
 
-			// Local data is wiped only when status is true and both ids are present. Otherwise the
+			// Local data is wiped only when status is true and both ids and the key are present. Otherwise the
 			// old account stays and result is false.
-			if (responseData.ContainsKey("status") && Boolean.Parse(responseData["status"].ToString()) && responseData.ContainsKey("calrafen_uid") && responseData.ContainsKey("install_token"))
+			if (responseData.ContainsKey("status") && Boolean.Parse(responseData["status"].ToString()) && responseData.ContainsKey("calrafen_uid") && responseData.ContainsKey("install_token") && responseData.ContainsKey("secret_key"))
 			{
 				// データ削除
 				VCPermanentData.DeleteAll();
