@@ -15,7 +15,7 @@ public class Story2BaseContainer : IHomeBanner {
     private UILabel storyLabel;
     private string headerLabel="";
     /// <summary>
-    /// Static, so it is shared by every instance. SetHomeBanner replaces it, and SetLayout fills it
+    /// Static, so it is shared by every instance. SetHomeBanner requests and clears it, and SetLayout fills it
     /// with ids of stories that have no caption yet.
     /// </summary>
     private static HashSet<int> gstoryHashList = new HashSet<int>();
@@ -62,7 +62,6 @@ public class Story2BaseContainer : IHomeBanner {
     }
 
     public IEnumerator SetHomeBanner(int layoutId, int layoutType, string displayLabel, string name, int popupId, string IconImageUrl, IList<MHomeLayoutBannerDto> bannerList) {
-        gstoryHashList = new HashSet<int>();
         homeLayoutType = layoutType;
         var layoutTable = transform.Find("StoryBannerTable").gameObject;
         headerLabel=displayLabel;
@@ -83,7 +82,7 @@ public class Story2BaseContainer : IHomeBanner {
         homeLayoutBannerList = bannerList;
         if (homeLayoutBannerList == null || homeLayoutBannerList.Count == 0) {
             Debug.LogError("homeLayoutBannerList is null");
-            yield return null;
+            yield break;
         }
 
         int tableTemplateCount = 0;
@@ -172,6 +171,7 @@ public class Story2BaseContainer : IHomeBanner {
         // Update fills them in once HomeDao has them.
         if (gstoryHashList.Count != 0) {
             List<int> gstoryList = gstoryHashList.ToList();
+            gstoryHashList.Clear();
             Dictionary<string, object> jsonResponseObject = new Dictionary<string, object>();
             jsonResponseObject.Add("gstory_id", gstoryList);
             StartCoroutine(HomeCaptionDao.Using(jsonResponseObject));
