@@ -131,6 +131,7 @@ public class StoryContainer : IHomeBanner
             {
                 Destroy(mStoryBannerBase);
                 Destroy(StoryBannerTable.transform.Find("BannerPanel").gameObject);
+                return;
             }
             RECCOMEND_DATA.Reverse();
             foreach (int i in RECCOMEND_DATA)
