@@ -259,6 +259,8 @@ public class StoryDetailDao
         playLimitInfoDto = null;
         storyBundleInfoDto = null;
         couponInfoList = new List<CouponInfoDto>();
+        reviewList = new List<StoryReviewListDto>();
+        giftInfo = null;
 
         string responseData = "";
 
@@ -376,7 +378,7 @@ public class StoryDetailDao
                 // レビュー情報
                 if (json.ContainsKey("review_list") && json["review_list"] != null)
                 {
-                    // A review_list that is not an array keeps the previous reviews. The foreach
+                    // A review_list that is not an array leaves the reviews empty. The foreach
                     // casts each element to a dictionary, so a non-object element throws.
                     IList list = json["review_list"] as IList;
                     if (list != null)
