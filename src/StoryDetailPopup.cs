@@ -1393,6 +1393,8 @@ public class StoryDetailPopup : MonoBehaviour
         // Removes the thumbnails of the previous display. albumButtonBase sits under albumTab, not
         // under the grid, so it is kept.
         NGUITools.DestroyChildren(albumGrid);
+        // The title-panel handler of the previous display is removed; it is set again below when needed.
+        albumTab.GetComponent<UIWidget>().onChange = null;
         // An empty album list hides the whole tab; SetStoryTab and SetReivewTab then lay out
         // without it.
         if (StoryDetailDao.AlbumInfoList.Count == 0)
@@ -1743,7 +1745,9 @@ public class StoryDetailPopup : MonoBehaviour
             if (chapterInfo.ChapterNo == StoryDetailDao.PlayLimitInfo.NowChapterNo || chapterInfo.ChapterNo==1)
             {
                 // nextに次がない場合と無料章1章目の場合は読むことが可能
-                nextDate = DateTime.Parse(StoryDetailDao.PlayLimitInfo.NextReleaseTime, CultureInfo.InvariantCulture);
+                nextDate = StoryDetailDao.PlayLimitInfo.NextReleaseTime == DEFAULT_DATE
+                    ? DateTime.MinValue
+                    : DateTime.Parse(StoryDetailDao.PlayLimitInfo.NextReleaseTime, CultureInfo.InvariantCulture);
                 nowDate = DateTime.Parse(StoryDetailDao.PlayLimitInfo.NowTime, CultureInfo.InvariantCulture);
                 // 無料章1章目。もしくは
                 // エピソードナンバーがChapterNoの方で「1」周回以上表示章NoかつReleaseTimeが現在時刻以下の場合読むことが可能
