@@ -453,6 +453,7 @@ public class StoryReviewEditPopup : MonoBehaviour
             commentCollider.size = new Vector3(commentCollider.size.x, DEFAULT_COMMENT_SIZE, commentCollider.size.z);
             commentScrollPanel.localPosition = scrollPanelInitalPosition;
             scrollPanel.clipOffset = Vector2.zero;
+            scrollPanelBottomY = scrollPanelInitalPosition.y;
         }
         else
         {
