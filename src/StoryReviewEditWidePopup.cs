@@ -289,6 +289,7 @@ public class StoryReviewEditWidePopup : MonoBehaviour
             commentCollider.size = new Vector3(commentCollider.size.x, DEFAULT_COMMENT_SIZE, commentCollider.size.z);
             commentScrollPanel.localPosition = scrollPanelInitalPosition;
             scrollPanel.clipOffset = Vector2.zero;
+            scrollPanelBottomY = scrollPanelInitalPosition.y;
         }
         else
         {
