@@ -124,6 +124,8 @@ public class StoryReviewUserPageBestStoryDto {
 		mGstoryId = data.ContainsKey("m_gstory_id")				? Convert.ToInt32(data["m_gstory_id"])			: mGstoryId;
 		// Defaults to 0 when absent, so such an entry only matches a lookup for rank 0.
 		rank = data.ContainsKey("rank")							? Convert.ToInt32(data["rank"])					: rank;
+		ratingNumber = data.ContainsKey("rating_number")		? Convert.ToInt32(data["rating_number"])		: ratingNumber;
+		reviewCount = data.ContainsKey("review_count")			? Convert.ToInt32(data["review_count"])			: reviewCount;
 		reviewTitle = data.ContainsKey("review_title")			? (string)data["review_title"]					: reviewTitle;
 		comment = data.ContainsKey("comment")					? (string)data["comment"]						: comment;
 		spoilFlag = data.ContainsKey("spoil_flag")				? Convert.ToInt32(data["spoil_flag"])			: spoilFlag;
