@@ -236,6 +236,7 @@ public class StoryReviewUserPageDao : MonoBehaviour {
 	//ランクを指定してベストストーリーＤＴＯを取得
 	public static StoryReviewUserPageBestStoryDto GetBestStoryDto(int rank) {
 		// Returns the first entry whose Rank matches, or null when no entry has that rank.
+		init();
 		foreach(StoryReviewUserPageBestStoryDto dto in bestStoryList) {
 			if(dto.Rank == rank) {
 				return dto;
