@@ -70,17 +70,19 @@ public class Test:MonoBehaviour
 	bool[] page = new bool[6];
 
 	/// <summary>
-	/// Both values are computed once, when the component is constructed, so they do not follow
+	/// Both values are computed once, in Start, so they do not follow
 	/// later screen size changes. Screen.width is an int, so the division truncates before the
 	/// result becomes a float: a width of 1000 gives 166, not 166.67.
 	/// </summary>
-	float ButtonWidth = Screen.width / 6;
-	float HalfWidth = Screen.width / 2;
+	float ButtonWidth;
+	float HalfWidth;
 
 
 	// Use this for initialization
 	void Start()
 	{
+		ButtonWidth = Screen.width / 6;
+		HalfWidth = Screen.width / 2;
 		url = PlayerPrefs.GetString("API_STR", "/vcd/contents/webroot/test_api.php");
 		postStr = PlayerPrefs.GetString("POST_STR", "");
 		// The "IS_PLANE" key must match the one written in API(). bool.Parse accepts the
