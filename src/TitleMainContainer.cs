@@ -1040,18 +1040,21 @@ public class TitleMainContainer : MonoBehaviour
                 // restores it. For example 002 becomes 997 and then 002 again.
                 child.name = (999 - int.Parse(child.name)).ToString("000");//normal整数値 - 数字
             }
+        }
 
-            if (isSortAscending)
-            {
-                mSortArrowTween.PlayReverse();
-                isSortAscending = false;
-            }
-            else
-            {
-                mSortArrowTween.PlayForward();
-                isSortAscending = true;
-            }
+        if (isSortAscending)
+        {
+            mSortArrowTween.PlayReverse();
+            isSortAscending = false;
+        }
+        else
+        {
+            mSortArrowTween.PlayForward();
+            isSortAscending = true;
+        }
 
+        if (0 < mStoryGrid.childCount)
+        {
             // Sorting animates rows to their new places, while a rebuild snaps them.
             mStoryGridClass.animateSmoothly = true;
             mStoryGridClass.Reposition();
