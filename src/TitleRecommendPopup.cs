@@ -90,7 +90,7 @@ public class TitleRecommendPopup : MonoBehaviour {
 
 		TitleRecommendInfoDao mTalk = TitleRecommendDao.titleRecommendInfoDao;
 
-		if (mTalk.QuestionList.Count > 0)
+		if (mTalk != null && mTalk.QuestionList != null && mTalk.QuestionList.Count > 0)
 		{
 			// おすすめタイトルの説明文を表示
 			this.DispryLabel.GetComponent<UILabel> ().text = mTalk.DisplayMessage;
