@@ -350,13 +350,13 @@ public class TitleTopContainer : MonoBehaviour {
         }
         else if (titlePageDto.Type == MTitleLayoutDto.TYPE.TITLE_MOVIE)
         {
-            // This plays the first TITLE_MOVIE entry in the list, whichever movie button was
-            // tapped. An empty path returns without opening anything.
+            // This plays the TITLE_MOVIE entry whose button was tapped. An empty path returns
+            // without opening anything.
             foreach (MTitleLayoutDto dto in this.mTitlePageDtoList)
             {
                 if (dto.Type == MTitleLayoutDto.TYPE.TITLE_MOVIE)
                 {
-                    string pathUrl = MasterDao.SetPathUrl(dto.File, MasterDao.KEY.none, MasterDao.SUB_KEY.none, 0, 0, 0);
+                    string pathUrl = MasterDao.SetPathUrl(titlePageDto.File, MasterDao.KEY.none, MasterDao.SUB_KEY.none, 0, 0, 0);
                     // The default here is 1, not the 0 used elsewhere for the same key.
                     int titleId = SessionData.Get(SessionDataKey.TITLE_SCENE_TITLE_ID, 1);
                     if (pathUrl == "")
