@@ -262,7 +262,7 @@ public class TransferPopup : MonoBehaviour {
                     var responceObj = SolteDor.MiniJson.Deserialize(response) as Dictionary<string, object>;
                     try
                     {
-                        foreach (var pair in responceObj)
+                        foreach (var pair in responceObj ?? new Dictionary<string, object>())
                         {
                             if (pair.Key == "user_delete_flag")
                             {
