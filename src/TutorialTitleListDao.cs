@@ -228,6 +228,7 @@ public class TutorialTitleListDao : MonoBehaviour
     {
         tutorialTitleList = new Dictionary<int, TutorialTitleListDto>();
         pushNoticeBeginnerSetFlag = false;
+        isDone = false;
     }
 
 }
