@@ -1201,7 +1201,8 @@ public class UserDao {
 	/// </summary>
 	/// <param name="titleId"></param>
 	public static int GetTitleContinueStoryTypeId(int titleId) {
-		if(!isTitleContinue(titleId)) {
+		if(!isTitleContinue(titleId) || titleContinueStoryTypeList == null
+			|| !titleContinueStoryTypeList.ContainsKey(titleId.ToString())) {
 			return 0;
 		}
 		return Convert.ToInt32(titleContinueStoryTypeList[titleId.ToString()]);
@@ -1215,7 +1216,8 @@ public class UserDao {
 	/// </summary>
 	/// <param name="titleId"></param>
 	public static int GetTitleContinueChapterStoryTypeId(int titleId) {
-		if(!isTitleContinue(titleId)) {
+		if(!isTitleContinue(titleId) || titleContinueChapterStoryTypeList == null
+			|| !titleContinueChapterStoryTypeList.ContainsKey(titleId.ToString())) {
 			return 0;
 		}
 		return Convert.ToInt32(titleContinueChapterStoryTypeList[titleId.ToString()]);
@@ -1312,7 +1314,7 @@ public class UserDao {
 	}
 
 	public static UPushNoticeDto GetDtoTitleNotification(int titleId) {
-		foreach (UPushNoticeDto push in pushNoticeList) {
+		foreach (UPushNoticeDto push in PushNoticeList) {
 			if (push.TitleId == titleId) {
 				return push;
 			}
