@@ -737,6 +737,8 @@ public class VoteRankingSceneController : MonoBehaviour
         rankingObject.transform.Find("Title").GetComponent<UILabel>().text = voteTitleDto != null ? voteTitleDto.Name : "";
 
         //取得した画像をアタッチ
+        if (voteCharaDto != null)
+        {
         var lazyLoadTexture = rankingObject.AddComponent<LazyLoadTexture>();
         lazyLoadTexture.SetUrl(voteCharaDto.ImgUrl, (Texture2D texture) =>
         {
@@ -756,6 +758,7 @@ public class VoteRankingSceneController : MonoBehaviour
 
             rankingObject.transform.Find("Icon").GetComponent<UITexture>().mainTexture = texture;
         });
+        }
 
 
         //得票数
@@ -766,7 +769,7 @@ public class VoteRankingSceneController : MonoBehaviour
 
         // クリックイベント追加
         EventDelegate onClick = new EventDelegate(this, "OnTapHeartSend");
-        onClick.parameters[0].value = voteCharaDto.VoteCharaId;
+        onClick.parameters[0].value = voteCharaDto != null ? voteCharaDto.VoteCharaId : rankingDto.MVoteCharaId;
 
         // The total tab sends group 0 with a vote. The group tab sends the selected group.
         if (currentTabId == (int)TAB.MULTI)
