@@ -222,8 +222,8 @@ public class VoteTitleSortPopup : MonoBehaviour
     /// </summary>
     public void OnResetButton()
     {
-        // Only the colours and the stored key for the current tab are reset here; the stored key
-        // to delete depends on the tab.
+        // The colours, the stored key for the current tab and the working list are reset here; the
+        // stored key to delete depends on the tab.
         if (uiGrid.GetChildList() != null)
         {
             foreach (Transform childTransform in uiGrid.GetChildList())
@@ -242,6 +242,7 @@ public class VoteTitleSortPopup : MonoBehaviour
                     SolteDor.VCPermanentData.Delete("VOTEOFFICE_POPUP_TITLE_SORT_GROUP");
                     break;
             }
+            titleIdList = new List<int>();
         }
     }
     /// <summary>
