@@ -73,6 +73,18 @@ namespace Game.Tests
             Assert.Equal("Gears in Bloom", Label(New + "0001/HighlyPanel/Story"));
             Assert.Equal("Free to read: a night of messages", Label(New + "0001/StoryList/StoryBannerTable/StoryPanel/StoryGrid/0001/CaptionLabel"));
             Assert.False(Shows(New + "0001/StoryList/StoryBannerTable/StoryPanel/StoryGrid/0002"));
+            // The title filter hides the icon buttons while open (here opened again, the list already moved up for it);
+            // deciding the titles picked closes it and brings them back.
+            const string Filter = "ScrollPanel/TitleFilter/";
+            Do("tap " + Filter + "FilterButton");
+            Do("tap " + Filter + "FilterButton");
+            Do("tap " + Filter + "FilterButton");
+            Assert.False(Shows("IconButtonGroup"));
+            Do("tap " + Filter + "FilterPanel/ScrollPanel/Grid/2");
+            Do("tap " + Filter + "FilterPanel/DecideButton");
+            EngineHost.RunSeconds(5f);
+            Assert.False(Shows(Filter + "FilterPanel"));
+            Assert.True(Shows("IconButtonGroup"));
 
             Tab("Feature");
             Assert.True(Until(() => Label(Feature + "0001/ContentHeader/Label") == "Autumn in the orchard"));
@@ -451,6 +463,33 @@ namespace Game.Tests
             Do("tap Controller/BackgroundPanel");
             Assert.True(Until(() => Label(rows + "1/FavoriteButton/Label") != null));
             Assert.Equal(Message.RemoveFromCart, Label(rows + "1/FavoriteButton/Label"));
+        }
+
+        // A story started from "View all" brings that popup back on the return to Home, and Home's start goes on
+        // to reopen the story's detail over it.
+        [Fact]
+        public void AStoryReadFromTheRecommendPopupReturnsToIt()
+        {
+            ToHome();
+            Assert.True(Until(() => Shows(Free + "0002/Banner")));
+            Do("tap " + Free + "0002/Banner");
+            Assert.True(Until(() => Shows("HomeRecommendPopup(Clone)/reviewGrid/reviewBase(Clone)/Read")));
+            Do("tap HomeRecommendPopup(Clone)/reviewGrid/reviewBase(Clone)/Read");
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
+            Do("tap StoryDetailPopup(Clone)/scrollPanel/StoryTab/StoryGrid/01");
+            Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
+            Do("wait 1");
+            Do("type NameInputPopup(Clone)/firstNameInput Aoi");
+            Do("type NameInputPopup(Clone)/lastNameInput Mori");
+            Do("tap NameInputPopup(Clone)/ButtonOk");
+            Assert.True(Until(() => EngineHost.ActiveScene == "PlaySceneChatMode"));
+            Do("wait 1");
+            Do("tap Controller/_collider");
+            Do("wait 1");
+            Do("tap Controller/_panel/FinishButton");
+            Do("tap Controller/_panel/_YesButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "HomeScene" && Shows("HomeRecommendPopup(Clone)/reviewGrid/reviewBase(Clone)/Read")));
+            Assert.True(Until(() => Label("StoryDetailPopup(Clone)/scrollPanel/InformationPanel/StoryLabel") == "Harbor Lights"));
         }
     }
 }
