@@ -177,9 +177,9 @@ public class GachaEventItemListSceneController : MonoBehaviour
 
         // リンクに押下イベント
         GameObject buttonObject = oddsObject.Find("Button").gameObject;
-        EventDelegate onAssist = new EventDelegate(this, "OnOddsButton");
-        onAssist.parameters[0].value = "/webview/common.php?tf=51Z2EiaGEfdmE1ZR&gacha_image=" + EncryptUtility.Encode((GachaEventTopDao.GetMDto.BannerImagePath).ToString()) + "&n=" + EncryptUtility.Encode(GachaEventTopDao.OddsNormal.ToString()) + "&r=" + EncryptUtility.Encode(GachaEventTopDao.OddsRare.ToString()) + "&sr=" + EncryptUtility.Encode(GachaEventTopDao.OddsSr.ToString());
-        buttonObject.GetComponent<UIEventTrigger>().onClick.Add(onAssist);
+        EventDelegate oddsButtonDelegate = new EventDelegate(this, "OnOddsButton");
+        oddsButtonDelegate.parameters[0].value = "/webview/common.php?tf=51Z2EiaGEfdmE1ZR&gacha_image=" + EncryptUtility.Encode((GachaEventTopDao.GetMDto.BannerImagePath).ToString()) + "&n=" + EncryptUtility.Encode(GachaEventTopDao.OddsNormal.ToString()) + "&r=" + EncryptUtility.Encode(GachaEventTopDao.OddsRare.ToString()) + "&sr=" + EncryptUtility.Encode(GachaEventTopDao.OddsSr.ToString());
+        buttonObject.GetComponent<UIEventTrigger>().onClick.Add(oddsButtonDelegate);
 
         // The space is placed from the link's new position, so this must come after the link is
         // moved.
@@ -320,10 +320,10 @@ public class GachaEventItemListSceneController : MonoBehaviour
         }
 
         // アイテムクリックのイベント設定
-        EventDelegate onAssist = new EventDelegate(this, "OnClickItemIcon");
-        onAssist.parameters[0].value = gachaItemDto.MGachaItemId;
-        onAssist.parameters[1].value = itemObject;
-        itemObject.GetComponent<UIEventTrigger>().onClick.Add(onAssist);
+        EventDelegate itemClickDelegate = new EventDelegate(this, "OnClickItemIcon");
+        itemClickDelegate.parameters[0].value = gachaItemDto.MGachaItemId;
+        itemClickDelegate.parameters[1].value = itemObject;
+        itemObject.GetComponent<UIEventTrigger>().onClick.Add(itemClickDelegate);
     }
 
     /// <summary>

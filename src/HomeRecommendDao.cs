@@ -38,14 +38,14 @@ public class HomeRecommendDao : MonoBehaviour {
     /// </summary>
     public static IEnumerator Using() {
 
-        Dictionary<string, object> dad = new Dictionary<string, object>();
-        dad.Add("home_recommend_type", HOME_RECOMMEND_TYPE_HOME);
+        Dictionary<string, object> sendDic = new Dictionary<string, object>();
+        sendDic.Add("home_recommend_type", HOME_RECOMMEND_TYPE_HOME);
         // Cleared before the request, so an empty or broken reply leaves an empty list rather than
         // the previous one.
         HomeRecommendDao.recommendReviewHomeList = new List<RecommendReviewListDto>();
 
         string responseData = "";
-        IEnumerator process = CommonWebRequest.Api("/api/home_recommend_api.php", dad, delegate (string response) {
+        IEnumerator process = CommonWebRequest.Api("/api/home_recommend_api.php", sendDic, delegate (string response) {
             responseData = response;
         });
         while (process.MoveNext()) {

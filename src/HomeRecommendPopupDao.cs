@@ -31,14 +31,14 @@ public class HomeRecommendPopupDao : MonoBehaviour {
 
     public static IEnumerator Using() {
 
-        Dictionary<string, object> dad = new Dictionary<string, object>();
-        dad.Add("home_recommend_type", HomeRecommendDao.HOME_RECOMMEND_TYPE_POPUP);
+        Dictionary<string, object> sendDic = new Dictionary<string, object>();
+        sendDic.Add("home_recommend_type", HomeRecommendDao.HOME_RECOMMEND_TYPE_POPUP);
         // Cleared before the request, so an empty response or a missing list key leaves the popup
         // list empty.
         HomeRecommendPopupDao.recommendReviewPopupList = new List<RecommendReviewListDto>();
 
         string responseData = "";
-        IEnumerator process = CommonWebRequest.Api("/api/home_recommend_api.php", dad, delegate (string response) {
+        IEnumerator process = CommonWebRequest.Api("/api/home_recommend_api.php", sendDic, delegate (string response) {
             responseData = response;
         });
         while (process.MoveNext()) {

@@ -419,8 +419,8 @@ public class MyRoomClosetPopup : MonoBehaviour {
 			exchangeFlag = createItemData.ReleaseFlag == 0 ? true : false;
 			releaseFlag = 1;
 		}
-		var instant = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/GachaEvent/GachaItemDetailPopup"), null);
-		var script = instant.GetComponent<GachaItemDetailPopup>();
+		var popupObject = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/GachaEvent/GachaItemDetailPopup"), null);
+		var script = popupObject.GetComponent<GachaItemDetailPopup>();
 		script.ShowItemDetailPopupTask(itemId, releaseFlag, exchangeFlag, MyRoomDao.Bgm);
 	}
 
@@ -525,8 +525,8 @@ public class MyRoomClosetPopup : MonoBehaviour {
 	public void OpenExchangePopup(int point, int exchangeGetItemId, string itemName, string thumbnail, TAB tab, int bundle) {
 		SessionData.Set<bool>(SessionDataKey.MYROOM_CLOSET_OPEN_FLAG, true);
 		var popup = Resources.Load<GameObject>("Prefabs/Popup/MyRoom/MyRoomExchangePopup");
-		var instant = CommonPopupManager.ShowPopup(popup, null);
-		var script = instant.GetComponent<MyRoomExchangePopup>();
+		var popupObject = CommonPopupManager.ShowPopup(popup, null);
+		var script = popupObject.GetComponent<MyRoomExchangePopup>();
 		script.ShowMyRoomClosetExchangePopup(point, exchangeGetItemId, itemName, thumbnail, tab, bundle);
 	}
 

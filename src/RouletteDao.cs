@@ -82,35 +82,35 @@ public class RouletteDao
     {   //!!JSONの構造が変わる場合忘れずに!!
         // Keys may come in any order. An absent or null scalar keeps the previous call's value
         // rather than resetting. A null rootJSON throws here and is caught below.
-        foreach(var hoge in rootJSON)
+        foreach(var pair in rootJSON)
         {
-            if (hoge.Key == "m_roulette_id" && hoge.Value != null)
+            if (pair.Key == "m_roulette_id" && pair.Value != null)
             {
-                rouletteId = Convert.ToInt32(hoge.Value);
+                rouletteId = Convert.ToInt32(pair.Value);
             }
-            if (hoge.Key == "reward_enable_flag" && hoge.Value != null)
+            if (pair.Key == "reward_enable_flag" && pair.Value != null)
             {
-                rewardEnableFlag = Convert.ToInt32(hoge.Value);
+                rewardEnableFlag = Convert.ToInt32(pair.Value);
             }
-            if (hoge.Key == "roulette_wheel_type" && hoge.Value != null)
+            if (pair.Key == "roulette_wheel_type" && pair.Value != null)
             {
-                rouletteWheelType = Convert.ToInt32(hoge.Value);
+                rouletteWheelType = Convert.ToInt32(pair.Value);
             }
-            if (hoge.Key == "fever_flag" && hoge.Value != null)
+            if (pair.Key == "fever_flag" && pair.Value != null)
             {
-                feverFlag = Convert.ToInt32(hoge.Value);
+                feverFlag = Convert.ToInt32(pair.Value);
             }
-            if (hoge.Key == "help_url" && hoge.Value != null)
+            if (pair.Key == "help_url" && pair.Value != null)
             {
-                helpUrl = Convert.ToString(hoge.Value);
+                helpUrl = Convert.ToString(pair.Value);
             }
-            if (hoge.Key == "item_list")
+            if (pair.Key == "item_list")
             {
-                if (hoge.Value != null)
+                if (pair.Value != null)
                 {
                     // A value that is not an array makes itemListJSON null, and Count then throws.
                     // That is caught below and leads to the error scene.
-                    var itemListJSON = hoge.Value as System.Collections.IList;
+                    var itemListJSON = pair.Value as System.Collections.IList;
                     itemList = new List<RouletteDto>(itemListJSON.Count);
 
                     foreach (var itemDataJSON in itemListJSON)

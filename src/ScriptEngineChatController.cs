@@ -230,14 +230,14 @@ public class ScriptEngineChatController : MonoBehaviour, ScriptEngine.Site.ICont
                 if(FileUtility.IsDeleteCheck(Directory.GetLastAccessTime(Dir).ToString ("yyyyMMdd"), MasterDao.MCacheStoryResourceKeepDays))
                 {
                     deleteFlag = true;
-                    var TitleIdStuff = Dir.Split('/');
-                    if(TitleIdStuff.Length > 0)
+                    var pathParts = Dir.Split('/');
+                    if(pathParts.Length > 0)
                     {
-                        deleteTargetTitleIdList.Add(System.Convert.ToInt32(TitleIdStuff[TitleIdStuff.Length-1]));
+                        deleteTargetTitleIdList.Add(System.Convert.ToInt32(pathParts[pathParts.Length-1]));
 
                         // Along with the title folder, every nonzero download group of that
                         // title's gstories joins the delete list.
-                        var MgstoryDtoList = MasterDao.MGstoryDao.GetDtoListTitle(System.Convert.ToInt32(TitleIdStuff[TitleIdStuff.Length-1]));
+                        var MgstoryDtoList = MasterDao.MGstoryDao.GetDtoListTitle(System.Convert.ToInt32(pathParts[pathParts.Length-1]));
                         //すべてのゲノム分を削除対象にする
                         foreach(var dto in MgstoryDtoList)
                         {

@@ -141,8 +141,8 @@ public class SelectPrologueTutorialPanel : MonoBehaviour
 
         // サムネイルテクスチャの設定
         Transform thumbnail = titleObj.transform.Find("Texture");
-        var texturejsona = titleObj.AddComponent<LazyLoadTexture>();
-        texturejsona.SetUrl(dto.ThumbnailFileName, (texture) =>
+        var lazyLoadTexture = titleObj.AddComponent<LazyLoadTexture>();
+        lazyLoadTexture.SetUrl(dto.ThumbnailFileName, (texture) =>
         {
             thumbnail.Find("LoadingIcon").gameObject.SetActive(false);
             thumbnail.GetComponent<UITexture>().mainTexture = texture;

@@ -141,9 +141,9 @@ public partial class ShopPopup : MonoBehaviour
                         // The texture arrives later through a coroutine. MakePixelPerfect then
                         // sizes the UITexture to the loaded image.
                         StartCoroutine(CommonWebRequest.Texture(ShopDao.ShopPlanInfoImgUrl, (texture) => {
-                            var chart = shopInfo.transform.Find("Texture").GetComponent<UITexture>();
-                            chart.mainTexture = texture;
-                            chart.MakePixelPerfect();
+                            var infoTexture = shopInfo.transform.Find("Texture").GetComponent<UITexture>();
+                            infoTexture.mainTexture = texture;
+                            infoTexture.MakePixelPerfect();
                         }));
                     }
                 }

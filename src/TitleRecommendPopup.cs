@@ -88,26 +88,26 @@ public class TitleRecommendPopup : MonoBehaviour {
 
 		yield return StartCoroutine(TitleRecommendDao.Using(nextQuestionId));
 
-		TitleRecommendInfoDao mTalk = TitleRecommendDao.titleRecommendInfoDao;
+		TitleRecommendInfoDao recommendInfo = TitleRecommendDao.titleRecommendInfoDao;
 
-		if (mTalk != null && mTalk.QuestionList != null && mTalk.QuestionList.Count > 0)
+		if (recommendInfo != null && recommendInfo.QuestionList != null && recommendInfo.QuestionList.Count > 0)
 		{
 			// おすすめタイトルの説明文を表示
-			this.DispryLabel.GetComponent<UILabel> ().text = mTalk.DisplayMessage;
+			this.DispryLabel.GetComponent<UILabel> ().text = recommendInfo.DisplayMessage;
 			// The layout is tuned for 2 or 3 answers. Any other count keeps the label position and
 			// cell height from before.
-			if (mTalk.QuestionList.Count == 2)
+			if (recommendInfo.QuestionList.Count == 2)
 			{
 				this.DispryLabel.transform.localPosition = new Vector3 (0,140,0);
 				this.ContentGrid.GetComponent<UIGrid>().cellHeight = 120;
 			}
-			else if (mTalk.QuestionList.Count == 3)
+			else if (recommendInfo.QuestionList.Count == 3)
 			{
 				this.DispryLabel.transform.localPosition = new Vector3 (0,150,0);
 				this.ContentGrid.GetComponent<UIGrid>().cellHeight = 100;
 			}
 			int count = 0;
-			foreach (var questionList in mTalk.QuestionList)
+			foreach (var questionList in recommendInfo.QuestionList)
 			{
 				// After the first question, ImageBase is inactive. Later clones therefore start
 				// hidden until their image loads.

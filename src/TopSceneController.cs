@@ -581,17 +581,17 @@ public class TopSceneController : MonoBehaviour {
             kcuid = KeyChainHelper.GetKeyChainUid();
 
             if (kcuid == SolteDor.VCPermanentData.GetData(SolteDor.VCPermanentData.KEY.UID)) {
-                Dictionary<string, object> Idus = new Dictionary<string, object>();
-                Idus.Add("device_uid", DeviceInfo.Idfv);
-                yield return StartCoroutine(Using("/api/idfv_update_api.php", Idus));
+                Dictionary<string, object> sendDic = new Dictionary<string, object>();
+                sendDic.Add("device_uid", DeviceInfo.Idfv);
+                yield return StartCoroutine(Using("/api/idfv_update_api.php", sendDic));
             } else {
                 // A mismatch is reported once per controller instance; later calls only show the
                 // attention popup.
                 if (!CheckkeyChain) {
                     CheckkeyChain = true;
-                    Dictionary<string, object> kcus = new Dictionary<string, object>();
-                    kcus.Add("keychain_uid", kcuid);
-                    yield return StartCoroutine(Using("/api/illegal_update_api.php", kcus));
+                    Dictionary<string, object> sendDic = new Dictionary<string, object>();
+                    sendDic.Add("keychain_uid", kcuid);
+                    yield return StartCoroutine(Using("/api/illegal_update_api.php", sendDic));
                     CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/AttentionPopup"), null);
                 } else {
                     CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/AttentionPopup"), null);

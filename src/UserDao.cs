@@ -587,8 +587,8 @@ public class UserDao {
 				if (userData.ContainsKey("enable_subscription")) {
 					enableSubscription    = new List<String>();
 					IList list            = userData["enable_subscription"] as IList;
-					foreach (string job in list) {
-						enableSubscription.Add(job);
+					foreach (string subscription in list) {
+						enableSubscription.Add(subscription);
 					}
 				}
 

@@ -475,9 +475,9 @@ public class VoteOfficeSceneController : MonoBehaviour
 
         // The binding is by method name, with the group as its first parameter. Renaming
         // OnTapGroupSort or changing its parameters breaks the tap.
-        EventDelegate ekl = new EventDelegate(this, "OnTapGroupSort");
-        ekl.parameters[0].value = groupDto;
-        groupButton.GetComponent<UIEventTrigger>().onClick.Add(ekl);
+        EventDelegate groupSortDelegate = new EventDelegate(this, "OnTapGroupSort");
+        groupSortDelegate.parameters[0].value = groupDto;
+        groupButton.GetComponent<UIEventTrigger>().onClick.Add(groupSortDelegate);
         isRoll = false;
     }
 
@@ -531,17 +531,17 @@ public class VoteOfficeSceneController : MonoBehaviour
 
         // Bound by name to OnTapChara with the character id and a group id. The group id is 0 on
         // MULTI; on GROUP it is the group selected when the button was made.
-        EventDelegate ekl = new EventDelegate(this, "OnTapChara");
-        ekl.parameters[0].value = charaDto.VoteCharaId;
+        EventDelegate charaDelegate = new EventDelegate(this, "OnTapChara");
+        charaDelegate.parameters[0].value = charaDto.VoteCharaId;
         if (currentTab == TAB.MULTI)
         {
-            ekl.parameters[1].value = 0;
+            charaDelegate.parameters[1].value = 0;
         }
         else
         {
-            ekl.parameters[1].value = this.currentGroupSortID;
+            charaDelegate.parameters[1].value = this.currentGroupSortID;
         }
-        charaObject.transform.Find("Button").GetComponent<UIEventTrigger>().onClick.Add(ekl);
+        charaObject.transform.Find("Button").GetComponent<UIEventTrigger>().onClick.Add(charaDelegate);
     }
 
     void SetSortButtonLayout()

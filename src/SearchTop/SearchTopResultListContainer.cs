@@ -499,8 +499,8 @@ namespace SearchTop
 			Debug.Log("CLICK.STORYID:" + gstoryId.ToString());
 			// The route is recorded before the popup is created.
 			EventLogDao.SetStoryDetailRoute(EventLogDao.ROUTE_SEARCH_TOP_RESULT_LIST_CONTAINER);
-			StoryDetailPopup flyer = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/StoryDetailPopup"), null).GetComponent<StoryDetailPopup>();
-			flyer.ShowStoryDetailPopup(gstoryId);
+			StoryDetailPopup storyDetailPopup = CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/StoryDetailPopup"), null).GetComponent<StoryDetailPopup>();
+			storyDetailPopup.ShowStoryDetailPopup(gstoryId);
 		}
 
 		//Hex値返す処理

@@ -39,18 +39,18 @@ namespace SolteDor
             float widthMargin = 0.0765f)
         {
             //　マージン入れ代わり
-            var width = Screen.height;
+            var screenHeight = Screen.height;
             // Integer division happens before the multiply, e.g. 1920 / 16 * 9 = 1080, but 1000 /
             // 16 * 9 = 62 * 9 = 558.
-            var height = Screen.height / aspectRatio_H * aspectRatio_W;
-            // height holds the width of a 9:16 area at full screen height; widthMarginSide is half
+            var areaWidth = Screen.height / aspectRatio_H * aspectRatio_W;
+            // areaWidth is the width of a 9:16 area at full screen height; widthMarginSide is half
             // of the horizontal space left over.
-            var widthMarginSide = (Screen.width - height) / 2f;
+            var widthMarginSide = (Screen.width - areaWidth) / 2f;
 
-            // Top and bottom margins are fractions of the screen height, which is held in width.
-            var top = width * topMargin;
-            var bottom = width * bottomMargin;
-            var left = height * widthMargin + widthMarginSide;
+            // Top and bottom margins are fractions of the screen height.
+            var top = screenHeight * topMargin;
+            var bottom = screenHeight * bottomMargin;
+            var left = areaWidth * widthMargin + widthMarginSide;
             var right = left;
 
             obj.SetMargins((int)left, (int)top, (int)right, (int)bottom);
