@@ -590,7 +590,7 @@ public class CommonWebRequest {
             }
             // Type 3 files go into a folder named after today's date, so the cache misses on a new
             // day.
-            if (cacheType == 3) {
+            if (cacheType == (int)FileUtility.CACHE_TYPE.Daily) {
                 //毎日撮るやつは日付を入れる
                 path = path + "/" + DateTime.Now.ToString("yyyyMMdd");
             }

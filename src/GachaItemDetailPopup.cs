@@ -137,7 +137,7 @@ public class GachaItemDetailPopup : MonoBehaviour
 			if (!LanguageManager.isDefault()) {
 				Dictionary<string, object> parameters = new Dictionary<string, object>();
 				parameters.Add("language_code", (int)LanguageManager.currentLanguage);
-				parameters.Add ("translation_type", 2);
+				parameters.Add ("translation_type", MTranslateDao.TYPE_GSTORY_CAPTION);
 				parameters.Add("id", gstoryId);
 				yield return StartCoroutine(MTranslateDao.Using(parameters));
 				if(MTranslateDao.GstoryCaptionList != null){

@@ -950,7 +950,7 @@ public class HomeSceneController : MonoBehaviour {
 				IconButton.GetComponent <UIEventTrigger> ().onClick.Add (eventDelegateOC);
 
 				int feverOdds = 0;
-				if (HomeDao.MVoteEventDto.FeverOdds != 1) {
+				if (HomeDao.MVoteEventDto.FeverOdds != (int)VOTE_RATE.One) {
 					feverOdds = HomeDao.MVoteEventDto.FeverOdds;
 				} else {
 					feverOdds = 1;
@@ -1069,7 +1069,7 @@ public class HomeSceneController : MonoBehaviour {
 				// challenge icon is badged under the same date test SetFooterBadge uses for the
 				// challenge badge. The lambda runs when the texture finishes loading, so it reads
 				// HomeDao and the dates as they are then.
-				if((isEvent == true && HomeDao.MVoteEventDto.FeverOdds != 1) || (isChallenge && challengeStartDate != DateTime.MinValue && ((checkedChallengeStartDate == DateTime.MinValue) || (checkedChallengeStartDate < challengeStartDate)))){
+				if((isEvent == true && HomeDao.MVoteEventDto.FeverOdds != (int)VOTE_RATE.One) || (isChallenge && challengeStartDate != DateTime.MinValue && ((checkedChallengeStartDate == DateTime.MinValue) || (checkedChallengeStartDate < challengeStartDate)))){
 					iconTexture.transform.localPosition = new Vector3(0f, -8f, 0f);
 				}else{
 					iconTexture.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -151,7 +151,7 @@ public class MasterDao
 	public enum MyRoomSetting { Bgm = 4 };
 	public enum MyRoomSceneMessage { EventGacha = 2 };
 	public enum MCharaImageListFaceType { Normal = 1 };
-	public static class PushSetting { public const int idalendobreak = 6; }
+	public static class PushSetting { public const int idalendobreak = NotificationSettingPopup.ENDOFBREAK_NOTIFICATION_TYPE; }
 
 	private static bool isDone = false;	// 処理終了のフラグ
 	private static IDictionary<string, object> tutorial_dic = null;

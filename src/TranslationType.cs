@@ -6,5 +6,5 @@ public enum TranslationType
     /// <summary>
     /// The texts of one gstory.
     /// </summary>
-    GStory = 2,
+    GStory = MTranslateDao.TYPE_GSTORY_CAPTION,
 }

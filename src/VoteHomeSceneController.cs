@@ -71,7 +71,7 @@ public class VoteHomeSceneController : MonoBehaviour
             voteTexture.mainTexture = texture;
         }));
         SetTicketLabel();
-        feverObject.SetActive(VoteHomeDao.MFeverDto != null && VoteHomeDao.MFeverDto.FeverOdds != 1);
+        feverObject.SetActive(VoteHomeDao.MFeverDto != null && VoteHomeDao.MFeverDto.FeverOdds != (int)VOTE_RATE.One);
 
         announceContainer.setBanner();
 

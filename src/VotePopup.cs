@@ -89,7 +89,7 @@ public class VotePopup : MonoBehaviour
 
                 // FeverOdds of 1 means no multiplier. The fever badge is only turned on once its
                 // texture has downloaded.
-                if (VoteSelectNumberDao.FeverOdds != 1)
+                if (VoteSelectNumberDao.FeverOdds != (int)VOTE_RATE.One)
                 {
                     StartCoroutine(CommonWebRequest.Texture(VoteSelectNumberDao.FeverImageFileName, (texture) =>
                     {
@@ -125,7 +125,7 @@ public class VotePopup : MonoBehaviour
                 titleBackgroud.color = colorPurple;
                 titleLabel.text = VoteSelectNumberDao.GroupName;
                 multiTicket.SetActive(false);
-                if (VoteSelectNumberDao.FeverOdds != 1)
+                if (VoteSelectNumberDao.FeverOdds != (int)VOTE_RATE.One)
                 {
                     StartCoroutine(CommonWebRequest.Texture(VoteSelectNumberDao.FeverImageFileName, (texture) =>
                     {
@@ -256,7 +256,7 @@ public class VotePopup : MonoBehaviour
         {
             drumRollObject.transform.Find("Label").GetComponent<UILabel>().text = Message.VotePopupRangeAllLabel;
 
-            if (VoteSelectNumberDao.FeverOdds != 1)
+            if (VoteSelectNumberDao.FeverOdds != (int)VOTE_RATE.One)
             {
                 int rankingTicket = VoteSelectNumberDao.TicketNumber * VoteSelectNumberDao.FeverOdds;
                 multiTicket.transform.Find("Label").GetComponent<UILabel>().text = string.Format(Message.VoteCommonRankingTicket,
@@ -280,7 +280,7 @@ public class VotePopup : MonoBehaviour
             return;
         }
         drumRollObject.transform.Find("Label").GetComponent<UILabel>().text = range.ToString();
-        if (VoteSelectNumberDao.FeverOdds != 1)
+        if (VoteSelectNumberDao.FeverOdds != (int)VOTE_RATE.One)
         {
             var rankingTicket = range * VoteSelectNumberDao.FeverOdds;
             multiTicket.transform.Find("Label").GetComponent<UILabel>().text = string.Format(Message.VoteCommonRankingTicket, rankingTicket.ToString("#,0"));
