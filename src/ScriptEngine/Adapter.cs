@@ -6,7 +6,6 @@
 //   TEXT:     TEXT_NO, TEXT_TEXT (newlines removed, split on [NEXT], empty parts dropped; one line a part),
 //             TEXT_NAME (speaker), TEXT_END ("YES" = the sheet ends after this text),
 //             TEXT_CHARIMGL, TEXT_CHARIMGR, TEXT_ACCESSORY_1, TEXT_ACCESSORY_2 (image names of the lines), TEXT_BGM.
-// The same list is in /tmp/check/STORY_TAGS.md for the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
