@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 26: the debug panels, the developer test screen and the SDK sample scenes, started as the player's
+    // The debug panels, the developer test screen and the SDK sample scenes, started as the player's
     // --scene starts them, on the data folder of an install that has reached Home (the developer's device).
     public class DebugTests
     {

@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 22: gacha events (and My Room's bonus chance after a paid draw, issue 21).
+    // Gacha events (and My Room's bonus chance after a paid draw).
     public class GachaTests
     {
         const string Room = "UIRoot/MainCamera/ScrollPanel";
@@ -317,7 +317,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(2f);
         }
 
-        // Issue 21: after a draw paid with hearts, a non-member is offered My Room's bonus chance; turning it down
+        // After a draw paid with hearts, a non-member is offered My Room's bonus chance; turning it down
         // is asked once more, then sent, and the event's top follows.
         [Fact]
         public void APaidDrawOffersTheBonusChanceAndItCanBeTurnedDown()

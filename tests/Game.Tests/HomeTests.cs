@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 13: Home and what it offers.
+    // Home and what it offers.
     public class HomeTests
     {
         const string Tabs = "ScrollPanel/Tabs/";
@@ -364,7 +364,7 @@ namespace Game.Tests
             Assert.False(Shows("MessageSmallPopup(Clone)") || Shows("StoryTimeSalePopup(Clone)"));
         }
 
-        // Issue 39: Home tells of a ticket that ran out after the day's bonus cards; an app left during them tells it at
+        // Home tells of a ticket that ran out after the day's bonus cards; an app left during them tells it at
         // its next start.
         [Fact]
         public void ATicketThatRanOutIsToldWhenHomeWasLeftBeforeTellingIt()

@@ -4,7 +4,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 12: launch, registration, terms.
+    // Launch, registration, terms.
     public class LaunchTests
     {
         [Fact]

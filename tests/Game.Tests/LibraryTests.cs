@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 17: the bookshelf and the album collection.
+    // The bookshelf and the album collection.
     public class LibraryTests
     {
         // The server's record of the user this install registered.

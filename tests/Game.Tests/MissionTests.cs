@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 19: missions, the roulette, campaigns and coupons.
+    // Missions, the roulette, campaigns and coupons.
     public class MissionTests
     {
         const string Menu = "ChallengePopup(Clone)/ChallengeMenu/";

@@ -6,7 +6,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 20: My Page, profile, push settings and reviews.
+    // My Page, profile, push settings and reviews.
     public class MyPageTests
     {
         const string Popup = "PopupPanel/MessageSmallPopup(Clone)";

@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 21: My Room.
+    // My Room.
     public class MyRoomTests
     {
         const string Room = "UIRoot/MainCamera/ScrollPanel";

@@ -6,7 +6,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 16 (and issue 9's chat script test): reading a story in each mode, and what follows its end.
+    // Reading a story in each mode, and what follows its end.
     public class ReadingTests
     {
         const string Detail = "StoryDetailPopup(Clone)/scrollPanel/";
@@ -69,7 +69,7 @@ namespace Game.Tests
             Until(() => ChatItems().Count > before, 3f);
         }
 
-        // Issue 9's test: the chat script (two sheets after a choice) through ScriptEngineChatController and ChatController.
+        // The chat script (two sheets after a choice) through ScriptEngineChatController and ChatController.
         [Fact]
         public void ChatStoryShowsLinesInOrderRecordsTheChoiceAndEnds()
         {
@@ -391,8 +391,8 @@ namespace Game.Tests
             Assert.True(Shows(Detail + "StoryTab/StoryGrid/02/ContinueTexture"));   // its next chapter is Gears' own second
         }
 
-        // Issue 39: the second chapter's pages (4-6) come from the DLC as the first's do, so its last page is reached and
-        // the chapter ends. Issue 42: the chapter is unlocked for its points (an ad chapter would open in novel mode).
+        // The second chapter's pages (4-6) come from the DLC as the first's do, so its last page is reached and
+        // the chapter ends. The chapter is unlocked for its points (an ad chapter would open in novel mode).
         [Fact]
         public void ComicChapterTwoReachesItsEnd()
         {
@@ -462,7 +462,7 @@ namespace Game.Tests
             Assert.Equal(25, CurrentUser().Points);
         }
 
-        // Issue 32: after a chapter whose next one is open (a reading ticket) the next-episode offer, closed, leads to free
+        // After a chapter whose next one is open (a reading ticket) the next-episode offer, closed, leads to free
         // stories; one read from its detail is asked for by its story id alone and plays from its start, not the chapter
         // read before.
         [Fact]
@@ -488,7 +488,7 @@ namespace Game.Tests
             Assert.Equal("0 201", LastParam("/api/get_script_api.php", "scenario_id") + " " + LastParam("/api/get_script_api.php", "gstory_id"));
         }
 
-        // Issue 15: the offer of a story with coupons asks to use one; the clear scene's own coupon list wants a
+        // The offer of a story with coupons asks to use one; the clear scene's own coupon list wants a
         // choice first, and the half-price coupon unlocks the story for half its price before the sale and its next chapter plays.
         [Fact]
         public void TheOfferAfterTheFreePartTakesACouponFromItsList()

@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 14: search, the title page, in-app web pages.
+    // Search, the title page, in-app web pages.
     public class SearchTests
     {
         const string SearchApi = "/api/get_search_result_api.php";

@@ -6,7 +6,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 18: the shop, purchases, subscriptions, restore and history.
+    // The shop, purchases, subscriptions, restore and history.
     public class ShopTests
     {
         const string Shop = "ShopPopup(Clone)/ShopMenu/";

@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 15: story detail and the ways to unlock a chapter.
+    // Story detail and the ways to unlock a chapter.
     public class StoryDetailTests
     {
         const string Detail = "StoryDetailPopup(Clone)/scrollPanel/";
@@ -202,7 +202,7 @@ namespace Game.Tests
             Assert.Equal(55, CurrentUser().Points);
         }
 
-        // Issue 42: the ad chapter of a novel story, found by search: the ad watched opens it and it reads in novel mode.
+        // The ad chapter of a novel story, found by search: the ad watched opens it and it reads in novel mode.
         [Fact]
         public void WatchingAnAdStartsARewardChapter()
         {
@@ -415,7 +415,7 @@ namespace Game.Tests
             Assert.Equal("1022", LastParam("/api/post_play_limit_release_api.php", "chapter_id"));
             Assert.Equal(45, CurrentUser().Points);
 
-            // Issue 42: the next visit lists the chapter paid for as unlocked, not priced again; with every chapter open
+            // The next visit lists the chapter paid for as unlocked, not priced again; with every chapter open
             // nothing is offered for sale.
             Assert.True(Until(() => Shows("NameInputPopup(Clone)/ButtonOk")));
             Do("wait 1");
@@ -497,7 +497,7 @@ namespace Game.Tests
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Beginner reading ticket (03:00:00) has run out."));
         }
 
-        // Issue 39: a ticket that runs out while the app is open is told once, by the screen that tells first: a story
+        // A ticket that runs out while the app is open is told once, by the screen that tells first: a story
         // detail opened once the news has come, or My Page as it opens; Home says nothing more.
         [Fact]
         public void ATicketThatRunsOutWhileTheAppIsOpenIsToldOnce()

@@ -7,7 +7,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 25: account transfer and restore.
+    // Account transfer and restore.
     public class TransferTests
     {
         const string Popup = "PopupPanel/MessageSmallPopup(Clone)";
@@ -228,7 +228,7 @@ namespace Game.Tests
             Assert.True(Until(() => EngineHost.ActiveScene == "TopScene" && TopUid() == uid));
         }
 
-        // Issue 37: the restore scene holds no header, so nothing there calls the game API again.
+        // The restore scene holds no header, so nothing there calls the game API again.
         [Fact]
         public void ALaunchWithADeletedAccountReachesTheRestoreSceneOnceAndRestoresIt()
         {

@@ -6,7 +6,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 24: the first-run tutorial.
+    // The first-run tutorial.
     public class TutorialTests
     {
         const string Intro = "PopupPanel/TutorialIntroPanel(Clone)/mBannerGrid/";
@@ -81,7 +81,7 @@ namespace Game.Tests
         public void FirstStartWalksTheIntroToAPrologueAndTheNextStartShowsTheCoachMarksInstead()
         {
             FirstHome();
-            // Home under the intro takes no tap (issue 37).
+            // Home under the intro takes no tap.
             Assert.Contains("TutorialIntroPanel(Clone) is open over it", Do("tap HeaderFooterPanel/footer/MypageButton"));
             Do("tap " + Intro + "0/LabelNext");
             Do("tap " + Intro + "1/LabelNext");
@@ -178,7 +178,7 @@ namespace Game.Tests
             Do("tap " + List + "confirmPopupTemp/ConfirmPopup/okButton");
             Assert.True(Until(() => EngineHost.ActiveScene == "StoryScene" && Sent("/api/get_script_api.php").Count > 0));
             EngineHost.RunSeconds(3f);
-            // Only the confirmed prologue starts, once (issue 32: the first choice's OK stayed wired).
+            // Only the confirmed prologue starts, once (the first choice's OK does not stay wired).
             Assert.Equal("203", Assert.Single(Sent("/api/get_script_api.php")).Param("gstory_id"));
             ReceivedRequest regist = Assert.Single(Sent("/api/tutorial_regist_api.php"));
             Assert.Equal("1 1", regist.Param("tutorial_id") + " " + regist.Param("display_flag"));

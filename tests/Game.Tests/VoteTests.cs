@@ -5,7 +5,7 @@ using static Game.Tests.Harness;
 
 namespace Game.Tests
 {
-    // Issue 23: the character vote.
+    // The character vote.
     public class VoteTests
     {
         const string Tutorial = "PopupPanel/WebViewPopup(Clone)";
