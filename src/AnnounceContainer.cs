@@ -513,10 +513,10 @@ public class AnnounceContainer : IHomeBanner
 
         foreach( var banner in mBannerList )
         {
-            var btnTween = banner.GetComponent<UIDragScrollView>();
-            if( btnTween != null )
+            var bannerDragScrollView = banner.GetComponent<UIDragScrollView>();
+            if( bannerDragScrollView != null )
             {
-                btnTween.scrollView = mParentScrollView;
+                bannerDragScrollView.scrollView = mParentScrollView;
             }
         }
     }

@@ -353,26 +353,26 @@ public class CouponListPopup : MonoBehaviour
     {
         DateTime dA = DateTime.Parse(a.GetDate, CultureInfo.InvariantCulture);
         DateTime dB = DateTime.Parse(b.GetDate, CultureInfo.InvariantCulture);
-        bool extinctionA = a.ExpiredFlag;
-        bool extinctionB = b.ExpiredFlag;
+        bool expiredA = a.ExpiredFlag;
+        bool expiredB = b.ExpiredFlag;
 
         // Non-expired coupons come before expired ones. Within each group, a newer GetDate comes
         // first, and equal dates give 0.
-        if (((dA < dB) && (extinctionA == true) && (extinctionB == true)) ||
-            ((dA < dB) && (extinctionA == false) && (extinctionB == false)))
+        if (((dA < dB) && (expiredA == true) && (expiredB == true)) ||
+            ((dA < dB) && (expiredA == false) && (expiredB == false)))
         {
             return 1;
         }
-        else if (((dA > dB) && (extinctionA == true) && (extinctionB == true)) ||
-                 ((dA > dB) && (extinctionA == false) && (extinctionB == false)))
+        else if (((dA > dB) && (expiredA == true) && (expiredB == true)) ||
+                 ((dA > dB) && (expiredA == false) && (expiredB == false)))
         {
             return -1;
         }
-        else if ((extinctionA == true) && (extinctionB == false))
+        else if ((expiredA == true) && (expiredB == false))
         {
             return 1;
         }
-        else if ((extinctionA == false) && (extinctionB == true))
+        else if ((expiredA == false) && (expiredB == true))
         {
             return -1;
         }
@@ -383,26 +383,26 @@ public class CouponListPopup : MonoBehaviour
     {
         DateTime dA = DateTime.Parse(a.EndDate, CultureInfo.InvariantCulture);
         DateTime dB = DateTime.Parse(b.EndDate, CultureInfo.InvariantCulture);
-        bool extinctionA = a.ExpiredFlag;
-        bool extinctionB = b.ExpiredFlag;
+        bool expiredA = a.ExpiredFlag;
+        bool expiredB = b.ExpiredFlag;
 
         // Non-expired coupons come before expired ones. Within each group, an earlier EndDate
         // comes first, so coupons with no limit (year 9999) come last in their group.
-        if (((dA > dB) && (extinctionA == true) && (extinctionB == true)) ||
-            ((dA > dB) && (extinctionA == false) && (extinctionB == false)))
+        if (((dA > dB) && (expiredA == true) && (expiredB == true)) ||
+            ((dA > dB) && (expiredA == false) && (expiredB == false)))
         {
             return 1;
         }
-        else if (((dA < dB) && (extinctionA == true) && (extinctionB == true)) ||
-                 ((dA < dB) && (extinctionA == false) && (extinctionB == false)))
+        else if (((dA < dB) && (expiredA == true) && (expiredB == true)) ||
+                 ((dA < dB) && (expiredA == false) && (expiredB == false)))
         {
             return -1;
         }
-        else if ((extinctionA == true) && (extinctionB == false))
+        else if ((expiredA == true) && (expiredB == false))
         {
             return 1;
         }
-        else if ((extinctionA == false) && (extinctionB == true))
+        else if ((expiredA == false) && (expiredB == true))
         {
             return -1;
         }

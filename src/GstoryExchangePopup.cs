@@ -86,13 +86,13 @@ public class GstoryExchangePopup : MonoBehaviour
 			yield break;
 		}
 		var json = MiniJson.Deserialize(responseData) as Dictionary<string, System.Object>;
-		int mGstoryId = Convert.ToInt32(json["m_gstory_id"]);
+		int exchangeItemId = Convert.ToInt32(json["m_gstory_id"]);
 
 
 		// The id read back from the response is the one passed to ExchangePopup.
 		CommonPopupManager.ShowPopup(Resources.Load<GameObject>("Prefabs/Popup/ExchangePopup"), ()=>{
 			CloseCheck();
-		}).GetComponent<ExchangePopup>().ShowPopupExchangeItem(mGstoryId, 0);
+		}).GetComponent<ExchangePopup>().ShowPopupExchangeItem(exchangeItemId, 0);
 	}
 
 	public void OnTicketButton()

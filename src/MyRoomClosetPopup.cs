@@ -344,9 +344,9 @@ public class MyRoomClosetPopup : MonoBehaviour {
 
 		// With no thumbnail path, nothing is loaded and the Loading indicator stays visible.
 		if (thumbnail != "") {
-			var task1 = createObject.AddComponent<LazyLoadTexture>();
+			var lazyLoadTexture = createObject.AddComponent<LazyLoadTexture>();
 
-			task1.SetUrl(thumbnail, (Texture2D texture) => {
+			lazyLoadTexture.SetUrl(thumbnail, (Texture2D texture) => {
 				createObject.transform.Find("Loading").gameObject.SetActive(false);
 				var texture1 = createObject.transform.Find("Texture").GetComponent<UITexture>();
 				texture1.mainTexture = texture;

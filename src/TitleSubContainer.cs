@@ -276,13 +276,13 @@ public class TitleSubContainer : MonoBehaviour {
             createObject.name = (999 - index).ToString("000");
         }
 
-        var bgColor = createObject.GetComponent<UISprite>();
+        var bgSprite = createObject.GetComponent<UISprite>();
         // Colors alternate by list index, not by visible position, so in filtered tabs two visible
         // neighbours can share a color.
         if (index % 2 == 0) {
-            bgColor.color = mMTitleDto.BgColor2;
+            bgSprite.color = mMTitleDto.BgColor2;
         } else {
-            bgColor.color = mMTitleDto.BgColor1;
+            bgSprite.color = mMTitleDto.BgColor1;
         }
         var nameLabel = createObject.transform.Find("Name").GetComponent<UILabel>();
         nameLabel.text = dto.Name;
@@ -389,17 +389,17 @@ public class TitleSubContainer : MonoBehaviour {
 
         var onClick = new EventDelegate(this, "OnTapStory");
         onClick.parameters[0].value = index;
-        var story = createObject.GetComponent<UIEventTrigger>();
-        story.onClick.Add(onClick);
+        var trigger = createObject.GetComponent<UIEventTrigger>();
+        trigger.onClick.Add(onClick);
         var titleSceneController = GameObject.Find("Controller").gameObject.GetComponent<TitleSceneController>();
 
         // Drags that start on a row are passed to the scene controller's OnDragStart and
         // FricChangeTab.
         var dragStart = new EventDelegate(titleSceneController, "OnDragStart");
-        story.onDragStart.Add(dragStart);
+        trigger.onDragStart.Add(dragStart);
 
         var dragEnd = new EventDelegate(titleSceneController, "FricChangeTab");
-        story.onDragEnd.Add(dragEnd);
+        trigger.onDragEnd.Add(dragEnd);
         var lazyScript = createObject.AddComponent<LazyLoadTexture>();
         lazyScript.SetUrl(dto.ImgUrl, (texture) => {
             //ローディングオブジェクトを隠す

@@ -134,19 +134,19 @@ public class VoteCharaCommentPopup : MonoBehaviour
         copyBase.name = InitialNum + i.ToString();
 
         // 順位サムネイル設定
-        UILabel rankSp = copyBase.transform.Find("RankSprite/RankLabel").gameObject.GetComponent<UILabel>();
+        UILabel rankLabel = copyBase.transform.Find("RankSprite/RankLabel").gameObject.GetComponent<UILabel>();
 
         // データがない場合（初回起動時）かイベント終了後
         if (charaCommentDto.CurrentRank == 0 || rankingActive == false)
         {
             // A rank of 0 means there is no ranking data yet. A "-" is shown instead, at its own
             // position.
-            rankSp.text = "-";
-            rankSp.transform.localPosition = new Vector3(69, -6, 0);
+            rankLabel.text = "-";
+            rankLabel.transform.localPosition = new Vector3(69, -6, 0);
         }
         else
         {
-            rankSp.text =
+            rankLabel.text =
                 string.Format(Message.VoteRankLabel, charaCommentDto.CurrentRank.ToString());
         }
 

@@ -194,18 +194,18 @@ public class VoteInfoListDao
 		{
 			if (groupid != 0)
 			{
-				bool flix = false;
+				bool skipNext = false;
 				foreach (var item in dto.VoteGroupIdList)
 				{
 					int id = Convert.ToInt32(item);
-					if (flix)
+					if (skipNext)
 					{
-						flix = false;
+						skipNext = false;
 						continue;
 					}
 					else if (id == groupid)
 					{
-						flix = true;
+						skipNext = true;
 						newdatalist.Add(dto);
 					}
 				}
