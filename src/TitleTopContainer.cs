@@ -352,26 +352,19 @@ public class TitleTopContainer : MonoBehaviour {
         {
             // This plays the TITLE_MOVIE entry whose button was tapped. An empty path returns
             // without opening anything.
-            foreach (MTitleLayoutDto dto in this.mTitlePageDtoList)
+            string pathUrl = MasterDao.SetPathUrl(titlePageDto.File, MasterDao.KEY.none, MasterDao.SUB_KEY.none, 0, 0, 0);
+            // The default here is 1, not the 0 used elsewhere for the same key.
+            int titleId = SessionData.Get(SessionDataKey.TITLE_SCENE_TITLE_ID, 1);
+            if (pathUrl == "")
             {
-                if (dto.Type == MTitleLayoutDto.TYPE.TITLE_MOVIE)
-                {
-                    string pathUrl = MasterDao.SetPathUrl(titlePageDto.File, MasterDao.KEY.none, MasterDao.SUB_KEY.none, 0, 0, 0);
-                    // The default here is 1, not the 0 used elsewhere for the same key.
-                    int titleId = SessionData.Get(SessionDataKey.TITLE_SCENE_TITLE_ID, 1);
-                    if (pathUrl == "")
-                    {
-                        return;
-                    }
-                    // The return scene is stored before the panel opens, so the movie panel knows
-                    // where to go back to.
-                    SessionData.Set(SessionDataKey.MOVIE_RETURN_SCENE, SceneName.TitleScene);
-                    GameObject moviePlayPopupPrefab = Resources.Load<GameObject>("Prefabs/Panel/DownloadMoviePanel");
-                    CommonPopupManager.ShowPopup(moviePlayPopupPrefab, null).
-                        GetComponent<DownloadMoviePanel>().LocalMoviePlay(pathUrl, titleId.ToString());
-                    return;
-                }
+                return;
             }
+            // The return scene is stored before the panel opens, so the movie panel knows
+            // where to go back to.
+            SessionData.Set(SessionDataKey.MOVIE_RETURN_SCENE, SceneName.TitleScene);
+            GameObject moviePlayPopupPrefab = Resources.Load<GameObject>("Prefabs/Panel/DownloadMoviePanel");
+            CommonPopupManager.ShowPopup(moviePlayPopupPrefab, null).
+                GetComponent<DownloadMoviePanel>().LocalMoviePlay(pathUrl, titleId.ToString());
         }
         else if (titlePageDto.Type == MTitleLayoutDto.TYPE.PROLOGUE)
         {
