@@ -163,7 +163,10 @@ public class BookshelfSceneController : MonoBehaviour {
 		// ストーリー詳細ポップアップ表示制御コードflg==1ならポップを表示する
 		var detailPopupFlg = SessionData.Get<int>(SessionDataKey.STORY_DETAIL_POPUP_FLAG, 0);
 		if (detailPopupFlg == FLAG_ON) {
-			if (SessionData.Get<int>(SessionDataKey.BOOKSHELF_SELECT_TAB) > 0) currentTabId = SessionData.Get<int>(SessionDataKey.BOOKSHELF_SELECT_TAB);
+			var storedTabId = SessionData.Get<int>(SessionDataKey.BOOKSHELF_SELECT_TAB);
+			if (storedTabId > 0) {
+				currentTabId = storedTabId;
+			}
 			SessionData.Set<int>(SessionDataKey.STORY_DETAIL_POPUP_FLAG, 0);
 			// OpenStoryDetailPopup reads BOOKSHELF_SELECT_STORY_ID, so the story id must be copied
 			// there before the call.
