@@ -570,7 +570,7 @@ public class AnnounceContainer : IHomeBanner
             arynum = 0;
             // With two banners, copies are added as cells 2 and 3 with no dots, so the wrap loop
             // has cells to fill both sides of the view.
-            if( mBannerList.Count == 2 )
+            if( dotNum == 2 )
             {
                 for( int i = 0; i < mBannerDotNum; i++ )
                 {
