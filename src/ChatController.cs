@@ -334,6 +334,13 @@ public class ChatController : MonoBehaviour {
 			return;
 		}
 
+		// function 会話終了前にシナリオ遷移を促す会話に切り替わると次のチャット読み込みまでの遷移で
+		// 背景と動画が隠れて世界が壊れる問題に対処
+		graphicsRoot = GameObject.Find("ScriptEngineGraphicsRoot");
+		// The object is found by name and must exist, otherwise this throws. It is hidden before
+		// the lines are shown, so a block that ends at once (ReachedLast) shows it again.
+		graphicsRoot.SetActive(false);
+
 		// 続き読みの準備
 		_CurrentBlock = d;
 		_LINE_INDEX = 0;
@@ -394,13 +401,6 @@ public class ChatController : MonoBehaviour {
 		else {
 			StartCoroutine(ViewTextMove());
 		}
-
-		// function 会話終了前にシナリオ遷移を促す会話に切り替わると次のチャット読み込みまでの遷移で
-		// 背景と動画が隠れて世界が壊れる問題に対処
-		graphicsRoot = GameObject.Find("ScriptEngineGraphicsRoot");
-		// The object is found by name and must exist, otherwise this throws. It stays hidden until
-		// ReachedLast or enableGraphicsRoot.
-		graphicsRoot.SetActive(false);
 	}
 
 	/// <summary>
