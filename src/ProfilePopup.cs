@@ -197,7 +197,7 @@ public class ProfilePopup : MonoBehaviour
             });
             return;
         }
-        // Stays disabled until the completion popup closes.
+        // Stays disabled until the completion popup closes or the post fails.
         this.buttonOk.isEnabled = false;
 
         //	ユーザーデータの持ち回し用のプロパティへテキストをセット
@@ -218,13 +218,6 @@ public class ProfilePopup : MonoBehaviour
 
         //データの通信
         StartCoroutine(Using(sendDic));
-
-        // Shown as soon as the request starts; it does not wait for the response.
-        CommonPopupManager.ShowSmallPopupMessage(Message.NamePostComp, () =>
-        {
-            this.isRoll = false;
-            this.buttonOk.isEnabled = true;
-        });
     }
 
     /*
@@ -307,6 +300,19 @@ public class ProfilePopup : MonoBehaviour
         {
             yield return null;
         }
+
+        // A failed post (empty response) shows no completion and lets OK be tapped again.
+        if (string.IsNullOrEmpty(responseData))
+        {
+            this.isRoll = false;
+            this.buttonOk.isEnabled = true;
+            yield break;
+        }
+        CommonPopupManager.ShowSmallPopupMessage(Message.NamePostComp, () =>
+        {
+            this.isRoll = false;
+            this.buttonOk.isEnabled = true;
+        });
     }
 
     /*

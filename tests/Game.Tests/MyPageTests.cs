@@ -249,10 +249,15 @@ namespace Game.Tests
             Do("tap " + Popup + "/Buttons/CenterButton");
             Assert.Equal(posts, Requests("/api/post_profile_api.php"));
 
+            // A failed post shows the error alone, not the completion; Retry saves and only then tells so.
             Do("type ProfilePopup(Clone)/NickNameInput/LabelNickName Robin");
+            Server.ForceError("/api/post_profile_api.php", 1234);
             Do("tap ProfilePopup(Clone)/buttonOk");
-            Assert.Equal("[0e1438]Your name was saved.", Label(Popup + "/Label"));
-            Assert.True(Until(() => Requests("/api/post_profile_api.php") == posts + 1));
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Something went wrong (code 1234)."));
+            Assert.False(Shows(Popup + "#2"));
+            Do("tap " + Popup + "/Buttons/LeftButton");
+            Assert.True(Until(() => Label(Popup + "/Label") == "[0e1438]Your name was saved."));
+            Assert.Equal(posts + 2, Requests("/api/post_profile_api.php"));
             Assert.Equal("Robin", Me().Nickname);
             Assert.Equal("Ada", Me().FirstName);
             Assert.Equal(20010214, Me().Birthday);
