@@ -293,8 +293,7 @@ public class GachaItemDetailPopup : MonoBehaviour
 	 * */
 	public void OnStoryButton(int gstoryId)
 	{
-		// This popup closes first. For a novel story only PLAY_MODE is set and no scene is loaded
-		// from here.
+		// This popup closes first. A novel story also sets PLAY_MODE before the scene loads.
 		CommonPopupManager.ClosePopup();
 
 		// The flag and story id are stored before any scene load, so the story scene can read them
@@ -304,9 +303,8 @@ public class GachaItemDetailPopup : MonoBehaviour
 
 		if(MasterDao.MNovelDao != null && MasterDao.MNovelDao.isNovel(gstoryId)){
 			SessionData.Set(SessionDataKey.PLAY_MODE, ScriptEngine.PlaySetting.E_PlayMode.novel);
-		}else{
-			StartCoroutine(CommonSceneManager.LoadScene(SceneName.StoryScene));
 		}
+		StartCoroutine(CommonSceneManager.LoadScene(SceneName.StoryScene));
 	}
 
 

@@ -246,6 +246,14 @@ namespace Game.Tests
             Do("tap Controller/completePanel/Container/SaveButton");
             Do("tap AlbumDownloadPopup(Clone)/PopupBackGround/SaveButton");
             Assert.True(Until(() => Label("MessageSmallPopup(Clone)/Label") == "[0e1438]Saved."));
+
+            // The drawn story prize is a novel (The Lighthouse Keeper): its button opens the novel's story scene.
+            Do("tap MessageSmallPopup(Clone)/Buttons/CenterButton");
+            Do("tap AlbumDownloadPopup(Clone)/CloseButton");
+            Do("tap Controller/conditionPanel/ItemListButton");
+            Do("tap " + grid + "001");
+            Do("tap " + Detail + "GoButton");
+            Assert.True(Until(() => EngineHost.ActiveScene == "StorySceneNovel"));
         }
 
         // A prize's "Open the closet" opens its character's closet once her room is unlocked, and tells her locked
