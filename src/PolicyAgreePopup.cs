@@ -38,12 +38,12 @@ public class PolicyAgreePopup : MonoBehaviour
     {
         if (!(IsCheckPolicy && IsCheckPrivacyPolicy))
         {
-            transform.Find("ButtonAgree").GetComponent<UIButton>().isEnabled = true;
+            transform.Find("ButtonAgree").GetComponent<UIButton>().isEnabled = false;
             transform.Find("ButtonAgree").GetComponent<UISprite>().color = Color.gray;
             transform.Find("ButtonAgree").GetComponent<BoxCollider>().enabled = false;
         } else
         {
-            transform.Find("ButtonAgree").GetComponent<UIButton>().isEnabled = false;
+            transform.Find("ButtonAgree").GetComponent<UIButton>().isEnabled = true;
             // The hex value is read as RRGGBBAA, so FF at the end means fully opaque.
             transform.Find("ButtonAgree").GetComponent<UISprite>().color = GetColor("#CE5296FF");
             transform.Find("ButtonAgree").GetComponent<BoxCollider>().enabled = true;
