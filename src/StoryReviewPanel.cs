@@ -633,12 +633,13 @@ public class StoryReviewPanel : MonoBehaviour {
             yield return null;
         }
 
+        // The error hook hid the panel; it shows again whether or not the request succeeded.
+        storyReviewPanel.GetComponent<UIPanel>().alpha = 1;
         // An empty response skips the callback, so the like state on screen does not change.
         if(string.IsNullOrEmpty(responseData))
         {
             yield break;
         }
-        storyReviewPanel.GetComponent<UIPanel>().alpha = 1;
         // API成功し次の処理
         callback();
     }
